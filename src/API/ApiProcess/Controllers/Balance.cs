@@ -1,0 +1,15 @@
+using Microsoft.AspNetCore.Mvc;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Newtonsoft.Json;
+using Microsoft.Extensions.Configuration;
+using CommonObj;
+
+namespace ApiProcess.Controllers
+{
+    [Route("api/[controller]/[action]/data")]
+    [ApiController]
+    public class balance : ControllerBase
+    {
+    }
+}

@@ -1,0 +1,135 @@
+using System;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Memory;
+using log4net;
+using CommonObj.model;
+using Newtonsoft.Json;
+using CommonObj.common;
+using Newtonsoft.Json.Linq;
+using ResfullApi.Models.login;
+using ResfullApi.Models.balance;
+
+namespace ApiProcess.Controllers
+{
+    public partial class balance : ControllerBase
+    {
+        public IActionResult usersInsert([FromBody] Object sendData)
+        {
+            logger.Info("New request income balanceInsert :" + maskPassword(sendData));
+            Response resp = new Response()
+            {
+                responseCode = "-1",
+                responseMessage = "Err unknow"
+            };
+            try
+            {
+                string userName = Convert.ToString(JObject.Parse(sendData.ToString())["userName"]);
+                string token = Convert.ToString(JObject.Parse(sendData.ToString())["token"]);
+                string isLock = Convert.ToString(JObject.Parse(sendData.ToString())["isLock"]);
+                string timeLock = Convert.ToString(JObject.Parse(sendData.ToString())["timeLock"]);
+                string role = Convert.ToString(JObject.Parse(sendData.ToString())["role"]);
+                string contryCode = Convert.ToString(JObject.Parse(sendData.ToString())["contryCode"]);
+                string pasword = ResfullApi.Models.CustomEncryption.Encrypt(Convert.ToString(JObject.Parse(sendData.ToString())["pasword"]));
+
+                string note = Convert.ToString(JObject.Parse(sendData.ToString())["note"]);
+                string totalFalse = Convert.ToString(JObject.Parse(sendData.ToString())["totalFalse"]);
+                string channel = Convert.ToString(JObject.Parse(sendData.ToString())["channel"]);
+                string users = Convert.ToString(JObject.Parse(sendData.ToString())["users"]);
+                string language = Convert.ToString(JObject.Parse(sendData.ToString())["language"]);
+
+                //Kiểm tra tham số đầu vào
+                if (string.IsNullOrEmpty(userName)) userName = "-1";
+                
+                if (string.IsNullOrEmpty(isLock)) isLock = "0";
+                if (string.IsNullOrEmpty(users)) users = "-1";
+                if (string.IsNullOrEmpty(language)) language = "-1";
+
+
+
+                string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
+                string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
+                string redisPassword = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
+                string userIp = HttpContext.Connection.RemoteIpAddress.ToString();
+
+                redisConnection shareMemory;
+
+                if (!memoryCache.TryGetValue("redis", out shareMemory))
+                {
+                    var cacheEntryOptions = new MemoryCacheEntryOptions
+                    {
+                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
+                        Priority = CacheItemPriority.High,
+                        SlidingExpiration = TimeSpan.FromMinutes(2),
+                        Size = 1024,
+                    };
+                    // key does not exist, new up an instance of our CachedItem 
+                    shareMemory = new redisConnection(redisIp, redisPort, redisPassword);
+                    shareMemory.connet();
+                    memoryCache.Set("redis", shareMemory, cacheEntryOptions);
+                }
+                if (!shareMemory.isConnet())
+                {
+                    if (!shareMemory.connet())
+                    {
+                        logger.Info("Connect to redis false");
+                        resp.responseCode = "-2";
+                        resp.responseMessage = "System Update";
+                        logger.Info("confirmTicket response : " + resp.ToString());
+                        return Ok(resp);
+                    }
+                    var cacheEntryOptions = new MemoryCacheEntryOptions
+                    {
+                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
+                        Priority = CacheItemPriority.High,
+                        SlidingExpiration = TimeSpan.FromMinutes(2),
+                        Size = 1024,
+                    };
+                    memoryCache.Set("redis", shareMemory, cacheEntryOptions);
+                }
+
+
+                tokenObj authenToken = null;
+
+                if (!CommonFunction.checkToken(userIp, token, channel, shareMemory, logger, ref authenToken))
+                {
+                    logger.Info("Authen token false");
+                    resp.responseCode = "35";
+                    resp.responseMessage = CommonFunction.getErrCodeObjFromRedis(shareMemory, channel, resp.responseCode, language);
+                    logger.Info("confirmTicket response : " + resp.ToString());
+                    return Ok(resp);
+                }
+
+
+                //Call usersInsert
+                System.Data.DataSet result = balanceDataAccess.usersInsert(userName,pasword,role,contryCode,isLock,totalFalse,timeLock,note,users);
+                logger.Info("Call database balInsert success:");
+
+                resp.responseCode = "0";
+                resp.responseMessage = "Success";
+            }
+            catch (Exception ex)
+            {
+                logger.Info("exception: " + ex.ToString());
+                resp.responseCode = "-2";
+                resp.responseMessage = "System upgrade";
+
+            }
+            logger.Info("Responase to web: " + resp.ToString());
+            return Ok(resp);
+        }
+
+        private static string maskPassword(Object sendData)
+        {
+            try
+            {
+                JObject data = JObject.Parse(sendData.ToString());
+                if (data["pasword"] != null) data["pasword"] = "***";
+                return data.ToString();
+            }
+            catch (JsonException)
+            {
+                return sendData.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Memory;
+using CommonObj.model;
+using log4net;
+using Newtonsoft.Json.Linq;
+namespace ApiProcess.Controllers
+{
+    [Route("api/[controller]/[action]/data")]
+    [ApiController]
+    public partial class balance : ControllerBase
+    {
+
+        /// <summary>
+        /// /api/balance/camSubUpdate/data
+        /// </summary>
+       
+        [HttpPost]
+        public IActionResult camSubUpdate([FromBody] object sendData)
+        {
+            logger.Info("New request income camSubUpdate :" + sendData.ToString());
+            Response responseData = new Response();
+            responseData.responseCode = "-1";
+            responseData.responseMessage = "Err unknow";    
+           
+            try
+            {
+                dynamic jsonData = JObject.Parse(sendData.ToString());
+                string type = Convert.ToString(jsonData["type"]);
+                string id = Convert.ToString(jsonData["id"]);
+                string campaignId = Convert.ToString(jsonData["campaignId"]);
+                string subId = Convert.ToString(jsonData["subId"]);
+                string note = Convert.ToString(jsonData["note"]);
+                string users = Convert.ToString(jsonData["users"]);
+                if (string.IsNullOrEmpty(campaignId)) campaignId = "-1";
+                if (string.IsNullOrEmpty(subId)) subId = "-1";
+                if (string.IsNullOrEmpty(id)) id = "-1";
+                if (string.IsNullOrEmpty(type)) type = "-1";
+                if (string.IsNullOrEmpty(users)) users = "-1";
+                string dtClientApiKey = Convert.ToString(jsonData["token"]);
+                string dtClientPartnerID = Convert.ToString(jsonData["channel"]);
+                string language = Convert.ToString(jsonData["language"]);
+                if (string.IsNullOrEmpty(language)) language = "-1";
+                string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
+                string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
+                string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
+                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redisObj;
+                if (!memoryCache.TryGetValue("redis", out redisObj) || redisObj == null)
+                {
+
+                    MemoryCacheEntryOptions cacheOptions = new MemoryCacheEntryOptions()
+                    {
+                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
+                        Priority = CacheItemPriority.High,
+                        SlidingExpiration = TimeSpan.FromMinutes(2),
+                        Size = 1024
+                    };
+
+                    redisObj = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redisObj.connet();
+                    // Save data in cache.
+                    memoryCache.Set("redis", redisObj, cacheOptions);
+                }
+                if (!redisObj.isConnet())
+                {
+                    if (!redisObj.connet())
+                    {
+                        logger.Info("Connect to redis false");
+                        responseData.responseCode = "-2";
+                        responseData.responseMessage = "System Update";
+                        logger.Info("confirmTicket response : " + responseData.ToString());
+                        return Ok(responseData);
+                    }
+                    MemoryCacheEntryOptions cacheOptions = new MemoryCacheEntryOptions()
+                    {
+                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
+                        Priority = CacheItemPriority.High,
+                        SlidingExpiration = TimeSpan.FromMinutes(2),
+                        Size = 1024
+                    };
+
+                    // Save data in cache.
+                    memoryCache.Set("redis", redisObj, cacheOptions);
+                }
+                tokenObj ret = null;
+                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, dtClientApiKey, dtClientPartnerID, redisObj, logger, ref ret))
+                {
+                    logger.Info("Authen token false");
+                    responseData.responseCode = "35";
+                    responseData.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisObj, dtClientPartnerID, responseData.responseCode, language);
+                    logger.Info("confirmTicket response : " + responseData.ToString());
+                    return Ok(responseData);
+                }
+                System.Data.DataSet dsRegist = ResfullApi.Models.balance.balanceDataAccess.camSubUpdate(campaignId, subId, note, users, dtClientPartnerID, language, id, type);
+                logger.Info("Call database camBalanceUpdate success:");
+                if ((dsRegist != null) && (dsRegist.Tables[0].Rows.Count > 0))
+                {
+                    logger.Info("Call database success camBalanceUpdate not null");
+                    responseData.responseCode = dsRegist.Tables[0].Rows[0]["status"].ToString();
+                    responseData.responseMessage = dsRegist.Tables[0].Rows[0]["msg"].ToString();
+                }
+                else
+                {
+                    logger.Info("Call database success ds_regist is null");
+                    responseData.responseCode = "-1";
+                    responseData.responseMessage = "Err unknow";
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Info("exception: " + ex.ToString());
+
+                responseData.responseCode = "-2";
+                responseData.responseMessage = "System upgrade";
+            }
+            logger.Info("Responase to web: " + responseData.ToString());
+            return Ok(responseData);
+        } //camSubUpdate
+
+    }
+}

@@ -1,0 +1,103 @@
+using CommonObj;
+using log4net;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Memory;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using ResfullApi.Models;
+using System;
+
+namespace ApiProcess.Controllers
+{
+    public partial class newsWeb : ControllerBase
+    {
+        private IMemoryCache memoryCache;
+
+
+        [HttpPost]
+        public IActionResult Update([FromBody] object sendData)
+        {
+            var responseObj = new responseObjUtil();
+            responseObj.status = "-1";
+            responseObj.message = "Err unknow";
+
+            try
+            {
+                newsWebObjUpdateRequest request = JsonConvert.DeserializeObject<newsWebObjUpdateRequest>(sendData.ToString());
+                logger.Info("New request income Update :" + request.ToString());
+
+                var sendDataObj = JObject.Parse(sendData.ToString());
+
+                string token = Convert.ToString(sendDataObj["token"]);
+                string channel = Convert.ToString(sendDataObj["channel"]);
+                string language = Convert.ToString(sendDataObj["language"]);
+                if (String.IsNullOrEmpty(language)) language = "0";
+
+                string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
+                string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
+                string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
+
+                var ipAdd = HttpContext.Connection.RemoteIpAddress.ToString();
+
+                common.redisConnection redisConnect;
+                memoryCache.TryGetValue("redis", out redisConnect);
+                if (redisConnect == null)
+                {
+                    var cacheEntryOptions = new MemoryCacheEntryOptions()
+                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12)).SetPriority(CacheItemPriority.High)
+                        .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
+
+                    redisConnect = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redisConnect.connet();
+                    memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                }
+                if (!redisConnect.isConnet())
+                {
+                    if (!redisConnect.connet())
+                    {
+                        logger.Info("Connect to redis false");
+                        responseObj.status = "-2";
+                        responseObj.message = "System Update";
+                        logger.Info("confirmTicket response : " + responseObj.ToString());
+                        return Ok(responseObj);
+                    }
+                    else
+                    {
+                        var cacheEntryOptions = new MemoryCacheEntryOptions()
+                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12)).SetPriority(CacheItemPriority.High)
+                        .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
+
+                        memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                    }
+                }
+
+                if (!common.CommonFunction.checkToken(ipAdd, token, channel, redisConnect,logger))
+                {
+                    logger.Info("Authen token false");
+                    responseObj.status = "35";
+                    responseObj.message = "Check Authen false";
+                    return Ok(responseObj);
+                }
+
+
+                var res = newsWebDataAccess.web_news_update(request.id, request.title, request.serviceid, request.content, request.description, request.urlPicture,request.type  );
+                logger.Info("Call database Update success:" );
+                if (res != null & res.Tables[0].Rows.Count > 0)
+                {
+                    responseObj.status = res.Tables[0].Rows[0]["status"].ToString();
+                    responseObj.message = res.Tables[0].Rows[0]["message"].ToString();
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Err:" + ex.ToString());
+            }
+
+            logger.Info("Responase to web: " + responseObj.ToString());
+            return Ok(responseObj);
+        }
+
+       
+    }
+}

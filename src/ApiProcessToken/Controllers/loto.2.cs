@@ -1,0 +1,137 @@
+using CommonObj.common;
+using CommonObj.model;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Data;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Primitives;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Configuration;
+namespace ApiProcessToken.Controllers
+{
+    public partial class loto : ControllerBase
+    {
+        public IActionResult paramInsert([FromBody] object sendData)
+        {
+            logger.Info("New request income balanceInsert");
+            Response response = new Response();
+            response.responseCode = "-1";
+            response.responseMessage = "Err unknow";
+            
+            try
+            {
+               
+                JObject data = JObject.Parse(sendData.ToString());
+                string code = Convert.ToString(data["code"]);
+                string colum1 = Convert.ToString(data["values"]);
+                string colum2 = Convert.ToString(data["note"]);
+                string colum3 = Convert.ToString(data["status"]);
+                string colum4 = Convert.ToString(data["codeGroup"]);
+                string colum5 = Convert.ToString(data["display0"]);
+                string colum6 = Convert.ToString(data["display1"]);
+                string colum7 = Convert.ToString(data["display2"]);
+                string colum8 = Convert.ToString(data["display3"]);
+                string colum9 = Convert.ToString(data["display4"]);
+                string colum10 = Convert.ToString(data["display5"]);
+                string colum11 = Convert.ToString(data["gameId"]);
+                string colum12 = Convert.ToString(data["channel"]);
+                string token = Convert.ToString(data["token"]);
+                string collection = Convert.ToString(data["users"]);
+                string outcome = Convert.ToString(data["key"]);
+                string createBy = Convert.ToString(data["language"]);
+
+             
+
+                if (string.IsNullOrEmpty(code)) code = "-1";
+                if (string.IsNullOrEmpty(colum4)) colum4 = "-1";
+                if (string.IsNullOrEmpty(createBy)) createBy = "1";
+                if (string.IsNullOrEmpty(collection)) collection = "-1";
+                if (string.IsNullOrEmpty(outcome)) outcome = "-1";
+
+                //Redis config;
+                String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
+                String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
+                String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
+                String ipServer = HttpContext.Connection.RemoteIpAddress.ToString();
+
+                redisConnection redisIns;
+                memoryCache.TryGetValue("redis", out redisIns);
+                if (redisIns == null)
+                {
+                    // Ins not found init  
+                    MemoryCacheEntryOptions mcOption = new MemoryCacheEntryOptions();
+                    mcOption.AbsoluteExpiration = DateTime.Now.AddMonths(12);
+                    mcOption.Priority = CacheItemPriority.High;
+                    mcOption.SlidingExpiration = TimeSpan.FromMinutes(2);
+                    mcOption.Size = 1024;
+                    redisIns = new redisConnection(
+                    redisIp, redisPort, redisPass);
+                    redisIns.connet();
+                    // Save data in cache.  
+                    memoryCache.Set("redis", redisIns, mcOption);
+
+                }
+                //check connect to redis before authentication
+                if (!redisIns.isConnet())
+                {
+                    //reconnect
+                    if (!redisIns.connet())
+                    {
+                        logger.Info("Connect to redis false");
+                        response.responseCode = "-2";
+                        response.responseMessage = "System Update";
+                        logger.Info("confirmTicket response : " + response.ToString());
+                        return Ok(response);
+                    }
+                    else
+                    {
+                        MemoryCacheEntryOptions mcOption = new MemoryCacheEntryOptions();
+                        mcOption.AbsoluteExpiration = DateTime.Now.AddMonths(12);
+                        mcOption.Priority = CacheItemPriority.High;
+                        mcOption.SlidingExpiration = TimeSpan.FromMinutes(2);
+                        mcOption.Size = 1024;
+                        // Save data in cache.  
+                        memoryCache.Set("redis", redisIns, mcOption);
+                    }
+                }
+                tokenObj tokenIns = null;
+                if (!CommonFunction.checkToken(ipServer,
+                        token,
+                        colum12,
+                        redisIns,
+                        logger,
+                        ref tokenIns
+                        ))
+                {
+                    logger.Info("Authen token false");
+
+                    response.responseCode = "35";
+                    response.responseMessage =
+                        CommonFunction.getErrCodeObjFromRedis(redisIns,
+                        colum12,
+                        response.responseCode,
+                        createBy);
+                    logger.Info("confirmTicket response : " + response.ToString());
+                    return Ok(response);
+                }
+                DataSet result = ResfullApi.Models.bet.lotoDataAccess.paramInsert(code, colum1, colum2, colum3, colum4, colum5, colum6, colum7, colum8, colum9, colum10, colum11, colum12, collection);
+                logger.Info("Call database balInsert success:");
+                response.responseCode = "0";
+                response.responseMessage = "Success";
+            }
+            catch (Exception ex)
+            {
+                logger.Info("exception: " + ex.ToString());
+                response.responseCode = "-2";
+                response.responseMessage = "System upgrade";
+            }
+            logger.Info("Responase to web: " + response.ToString());
+            return Ok(response);
+        }
+      
+
+    }
+}

@@ -1,0 +1,20 @@
+  using Microsoft.AspNetCore.Mvc;
+  using Microsoft.Extensions.Configuration;
+  using System.Security.Cryptography;
+  using System.Security.Cryptography.X509Certificates;
+  using Newtonsoft.Json;
+  using Newtonsoft.Json.Linq;
+  using log4net;
+  using log4net.Config;
+  using CommonObj;
+
+
+  namespace ApiProcess.Controllers
+
+{
+      [Route("api/[controller]/[action]/data")]
+      [ApiController]
+      public class balance : ControllerBase
+      {
+}
+}

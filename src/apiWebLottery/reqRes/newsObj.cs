@@ -1,0 +1,32 @@
+using System;
+using Newtonsoft.Json;
+
+namespace ResfullApi.Models
+{
+    [Serializable]
+    public class newsObjGetRequest
+    {
+        [JsonProperty("id")]
+        public string id { get; set; }
+
+        [JsonProperty("serviceId")]
+        public string serviceid { get; set; }
+
+        [JsonProperty("status")]
+        public string status { get; set; }
+
+        [JsonProperty("date")]
+        public string date { get; set; }
+
+        [JsonProperty("top")]
+        public string top { get; set; }
+
+        [JsonProperty("isGetContent")]
+        public string isGetContent { get; set; }
+
+        public override string ToString()
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(this);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Net.Http;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using CommonObj;
+using System.Runtime;
+
+namespace ApiProcess.Controllers
+{
+    [Route("api/[controller]/[action]/data")]
+    [ApiController]
+    public class balance : ControllerBase
+    {
+    }
+}
