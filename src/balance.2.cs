@@ -10,8 +10,6 @@ using System;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         public IActionResult usersUpdate([FromBody] object sendData)

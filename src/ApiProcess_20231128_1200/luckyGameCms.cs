@@ -13,8 +13,6 @@ using ResfullApi.Models;
 using CommonObj;
 using CommonObj.common;
 using Microsoft.Extensions.Caching.Memory;
-using CommonObj.queueClass;
-using CommonObj.logFile;
 namespace ApiProcess.Controllers
 {
     public partial class luckyGameCms : ControllerBase

@@ -17,8 +17,6 @@ using CommonObj;
 using ResfullApi.Models.balance;
 
 namespace ApiProcess.Controllers {
-    [Route ("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase {
         [HttpPost]
         public IActionResult companyGetList ([FromBody] dynamic sendData) {

@@ -15,8 +15,6 @@ using ResfullApi.Models;
 
 namespace ApiProcessToken.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class loto : ControllerBase
     {
         [HttpPost]

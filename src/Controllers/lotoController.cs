@@ -6,7 +6,6 @@ using CommonObj.common;
 using Microsoft.Extensions.Caching.Memory;
 using CommonObj.model;
 using Newtonsoft.Json.Linq;
-using CommonObj.otpModel;
 using ResfullApi.Models;
 using Newtonsoft.Json;
 using System.Data;

@@ -18,9 +18,7 @@ using ApiProcess.Models.game;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class luckyGameCms : ControllerBase
+    public partial class luckyGameCms : ControllerBase
     {
         private static readonly ILog logger = LogManager.GetLogger(typeof(luckyGame));
 
@@ -34,7 +32,7 @@ namespace ApiProcess.Controllers
         {
             try
             {
-                List<lotteryCategoryInfo> lotteryCategoryInfoData = new luckyGame().lotteryBalanceAll(opr_sid);
+                List<lotteryCategoryInfo> lotteryCategoryInfoData = new ApiProcess.Models.game.luckyGame().lotteryBalanceAll(opr_sid);
                 ActionResult ar = null;
                 if(lotteryCategoryInfoData.Count>0){
                     ar = new content(1, "OK", lotteryCategoryInfoData).get();
@@ -65,7 +63,7 @@ namespace ApiProcess.Controllers
         public contentResult cBalance(string opr_sid,string member_code,string delivery_start,string delivery_end,int set_page,int page_amount,string order_mode){
             try
             {
-                List<lotteryBalanceInfo> lotBalanceInfo = new luckyGame().lotteryHistory(opr_sid,member_code, "", delivery_start, delivery_end, Convert.ToInt32(set_page), Convert.ToInt32(page_amount), order_mode);
+                List<lotteryBalanceInfo> lotBalanceInfo = new ApiProcess.Models.game.luckyGame().lotteryHistory(opr_sid,member_code, "", delivery_start, delivery_end, Convert.ToInt32(set_page), Convert.ToInt32(page_amount), order_mode);
                 ActionResult ar = null;
                 if(lotBalanceInfo.Count>0){
                     ar = new content(1, "OK", lotBalanceInfo).get();
@@ -90,7 +88,7 @@ namespace ApiProcess.Controllers
         {
             try
             {
-                List<lotteryBalanceInfo> lotteryInfo = new luckyGame().lotteryHistory(opr_sid, member_code, "", delivery_start, delivery_end, 1, 1, "");
+                List<lotteryBalanceInfo> lotteryInfo = new ApiProcess.Models.game.luckyGame().lotteryHistory(opr_sid, member_code, "", delivery_start, delivery_end, 1, 1, "");
                 long current_amount=0;
                 if(lotteryInfo.Count>0 && lotteryInfo!=null)
                     current_amount = lotteryInfo[0].Current_Amount;//目前餘額顯示
@@ -119,7 +117,7 @@ namespace ApiProcess.Controllers
         public contentResult cGameResult(string opr_sid,string member_code,string delivery_start,string delivery_end,int set_page,int page_amount,string order_mode){
             try
             {
-                List<lotteryGameResultInfo> lotGameResultData = new luckyGame().lotteryViewHistory(opr_sid, member_code, delivery_start, delivery_end, Convert.ToInt32(set_page), Convert.ToInt32(page_amount), order_mode);
+                List<lotteryGameResultInfo> lotGameResultData = new ApiProcess.Models.game.luckyGame().lotteryViewHistory(opr_sid, member_code, delivery_start, delivery_end, Convert.ToInt32(set_page), Convert.ToInt32(page_amount), order_mode);
                 ActionResult ar = null;
                 if(lotGameResultData.Count>0){
                     ar = new content(1, "OK", lotGameResultData).get();

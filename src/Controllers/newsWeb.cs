@@ -14,8 +14,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class newsWeb : ControllerBase
     {
         [HttpPost]

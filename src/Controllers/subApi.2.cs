@@ -9,8 +9,6 @@ using System.Dynamic;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
 

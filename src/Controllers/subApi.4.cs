@@ -8,11 +8,8 @@ using CommonObj.common;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class subApi : ControllerBase
+    public partial class subApi : ControllerBase
     {
-        private static readonly ILog logger = LogManager.GetLogger(typeof(subApi));
 
         #region --- subSendMt ---
         [HttpPost]

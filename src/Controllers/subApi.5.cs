@@ -8,11 +8,8 @@ using System.Net.NetworkInformation;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class subApi : ControllerBase
+    public partial class subApi : ControllerBase
     {
-        static readonly log4net.ILog logger;
         [HttpPost]
         public IActionResult subTopup([FromBody]object sendData)
         {

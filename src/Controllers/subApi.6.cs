@@ -7,11 +7,8 @@ using ResfullApi.Models;
 using CommonObj.common;
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class subApi : ControllerBase
+    public partial class subApi : ControllerBase
     {
-        private static readonly log4net.ILog logger = CommonObj.common.LoggingManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         [HttpPost]
         public IActionResult playGameCheck([FromBody] object sendData)

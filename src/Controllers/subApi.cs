@@ -12,8 +12,6 @@ using System.Data;
 namespace ApiProcess.Controllers
 {
     //+ api/[controller]/[action]/data
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
         //api/subApi/buyCoins/data

@@ -10,7 +10,6 @@ namespace ApiProcess.Controllers
 {
     public partial class userApi : ControllerBase
     {
-        private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(typeof(userApi));
 
         [HttpPost]
         public IActionResult blacklistInsertData([FromBody] dynamic sendData)

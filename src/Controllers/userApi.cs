@@ -4,7 +4,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Primitives;
 using ResfullApi;
 using ResfullApi.Models;
-using ResfullApi.Log;
 using CommonObj;
 using Microsoft.Extensions.Caching.Memory;
 using System.Security.Cryptography;
@@ -14,8 +13,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class userApi : ControllerBase
     {
         

@@ -9,8 +9,6 @@ namespace ApiProcess.Controllers
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.Extensions.Caching.Memory;
 
-    [ApiController]
-	[Route("api/[controller]/[action]/data")]
 	public partial class userApi : ControllerBase
 	{
 		[HttpPost]

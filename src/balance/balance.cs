@@ -17,8 +17,6 @@ using ResfullApi.Models.balance;
 
 
 namespace ApiProcess.Controllers{
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase {
           /// <summary>
  /// change status

@@ -11,8 +11,6 @@ using Newtonsoft.Json.Linq;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class userApi : ControllerBase
     {
         [HttpPost]

@@ -22,7 +22,6 @@ namespace ApiProcessToken.Controllers
     public partial class thailanloto : ControllerBase
     {
 
-        private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(typeof(loto));
 
 
         [HttpPost]
@@ -92,7 +91,7 @@ namespace ApiProcessToken.Controllers
                     
                     memoryCache.Set("redis", cmd, cacheEntryOptions);
                 }
-                DataSet totalEvoucherObj = bet.lotoDataAccess.THAILAN_CMS_TOTAL_EVOUCHER(fromdate, todate, status);
+                DataSet totalEvoucherObj = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_EVOUCHER(fromdate, todate, status);
                 response.responseCode = "0";
                 response.responseMessage = "Success";
                 logger.Info("Call database THAILAN_CMS_TOTAL_EVOUCHER success:");

@@ -10,8 +10,6 @@ using System.Data;
 using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcess.Controllers {
-  [Route ("api/[controller]/[action]/data")]
-  [ApiController]
   public partial class balance : ControllerBase {
     public IActionResult listSubFileUpdate ([FromBody] object sendData) {
       logger.Info ("New request income listSubFileUpdate :" + sendData.ToString ());

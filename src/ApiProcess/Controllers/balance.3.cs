@@ -5,13 +5,11 @@ using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Newtonsoft.Json.Linq;
-using static CommonObj.common;
-using static CommonObj.model;
+using CommonObj.common;
+using CommonObj.model;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         [HttpPost]

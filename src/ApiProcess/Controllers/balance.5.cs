@@ -6,8 +6,6 @@ using log4net;
 using Newtonsoft.Json.Linq;
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
 

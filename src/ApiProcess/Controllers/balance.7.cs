@@ -4,7 +4,6 @@ using log4net;
 using Newtonsoft.Json.Linq;
 using CommonObj.model;
 using CommonObj.common;
-using CommonObj.dbConnect;
 using ResfullApi.Models;
 using System.Data;
 using Microsoft.CSharp.RuntimeBinder;

@@ -9,10 +9,7 @@ namespace ApiProcess.Controllers
     using Newtonsoft.Json;
     using CommonObj;
     
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
-    public class balance : ControllerBase
+    public partial class balance : ControllerBase
     {
-        private static readonly ILog logger = LogManager.GetLogger(typeof(balance));
     }
 }

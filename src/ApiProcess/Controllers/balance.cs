@@ -69,7 +69,7 @@ namespace ApiProcess.Controllers
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                                              .SetAbsoluteExpiration(absolute: DateTime.Now.AddMonths(12))
                                              .SetPriority(priority: CacheItemPriority.High)
-                                             .SetSlidingExpiration(slidingExpiration: TimeSpan.FromMinutes(2))
+                                             .SetSlidingExpiration(offset: TimeSpan.FromMinutes(2))
                                              .SetSize(size: 1024);
 
                     r = new redisConnection(redis_ip, redis_port, redis_pass);
@@ -92,7 +92,7 @@ namespace ApiProcess.Controllers
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                                              .SetAbsoluteExpiration(absolute: DateTime.Now.AddMonths(12))
                                              .SetPriority(priority: CacheItemPriority.High)
-                                             .SetSlidingExpiration(slidingExpiration: TimeSpan.FromMinutes(2))
+                                             .SetSlidingExpiration(offset: TimeSpan.FromMinutes(2))
                                              .SetSize(size: 1024);
 
 

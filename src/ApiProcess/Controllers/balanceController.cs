@@ -7,7 +7,6 @@ using Microsoft.Extensions.Configuration;
 using log4net;
 using CommonObj.model;
 using CommonObj.common;
-using CommonObj.service;
 using Newtonsoft.Json.Linq;
 
 using ResfullApi.Models;

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ResfullApi.Models;
 using ResfullApi.Models.bet;
-using oneVSone;
 
 namespace ApiProcess.Controllers
 {

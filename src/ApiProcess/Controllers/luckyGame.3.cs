@@ -15,9 +15,7 @@ using ResfullApi.Models;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class luckyGame : ControllerBase
+    public partial class luckyGame : ControllerBase
     {
         static readonly ILog logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         [HttpPost]

@@ -10,14 +10,11 @@ using ResfullApi.Models;
 using ResfullApi.Models.bet;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Caching.Memory;
-using ResfullApi.Models.account;
 using ApiProcess.Models.bet;
 
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class luckyGame : ControllerBase
     {
         [HttpPost]

@@ -10,12 +10,9 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Caching.Memory;
 using ApiProcess.Models.bet;
-using ResfullApi.Models.validState;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class luckyGameCms : ControllerBase
     {
      

@@ -6,7 +6,7 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
-using static CommonObj.common;
+using CommonObj.common;
 using ApiProcess.Models;
 using ApiProcess.Models.bet;
 using System.Data;

@@ -3,10 +3,8 @@ using Newtonsoft.Json;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Configuration;
-using CommonService;
 using ApiProcess.Models;
 using CommonObj;
-using CommonObj.luckyGameCms;
 
 namespace ApiProcess.Controllers
 {

@@ -13,7 +13,6 @@ namespace ApiProcess.Controllers
 {
     public partial class luckyGameCms : ControllerBase
     {
-        IMemoryCache memoryCache;
         [HttpPost]
         public IActionResult lkpwResultGetHis([FromBody] dynamic sendData)
         {

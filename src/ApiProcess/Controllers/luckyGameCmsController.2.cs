@@ -15,7 +15,6 @@ using System.Data;
 using log4net.Repository;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using static CommonObj.clsConstantvalue;
 
 namespace ApiProcess.Controllers
 {

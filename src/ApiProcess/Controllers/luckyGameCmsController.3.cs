@@ -14,8 +14,6 @@ using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class luckyGameCms : ControllerBase
     {
         [HttpPost]

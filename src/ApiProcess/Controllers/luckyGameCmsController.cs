@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using log4net;
 using log4net.Config;
 using ApiProcess.Models;
-using ApiProcess.Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Configuration.UserSecrets;
@@ -16,7 +15,6 @@ namespace ApiProcess.Controllers
 {
     public partial class luckyGameCms : ControllerBase
     {
-        private IMemoryCache memoryCache;
 
         [HttpPost]
         public IActionResult blackInsertData([FromBody] dynamic sendData)
@@ -65,7 +63,7 @@ namespace ApiProcess.Controllers
 
             }
 
-            bet.ResCommnon result = new bet.ResCommnon();
+            ResCommnon result = new ResCommnon();
             result.responseCode = "-1";
             result.responseMessage = "Err unknow";
 
@@ -75,7 +73,7 @@ namespace ApiProcess.Controllers
             logger.Info("Request from UI export_created: " + logData.ToString());
 
             dynamic obj = JObject.Parse(sendData.ToString());
-            bet.lotoBlackInsertList lotoBlackInsertList = JsonConvert.DeserializeObject<bet.lotoBlackInsertList>(sendData.ToString());
+            lotoBlackInsertList lotoBlackInsertList = JsonConvert.DeserializeObject<lotoBlackInsertList>(sendData.ToString());
 
             string key = Convert.ToString(obj["key"]);
             string language = Convert.ToString(obj["language"]);
@@ -135,7 +133,7 @@ namespace ApiProcess.Controllers
                 List<string> islocks = new List<string>();
                 List<string> notes = new List<string>();
 
-                foreach (bet.lotoBlackInsert item in lotoBlackInsertList.data)
+                foreach (lotoBlackInsert item in lotoBlackInsertList.data)
                 {
                     users.Add(user);
                     msisdns.Add(item.msisdn);

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using log4net;
 using Microsoft.Extensions.Logging;
 using log4net.Config;
-using CommonObj.database;
 using ResfullApi.Models;
 using log4net.Repository;
 using Newtonsoft.Json;

@@ -11,7 +11,6 @@ namespace ApiProcess.Controllers
 {
     public partial class newsWeb : ControllerBase
     {
-         private IMemoryCache memoryCache;
 
         [HttpPost]
         public IActionResult newsSendMt([FromBody] object sendData)

@@ -7,11 +7,8 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class subApi : Microsoft.AspNetCore.Mvc.ControllerBase
+    public partial class subApi : Microsoft.AspNetCore.Mvc.ControllerBase
     {
-        private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         [HttpPost]
         public IActionResult subGetListsubServiceCode([FromBody] Object sendData)
         {

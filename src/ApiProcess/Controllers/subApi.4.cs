@@ -9,8 +9,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
         public IActionResult playTop([FromBody]Object sendData)

@@ -13,8 +13,6 @@ using ResfullApi.Models;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
         [HttpPost]

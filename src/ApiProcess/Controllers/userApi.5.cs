@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Mvc;
-using static ResfullApi.Models.ParserInputData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ResfullApi.Models;
 using Microsoft.CSharp;
-using ResfullApi.Readers;
 using System.Data.Common;
 using Oracle.ManagedDataAccess.Client;
-using static CommonObj.common;
+using CommonObj.common;
 using CommonObj;
 using Microsoft.Extensions.Caching.Memory;
-using MessageServer;
 using log4net;
 
 namespace ApiProcess.Controllers

@@ -20,8 +20,6 @@ using Newtonsoft.Json.Linq;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class userApi : ControllerBase
     {
         [HttpPost]

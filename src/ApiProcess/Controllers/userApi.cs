@@ -14,11 +14,9 @@ namespace ApiProcess.Controllers
 {
     [ApiController]
     [Route("api/[controller]/[action]/data")]
-    public class userApi : ControllerBase
+    public partial class userApi : ControllerBase
     {
-        private IMemoryCache memoryCache;
 
-        private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         public userApi(IMemoryCache memoryCache)
         {

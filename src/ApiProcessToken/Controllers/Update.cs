@@ -12,7 +12,6 @@ namespace ApiProcess.Controllers
 {
     public partial class newsWeb : ControllerBase
     {
-        private IMemoryCache memoryCache;
 
 
         [HttpPost]

@@ -1,7 +1,4 @@
 using ApiProcess.Models.balance;
-using AuthenJwtBearer.Controllers;
-using AuthenJwtBearer.Models;
-using CacheTowerStandards.Models;
 using CommonObj;
 using CommonObj.common;
 using log4net;

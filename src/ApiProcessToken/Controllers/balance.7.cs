@@ -11,8 +11,6 @@ namespace ApiProcess.Controllers
     /// <summary>
     /// 餘額更正
     /// </summary>
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
     }

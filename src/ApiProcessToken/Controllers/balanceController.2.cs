@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using CommonObj.model;
 using log4net;
 using CommonObj.common;
-using ResfullApi.Models.birthdayManager;
-using ResfullApi.Models.Account;
 using ResfullApi.Models.balance;
 using System.Net.Http;
 using Newtonsoft.Json;

@@ -12,8 +12,6 @@ using CommonObj.model;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         public IActionResult svAddInsert([FromBody] object sendData)

@@ -8,7 +8,6 @@ using ApiProcess.Models.bet;
 using ResfullApi.Models.bet;
 using CommonObj.common;
 using CommonObj.model;
-using CommonObj.ClientOther.random;
 using Newtonsoft.Json;
 
 namespace ApiProcess.Controllers

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using System.Data;
 using log4net;
 using ResfullApi.Models;
-using ResfullApi.Models.obj;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
 using Oracle.ManagedDataAccess.Client;
@@ -13,8 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using CommonObj.model;
-using CommonObj.obj;
-using ApiProcessToken.ProcessToken;
 using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcessToken.Controllers

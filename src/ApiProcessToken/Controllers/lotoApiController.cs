@@ -11,8 +11,6 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace ApiProcessToken.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class loto : ControllerBase
     {
         private static readonly ILog logger = LogManager.GetLogger(typeof(loto));

@@ -5,8 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using ResfullApi;
 using ResfullApi.Models.bet;
-using ResfullApi.Models.common;
-using Raavan.Models;
 using log4net;
 using log4net.Config;
 using Newtonsoft.Json.Linq;

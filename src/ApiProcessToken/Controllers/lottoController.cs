@@ -11,12 +11,9 @@ using ResfullApi.Models;
 
 namespace ApiProcessToken.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class loto : ControllerBase
     {
         private IMemoryCache memoryCache;
-        private static readonly ILog logger = LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
 
         [HttpPost]
         public IActionResult updateResultManua([FromBody] dynamic sendData)

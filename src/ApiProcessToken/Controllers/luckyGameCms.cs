@@ -9,7 +9,6 @@ namespace ApiProcess.Controllers
     [Route("api/[controller]/[action]/data")]
     public partial class luckyGameCms : ControllerBase
     {
-        private IMemoryCache memoryCache;
 
        
         public luckyGameCms(IMemoryCache memoryCache)

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Caching.Memory;
-using static CommonObj.common;
+using CommonObj.common;
 
 namespace ApiProcess.Controllers
 {

@@ -8,8 +8,6 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Mvc;
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
         

@@ -9,7 +9,7 @@ using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
 using CommonObj;
-using static CommonObj.common;
+using CommonObj.common;
 
 namespace ApiProcess.Controllers
 {

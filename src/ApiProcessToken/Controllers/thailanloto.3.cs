@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 using ResfullApi.Models.bet;
 using System.Dynamic;
 using Microsoft.Extensions.Caching.Memory;
-using static CommonObj.model;
+using CommonObj.model;
 using ResfullApi.Models;
 using CommonObj.lotoModel;
 using System.Data;

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Data;
 using CommonObj.lotoModel;
-using CommonObj.callModel;
 using CommonObj.model;
 using CommonObj.common;
 using Microsoft.Extensions.Caching.Memory;
@@ -15,8 +14,6 @@ using log4net;
 
 namespace ApiProcessToken.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class thailanloto : ControllerBase
     {
 

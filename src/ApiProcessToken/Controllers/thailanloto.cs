@@ -16,8 +16,6 @@ using ApiProcessToken.Models.common;
 
 namespace ApiProcessToken.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class thailanloto : ControllerBase
     {
         [HttpPost]

@@ -17,15 +17,12 @@ using Newtonsoft.Json;
 using log4net;
 using log4net.Config;
 using Microsoft.AspNetCore.Http;
-using common = CommonObj.common;
 
 namespace ApiProcess.Controllers
 {
     /// <summary>
     /// userApi
     /// </summary>
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class userApi : ControllerBase
     {
         /// <summary>

@@ -9,15 +9,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Oracle.ManagedDataAccess.Types;
 using ResfullApi.Models;
-using static CommonObj.common;
+using CommonObj.common;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class userApi : ControllerBase
+    public partial class userApi : ControllerBase
     {
-        static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         [HttpPost]
         public IActionResult usersGetListService([FromBody] Object sendData)
         {

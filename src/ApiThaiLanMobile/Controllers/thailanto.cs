@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
-using CommonObj.plugins;
 using log4net;
 using log4net.Config;
 using log4net.Repository;
@@ -12,16 +11,14 @@ using Microsoft.Extensions.Caching.Memory;
 using Newtonsoft.Json;
 using Oracle.ManagedDataAccess.Client;
 using ResfullApi.Models.bet;
-using server.model.user;
 using System.Security.Cryptography;
-using server.util;
 using CommonObj.common;
 
 namespace ApiProcessToken.Controllers
 {
     [ApiController]
     [Route("api/[controller]/[action]/data")]
-    public class thailanloto : ControllerBase
+    public partial class thailanloto : ControllerBase
     {
         private IMemoryCache memoryCache;
         static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

@@ -1,3 +1,4 @@
+using ApiProcess.Models.balance;
 using CommonObj.common;
 using CommonObj.model;
 using log4net;
@@ -85,7 +86,7 @@ namespace ApiProcessToken.Controllers
                     return Ok(result);
                 }
                 //call db
-                System.Data.DataSet ds = bet.lotoDataAccess.paramGetList(id, os);
+                System.Data.DataSet ds = ResfullApi.Models.bet.lotoDataAccess.paramGetList(id, os);
                 logger.Info("Call database balGetList success:");
                 //end call db
                 //responase data to client

@@ -1,14 +1,23 @@
 using StackExchange.Redis;
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace CommonObj.common
 {
    public class redisConnection
     {
+        private static readonly ConcurrentDictionary<string, ConnectionMultiplexer> shared = new ConcurrentDictionary<string, ConnectionMultiplexer>();
         private ConnectionMultiplexer redis = null;
         private IDatabase db;
         private ConfigurationOptions option = new ConfigurationOptions();
+        public int DB_INDEX_TOKEN = 0;
+        public int DB_INDEX_DATA_USER = 1;
+        public int DB_INDEX_DATA_TICKET_SEARCH = 2;
+        public int DB_INDEX_DATA_TICKET_UNIQUE_FREE = 3;
+        public int DB_INDEX_DATA_TICKET_UNIQUE_BUY = 4;
+        public int TOKEN_TIMEOUT_DEFAULT = 1800;
         public redisConnection(){
            
         }
@@ -21,16 +30,16 @@ namespace CommonObj.common
             
         }
         public bool connet(){
-            redis = ConnectionMultiplexer.Connect(option);
+            redis = shared.GetOrAdd(option.ToString(), k => ConnectionMultiplexer.Connect(option));
             db = redis.GetDatabase();
-            return redis.GetStatus().Contains("Connected:1");
+            return redis.IsConnected;
 
         }
         public bool isConnet()
         {
             if (redis == null)
                 return false;
-            return redis.GetStatus().Contains("Connected:1");
+            return redis.IsConnected;
         }
         public bool setString(string key,string value)
         {
@@ -42,7 +51,7 @@ namespace CommonObj.common
         }
         public string[] getListString(string key)
         {
-            string[] arr = new string[1];
+            string[] arr = new string[0];
             var num = db.ListLength(key);
             if(num > 0)
             {
@@ -58,16 +67,32 @@ namespace CommonObj.common
         }
         public bool setListString(string key,string[] data)
         {
-            var list = getListString(key);
-            db.ListLeftPush(key, data);
-            if (list.Length <= 0)
-                return true;
-            for (int i = 0; i < list.Length; i++)
-                db.ListLeftPush(key, list[i]);
+            db.ListLeftPush(key, data.Select(x => (RedisValue)x).ToArray());
 
 
 
             return true;
+        }
+        public bool existsByKey(int dbIndex, string key)
+        {
+            return redis.GetDatabase(dbIndex).KeyExists(key);
+        }
+        public string getByKey(int dbIndex, string key)
+        {
+            return redis.GetDatabase(dbIndex).StringGet(key);
+        }
+        public bool setByKey(int dbIndex, string key, string value, TimeSpan expiry)
+        {
+            return redis.GetDatabase(dbIndex).StringSet(key, value, expiry);
+        }
+        public bool delByKey(int dbIndex, string key)
+        {
+            return redis.GetDatabase(dbIndex).KeyDelete(key);
+        }
+        public List<string> getAllkeyByPatternRegex(int dbIndex, string pattern)
+        {
+            var server = redis.GetServer(redis.GetEndPoints()[0]);
+            return server.Keys(dbIndex, pattern).Select(k => (string)k).ToList();
         }
     }
 }

@@ -112,7 +112,7 @@ namespace ApiProcess.Controllers
                     logger.Info("Responase to web: " + result.ToString());
                     return Ok(result);
                 }
-                DataSet dsResult = bet.lotoDataAccess.getTotalWinnerByBet(serviceId, gameId, betId, users, ticket, channel, language);
+                DataSet dsResult = ResfullApi.Models.bet.lotoDataAccess.getTotalWinnerByBet(serviceId, gameId, betId, users, ticket, channel, language);
 
                 logger.Info("Call database getRerultOfTerm success:");
                 if (dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0)

@@ -9,11 +9,8 @@ using ResfullApi.Models;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class subApi : ControllerBase
+    public partial class subApi : ControllerBase
     {
-        private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         [HttpPost]
         public IActionResult playGameUpdate([FromBody] dynamic sendData)
         {

@@ -13,10 +13,8 @@ using ApiProcess.Models.balance;
 using ApiProcess;
 using ApiProcessToken.Models;
 using ApiProcessToken.Models.banlance;
-using static CommonObj.commonObjApiProcess;
 using Microsoft.Extensions.Caching.Memory;
-using static CommonObj.common;
-using ResfullApi.Models.obrovio;
+using CommonObj.common;
 using System.Xml.Serialization;
 
 namespace ApiProcess.Controllers

@@ -9,7 +9,6 @@ namespace ApiProcessToken.Controllers
     using Newtonsoft.Json.Linq;
     using CommonObj.lotoModel;
     using CommonObj.model;
-    using CommonObj.connection;
 
     public partial class thailanloto : ControllerBase
     {

@@ -8,7 +8,6 @@ using System.Net;
 using System.Data;
 using System.IO;
 using ResfullApi.Models;
-using Encrypt;
 namespace ApiProcess.Controllers
 {
     [ApiController]

@@ -1,8 +1,8 @@
 using Newtonsoft.Json;
 
-namespace ResfullApi.Models
+namespace CommonObj.model
 {
-    public class mpsResponse1
+    public class mpsResponse
     {
         [JsonProperty("status")]
         public string status { get; set; }

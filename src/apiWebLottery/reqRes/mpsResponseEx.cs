@@ -1,8 +1,8 @@
 using Newtonsoft.Json;
 
-namespace ResfullApi.Models
+namespace CommonObj.model
 {
-    public class mpsResponseEx1
+    public class mpsResponseEx
     {
         [JsonProperty("status")]
         public string status { get; set; }

@@ -11,7 +11,6 @@ namespace ApiProcess.Controllers
 {
     public partial class newsWeb : ControllerBase
     {
-        private Microsoft.Extensions.Caching.Memory.IMemoryCache memoryCache;
         
         [HttpPost]
         public IActionResult newsUpdateRead([FromBody] dynamic sendData)

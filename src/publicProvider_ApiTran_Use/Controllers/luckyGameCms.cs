@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
 using ResfullApi.Models;
-using ResfullApi.Models.botController;
 using log4net;
 using log4net.Config;
 using Newtonsoft.Json;

@@ -7,9 +7,7 @@ using CommonObj;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
-    public class balance : ControllerBase
+    public partial class balance : ControllerBase
     {
     }
 }

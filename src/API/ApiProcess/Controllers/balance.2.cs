@@ -14,15 +14,10 @@ using Newtonsoft.Json.Linq;
 using log4net;
 using log4net.Config;
 
-using CommonSets;
-using CommonObj.DS_ASNA;
-using CommonObj.Auth;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
-    public class balance : ControllerBase
+    public partial class balance : ControllerBase
     {
     }
 }

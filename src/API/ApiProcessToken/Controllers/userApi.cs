@@ -21,9 +21,7 @@ using log4net;
 
 namespace ApiProcess.Controllers
 {
-    [Microsoft.AspNetCore.Mvc.ApiController]
-    [Microsoft.AspNetCore.Mvc.Route("api/[controller]/[action]/data")]
-    public class userApi : Microsoft.AspNetCore.Mvc.ControllerBase
+    public partial class userApi : Microsoft.AspNetCore.Mvc.ControllerBase
     {
         private IMemoryCache memoryCache;
         private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

@@ -15,7 +15,6 @@ namespace ApiProcess.Controllers
     [ApiController]
     public partial class balance : ControllerBase
     {
-        private IMemoryCache memoryCache;
 
         public balance(IMemoryCache memoryCache)
         {
@@ -40,7 +39,7 @@ namespace ApiProcess.Controllers
                 string language = Convert.ToString(data["language"]);
 
                 if (string.IsNullOrEmpty(language)) language = "0";
-                if (string.IsNullOrEmpty(username)) username = "1";
+                if (string.IsNullOrEmpty(username)) username = "-1";
                 if (string.IsNullOrEmpty(password)) password = "-1";
                 if (string.IsNullOrEmpty(channel)) channel = "-1";
                 

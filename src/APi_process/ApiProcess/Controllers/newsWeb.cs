@@ -13,8 +13,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class newsWeb : ControllerBase
     {
         public IActionResult newsBuy([FromBody] object sendData)

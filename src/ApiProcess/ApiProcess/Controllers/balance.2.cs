@@ -14,8 +14,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         public IActionResult balanceInsert([FromBody] dynamic sendData)

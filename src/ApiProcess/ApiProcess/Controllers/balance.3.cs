@@ -82,8 +82,8 @@ namespace ApiProcess.Controllers
                     logger.Info("confirmTicket response : " + resObj.ToString());
                     return Ok(resObj);
                 }
-                DataSet ds = ResfullApi.Models.balance.balanceDataAccess.ngamInsert(name, serviceId, percent, fromDate, toDate, serviceAddId,
-                              message, users);
+                DataSet ds = ResfullApi.Models.balance.balanceDataAccess.ngamInsert(name, serviceId, message, fromDate, toDate, percent,
+                              addType, users);
                  logger.Info("Call database balInsert success:");
                 resObj.responseCode = "0";
                 resObj.responseMessage = "Success";

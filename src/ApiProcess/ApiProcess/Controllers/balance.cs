@@ -10,12 +10,8 @@ using CommonObj.model;
 using System.Data;
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-	[ApiController]
-	public class balance : ControllerBase
+	public partial class balance : ControllerBase
 	{
-		IMemoryCache memoryCache;
-		private static readonly ILog logger = Common.logger;
 		[HttpPost]
 		public IActionResult shortCodeGetList([FromBody] Object sendData)
 		{

@@ -12,15 +12,13 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Web;
 using ApiProcess.Models;
-using static ApiProcess.Models.balance;
+using ApiProcess.Models.balance;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using ApiProcessToken.Models.banlance;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         [HttpPost]

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using log4net.Config;
 using log4net;
 using ResfullApi.Models;
-using ResfullApi.Controllers;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using ResfullApi;
@@ -11,8 +10,6 @@ using Newtonsoft.Json.Linq;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
 

@@ -22,8 +22,6 @@ using Newtonsoft.Json.Linq;
 
 namespace ApiProcessToken.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class thailanloto : ControllerBase
     {
         [HttpPost]

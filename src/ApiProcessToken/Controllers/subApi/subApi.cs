@@ -10,6 +10,5 @@ namespace ApiProcess.Controllers
 {
     public partial class subApi : ControllerBase
     {
-        private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(typeof(subApi));
     }
 }

@@ -7,7 +7,6 @@ using log4net;
 using Microsoft.Extensions.Caching.Memory;
 using CommonObj.common;
 using ResfullApi.Models;
-using ResfullApi.DTO;
 
 
 namespace ApiProcess.Controllers

@@ -9,7 +9,7 @@ using ResfullApi.Models.bet;
 using System;
 using System.Data;
 using System.Linq;
-using static CommonObj.common;
+using CommonObj.common;
 
 namespace ApiProcessToken.Controllers
 {

@@ -9,13 +9,9 @@ using CommonObj.common;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class newsWeb : ControllerBase
+    public partial class newsWeb : ControllerBase
     {
-        private readonly static log4net.ILog logger = LogManager.GetLogger(typeof(newsWeb));
 
-        private IMemoryCache memoryCache;
         [HttpPost]
         public IActionResult GetLotteryList([FromBody] dynamic sendData)
         {

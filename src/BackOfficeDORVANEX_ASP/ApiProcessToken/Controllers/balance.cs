@@ -7,8 +7,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         [HttpPost]
@@ -108,7 +106,7 @@ namespace ApiProcess.Controllers
                 }
                 #endregion
                 #region comInsert
-                DataSet ds = ResfullApi.Models.balance.balanceDataAccess.ngamUpdate(bookmaker_userid, name, admin_id, message, addtime, validtime, percent, entrytype, addtime_nba,addtime_int,addtime_ibc);
+                DataSet ds = ResfullApi.Models.balance.balanceDataAccess.ngamUpdate(bookmaker_userid, name, admin_id, message, addtime, validtime, percent, entrytype, addtime_ibc, addtime_int);
                 logger.Info("Call database comInsert success:");
                 row.responseCode = "0";
                 row.responseMessage = "Success";

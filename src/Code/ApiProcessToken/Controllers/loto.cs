@@ -11,7 +11,6 @@ using log4net.Repository;
 using ResfullApi.Models;
 using Microsoft.Extensions.Hosting;
 using Microsoft.AspNetCore.Builder;
-using AccesDB.utils;
 using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcessToken.Controllers
@@ -111,7 +110,7 @@ namespace ApiProcessToken.Controllers
                         return Ok(res);
                     }
                 }
-                DataSet ds = bet.lotoDataAccess.getListConvertByUser(serviceId, msisdn, status, orderBy, rowsOnPage, seqPage, channel, lang, fromDate, toDate, channelPayment);
+                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getListConvertByUser(serviceId, msisdn, status, orderBy, rowsOnPage, seqPage, channel, lang, fromDate, toDate, channelPayment);
                 res.responseCode = "0";
                 res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, lang, res.responseCode, lang);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)

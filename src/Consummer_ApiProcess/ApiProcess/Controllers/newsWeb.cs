@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using ApiProcess.Controllers;
-using CommonObj.crudInfo;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;

@@ -14,7 +14,6 @@ namespace ApiProcess.Controllers
 {
     public partial class newsWeb : ControllerBase
     {
-        private IMemoryCache memoryCache;
 
         [HttpPost]
         public IActionResult GetList([FromBody] dynamic sendData)

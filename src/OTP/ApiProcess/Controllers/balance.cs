@@ -9,8 +9,6 @@ using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         public IActionResult svInsert([FromBody] object sendData)

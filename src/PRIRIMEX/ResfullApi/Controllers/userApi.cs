@@ -7,7 +7,6 @@ using Microsoft.Extensions.Caching.Memory;
 using log4net;
 using System.Data;
 using Newtonsoft.Json;
-using ResfullApi.Models.appSettingObj;
 
 namespace ApiProcess.Controllers
 {

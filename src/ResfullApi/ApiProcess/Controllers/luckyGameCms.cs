@@ -12,8 +12,6 @@ using ApiProcess.Models.bet;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class luckyGameCms : ControllerBase
     {
         [HttpPost]

@@ -1,4 +1,3 @@
-using ConsoleApp1;
 using ExtendMethodsData;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
@@ -8,8 +7,6 @@ using System.Data;
 using System.Dynamic;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using static GlobalClass.GlobalClass;
-using static ResfullApi.Controllers.balanceController;
 
 namespace ResfullApi.Models.bet
 {

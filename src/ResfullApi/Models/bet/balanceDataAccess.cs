@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using static ResfullApi.Controllers.balanceController;
 
 namespace ResfullApi.Models.bet
 {

@@ -118,7 +118,7 @@ namespace ApiProcess.Controllers
                 //--------------- Check token  
                 tokenObj tokenData = null;
 
-                if (!CommonFunction.checkToken(ip, token, channel, vRedis, logger, out tokenData))
+                if (!CommonFunction.checkToken(ip, token, channel, vRedis, logger, ref tokenData))
                 {
 
                     logger.Info("Authen token false");

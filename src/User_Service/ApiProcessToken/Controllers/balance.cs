@@ -15,8 +15,6 @@ using ResfullApi.Models;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         public IActionResult camShortCodeUpdate([FromBody] dynamic sendData)

@@ -34,7 +34,7 @@ namespace ApiProcess.Controllers
                 if (String.IsNullOrEmpty(trxDateTo)) trxDateTo = "-1";
                 if (String.IsNullOrEmpty(username)) username = "-1";
                 if (String.IsNullOrEmpty(statement)) statement = "-1";
-                if (String.IsNullOrEmpty(isDefault)) statement = "-1";
+                if (String.IsNullOrEmpty(isDefault)) isDefault = "-1";
                 string tokenId = Convert.ToString(revData["token"]);
                 string channel = Convert.ToString(revData["channel"]);
                 string language = Convert.ToString(revData["language"]);
@@ -103,6 +103,7 @@ namespace ApiProcess.Controllers
                     logger.Info("exception convert date: " + e.ToString());
                     res.responseCode = "-2";
                     res.responseMessage = "System upgrade";
+                    return Ok(res);
                 }
 
                 TimeSpan t = lastDay - firstDay;

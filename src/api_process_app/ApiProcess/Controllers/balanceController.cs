@@ -100,7 +100,7 @@ namespace ApiProcess.Controllers
                     }
                 }
                 tokenObj tokenObj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token,channel, redisConnection, logger,out tokenObj))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token,channel, redisConnection, logger,ref tokenObj))
                 {
                     logger.Info("Authen token false");
 

@@ -10,8 +10,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class userApi : ControllerBase//Controller
     {
 

@@ -1,16 +1,12 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
-using CommonObj.DBObject;
-using CommonObj.ProcessObject;
 
 using ApiProcessToken.Controllers;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
-    public class balance : ControllerBase
+    public partial class balance : ControllerBase
     {
         
     }

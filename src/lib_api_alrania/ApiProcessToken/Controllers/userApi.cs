@@ -13,7 +13,6 @@ using System.Data;
 using System.Net.Http;
 using System.Xml.Serialization;
 using log4net;
-using CommonObj.thirdpartyPayment;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Http.Headers;

@@ -1,9 +1,7 @@
 using System;
-using ApiProcess.Models.base_s;
 using CommonObj;
 using CommonObj.common;
 using log4net;
-using ApiProcess.Models.user;
 using ResfullApi.Models;
 using ResfullApi.Models.bet;
 using Newtonsoft.Json;
@@ -15,8 +13,6 @@ using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class luckyGameCms : ControllerBase
     {
         [HttpPost]

@@ -17,7 +17,6 @@ namespace ApiProcess.Controllers
 {
     public partial class luckyGame : ControllerBase
     {
-        IMemoryCache memoryCache;
         [HttpPost]
         public IActionResult getTopResultOfTermSendSms([FromBody] dynamic sendData)
         {

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using ResfullApi.Models;
 using Microsoft.AspNetCore.Cors;
 using log4net;
-using ResfullApi.Models.JobExpire;
 using Microsoft.Extensions.Caching.Memory;
 using CommonObj;
 

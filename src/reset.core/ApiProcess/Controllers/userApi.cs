@@ -11,8 +11,6 @@ using Microsoft.Extensions.Caching.Memory;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class userApi : ControllerBase
     {
         #region users  messsage

@@ -8,7 +8,6 @@ using System.Runtime;
 using System.Linq;
 using System.Xml.Linq;
 using System.Timers;
-using ApiProcess.utils;
 using ResfullApi.Models;
 using ApiProcess.Models;
 using CommonObj.common;

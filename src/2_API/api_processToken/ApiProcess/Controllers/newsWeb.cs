@@ -6,9 +6,7 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
-    public class newsWeb : ControllerBase
+    public partial class newsWeb : ControllerBase
     {
         private Microsoft.Extensions.Caching.Memory.IMemoryCache memoryCache;
         private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

@@ -12,7 +12,7 @@ namespace ApiProcess.Controllers
 {
     [ApiController]
     [Route("api/[controller]/[action]/data")]
-    public class subApi : ControllerBase
+    public partial class subApi : ControllerBase
     {
         private static readonly ILog logger = LogManager.GetLogger(typeof(subApi));
 

@@ -121,20 +121,5 @@ namespace ApiProcess.Controllers
             logger.Info("Responase to web: " + resServ.ToString());
             return this.Ok(resServ);
         }
-
-        private static string maskToken(string data)
-        {
-            try
-            {
-                JObject obj = JObject.Parse(data);
-                if (obj["token"] != null)
-                    obj["token"] = "***";
-                return obj.ToString();
-            }
-            catch (Exception)
-            {
-                return data;
-            }
-        }
     }
 }

@@ -12,9 +12,7 @@
   namespace ApiProcess.Controllers
 
 {
-      [Route("api/[controller]/[action]/data")]
-      [ApiController]
-      public class balance : ControllerBase
+      public partial class balance : ControllerBase
       {
 }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Oracle.ManagedDataAccess.Client;
-using ResfullApi.Controllers;
 
 namespace ResfullApi.Models
 {

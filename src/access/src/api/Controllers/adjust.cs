@@ -13,9 +13,7 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
-    public class balance : ControllerBase
+    public partial class balance : ControllerBase
     {
         private IMemoryCache memoryCache;
         private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

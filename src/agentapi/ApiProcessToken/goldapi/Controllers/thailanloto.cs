@@ -10,17 +10,13 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Data;
 using System.Linq;
-using CommonObj.auth;
 using Newtonsoft.Json;
 using CommonObj.model;
 using CommonObj.common;
-using CommonObj.res;
-using CommonObj.param;
 using System.IO.Compression;
 using log4net;
 using log4net.Config;
 using Microsoft.Extensions.Caching.Memory;
-using CommonObj.rsa;
 using System.Runtime.Serialization.Json;
 
 using Microsoft.Extensions.Configuration;

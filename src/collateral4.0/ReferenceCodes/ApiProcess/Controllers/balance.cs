@@ -1,6 +1,3 @@
-using CommonObj.DataAccess;
-using CommonObj.Object;
-using CommonObj.Utilities;
 using log4net;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;

@@ -13,8 +13,6 @@ using ResfullApi.Models.bet;
 
 namespace ApiProcess.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[action]/data")]
     public partial class luckyGameCms : ControllerBase
     {
         [HttpPost]

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CommonObj.common;
 using CommonObj.model;
-using CommonObj.serviceModel;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Caching.Memory;
 namespace ApiProcess.Controllers

@@ -11,8 +11,6 @@ using System.Data;
 
 namespace ApiProcess.Controllers
 {
-    [Route("api/[controller]/[action]/data")]
-    [ApiController]
     public partial class balance : ControllerBase
     {
         public IActionResult camSubInsert([FromBody]dynamic sendData)

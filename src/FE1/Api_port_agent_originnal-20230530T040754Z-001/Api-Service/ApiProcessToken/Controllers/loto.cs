@@ -13,16 +13,13 @@ using System.Security.Cryptography;
 using System.Dynamic;
 using Oracle.ManagedDataAccess.Types;
 using ResfullApi.Models;
-using common = CommonObj.common;
 
 namespace ApiProcessToken.Controllers
 {
     [ApiController]
     [Route("api/[controller]/[action]/data")]
-    public class loto : ControllerBase
+    public partial class loto : ControllerBase
     {
-        private IMemoryCache memoryCache;
-        static readonly log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         public loto(IMemoryCache memoryCache)
         {
@@ -86,7 +83,7 @@ namespace ApiProcessToken.Controllers
 
                 //Check second  Authen token
                 tokenObj tokenO = null;
-                if (!common.CommonFunction.checkToken(ip, da.token, da.channel, redisObj, logger, out tokenO))
+                if (!common.CommonFunction.checkToken(ip, da.token, da.channel, redisObj, logger, ref tokenO))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";

@@ -122,19 +122,5 @@ namespace ApiProcess.Controllers
             logger.Info("Responase to web: " + tmp.ToString());
             return base.Ok(tmp);
         }
-
-        private static string maskToken(string raw)
-        {
-            try
-            {
-                JObject obj = JObject.Parse(raw);
-                if (obj["token"] != null) obj["token"] = "***";
-                return obj.ToString(Formatting.None);
-            }
-            catch (Exception)
-            {
-                return raw;
-            }
-        }
     }
 }

@@ -86,7 +86,7 @@ namespace ApiProcess.Controllers
                 }
 
                 CommonObj.model.tokenObj tobjJson = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ipAdd, token, channel, objRedisTmp, logger, out tobjJson))
+                if (!CommonObj.common.CommonFunction.checkToken(ipAdd, token, channel, objRedisTmp, logger, ref tobjJson))
                 {
                     logger.Info("Authen token false");
                     datt.responseCode = "35";

@@ -6,7 +6,6 @@ using CommonObj.model;
 using Newtonsoft.Json;
 using CommonObj.common;
 using Newtonsoft.Json.Linq;
-using ResfullApi.Models.login;
 using ResfullApi.Models.balance;
 
 namespace ApiProcess.Controllers

@@ -1,0 +1,26 @@
+-- The rows a job needs to start. The admin's password is CustomEncryption.Encrypt("admin123") under the
+-- encryptKey of src/appsettings.json.
+INSERT INTO balance_pkg.admin_users (username, password, role, country_code, note, users_created)
+VALUES ('admin', '4gCM0RbVHrlJVThr8m5IlQ==', 'ADMIN', '855', 'seed admin', 'seed');
+INSERT INTO balance_pkg.admin_function (role, name, link, note) VALUES
+  ('ADMIN', 'Company', '/company', 'companies'),
+  ('ADMIN', 'Campaign', '/campaign', 'campaigns'),
+  ('ADMIN', 'Report', '/report', 'reports');
+
+INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
+  ('0', 'Success', 'Succès'),
+  ('-1', 'Err unknow', 'Erreur inconnue'),
+  ('-2', 'System upgrade', 'Mise à jour du système'),
+  ('2', 'Timeout', 'Délai dépassé'),
+  ('3', 'Invalid ticket', 'Ticket invalide'),
+  ('4', 'Invalid request', 'Requête invalide'),
+  ('20', 'Wallet does not exist', 'Le portefeuille n''existe pas'),
+  ('21', 'Wallet is not active', 'Le portefeuille n''est pas actif'),
+  ('23', 'The term is closed', 'Le tirage est fermé'),
+  ('26', 'The number is blacklisted', 'Le numéro est sur liste noire'),
+  ('35', 'Token is invalid or expired', 'Jeton invalide ou expiré'),
+  ('38', 'Post-paid subscribers cannot play', 'Les abonnés post-payés ne peuvent pas jouer'),
+  ('39', 'Not enough money', 'Solde insuffisant'),
+  ('40', 'Request not found', 'Requête introuvable'),
+  ('41', 'The request has expired', 'La requête a expiré'),
+  ('42', 'The ticket is already bought', 'Le ticket est déjà acheté');
