@@ -24,3 +24,5 @@ INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
   ('40', 'Request not found', 'Requête introuvable'),
   ('41', 'The request has expired', 'La requête a expiré'),
   ('42', 'The ticket is already bought', 'Le ticket est déjà acheté');
+
+INSERT INTO balance_pkg.short_code (name, type) VALUES ('1515', '1'), ('1516', '1'), ('9090', '2');
