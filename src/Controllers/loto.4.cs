@@ -98,11 +98,11 @@ namespace ApiProcessToken.Controllers
 
                 }
                 CommonObj.model.tokenObj? tokenObj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteClient, token, msisdn, redis, logger, ref tokenObj))
+                if (!CommonObj.common.CommonFunction.checkToken(remoteClient, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, msisdn, res.responseCode, language);
+                    res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("confirmTicket response : " + res.ToString());
                     return Ok(res);
 
@@ -112,7 +112,7 @@ namespace ApiProcessToken.Controllers
                      fromDate, toDate, gameId, gameType, isEvening, channelPayment,
                     isWin);
                 res.responseCode = "0";
-                res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, msisdn, res.responseCode, language);
+                res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     res.list = new CommonObj.lotoModel.reSearchDetailBetObj[ds.Tables[0].Rows.Count];

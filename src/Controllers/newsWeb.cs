@@ -54,8 +54,8 @@ namespace ApiProcess.Controllers
                 string introGlobal1 = Convert.ToString(body["INTRODUCTION_GLOBAL1"]);
                 string introGlobal2 = Convert.ToString(body["INTRODUCTION_GLOBAL2"]);
                 string contentGlobal = Convert.ToString(body["CONTENT_GLOBAL"]);
-                string introGlobal2b = Convert.ToString(body["INTRODUCTION_GLOBAL2"]);
-                string introGlobal2c = Convert.ToString(body["INTRODUCTION_GLOBAL2"]);
+                string introGlobal2b = Convert.ToString(body["CONTENT_GLOBAL1"]);
+                string introGlobal2c = Convert.ToString(body["CONTENT_GLOBAL2"]);
                 if (String.IsNullOrEmpty(parentID)) parentID = "-1";
                 if (String.IsNullOrEmpty(provenceId)) provenceId = "-1";
                 if (String.IsNullOrEmpty(topicId)) topicId = "-1";

@@ -65,8 +65,8 @@ namespace ApiProcess.Controllers
                 string introducsion_global1 = Convert.ToString(obj["INTRODUCTION_GLOBAL1"]);
                 string introducsion_global2 = Convert.ToString(obj["INTRODUCTION_GLOBAL2"]);
                 string content_global = Convert.ToString(obj["CONTENT_GLOBAL"]);
-                string introducsion_global2b = Convert.ToString(obj["INTRODUCTION_GLOBAL2"]);
-                string introducsion_global2c = Convert.ToString(obj["INTRODUCTION_GLOBAL2"]);
+                string introducsion_global2b = Convert.ToString(obj["CONTENT_GLOBAL1"]);
+                string introducsion_global2c = Convert.ToString(obj["CONTENT_GLOBAL2"]);
                 string language = Convert.ToString(obj["language"]);
                 if (string.IsNullOrEmpty(language)) language = "0";
                 string token = Convert.ToString(obj["token"]);

@@ -273,7 +273,7 @@ namespace ApiProcess.Controllers
 
                         //get grammar_ex
                         System.Data.DataSet dtaResult1 = ResfullApi.Models.edu.lotoDataAccess.GRAMMAR_EX_GET(userName, serviceID, dtaResult.Tables[0].Rows[j]["ID"].ToString());
-                        if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
+                        if (dtaResult1 != null && dtaResult1.Tables[0].Rows.Count > 0)
                         {
                             sGRAMMAR.LIST_GRAMMAR_EX = new ResfullApi.Models.edu.GRAMMAR_EX[dtaResult1.Tables[0].Rows.Count];
                             for (int i = 0; i < dtaResult1.Tables[0].Rows.Count; i++)

@@ -106,22 +106,22 @@ namespace ApiProcess.Controllers
                         tmp.randomStartDate = ds.Tables[0].Rows[i]["RANDOM_START_DATE"].ToString();
                         tmp.randomEndDate = ds.Tables[0].Rows[i]["RANDOM_END_DATE"].ToString();
                         tmp.randomSysDate = ds.Tables[0].Rows[i]["RANDOM_SYS_DATE"].ToString();
-                        tmp.users = ds.Tables[0].Rows[0]["users"].ToString();
-                        tmp.serviceid = ds.Tables[0].Rows[0]["serviceid"].ToString();
-                        tmp.fullName = ds.Tables[0].Rows[0]["fullName"].ToString();
-                        tmp.sex = ds.Tables[0].Rows[0]["sex"].ToString();
-                        tmp.address = ds.Tables[0].Rows[0]["address"].ToString();
-                        tmp.provinceId = ds.Tables[0].Rows[0]["provinceId"].ToString();
-                        tmp.cardNumber = ds.Tables[0].Rows[0]["cardNumber"].ToString();
-                        tmp.email = ds.Tables[0].Rows[0]["email"].ToString();
-                        tmp.company = ds.Tables[0].Rows[0]["company"].ToString();
-                        tmp.description = ds.Tables[0].Rows[0]["description"].ToString();
-                        tmp.picture = ds.Tables[0].Rows[0]["picture"].ToString();
-                        tmp.sexNeed = ds.Tables[0].Rows[0]["sexNeed"].ToString();
-                        tmp.birthday = ds.Tables[0].Rows[0]["birthday"].ToString();
-                        tmp.height = ds.Tables[0].Rows[0]["height"].ToString();
-                        tmp.weight = ds.Tables[0].Rows[0]["weight"].ToString();
-                        tmp.work = ds.Tables[0].Rows[0]["work"].ToString();
+                        tmp.users = ds.Tables[0].Rows[i]["users"].ToString();
+                        tmp.serviceid = ds.Tables[0].Rows[i]["serviceid"].ToString();
+                        tmp.fullName = ds.Tables[0].Rows[i]["fullName"].ToString();
+                        tmp.sex = ds.Tables[0].Rows[i]["sex"].ToString();
+                        tmp.address = ds.Tables[0].Rows[i]["address"].ToString();
+                        tmp.provinceId = ds.Tables[0].Rows[i]["provinceId"].ToString();
+                        tmp.cardNumber = ds.Tables[0].Rows[i]["cardNumber"].ToString();
+                        tmp.email = ds.Tables[0].Rows[i]["email"].ToString();
+                        tmp.company = ds.Tables[0].Rows[i]["company"].ToString();
+                        tmp.description = ds.Tables[0].Rows[i]["description"].ToString();
+                        tmp.picture = ds.Tables[0].Rows[i]["picture"].ToString();
+                        tmp.sexNeed = ds.Tables[0].Rows[i]["sexNeed"].ToString();
+                        tmp.birthday = ds.Tables[0].Rows[i]["birthday"].ToString();
+                        tmp.height = ds.Tables[0].Rows[i]["height"].ToString();
+                        tmp.weight = ds.Tables[0].Rows[i]["weight"].ToString();
+                        tmp.work = ds.Tables[0].Rows[i]["work"].ToString();
                         objResponse.listBet[i] = tmp;
                     }
                 }
@@ -205,7 +205,7 @@ namespace ApiProcess.Controllers
 
                         //Get list interests
                         DataSet ds1 = new DataSet();
-                        ds1 = usersDataAccess.USERS_GET_INTERESTS_BY_USER("-1", users, serviceId);
+                        ds1 = usersDataAccess.USERS_GET_INTERESTS_BY_USER("-1", tmp.users, serviceId);
                         if (ds1 != null && ds1.Tables[0].Rows.Count > 0)
                         {
                             tmp.listInterests = new usersInterests[ds1.Tables[0].Rows.Count];

@@ -117,7 +117,7 @@ namespace ApiProcess.Controllers
                         item.totalPic = ds.Tables[0].Rows[i]["PIC_TOTAL"].ToString();
                         item.lookingFor = ds.Tables[0].Rows[i]["LOOKING_FOR"].ToString();
                         DataSet ds_interests = new DataSet();
-                        ds_interests = usersDataAccess.USERS_GET_INTERESTS_BY_USER(language, users, serviceId);
+                        ds_interests = usersDataAccess.USERS_GET_INTERESTS_BY_USER(language, item.users, serviceId);
                         if (ds_interests != null && ds_interests.Tables[0].Rows.Count > 0)
                         {
                             item.listInterests = new usersInterests[ds_interests.Tables[0].Rows.Count];

@@ -40,6 +40,7 @@ namespace ApiProcessToken.Controllers
                 token = Convert.ToString(jsonInput["token"]);
                 channel = Convert.ToString(jsonInput["channel"]);
                 msisdn = Convert.ToString(jsonInput["msisdn"]);
+                string language = Convert.ToString(jsonInput["language"]);
                 type = Convert.ToString(jsonInput["type"]);
                 if(string.IsNullOrEmpty(type))
                     type="-1";
@@ -89,7 +90,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(cache, channel, res.responseCode, logBet);
+                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(cache, channel, res.responseCode, language);
                     logger.Info("confirmTicket response : " + res.ToString());
                     return Ok(res);
                 }   
@@ -105,7 +106,7 @@ namespace ApiProcessToken.Controllers
                     {
                         termNotDraw lh = new termNotDraw();
                         lh.id = ds.Tables[0].Rows[i]["id"].ToString();
-                        lh.status = ds.Tables[0].Rows[i]["ID"].ToString();
+                        lh.status = ds.Tables[0].Rows[i]["STATUS"].ToString();
                         lh.createDate = ds.Tables[0].Rows[i]["VSYSDATE"].ToString();
                         lh.startDate = ds.Tables[0].Rows[i]["DATE_START"].ToString();
                         lh.endDate = ds.Tables[0].Rows[i]["DATE_END"].ToString();

@@ -37,6 +37,7 @@ namespace ApiProcessToken.Controllers
                 token = Convert.ToString(joResponse["token"]);
                 ipApi = Convert.ToString(joResponse["channel"]);
                 musisdn = Convert.ToString(joResponse["msisdn"]);
+                string language = Convert.ToString(joResponse["language"]);
                 randomId = Convert.ToString(joResponse["randomId"]);
        
                 type = Convert.ToString(joResponse["type"]);
@@ -88,7 +89,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, ipApi, res.responseCode, channel);
+                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, ipApi, res.responseCode, language);
                     logger.Info("upPrize response : " + res.ToString());
                     return Ok(res);
                 }

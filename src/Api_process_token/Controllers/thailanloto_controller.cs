@@ -43,6 +43,7 @@ namespace ApiProcessToken.Controllers
                 token = Convert.ToString(receivedData["token"]);
                 channel = Convert.ToString(receivedData["channel"]);
                 msisdn = Convert.ToString(receivedData["msisdn"]);
+                string language = Convert.ToString(receivedData["language"]);
 
 
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
@@ -92,7 +93,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";
-                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, responseCode);
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                     logger.Info("confirmTicket response : " + result.ToString());
                     return Ok(result);
                 }
@@ -103,7 +104,7 @@ namespace ApiProcessToken.Controllers
                     {
                         logger.Info("Authen token false");
                         result.responseCode = "35";
-                        result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, responseCode);
+                        result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                         logger.Info("buyTicket response : " + result.ToString());
                         return Ok(result);
                     }
@@ -116,7 +117,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Request search");
                     result.responseCode = "41";
-                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, responseCode);
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                     logger.Info("confirmTicket response : " + result.ToString());
                     return Ok(result);
                 }
@@ -148,7 +149,7 @@ namespace ApiProcessToken.Controllers
                 result.listTicket =tmplistTicket;
 
                 result.responseCode = "0";
-                result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, responseCode);
+                result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
 
 
                 logger.Info("Search response : " + result.ToString());

@@ -99,7 +99,7 @@ namespace ApiProcess.Controllers
                 }
 
                 // goi store
-                System.Data.DataSet ds = usersDataAccess.USERS_GIFT_GET(language, serviceId, id);
+                System.Data.DataSet ds = usersDataAccess.USERS_GIFT_GET(language, id, serviceId);
                 logger.Info("Call database USERS_GET_GIFT success:");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {

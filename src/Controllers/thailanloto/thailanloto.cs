@@ -38,6 +38,7 @@ namespace ApiProcessToken.Controllers
                 paymentCode = Convert.ToString(jsonData["paymentCode"]);
                 token = Convert.ToString(jsonData["token"]);
                 channel = Convert.ToString(jsonData["channel"]);
+                language = Convert.ToString(jsonData["language"]);
                 func = paymentCode;
                 res.requestId = requestId;
                 if (channel == "USSD") reqid = "TRANS_" + reqid;

@@ -29,8 +29,8 @@ namespace ApiProcess.Controllers
                 string token = Convert.ToString(jsonObj["token"]);
                 string channel = Convert.ToString(jsonObj["channel"]);
                 string language = Convert.ToString(jsonObj["language"]);
-                if (string.IsNullOrEmpty(playId)) language = "0";
-                if (string.IsNullOrEmpty(score)) language = "0";
+                if (string.IsNullOrEmpty(playId)) playId = "0";
+                if (string.IsNullOrEmpty(score)) score = "0";
                 string ipServer = Common.GetValuesAppSetting("webConfig", "RedisIp"); //get from web.config
                 string portRedis = Common.GetValuesAppSetting("webConfig", "RedisPort");//get from web.config
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");//get from web.config

@@ -15,6 +15,8 @@ namespace ApiProcess.Controllers
         public IActionResult usersGetProfile([FromBody]dynamic sendData)
         {
             ResfullApi.Models.usersObjProfile result = new ResfullApi.Models.usersObjProfile();
+            result.status = "-1";
+            result.message = "Err unknow";
             try
             {
                 dynamic objData = JObject.Parse(sendData.ToString());
@@ -62,6 +64,8 @@ namespace ApiProcess.Controllers
                 logger.Info("Call database usersGetProfile success:");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
+                    result.status = "0";
+                    result.message = "Success";
                     result.id = ds.Tables[0].Rows[0]["id"].ToString();//ID bảng Users, 
                     result.usersId = ds.Tables[0].Rows[0]["user_id"].ToString();
                     result.users = ds.Tables[0].Rows[0]["users"].ToString();

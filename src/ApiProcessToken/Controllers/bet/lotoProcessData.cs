@@ -101,19 +101,19 @@ namespace ApiProcessToken.Controllers
                 }
                 
                 tokenObj tokenobj = null;
-                if (CommonFunction.checkToken(ipRequest, token, users, redis, logger, ref tokenobj) == false)
+                if (CommonFunction.checkToken(ipRequest, token, channel, redis, logger, ref tokenobj) == false)
                 {
                     logger.Info("Authen token false");
                     s.responseCode = "35";
-                    s.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, users, s.responseCode, language);
+                    s.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, s.responseCode, language);
 
                     logger.Info("confirmTicket response : " + s.ToString());
                     return Ok(s);
                 }
                 
 
-                System.Data.DataSet respon = lotoDataAccess.paramUpdate(status, type, id, gameId, channel, oddOrEven,
-                    lowOrHigh, front5, front3, back3, back2, code, note, users, env, totalMmoney);
+                System.Data.DataSet respon = lotoDataAccess.paramUpdate(id, code, totalMmoney, note, status, codeGroup, oddOrEven,
+                    lowOrHigh, front5, front3, back3, back2, gameId, channel, users, type);
                 
                 logger.Info("Call database comInsert success:");
 

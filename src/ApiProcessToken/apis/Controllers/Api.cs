@@ -84,7 +84,7 @@ namespace ApiProcess.Controllers
                             return Ok(ws);
                         }
                     DataSet dsTicketResult = usersDataAccess.USERS_MSG_SEND(channelLocal,serviceId,userReceved,
-                        messageLocal, messageGlobal,titleLocal,titleGlobal);
+                        messageLocal, titleLocal,messageGlobal,titleGlobal);
                     logger.Info("Call database USERS_MSG_SEND success:");
                     if (dsTicketResult != null && dsTicketResult.Tables[0].Rows.Count > 0)
                     {

@@ -92,11 +92,11 @@ namespace ApiProcessToken.Controllers
                   
                 }
                 tokenObj infoToken =null;
-                if (!common.CommonFunction.checkToken(ip, token, lang, redisService, logger, ref infoToken))
+                if (!common.CommonFunction.checkToken(ip, token, channel, redisService, logger, ref infoToken))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, lang, res.responseCode, lang);
+                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, channel, res.responseCode, lang);
                     logger.Info("confirmTicket response : " + res.ToString());
                     return Ok(res);
                 }
@@ -106,13 +106,13 @@ namespace ApiProcessToken.Controllers
                     {
                         logger.Info("Authen token false");
                         res.responseCode = "35";
-                        res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, lang, res.responseCode, lang);
+                        res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, channel, res.responseCode, lang);
                         return Ok(res);
                     }
                 }
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getListConvertByUser(serviceId, msisdn, status, orderBy, rowsOnPage, seqPage, channel, lang, fromDate, toDate, channelPayment);
                 res.responseCode = "0";
-                res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, lang, res.responseCode, lang);
+                res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, channel, res.responseCode, lang);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     res.rowsOnPage = ds.Tables[0].Rows[0]["ROW_ON_PAGE"].ToString();

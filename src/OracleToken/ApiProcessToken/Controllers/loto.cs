@@ -92,19 +92,19 @@ namespace ApiProcessToken.Controllers
 
                 }
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(ip, token, msisdn, redis, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(ip, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, msisdn, response.responseCode, Language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, Language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
 
 
-                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reSearDeatailBet(msisdn, gameId, gameType, isEvening, channel, fromDate, toDate, isWin);
+                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reSearDeatailBet(msisdn, fromDate, toDate, gameId, gameType, isEvening, channelPayment, isWin);
                 response.responseCode = "0";
-                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, msisdn, response.responseCode, Language);
+                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, Language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     response.list = new reSearchDetailBetObj[ds.Tables[0].Rows.Count];

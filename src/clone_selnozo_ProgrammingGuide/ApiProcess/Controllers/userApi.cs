@@ -159,7 +159,7 @@ namespace ApiProcess.Controllers
                         }
                         //get string gifts
                         DataSet dsG2 = new DataSet();
-                        dsG2 = usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(toKen, serviceId);
+                        dsG2 = usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(itemsop.users, itemsop.serviceid);
                         if (dsG2 != null & dsG2.Tables[0].Rows.Count > 0)
                         {
                             itemsop.listGift = new usersGift[dsG2.Tables[0].Rows.Count];

@@ -45,7 +45,7 @@ namespace ApiProcess.Controllers
                     sendResults.message = "System Update";
                     return Ok(sendResults);
                 }
-                if (!CommonFunction.checkToken(requestIP, channel, token, redConn, logger))
+                if (!CommonFunction.checkToken(requestIP, token, channel, redConn, logger))
                 {
                     logger.Info("Authen token false");
                     sendResults.status = "35";

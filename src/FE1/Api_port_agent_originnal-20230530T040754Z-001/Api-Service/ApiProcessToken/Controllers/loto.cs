@@ -133,7 +133,7 @@ namespace ApiProcessToken.Controllers
 
 
                     var traSauData = CommonObj.common.CommonFunction.getParamObjFromRedis(redisObj, "THUEBAO_TRASAU", "THUEBAO_TRASAU", "SYSTEM").values;//data like ",1,2,3,4,5,"
-                    if (traSauData.IndexOf("," + cusType + ",") > 0)//nếu lớn hơn 0 tức là ok tìm thấy: ý nghĩa check thue bao tra sau
+                    if (traSauData.IndexOf("," + cusType + ",") >= 0)//nếu lớn hơn 0 tức là ok tìm thấy: ý nghĩa check thue bao tra sau
                     {
                         logger.Info("Thue bao :" + da.msisdn + " la tra sau--> not play on ussd or web channel. Tra ma loi 23");
                         response.responseCode = "23";
