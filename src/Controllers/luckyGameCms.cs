@@ -90,7 +90,7 @@ namespace ApiProcess.Controllers
             {
                 List<lotteryBalanceInfo> lotteryInfo = new ApiProcess.Models.game.luckyGame().lotteryHistory(opr_sid, member_code, "", delivery_start, delivery_end, 1, 1, "");
                 long current_amount=0;
-                if(lotteryInfo.Count>0 && lotteryInfo!=null)
+                if(lotteryInfo!=null && lotteryInfo.Count>0)
                     current_amount = lotteryInfo[0].Current_Amount;//目前餘額顯示
                 return new contentResult(true,"0001","OK",new{member_code=member_code,current_amount=current_amount});
             }

@@ -139,7 +139,7 @@ namespace ApiProcess.Controllers
                      || SpecialNumber5 == "-1")
                 {
                     r.responseCode = "4";
-                    r.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(r.responseCode, "4", _urlPostGetErrCodeMessage, _keyPostGetErrCodeMessage, "APP");
+                    r.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(r.responseCode, "0", _urlPostGetErrCodeMessage, _keyPostGetErrCodeMessage, "APP");
                     logger.Info("Responase to web: " + r.ToString());
                     return Ok(r);
                 }

@@ -59,38 +59,57 @@ namespace ApiProcess.Models.game
     // The operator balance API's data: games of an operator, a member's balance history and game results.
     public class luckyGame
     {
-        private static DataTable call(string sp, params string[] values)
-        {
-            OracleParameter[] oraParam = new OracleParameter[values.Length + 1];
-            for (int i = 0; i < values.Length; i++)
-                oraParam[i] = new OracleParameter("v_" + i, OracleDbType.NVarchar2) { Value = values[i] };
-            oraParam[values.Length] = new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output);
-            DataSet ds = DataAccess.getDataFromProcedure(sp, "", oraParam);
-            if (ds == null)
-                throw new Exception(sp + " failed");
-            return ds.Tables[0];
-        }
-
         public List<lotteryCategoryInfo> lotteryBalanceAll(string opr_sid)
         {
+            OracleParameter[] oraParam = new OracleParameter[]
+            {
+                new OracleParameter("v_opr_sid", OracleDbType.NVarchar2) { Value = opr_sid },
+                new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output)
+            };
+            DataSet ds = DataAccess.getDataFromProcedure("LOTO_CMS_PKG.OPR_GAME_GET", "", oraParam);
             List<lotteryCategoryInfo> list = new List<lotteryCategoryInfo>();
-            foreach (DataRow r in call("LOTO_CMS_PKG.OPR_GAME_GET", opr_sid).Rows)
+            foreach (DataRow r in ds.Tables[0].Rows)
                 list.Add(new lotteryCategoryInfo { Game_Id = r["GAME_ID"].ToString(), Game_Name = r["GAME_NAME"].ToString(), Status = r["STATUS"].ToString() });
             return list;
         }
 
         public List<lotteryBalanceInfo> lotteryHistory(string opr_sid, string member_code, string type, string start, string end, int setPage, int pageAmount, string order)
         {
+            OracleParameter[] oraParam = new OracleParameter[]
+            {
+                new OracleParameter("v_opr_sid", OracleDbType.NVarchar2) { Value = opr_sid },
+                new OracleParameter("v_member_code", OracleDbType.NVarchar2) { Value = member_code },
+                new OracleParameter("v_type", OracleDbType.NVarchar2) { Value = type },
+                new OracleParameter("v_start", OracleDbType.NVarchar2) { Value = start },
+                new OracleParameter("v_end", OracleDbType.NVarchar2) { Value = end },
+                new OracleParameter("v_set_page", OracleDbType.NVarchar2) { Value = setPage.ToString() },
+                new OracleParameter("v_page_amount", OracleDbType.NVarchar2) { Value = pageAmount.ToString() },
+                new OracleParameter("v_order", OracleDbType.NVarchar2) { Value = order },
+                new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output)
+            };
+            DataSet ds = DataAccess.getDataFromProcedure("LOTO_CMS_PKG.OPR_BALANCE_GET", "", oraParam);
             List<lotteryBalanceInfo> list = new List<lotteryBalanceInfo>();
-            foreach (DataRow r in call("LOTO_CMS_PKG.OPR_BALANCE_GET", opr_sid, member_code, type, start, end, setPage.ToString(), pageAmount.ToString(), order).Rows)
+            foreach (DataRow r in ds.Tables[0].Rows)
                 list.Add(new lotteryBalanceInfo { Member_Code = r["MEMBER_CODE"].ToString(), Delivery_Date = r["DELIVERY_DATE"].ToString(), Amount = Convert.ToInt64(r["AMOUNT"]), Current_Amount = Convert.ToInt64(r["CURRENT_AMOUNT"]) });
             return list;
         }
 
         public List<lotteryGameResultInfo> lotteryViewHistory(string opr_sid, string member_code, string start, string end, int setPage, int pageAmount, string order)
         {
+            OracleParameter[] oraParam = new OracleParameter[]
+            {
+                new OracleParameter("v_opr_sid", OracleDbType.NVarchar2) { Value = opr_sid },
+                new OracleParameter("v_member_code", OracleDbType.NVarchar2) { Value = member_code },
+                new OracleParameter("v_start", OracleDbType.NVarchar2) { Value = start },
+                new OracleParameter("v_end", OracleDbType.NVarchar2) { Value = end },
+                new OracleParameter("v_set_page", OracleDbType.NVarchar2) { Value = setPage.ToString() },
+                new OracleParameter("v_page_amount", OracleDbType.NVarchar2) { Value = pageAmount.ToString() },
+                new OracleParameter("v_order", OracleDbType.NVarchar2) { Value = order },
+                new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output)
+            };
+            DataSet ds = DataAccess.getDataFromProcedure("LOTO_CMS_PKG.OPR_GAME_RESULT_GET", "", oraParam);
             List<lotteryGameResultInfo> list = new List<lotteryGameResultInfo>();
-            foreach (DataRow r in call("LOTO_CMS_PKG.OPR_GAME_RESULT_GET", opr_sid, member_code, start, end, setPage.ToString(), pageAmount.ToString(), order).Rows)
+            foreach (DataRow r in ds.Tables[0].Rows)
                 list.Add(new lotteryGameResultInfo { Member_Code = r["MEMBER_CODE"].ToString(), Game_Name = r["GAME_NAME"].ToString(), Term_Id = r["TERM_ID"].ToString(), Ticket = r["TICKET"].ToString(), Bet_Amount = Convert.ToInt64(r["BET_AMOUNT"]), Win_Amount = Convert.ToInt64(r["WIN_AMOUNT"]), Draw_Date = r["DRAW_DATE"].ToString() });
             return list;
         }
