@@ -91,7 +91,7 @@ namespace ApiProcess.Controllers
                     result.lookingFor = ds.Tables[0].Rows[0]["LOOKING_FOR"].ToString();
 
                     System.Data.DataSet ds1 = new System.Data.DataSet();
-                    ds1 = ResfullApi.Models.usersDataAccess.USERS_GET_INTERESTS_BY_USER(language, USER_ID, SERVICEID);
+                    ds1 = ResfullApi.Models.usersDataAccess.USERS_GET_INTERESTS_BY_USER(language, result.users, SERVICEID);
                     if (ds1 != null && ds1.Tables[0].Rows.Count > 0)
                     {
                         result.listInterests = new ResfullApi.Models.usersInterests[ds1.Tables[0].Rows.Count];
@@ -109,7 +109,7 @@ namespace ApiProcess.Controllers
 
 
                     System.Data.DataSet ds2 = new System.Data.DataSet();
-                    ds2 = ResfullApi.Models.usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(USER_ID, SERVICEID);
+                    ds2 = ResfullApi.Models.usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(result.users, SERVICEID);
                     if (ds2 != null && ds2.Tables[0].Rows.Count > 0)
                     {
                         result.listGift = new ResfullApi.Models.usersGift[ds2.Tables[0].Rows.Count];

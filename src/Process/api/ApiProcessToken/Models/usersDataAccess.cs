@@ -301,18 +301,18 @@ namespace ResfullApi.Models
             sqlParams[2] = new OracleParameter("v_isSend", OracleDbType.NVarchar2);
             sqlParams[2].Value = isSend;
             sqlParams[3] = new OracleParameter("v_top", OracleDbType.NVarchar2);
-            sqlParams[4].Value = messageId;
             sqlParams[4] = new OracleParameter("v_msgId", OracleDbType.NVarchar2);
-            sqlParams[5].Value = language;
+            sqlParams[4].Value = messageId;
             sqlParams[5] = new OracleParameter("v_language", OracleDbType.NVarchar2);
-            sqlParams[6].Value = fromDate;
+            sqlParams[5].Value = language;
             sqlParams[6] = new OracleParameter("v_fromDate", OracleDbType.NVarchar2);
-            sqlParams[7].Value = toDate;
+            sqlParams[6].Value = fromDate;
             sqlParams[7] = new OracleParameter("v_toDate", OracleDbType.NVarchar2);
-            sqlParams[8].Value = rowsOnPage;
+            sqlParams[7].Value = toDate;
             sqlParams[8] = new OracleParameter("v_rowsOnPage", OracleDbType.NVarchar2);
-            sqlParams[9].Value = seqPage;
+            sqlParams[8].Value = rowsOnPage;
             sqlParams[9] = new OracleParameter("v_seqPage", OracleDbType.NVarchar2);
+            sqlParams[9].Value = seqPage;
             sqlParams[10] = new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output);
             return DataAccess.getDataFromProcedure(spName, "", sqlParams);
         }
