@@ -26,3 +26,13 @@ INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
   ('42', 'The ticket is already bought', 'Le ticket est déjà acheté');
 
 INSERT INTO balance_pkg.short_code (name, type) VALUES ('1515', '1'), ('1516', '1'), ('9090', '2');
+
+-- the codes the MPS purchase actions answer
+INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
+  ('100', 'OTP sent, send the request again with the OTP and the requestID', 'OTP envoyé, renvoyez la requête avec l''OTP et le requestID'),
+  ('-10', 'System error', 'Erreur système'),
+  ('-12', 'Not enough money', 'Solde insuffisant'),
+  ('-13', 'Invalid OTP code', 'Code OTP invalide'),
+  ('-14', 'Incorrect or expired OTP code', 'Code OTP incorrect ou expiré'),
+  ('-15', 'Confirm OTP via USSD timed out', 'Confirmation OTP par USSD expirée'),
+  ('8001', 'Wrong or expired OTP code', 'Code OTP erroné ou expiré');
