@@ -800,6 +800,16 @@ namespace ResfullApi.Models.bet
             return DataAccess.getDataFromProcedure(sSQL, "", oPARAMS);
         }
 
+        public static DataSet getFreeTicket(string termId)
+        {
+            string sSQL = "";
+            sSQL = "LOTO_PKG.THAILAN_GET_FREE_TICKET";
+            OracleParameter[] oPARAMS = { new OracleParameter("v_random", OracleDbType.NVarchar2),
+            new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output) };
+            oPARAMS[0].Value = termId;
+            return DataAccess.getDataFromProcedure(sSQL, "", oPARAMS);
+        }
+
         public static DataSet getRerultTopSendSms(string serviceId, string gameId, string v_user, string v_total_row, string v_channel)
         {
             string sSQL = "";

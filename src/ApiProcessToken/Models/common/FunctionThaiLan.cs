@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using CommonObj.common;
 using CommonObj.lotoModel;
@@ -9,9 +10,21 @@ namespace ApiProcessToken.Models.common
     public static class FunctionThaiLan
     {
         // Up to total free ticket codes of the term, at random, leaving out those already bought.
+        // The codes are loaded from the term's rows in the database when the key space is empty.
         public static List<string> getListTicketFree(redisConnection redis, short total, string termId)
         {
-            return redis.getAllkeyByPatternRegex(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, "*")
+            List<string> codes = redis.getAllkeyByPatternRegex(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, "*");
+            if (codes.Count == 0)
+            {
+                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getFreeTicket(termId);
+                if (ds != null)
+                    foreach (DataRow row in ds.Tables[0].Rows)
+                    {
+                        redis.setByKey(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, row["code"].ToString(), row["code"].ToString(), new TimeSpan(360, 0, 0));
+                        codes.Add(row["code"].ToString());
+                    }
+            }
+            return codes
                 .Where(code => !redis.existsByKey(redis.DB_INDEX_DATA_TICKET_UNIQUE_BUY, code + "_" + termId))
                 .OrderBy(code => Guid.NewGuid()).Take(total).ToList();
         }
