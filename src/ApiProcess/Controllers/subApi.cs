@@ -83,6 +83,7 @@ namespace ApiProcess.Controllers
 
                     DataSet rsCur = DataAccess.UPDATE_MPS_DB(msisdn, serviceId, subesrviceNew, requestId, otp, "0", moneyCharge, "");
                     mpsResp.responseCode = "0";
+                    mpsResp.message = Common.GetErrMsgByCode(mpsResp.responseCode, serviceId, channel, language);
                     logger.Info("Responase to web: " + mpsResp.ToString());
                     return Ok(mpsResp);
                 }
