@@ -36,3 +36,7 @@ INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
   ('-14', 'Incorrect or expired OTP code', 'Code OTP incorrect ou expiré'),
   ('-15', 'Confirm OTP via USSD timed out', 'Confirmation OTP par USSD expirée'),
   ('8001', 'Wrong or expired OTP code', 'Code OTP erroné ou expiré');
+
+-- the gateway's charge answers
+INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
+  ('401', 'Not enough money', 'Solde insuffisant');

@@ -42,6 +42,7 @@ namespace ApiProcessToken.Controllers
                 channel = Convert.ToString(obj["msisdn"]);
                 regCode = Convert.ToString(obj["randomId"]);
                 string terrmId = Convert.ToString(obj["seq"]);
+                lang = Convert.ToString(obj["language"]);
                 
                 if(string.IsNullOrEmpty(regCode)) regCode="-1";
                 if(string.IsNullOrEmpty(terrmId)) terrmId="-1";
