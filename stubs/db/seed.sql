@@ -16,12 +16,12 @@ INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
   ('4', 'Invalid request', 'Requête invalide'),
   ('20', 'Wallet does not exist', 'Le portefeuille n''existe pas'),
   ('21', 'Wallet is not active', 'Le portefeuille n''est pas actif'),
-  ('23', 'The term is closed', 'Le tirage est fermé'),
+  ('23', 'Post-paid subscribers cannot play on this channel', 'Les abonnés post-payés ne peuvent pas jouer sur ce canal'),
   ('26', 'The number is blacklisted', 'Le numéro est sur liste noire'),
   ('35', 'Token is invalid or expired', 'Jeton invalide ou expiré'),
-  ('38', 'Post-paid subscribers cannot play', 'Les abonnés post-payés ne peuvent pas jouer'),
-  ('39', 'Not enough money', 'Solde insuffisant'),
-  ('40', 'Request not found', 'Requête introuvable'),
+  ('38', 'The promotion code is already used', 'Le code promotion est déjà utilisé'),
+  ('39', 'The promotion code is invalid', 'Le code promotion est invalide'),
+  ('40', 'The promotion code is not active', 'Le code promotion n''est pas actif'),
   ('41', 'The request has expired', 'La requête a expiré'),
   ('42', 'The ticket is already bought', 'Le ticket est déjà acheté');
 
