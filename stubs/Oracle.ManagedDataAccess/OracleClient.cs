@@ -35,14 +35,11 @@ namespace Oracle.ManagedDataAccess.Client
     {
         private readonly List<OracleParameter> list = new List<OracleParameter>();
         public OracleParameter Add(OracleParameter p) { list.Add(p); return p; }
-        public void AddRange(OracleParameter[] ps) { list.AddRange(ps); }
-        public int Count => list.Count;
-        public OracleParameter this[int i] => list[i];
         public IEnumerator<OracleParameter> GetEnumerator() => list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
 
-    public class OracleConnection : IDisposable
+    public class OracleConnection
     {
         internal NpgsqlConnection conn;
         public OracleConnection(string connectionString) { conn = new NpgsqlConnection(connectionString); }
@@ -52,7 +49,6 @@ namespace Oracle.ManagedDataAccess.Client
             catch (Exception e) { throw new OracleException(e.Message, e); }
         }
         public void Close() { conn.Close(); }
-        public void Dispose() { conn.Dispose(); }
         public OracleTransaction BeginTransaction(IsolationLevel level) { return new OracleTransaction(conn.BeginTransaction(level)); }
         public OracleCommand CreateCommand() { return new OracleCommand { Connection = this }; }
     }
@@ -62,11 +58,10 @@ namespace Oracle.ManagedDataAccess.Client
         internal NpgsqlTransaction tx;
         internal OracleTransaction(NpgsqlTransaction tx) { this.tx = tx; }
         public void Commit() { tx.Commit(); }
-        public void Rollback() { tx.Rollback(); }
     }
 
     // Runs the command's procedure and fills the DataSet with the rows of its cursor (an empty table when it has none).
-    public class OracleDataAdapter : IDisposable
+    public class OracleDataAdapter
     {
         private readonly OracleCommand command;
         public OracleDataAdapter(OracleCommand command) { this.command = command; }
@@ -76,7 +71,6 @@ namespace Oracle.ManagedDataAccess.Client
             ds.Tables.Add(table);
             return table.Rows.Count;
         }
-        public void Dispose() { }
     }
 
     public class OracleCommand : IDisposable

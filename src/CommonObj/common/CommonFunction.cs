@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using log4net;
@@ -8,7 +7,6 @@ using CommonObj.model;
 using ResfullApi.Models;
 using ApiProcess.Models.balance;
 using CommonObj.lotoModel;
-using Newtonsoft.Json.Linq;
 
 namespace CommonObj.common
 {
