@@ -2,7 +2,7 @@
 -- Every input is text ('-1' or NULL = no filter), the cursor p_result is the last argument.
 DROP SCHEMA IF EXISTS api_pkg CASCADE;
 CREATE SCHEMA api_pkg;
-SET search_path = api_pkg;
+SET search_path = api_pkg, public;
 
 -- error-code messages: display0/display1 by language, per channel or for every channel ('-1'), per MPS service or all ('-1')
 CREATE TABLE err_code (code text NOT NULL, channel text DEFAULT '-1', service_id text DEFAULT '-1', display0 text, display1 text);

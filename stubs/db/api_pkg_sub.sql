@@ -2,7 +2,7 @@
 -- subscriptions. The schema is created by api_pkg.sql, loaded before this file; this file only adds to it (and can
 -- be loaded again). Services, sub-services and subscriptions are the tables of mps_pkg (mps_pkg.sql).
 -- Every input is text ('-1' or NULL = no filter), the cursor p_result is the last argument; status '0' = success.
-SET search_path = api_pkg;
+SET search_path = api_pkg, public;
 
 DROP TABLE IF EXISTS mt_queue, topup_queue CASCADE;
 -- MT SMS waiting for the SMS gateway (status '0' waiting, '1' sent); written by API_SEND_MT, API_SEND_BULK_MT and

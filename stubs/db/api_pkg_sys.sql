@@ -3,7 +3,7 @@
 -- The schema is created by api_pkg.sql, loaded before this file; this file only adds to it (and can be loaded again).
 -- Every input is text ('-1' or NULL = no filter), the cursor p_result is the last argument; status '0' = success.
 -- (USERS_GET_INTERESTS_BY_USER and USERS_GIFT_GET_BUY_TOTAL_USERS, which luckySix reaches, are in api_pkg_users.sql.)
-SET search_path = api_pkg;
+SET search_path = api_pkg, public;
 
 DROP TABLE IF EXISTS sys_service, sys_log_charge CASCADE;
 -- a service and how to charge it through the BCCS gateway (sv_charg_url; timeout in milliseconds)

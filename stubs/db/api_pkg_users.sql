@@ -1,10 +1,9 @@
 -- Stand-in for the api_pkg procedures reached by the userApi controller (accounts, profiles, likes, interests,
 -- pictures, chat, inbox, gifts, coins) on PostgreSQL. The schema is created by api_pkg.sql, loaded before this file.
 -- Every input is text ('-1' or NULL = no filter), the cursor p_result is the last argument; status '0' = success.
--- Each procedure sets its own search_path: the caller's session does not set one.
 -- Users are one account per (users, serviceid); the other tables point at users.id.
 -- Coins: this area moves cash_coin only (bet_coin is the gameplay balance, only shown by USERS_GET_STATUS).
-SET search_path = api_pkg;
+SET search_path = api_pkg, public;
 
 -- true when a value means "no filter"
 CREATE FUNCTION u_nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce(v, '') IN ('', '-1') $$;
@@ -78,7 +77,7 @@ CREATE VIEW users_profile AS
 -- ---------------------------------------------------------------- admin (one admin seed in balance_pkg serves both)
 
 CREATE PROCEDURE admin_login(v_user text, v_pass text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT CASE WHEN u.is_lock = '1' THEN '2' ELSE '0' END AS status,
@@ -87,7 +86,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE admin_get_role(v_role text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR SELECT id, role, name, link, note FROM balance_pkg.admin_function WHERE role = v_role ORDER BY id;
 END $$;
@@ -98,7 +97,7 @@ END $$;
 -- pass := passnew), CHANGEPASS (pass must match, pass := passnew), CANCEL (isactive := '0')
 CREATE PROCEDURE users_api_dk_huy(v_msisdn text, v_users text, v_pass text, v_passnew text, n_serviceid text,
   v_command text, v_channel text, v_role text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE sv text := CASE WHEN u_nf(n_serviceid) THEN '-1' ELSE n_serviceid END; u users%ROWTYPE;
 BEGIN
   SELECT * INTO u FROM users WHERE users = v_users AND serviceid = sv;
@@ -148,7 +147,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_get_status(v_users text, n_serviceid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT id, msisdn, users, pass, serviceid, u_fmt(dateregist) AS dateregist, isactive, channel, bet_coin, cash_coin,
@@ -157,7 +156,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_update_language(v_users text, v_serviceid text, v_language text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   IF me IS NULL THEN
@@ -176,7 +175,7 @@ END $$;
 CREATE PROCEDURE users_update_profile(v_users text, v_fullname text, v_sex text, v_address text, v_province text,
   v_cardnumber text, v_email text, v_company text, v_description text, v_picture text, v_sexneed text, v_birthday text,
   v_height text, v_weight text, v_work text, v_serviceid text, v_lookingfor text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   IF me IS NULL THEN
@@ -198,7 +197,7 @@ END $$;
 
 -- profile of v_usersQuery (of v_users when no filter), isLike = v_users likes it
 CREATE PROCEDURE users_get_profile(v_users text, v_serviceid text, v_usersquery text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -215,7 +214,7 @@ END $$;
 -- ('0' or no filter = all); v_seek = part of fullName or users
 CREATE PROCEDURE users_searche_profile(v_users text, v_serviceid text, v_proviceid text, v_fromage text, v_toage text,
   v_rowsonpay text, v_seqpage text, v_islike text, v_type text, v_seek text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpay); p bigint := u_page(v_seqpage); me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -240,7 +239,7 @@ END $$;
 -- v_type '2' = profiles that like v_users, anything else = profiles v_users likes
 CREATE PROCEDURE users_get_like(v_users text, v_serviceid text, v_type text, v_rowsonpay text, v_seqpage text,
   INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpay); p bigint := u_page(v_seqpage); me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -260,7 +259,7 @@ END $$;
 -- v_isLike '1' (or no value) = like, '0' = unlike
 CREATE PROCEDURE users_like_update(v_users_send text, v_serviceid text, v_users_receved text, v_islike text,
   INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users_send, v_serviceid); other bigint := u_uid(v_users_receved, v_serviceid);
 BEGIN
   IF me IS NULL OR other IS NULL THEN
@@ -275,7 +274,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_view_update(v_users text, v_serviceid text, v_users_receved text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid); other bigint := u_uid(v_users_receved, v_serviceid);
 BEGIN
   IF me IS NULL OR other IS NULL THEN
@@ -289,13 +288,13 @@ END $$;
 -- ---------------------------------------------------------------- interests and lookups
 
 CREATE PROCEDURE users_get_interests(v_language text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR SELECT id, code, u_name(v_language, name0, name1) AS name, picture FROM interests ORDER BY id;
 END $$;
 
 CREATE PROCEDURE users_get_interests_by_user(v_users text, v_serviceid text, v_language text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT i.id, i.code, u_name(v_language, i.name0, i.name1) AS name, i.picture
@@ -305,7 +304,7 @@ END $$;
 
 -- replaces the user's interests with the ids found in v_listInterests ("1,2,3", or JSON array text)
 CREATE PROCEDURE users_interests_update(v_users text, v_serviceid text, v_listinterests text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   IF me IS NULL THEN
@@ -320,7 +319,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_get_provice(v_language text, v_serviceid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT id, code, u_name(v_language, name0, name1) AS name FROM province
@@ -328,7 +327,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_get_topic(v_language text, v_serviceid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT id, code, u_name(v_language, name0, name1) AS name FROM topic
@@ -338,7 +337,7 @@ END $$;
 -- ---------------------------------------------------------------- pictures
 
 CREATE PROCEDURE users_pic_add(v_users text, v_serviceid text, v_url text, v_note text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   IF me IS NULL THEN
@@ -353,7 +352,7 @@ END $$;
 
 -- newest first; v_top = at most that many rows
 CREATE PROCEDURE users_pic_get(v_picid text, v_users text, v_serviceid text, v_top text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT x.id, x.user_id, x.url, u_fmt(x.vsysdate) AS vsysdate, x.note
@@ -365,7 +364,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_pic_del(v_picid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   DELETE FROM users_pic WHERE id::text = v_picid;
   IF FOUND THEN
@@ -379,7 +378,7 @@ END $$;
 
 -- chats of v_users, last updated first; YOU_* = v_users, FREND_* = the other party
 CREATE PROCEDURE users_chat_get(v_users text, v_serviceid text, v_rowsonpay text, v_seqpage text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpay); p bigint := u_page(v_seqpage); me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -400,7 +399,7 @@ END $$;
 -- messages of a chat (all chats of v_users when no chatId), newest first; v_users limits to its own messages
 CREATE PROCEDURE users_chat_detail_get(v_chatid text, v_rowsonpay text, v_seqpage text, v_users text, v_serviceid text,
   INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpay); p bigint := u_page(v_seqpage); me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -418,7 +417,7 @@ END $$;
 -- no chatId: the chat between the two users (made with v_title if none); with a chatId: that chat, sent to the other party
 CREATE PROCEDURE users_chat_send_msg(v_users text, v_serviceid text, v_users_receved text, v_msg text, v_title text,
   v_chatid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid); other bigint; c users_chat%ROWTYPE;
 BEGIN
   IF me IS NULL THEN
@@ -452,7 +451,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_chat_detail_check(v_chatdetailid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   UPDATE users_chat_detail SET is_check = '1' WHERE id::text = v_chatdetailid;
   IF FOUND THEN
@@ -463,7 +462,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_chat_del(v_chatid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   DELETE FROM users_chat_detail WHERE chat_id::text = v_chatid;
   DELETE FROM users_chat WHERE id::text = v_chatid;
@@ -475,7 +474,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_chat_detail_del(v_chatdetailid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   DELETE FROM users_chat_detail WHERE id::text = v_chatdetailid;
   IF FOUND THEN
@@ -490,7 +489,7 @@ END $$;
 -- v_users_receved no filter = to every user of the service; the sender need not be an account (system messages)
 CREATE PROCEDURE users_msg_send(v_users text, v_serviceid text, v_users_receved text, v_msg text, v_title text,
   v_msg_global text, v_title_global text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   IF NOT u_nf(v_users_receved) AND u_uid(v_users_receved, v_serviceid) IS NULL THEN
     OPEN p_result FOR SELECT '1' AS status, 'Receiver not found' AS message;
@@ -508,7 +507,7 @@ END $$;
 -- v_top = at most that many newest messages; v_language '1' = global text, else local; dates dd/MM/yyyy
 CREATE PROCEDURE users_msg_get(v_users text, v_serviceid text, v_issend text, v_top text, v_msgid text, v_language text,
   v_fromdate text, v_todate text, v_rowsonpage text, v_seqpage text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpage); p bigint := u_page(v_seqpage);
 BEGIN
   OPEN p_result FOR
@@ -535,7 +534,7 @@ BEGIN
 END $$;
 
 CREATE PROCEDURE users_msg_check(v_msgid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   UPDATE users_msg SET is_check = '1' WHERE id::text = v_msgid;
   IF FOUND THEN
@@ -548,7 +547,7 @@ END $$;
 -- ---------------------------------------------------------------- gifts and coins
 
 CREATE PROCEDURE users_gift_get(v_language text, v_id text, v_serviceid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT id, code, u_name(v_language, name0, name1) AS name, charge_money, charge_code, coin, status FROM gift
@@ -561,7 +560,7 @@ END $$;
 -- CHARGE_CODE of the money charge (the caller then charges and calls USERS_GIFT_SEND).
 CREATE PROCEDURE users_gift_get_subservicecode(v_users text, v_serviceid text, v_users_receved text, v_giftid text,
   v_gifttype text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid); other bigint := u_uid(v_users_receved, v_serviceid); g gift%ROWTYPE;
 BEGIN
   SELECT * INTO g FROM gift WHERE id::text = v_giftid AND status = '1'
@@ -584,7 +583,7 @@ END $$;
 
 -- records a gift paid by money (called after a successful MPS charge)
 CREATE PROCEDURE users_gift_send(v_users text, v_serviceid text, v_users_receved text, v_giftid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint := u_uid(v_users, v_serviceid); other bigint := u_uid(v_users_receved, v_serviceid); g bigint;
 BEGIN
   SELECT id INTO g FROM gift WHERE id::text = v_giftid;
@@ -599,7 +598,7 @@ END $$;
 -- v_type '2' = gifts received by v_users, anything else = gifts sent by v_users; newest first
 CREATE PROCEDURE users_gift_get_buy_users(v_users text, v_serviceid text, v_rowsonpage text, v_seqpage text, v_type text,
   INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpage); p bigint := u_page(v_seqpage); me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -617,7 +616,7 @@ END $$;
 
 -- the distinct gifts v_users has received
 CREATE PROCEDURE users_gift_get_buy_total_users(v_users text, v_serviceid text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 BEGIN
   OPEN p_result FOR
     SELECT g.id, g.code, g.name0 AS name, g.charge_money, g.charge_code, g.coin, g.status FROM gift g
@@ -628,7 +627,7 @@ END $$;
 -- v_usersId = users.id or login; v_type 0 refund, 1 top-up, 3 gift reward add coins, 2 fee takes them;
 -- a tranCode already used for the same user and type is refused
 CREATE PROCEDURE users_update_coin(v_usersid text, v_coin text, v_type text, v_trancode text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint; amount numeric := u_amount(v_coin);
 BEGIN
   SELECT id INTO me FROM users WHERE id::text = v_usersid OR users = v_usersid ORDER BY (id::text = v_usersid) DESC, id LIMIT 1;
@@ -654,7 +653,7 @@ END $$;
 
 -- takes v_money coins (1 coin = 1 money) from the cash_coin of v_users (users.id or login)
 CREATE PROCEDURE users_change_coin_money(v_users text, v_serviceid text, v_money text, INOUT p_result refcursor)
-LANGUAGE plpgsql SET search_path = api_pkg AS $$
+LANGUAGE plpgsql AS $$
 DECLARE me bigint; amount numeric := u_amount(v_money);
 BEGIN
   SELECT id INTO me FROM users WHERE (id::text = v_users OR users = v_users) AND (u_nf(v_serviceid) OR serviceid = v_serviceid)

@@ -2,15 +2,12 @@
 -- Every input is text ('-1' or NULL = no filter), the cursor p_result is the last argument.
 DROP SCHEMA IF EXISTS balance_pkg CASCADE;
 CREATE SCHEMA balance_pkg;
-SET search_path = balance_pkg;
+SET search_path = balance_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' day, or NULL when the value is no filter
 CREATE FUNCTION day(v text) RETURNS date LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN nf(v) THEN NULL ELSE to_date(v, 'DD/MM/YYYY') END $$;
 CREATE FUNCTION rows_on_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN nf(v) THEN 1000000000000 ELSE v::bigint END $$;
 CREATE FUNCTION seq_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN nf(v) THEN 1 ELSE v::bigint END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 
 CREATE TABLE admin_users (
   id bigint GENERATED ALWAYS AS IDENTITY PRIMARY KEY, username text UNIQUE NOT NULL, password text, role text,

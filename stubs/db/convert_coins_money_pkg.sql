@@ -4,10 +4,8 @@
 -- (stubs/db/loto.sql, loaded after this file: the names are only looked up when a procedure runs).
 DROP SCHEMA IF EXISTS convert_coins_money_pkg CASCADE;
 CREATE SCHEMA convert_coins_money_pkg;
-SET search_path = convert_coins_money_pkg;
+SET search_path = convert_coins_money_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' (or 'yyyy-MM-dd') day, time part ignored; NULL when the value is no filter or not a date
 CREATE FUNCTION day(v text) RETURNS date LANGUAGE sql IMMUTABLE AS $$
   SELECT CASE WHEN v ~ '^\d{1,2}/\d{1,2}/\d{4}' THEN to_date(substring(v FROM '^\d{1,2}/\d{1,2}/\d{4}'), 'DD/MM/YYYY')
@@ -16,7 +14,6 @@ CREATE FUNCTION rows_on_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN v ~ '^\d+$' AND v::bigint > 0 THEN v::bigint ELSE 1000000000 END $$;
 CREATE FUNCTION seq_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN v ~ '^\d+$' AND v::bigint > 0 THEN v::bigint ELSE 1 END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 
 -- A request to turn v_money of the user's coins into money for v_msisdn_topup: channelPayment '1' airtime top-up,
 -- '2' wallet. The coins are debited now; the request waits (status '0') for the payment job.

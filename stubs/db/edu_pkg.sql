@@ -5,11 +5,7 @@
 -- for the ranking (one per user and question, the last one kept).
 DROP SCHEMA IF EXISTS edu_pkg CASCADE;
 CREATE SCHEMA edu_pkg;
-SET search_path = edu_pkg;
-
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
+SET search_path = edu_pkg, public;
 
 CREATE TABLE category (
   id bigint GENERATED ALWAYS AS IDENTITY PRIMARY KEY, service_id text, code text, name text, description text,

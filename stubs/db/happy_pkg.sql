@@ -4,13 +4,10 @@
 -- subscriber then, is_win = the prize it won ('0' = none).
 DROP SCHEMA IF EXISTS happy_pkg CASCADE;
 CREATE SCHEMA happy_pkg;
-SET search_path = happy_pkg;
+SET search_path = happy_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' day, or NULL when the value is no filter
 CREATE FUNCTION day(v text) RETURNS date LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN nf(v) THEN NULL ELSE to_date(v, 'DD/MM/YYYY') END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 
 CREATE TABLE code (
   id bigint GENERATED ALWAYS AS IDENTITY PRIMARY KEY, msisdn text, service_id text, code text, cmd text,

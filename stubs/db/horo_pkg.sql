@@ -2,7 +2,7 @@
 -- sign): its plain tables and procedures on PostgreSQL. Every input is text, the cursor p_result is the last argument.
 DROP SCHEMA IF EXISTS horo_pkg CASCADE;
 CREATE SCHEMA horo_pkg;
-SET search_path = horo_pkg;
+SET search_path = horo_pkg, public;
 
 -- the MPS accounts allowed to call
 CREATE TABLE account (username text PRIMARY KEY, password text);

@@ -8,13 +8,10 @@
 -- then cash_coin; winnings go to cash_coin.
 DROP SCHEMA IF EXISTS lks_pkg CASCADE;
 CREATE SCHEMA lks_pkg;
-SET search_path = lks_pkg;
+SET search_path = lks_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' day, or NULL when the value is no filter
 CREATE FUNCTION day(v text) RETURNS date LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN nf(v) THEN NULL ELSE to_date(v, 'DD/MM/YYYY') END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 -- the numbers written in a text, in order ("1,2,3", "1 2 3", "1-2-3" ...)
 CREATE FUNCTION numbers(v text) RETURNS integer[] LANGUAGE sql IMMUTABLE
   AS $$ SELECT coalesce(array_agg(m[1]::integer), '{}') FROM regexp_matches(coalesce(v, ''), '\d+', 'g') AS m $$;

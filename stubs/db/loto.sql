@@ -4,7 +4,7 @@
 -- Files load in name order: convert_coins_money_pkg.sql, loto.sql, loto_cms_pkg.sql, loto_pkg.sql, loto_report_pkg.sql.
 DROP SCHEMA IF EXISTS loto CASCADE;
 CREATE SCHEMA loto;
-SET search_path = loto;
+SET search_path = loto, public;
 
 -- product: NF (number games), LKPS or THAILAN (Thai lottery), the family each CMS report covers;
 -- prize_type: COIN (winnings go to the player's coin account) or EVOUCHER (an e-voucher of the prize money is sent);

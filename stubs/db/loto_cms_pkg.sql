@@ -7,15 +7,12 @@
 -- winners is LOTO_PKG's (loto_pkg.settle). The CMS's own records (locks, result log, export batches) are tables here.
 DROP SCHEMA IF EXISTS loto_cms_pkg CASCADE;
 CREATE SCHEMA loto_cms_pkg;
-SET search_path = loto_cms_pkg;
+SET search_path = loto_cms_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' (or 'yyyy-MM-dd') day, time part ignored; NULL when the value is no filter or not a date
 CREATE FUNCTION day(v text) RETURNS date LANGUAGE sql IMMUTABLE AS $$
   SELECT CASE WHEN v ~ '^\d{1,2}/\d{1,2}/\d{4}' THEN to_date(substring(v FROM '^\d{1,2}/\d{1,2}/\d{4}'), 'DD/MM/YYYY')
               WHEN v ~ '^\d{4}-\d{1,2}-\d{1,2}' THEN to_date(substring(v FROM '^\d{4}-\d{1,2}-\d{1,2}'), 'YYYY-MM-DD') END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 -- true when time t is inside the day range [v_from, v_to] (either end may be no filter)
 CREATE FUNCTION in_days(t timestamp, v_from text, v_to text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$
   SELECT (day(v_from) IS NULL OR t >= day(v_from)) AND (day(v_to) IS NULL OR t < day(v_to) + 1) $$;

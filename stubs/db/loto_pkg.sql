@@ -3,16 +3,13 @@
 -- The tables are shared with the other loto packages and live in schema loto (stubs/db/loto.sql).
 DROP SCHEMA IF EXISTS loto_pkg CASCADE;
 CREATE SCHEMA loto_pkg;
-SET search_path = loto_pkg;
+SET search_path = loto_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy[ HH24:MI:SS]' (or 'yyyy-MM-dd[ HH24:MI:SS]') time; NULL for anything else
 CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
   SELECT CASE WHEN v ~ '^\d{1,2}/\d{1,2}/\d{4}' THEN to_timestamp(left(v, 19), 'DD/MM/YYYY HH24:MI:SS')::timestamp
               WHEN v ~ '^\d{4}-\d{1,2}-\d{1,2}'
               THEN to_timestamp(replace(left(v, 19), 'T', ' '), 'YYYY-MM-DD HH24:MI:SS')::timestamp END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 -- a whole number of seconds from a parameter, or the default
 CREATE FUNCTION param_seconds(v_code text, v_default integer) RETURNS integer LANGUAGE sql STABLE AS $$
   SELECT coalesce((SELECT p.svalues::integer FROM loto.param p

@@ -5,10 +5,8 @@
 -- winners is LOTO_PKG's (loto_pkg.settle).
 DROP SCHEMA IF EXISTS loto_report_pkg CASCADE;
 CREATE SCHEMA loto_report_pkg;
-SET search_path = loto_report_pkg;
+SET search_path = loto_report_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' (or 'yyyy-MM-dd') day, time part ignored; NULL when the value is no filter or not a date
 CREATE FUNCTION day(v text) RETURNS date LANGUAGE sql IMMUTABLE AS $$
   SELECT CASE WHEN v ~ '^\d{1,2}/\d{1,2}/\d{4}' THEN to_date(substring(v FROM '^\d{1,2}/\d{1,2}/\d{4}'), 'DD/MM/YYYY')
@@ -17,7 +15,6 @@ CREATE FUNCTION rows_on_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN v ~ '^\d+$' AND v::bigint > 0 THEN v::bigint ELSE 1000000000 END $$;
 CREATE FUNCTION seq_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN v ~ '^\d+$' AND v::bigint > 0 THEN v::bigint ELSE 1 END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 -- the label of a param in a language ('0'..'5' = display0..display5, display0 when empty)
 CREATE FUNCTION display(v_language text, d0 text, d1 text, d2 text, d3 text, d4 text, d5 text) RETURNS text
 LANGUAGE sql IMMUTABLE AS $$

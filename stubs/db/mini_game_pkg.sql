@@ -2,10 +2,8 @@
 -- Every input is text ('-1' or NULL = no filter), the cursor p_result is the last argument; errCode '0' = success.
 DROP SCHEMA IF EXISTS mini_game_pkg CASCADE;
 CREATE SCHEMA mini_game_pkg;
-SET search_path = mini_game_pkg;
+SET search_path = mini_game_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' or 'dd/MM/yyyy HH24:MI:SS' value; NULL for no filter or another format
 CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
   SELECT CASE WHEN v ~ '^\d{1,2}/\d{1,2}/\d{4}$' THEN to_date(v, 'DD/MM/YYYY')::timestamp
@@ -14,7 +12,6 @@ CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
 -- the exclusive upper bound of a 'to' value: the next day for a day, the next second for a time
 CREATE FUNCTION ts_end(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
   SELECT ts(v) + CASE WHEN v ~ ' ' THEN interval '1 second' ELSE interval '1 day' END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 -- a row limit: NULL (no limit) for no filter or anything but a whole number
 CREATE FUNCTION lim(v text) RETURNS bigint LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN v ~ '^\d+$' THEN v::bigint END $$;
 

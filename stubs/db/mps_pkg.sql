@@ -4,10 +4,8 @@
 -- wallet of the subApi controller (coin packages bought through MPS, exchange items paid with coins).
 DROP SCHEMA IF EXISTS mps_pkg CASCADE;
 CREATE SCHEMA mps_pkg;
-SET search_path = mps_pkg;
+SET search_path = mps_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' or 'dd/MM/yyyy HH24:MI:SS' value; NULL for no filter, another format, or a day on or before
 -- 01/01/1990 (the callers' default for "no date")
 CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
@@ -18,7 +16,6 @@ CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
 -- the exclusive upper bound of a 'to' value: the next day for a day, the next second for a time
 CREATE FUNCTION ts_end(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
   SELECT ts(v) + CASE WHEN v ~ ' ' THEN interval '1 second' ELSE interval '1 day' END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 -- a number, NULL for anything else
 CREATE FUNCTION num(v text) RETURNS numeric LANGUAGE sql IMMUTABLE AS $$
   SELECT CASE WHEN v ~ '^\s*-?\d+(\.\d+)?\s*$' THEN v::numeric END $$;

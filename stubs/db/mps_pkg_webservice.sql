@@ -6,7 +6,7 @@
 -- MPS names a service by the code of one of its sub-services (packages), or by the service's id, code or name; a
 -- subscription notice registers (params '0') or cancels (params '1') the msisdn on that package; mode 'CHECK' only
 -- asks whether it may be done, any other mode ('REAL') does it. The msisdn is written with the country prefix.
-SET search_path = mps_pkg;
+SET search_path = mps_pkg, public;
 
 DROP TABLE IF EXISTS ws_account, ws_log, ws_keyword, ws_content CASCADE;
 DROP FUNCTION IF EXISTS ws_msisdn(text, text), ws_login(text, text), ws_sub_of(text), ws_sub(text, text, text, text, text, text, text, text, text, text, boolean) CASCADE;

@@ -4,10 +4,8 @@
 -- (scheduled SMS bulletins) and the lottery results list.
 DROP SCHEMA IF EXISTS news_pkg CASCADE;
 CREATE SCHEMA news_pkg;
-SET search_path = news_pkg;
+SET search_path = news_pkg, public;
 
--- true when a filter value means "no filter"
-CREATE FUNCTION nf(v text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT v IS NULL OR v = '-1' $$;
 -- a 'dd/MM/yyyy' or 'dd/MM/yyyy HH24:MI:SS' value; NULL for no filter, another format, or a day on or before
 -- 01/01/1990 (the callers' defaults for "no date" are 01/01/1900 and 01/01/1990)
 CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
@@ -18,7 +16,6 @@ CREATE FUNCTION ts(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
 -- the exclusive upper bound of a 'to' value: the next day for a day, the next second for a time
 CREATE FUNCTION ts_end(v text) RETURNS timestamp LANGUAGE sql STABLE AS $$
   SELECT ts(v) + CASE WHEN v ~ ' ' THEN interval '1 second' ELSE interval '1 day' END $$;
-CREATE FUNCTION fmt(t timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT to_char(t, 'DD/MM/YYYY HH24:MI:SS') $$;
 CREATE FUNCTION rows_on_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN v ~ '^[1-9]\d{0,11}$' THEN v::bigint ELSE 1000000000000 END $$;
 CREATE FUNCTION seq_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
