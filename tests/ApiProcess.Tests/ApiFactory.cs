@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Net.Http;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
@@ -39,6 +41,17 @@ namespace ApiProcess.Tests
             HttpResponseMessage resp = client.PostAsync("/api/" + controller + "/" + action + "/data", new StringContent(json, Encoding.UTF8, "application/json")).Result;
             Assert.Equal(HttpStatusCode.OK, resp.StatusCode);
             return JObject.Parse(resp.Content.ReadAsStringAsync().Result);
+        }
+
+        // the test's own line to the billing stand-in (stubs/gateway.py): the next charge of the number succeeds
+        public static void arm(string msisdn)
+        {
+            using (TcpClient c = new TcpClient("127.0.0.1", 5080))
+            {
+                byte[] line = Encoding.UTF8.GetBytes("cmd=ARM&msisdn=" + msisdn + "\n");
+                c.GetStream().Write(line, 0, line.Length);
+                Assert.Contains("armed", new StreamReader(c.GetStream()).ReadToEnd());
+            }
         }
 
         public string adminToken(string channel = "WEB")

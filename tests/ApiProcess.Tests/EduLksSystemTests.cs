@@ -39,17 +39,6 @@ namespace ApiProcess.Tests
             }
         }
 
-        // the test's own call to the gateway stand-in: the next charge of msisdn goes through
-        private static void arm(string msisdn)
-        {
-            using (TcpClient c = new TcpClient("127.0.0.1", 5080))
-            {
-                byte[] b = Encoding.UTF8.GetBytes("cmd=ARM&msisdn=" + msisdn + "\n");
-                c.GetStream().Write(b, 0, b.Length);
-                Assert.Contains("armed", new StreamReader(c.GetStream()).ReadToEnd());
-            }
-        }
-
         // a SOAP call as MPS makes it (unprefixed child tags); the <return> text of the answer
         private string soap(string action, params string[] tagValue)
         {
@@ -162,7 +151,7 @@ namespace ApiProcess.Tests
             // both courses bought through the gateway: OTP step, then the confirmation of a number the test armed
             foreach (string course in new[] { c1, c2 })
             {
-                arm(me);
+                ApiFactory.arm(me);
                 JObject otp = buy(me, course);
                 Assert.Equal("100", (string)otp["status"]);
                 JObject paid = buy(me, course, (string)otp["requestId"], "1234");
@@ -366,7 +355,7 @@ namespace ApiProcess.Tests
             string m = phone();
             JObject unpaid = api.post("systemApi", "systemCharge", new { msisdn = m, serviceId = "1", money = "1000", isRenew = "0" });
             Assert.Equal("2|Not enough money", unpaid["status"] + "|" + unpaid["message"]);
-            arm(m);
+            ApiFactory.arm(m);
             JObject paid = api.post("systemApi", "systemCharge", new { msisdn = m, serviceId = "1", money = "1000", isRenew = "1" });
             Assert.Equal("0|success", paid["status"] + "|" + paid["message"]);
             Assert.Equal("401,0", sql($"SELECT string_agg(err_code, ',' ORDER BY id) FROM api_pkg.sys_log_charge WHERE msisdn = '{m}'"));

@@ -55,17 +55,6 @@ namespace ApiProcess.Tests
             return (string)login["token"];
         }
 
-        // the test's own call to the gateway stand-in: the next charge of that number succeeds (and it shows a wallet)
-        private static void arm(string msisdn)
-        {
-            using (TcpClient c = new TcpClient(Common.GetValuesAppSetting("webConfig", "MPS_IP"), int.Parse(Common.GetValuesAppSetting("webConfig", "MPS_PORT"))))
-            {
-                NetworkStream s = c.GetStream();
-                s.Write(Encoding.UTF8.GetBytes("cmd=ARM&msisdn=" + msisdn + "\n"));
-                Assert.Contains("armed", new StreamReader(s).ReadToEnd());
-            }
-        }
-
         private static redisConnection redis()
         {
             redisConnection r = new redisConnection(Common.GetValuesAppSetting("webConfig", "RedisIp"), Common.GetValuesAppSetting("webConfig", "RedisPort"), Common.GetValuesAppSetting("webConfig", "RedisPass"));
@@ -85,7 +74,7 @@ namespace ApiProcess.Tests
         {
             JObject b = buy(msisdn, token, game, codeMoney);
             Assert.Equal("0", code(b));
-            arm(msisdn);
+            ApiFactory.arm(msisdn);
             JObject c = confirm(token, (string)b["transId"]);
             Assert.Equal("0", code(c));
             c["termId"] = b["termObj"]["id"];
@@ -133,7 +122,7 @@ namespace ApiProcess.Tests
 
             // armed, the charge goes through and INSERT_BET records both tickets
             b = buy(m, t, "1", "01/10", "002/25");
-            arm(m);
+            ApiFactory.arm(m);
             c = confirm(t, (string)b["transId"]);
             Assert.Equal("0", code(c));
             Assert.StartsWith("B", (string)c["orderId"]);
@@ -349,7 +338,7 @@ namespace ApiProcess.Tests
             Assert.StartsWith("CV", (string)top["paymentCode"]);
             string wallet = newMsisdn();
             Assert.Equal("20", code(conv(wallet, "2", "700")));
-            arm(wallet);
+            ApiFactory.arm(wallet);
             JObject w = conv(wallet, "2", "700");
             Assert.Equal("0", code(w));
             Assert.Equal("39", code(conv(d.a, "1", "13000"))); // 13200 coins won, 1000 converted

@@ -85,13 +85,7 @@ namespace ApiProcess.Tests
             JObject b = api.post("loto", "buyTicket", new { msisdn = m, token = tk, channel = "APP", language = "0", gameId = game, requestId = uid(), ticket });
             Assert.Equal("0", (string)b["responseCode"]);
             Assert.Equal(term, (string)b["termObj"]["id"]);
-            using (TcpClient c = new TcpClient("127.0.0.1", 5080))
-            using (StreamWriter w = new StreamWriter(c.GetStream()))
-            {
-                w.Write("cmd=ARM&msisdn=" + m + "\n");
-                w.Flush();
-                new StreamReader(c.GetStream()).ReadToEnd();
-            }
+            ApiFactory.arm(m);
             JObject ok = api.post("loto", "confirmTicket", new { requestId = uid(), transIdByTicket = (string)b["transId"], token = tk, channel = "APP" });
             Assert.Equal("0", (string)ok["responseCode"]);
             return (string)ok["orderId"];

@@ -45,18 +45,6 @@ namespace ApiProcess.Tests
             return new[] { (string)login["token"], "APP" };
         }
 
-        // the test's own call to the billing stand-in: the next charge of the number succeeds
-        private static void arm(string m)
-        {
-            using (TcpClient c = new TcpClient("127.0.0.1", 5080))
-            {
-                NetworkStream s = c.GetStream();
-                byte[] line = Encoding.UTF8.GetBytes("cmd=ARM&msisdn=" + m + "\n");
-                s.Write(line, 0, line.Length);
-                Assert.Contains("armed", new StreamReader(s).ReadToEnd());
-            }
-        }
-
         // rows no action writes (prizes paid, draw results) and the OTP texted to a user are read/written directly
         private static object sql(string text, params object[] args)
         {
@@ -140,7 +128,7 @@ namespace ApiProcess.Tests
 
             Assert.Equal("100", (string)call("subApi", "mpsRequestNotAuthen151080", none, step)["responseCode"]);
             otp = (string)sql("SELECT otp FROM loto.otp WHERE users = $1 AND status = '0' ORDER BY id DESC LIMIT 1", m);
-            arm(m);
+            ApiFactory.arm(m);
             r = call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp });
             Assert.Equal("0", (string)r["responseCode"]);
             Assert.Equal("Success", (string)r["message"]);
@@ -161,7 +149,7 @@ namespace ApiProcess.Tests
             Assert.Equal("Not enough money ", (string)r["message"]);
             Assert.Equal("-14", (string)call("subApi", "buyCoins", t, new { users = m, serviceId = sv, codeCoins = "C10", otp = "1234", requestId = "r" + uid() })["status"]);
             Assert.Equal("1", (string)call("subApi", "listHisCoins", t, new { users = m, serviceId = sv })["status"]);
-            arm(m);
+            ApiFactory.arm(m);
             r = call("subApi", "buyCoins", t, charge);
             Assert.Equal("0", (string)r["status"]);
             Assert.Equal(requestId, (string)r["requestId"]);
@@ -178,7 +166,7 @@ namespace ApiProcess.Tests
             object pay = new { users = m, serviceId = sv, newsId, codeBuy = "DAILY", otp = "1234", requestId };
             Assert.Equal("-12", (string)call("newsWeb", "newsBuy", t, pay)["status"]);
             Assert.Equal("1", (string)call("newsWeb", "newsGetByUsers", t, new { serviceId = sv, users = m })["status"]);
-            arm(m);
+            ApiFactory.arm(m);
             r = call("newsWeb", "newsBuy", t, pay);
             Assert.Equal("0", (string)r["status"]);
             Assert.Equal(requestId, (string)r["requestId"]);

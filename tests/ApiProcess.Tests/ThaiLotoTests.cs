@@ -54,18 +54,6 @@ namespace ApiProcess.Tests
 
         private static string msisdn() { return "855" + rnd.Next(100000000, 999999999); }
 
-        // the test's own line to the gateway stand-in: the next charge of the number succeeds
-        private static void arm(string msisdn)
-        {
-            using (TcpClient c = new TcpClient("127.0.0.1", 5080))
-            using (NetworkStream s = c.GetStream())
-            {
-                byte[] line = Encoding.UTF8.GetBytes("cmd=ARM&msisdn=" + msisdn + "\n");
-                s.Write(line, 0, line.Length);
-                Assert.Equal("0", (string)JObject.Parse(new StreamReader(s).ReadToEnd())["responseCode"]);
-            }
-        }
-
         private JObject buy(string token, string channel, string msisdn, params string[] codes)
         {
             return call("buyTicket", token, channel, new { msisdn, gameId = game, ticket = codes.Select(c => new { code = c }).ToArray() });
@@ -79,7 +67,7 @@ namespace ApiProcess.Tests
         // an armed purchase: the buy answer (confirmed with code 0)
         private JObject paid(string token, string channel, string msisdn, params string[] codes)
         {
-            arm(msisdn);
+            ApiFactory.arm(msisdn);
             JObject b = buy(token, channel, msisdn, codes);
             Assert.Equal("0", (string)b["responseCode"]);
             Assert.Equal("0", (string)confirm(token, channel, (string)b["transId"])["responseCode"]);
@@ -155,7 +143,7 @@ namespace ApiProcess.Tests
             Assert.Equal("41", (string)c["responseCode"]);
             Assert.Equal("La requête a expiré", (string)c["responseMessage"]);
 
-            arm(m);
+            ApiFactory.arm(m);
             b = buy(token, "APP", m, free, own);
             c = confirm(token, "APP", (string)b["transId"], "1");
             Assert.Equal("0", (string)c["responseCode"]);
