@@ -94,7 +94,7 @@ namespace ApiProcess.Tests
                 d.orderA = (string)ca["orderId"]; d.term = (string)ca["termId"];
                 Assert.Equal(d.term, (string)bought(d.b, d.tb, "1", "99/10")["termId"]);
                 d.draw = cms("updateResultManua", new { termId = d.term, result = Result, users = "admin" });
-                // the draw opens the next term; buyTicket reads the open term through a one-minute Redis cache
+                // the draw opens the next term; buyTicket reads the open term through a ten-second Redis cache
                 redis().delByKey(0, "TERM_1");
                 return shared = d;
             }

@@ -69,7 +69,7 @@ namespace ApiProcess.Tests
             buy(d.b, d.term, new[] { ("12", "5"), ("56", "30") });
             JObject r = cms("lkpwResultUpdate", new { usersName = d.cms, randomId = d.term, result = "12-34", action = "1", note = "drawn by hand" });
             Assert.Equal("0", (string)r["responseCode"]);
-            // the program keeps the open term in Redis for a minute: drop the drawn one for the runs after
+            // the program keeps the open term in Redis for ten seconds: drop the drawn one for the runs after
             CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection("127.0.0.1", "6379", "");
             redis.connet();
             redis.delByKey(redis.DB_INDEX_TOKEN, "TERM_" + game);

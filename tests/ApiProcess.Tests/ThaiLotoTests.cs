@@ -205,7 +205,7 @@ namespace ApiProcess.Tests
             Assert.Equal("0", (string)r["responseCode"]);
             Match msg = Regex.Match((string)r["responseMessage"], @"^(\d+) new winner\(s\) in 1 term\(s\); \d+ prize\(s\) wait for an e-voucher$");
             Assert.True(msg.Success, (string)r["responseMessage"]);
-            // the term is drawn, the next one is on sale; the term is cached for a minute: drop it for the other tests
+            // the term is drawn, the next one is on sale; the term is cached for ten seconds: drop it for the other tests
             Assert.Null(row(term));
             Assert.Contains(rows(call("getRandomNotDraw", admin, "WEB", new { type = game })["list"]), t => (string)t["status"] == "1");
             CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection("127.0.0.1", "6379", "");

@@ -94,7 +94,7 @@ namespace CommonObj.common
             term.endDate = row["DATE_END"].ToString();
             term.randomDate = row["DATE_RANDOM"].ToString();
             term.status = row["STATUS"].ToString();
-            redis.setByKey(redis.DB_INDEX_TOKEN, key, JsonConvert.SerializeObject(term), new TimeSpan(0, 1, 0));
+            redis.setByKey(redis.DB_INDEX_TOKEN, key, JsonConvert.SerializeObject(term), new TimeSpan(0, 0, 10));
             return term;
         }
 
@@ -114,7 +114,7 @@ namespace CommonObj.common
                 return param;
             param.id = ds.Tables[0].Rows[0]["id"].ToString();
             param.values = ds.Tables[0].Rows[0]["SVALUES"].ToString();
-            redis.setByKey(redis.DB_INDEX_TOKEN, key, JsonConvert.SerializeObject(param), new TimeSpan(0, 1, 0));
+            redis.setByKey(redis.DB_INDEX_TOKEN, key, JsonConvert.SerializeObject(param), new TimeSpan(0, 0, 10));
             return param;
         }
 
@@ -129,7 +129,7 @@ namespace CommonObj.common
                 DataSet ds = ResfullApi.Models.balance.balanceDataAccess.blackGettList(msisdn, type, serviceId, "-1");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                     data = JsonConvert.SerializeObject(new blacklistObj { id = ds.Tables[0].Rows[0]["ID"].ToString(), msisdn = msisdn, type = type, serviceId = serviceId });
-                redis.setByKey(redis.DB_INDEX_TOKEN, key, data, new TimeSpan(0, 1, 0));
+                redis.setByKey(redis.DB_INDEX_TOKEN, key, data, new TimeSpan(0, 0, 10));
             }
             return data == "" ? null : JsonConvert.DeserializeObject<blacklistObj>(data);
         }
