@@ -4,41 +4,25 @@
 - the BCCS SOAP charging gateway that systemApi posts to (HTTP 5081, /bccs);
 - the error-message service behind webConfig urlPostGetErrCodeMessage (HTTP 5081, /errCodeMessage), answering from
   the same error-code table as the program (api_pkg.err_code).
-Billing answers unpaid: an OTP step (otp -1) gets 100 with a requestID, a charge gets 401 (not enough money).
-Only a test's own call `cmd=ARM&msisdn=<m>` makes the next charge of that number succeed (and shows it a wallet)."""
-import json, os, re, socketserver, subprocess, threading, uuid
+Billing answers unpaid, always: an OTP step (otp -1) gets 100 with a requestID, a charge gets 401 (not enough money),
+CHECK_WALLET finds no wallet. It keeps no paid state and takes no command that makes it pay."""
+import json, os, socketserver, subprocess, threading, uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 SETTINGS = json.load(open(os.path.join(HERE, "..", "src", "appsettings.json")))["webConfig"]
 lock = threading.Lock()
-armed = {}        # msisdn -> charges it may still make
 pending = {}      # requestID -> msisdn waiting for its OTP
-
-
-def charge(msisdn):
-    with lock:
-        if armed.get(msisdn, 0) > 0:
-            armed[msisdn] -= 1
-            return True
-    return False
 
 
 def mps_answer(req):
     msisdn = req.get("msisdn", "")
     cmd = req.get("cmd", "")
-    if cmd == "ARM":
-        with lock:
-            armed[msisdn] = armed.get(msisdn, 0) + 1
-        return {"responseCode": "0", "message": "armed", "msisdn": msisdn}
     if cmd == "GET_PACKAGE":
         return {"responseCode": "0", "message": "1", "msisdn": msisdn}
     if cmd == "CHECK_WALLET":
-        with lock:
-            return {"responseCode": "0" if msisdn in armed else "2", "msisdn": msisdn}
+        return {"responseCode": "2", "msisdn": msisdn}
     if cmd == "CHARGE":
-        if charge(msisdn):
-            return {"responseCode": "0", "message": "Charged", "msisdn": msisdn, "money": req.get("amount", "")}
         return {"responseCode": "401", "message": "Not enough money", "msisdn": msisdn}
     if req.get("otp", "-1") in ("-1", ""):
         rid = uuid.uuid4().hex
@@ -50,10 +34,6 @@ def mps_answer(req):
         known = pending.get(rid) == msisdn
     if rid != "-1" and not known:
         return {"responseCode": "416", "message": "Wrong or expired OTP", "requestID": rid, "msisdn": msisdn}
-    if charge(msisdn):
-        with lock:
-            pending.pop(rid, None)
-        return {"responseCode": "0", "message": "Charged", "requestID": rid, "msisdn": msisdn}
     return {"responseCode": "401", "message": "Not enough money", "requestID": rid, "msisdn": msisdn}
 
 
@@ -88,13 +68,9 @@ class HttpHandler(BaseHTTPRequestHandler):
             msg = err_message(str(req.get("errCode", "")), str(req.get("language", "0")), str(req.get("channel", "-1")))
             self.reply(200, "application/json", json.dumps({"message": msg}))
         elif self.path == "/bccs":
-            m = re.search(r'name="input" value="([^"]*)"', body)
-            fields = (m.group(1) if m else "").split("|")
-            msisdn = fields[0] if fields else ""
-            ret = "0|Charged" if charge(msisdn) else "401|Not enough money"
             xml = ("<S:Envelope xmlns:S=\"http://schemas.xmlsoap.org/soap/envelope/\"><S:Body><gwOperationResponse><Result>"
                    "<error>0</error><description>Success</description><return>%s</return>"
-                   "</Result></gwOperationResponse></S:Body></S:Envelope>" % ret)
+                   "</Result></gwOperationResponse></S:Body></S:Envelope>" % "401|Not enough money")
             self.reply(200, "text/xml", xml)
         else:
             self.reply(404, "text/plain", "not found")

@@ -250,7 +250,7 @@ END $$;
 -- seed: the rows a job needs to start
 -- service 1, charged through the MPS gateway stand-in on 127.0.0.1:5080
 INSERT INTO services (id, code, name, type, country_code, short_code, mps_ip, mps_port)
-VALUES (1, 'SUB', 'Subscription service', '1', '855', '1515', '127.0.0.1', '5080');
+VALUES (1, 'SUB', 'Subscription service', '1', '856', '1515', '127.0.0.1', '5080');
 INSERT INTO sub_services (service_id, code, name, price, days) VALUES
   (1, 'DAILY', 'Daily package', 500, 1),
   (1, 'WEEKLY', 'Weekly package', 3000, 7),

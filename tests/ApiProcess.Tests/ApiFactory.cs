@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Net.Http;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
@@ -9,14 +7,41 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using Npgsql;
 using Xunit;
 
 namespace ApiProcess.Tests
 {
     // The real program on the in-memory server, against the PostgreSQL and Redis that stubs/up starts.
     // The in-memory server has no remote address, which every action logs: the filter gives it 127.0.0.1.
+    // Its charges go to the tests' relay (GatewayRelay): webConfig MPS_PORT through the environment, and the service rows
+    // that carry the billing stand-in's address (stubs/gateway.py: 5080, 5081) moved to the relay until the tests end.
     public class ApiFactory : WebApplicationFactory<Program>
     {
+        private static readonly GatewayRelay relay = new GatewayRelay();
+
+        public ApiFactory()
+        {
+            Environment.SetEnvironmentVariable("webConfig__MPS_PORT", relay.mpsPort.ToString());
+            moveGateway("5080", relay.mpsPort.ToString(), "5081", relay.httpPort.ToString());
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            moveGateway(relay.mpsPort.ToString(), "5080", relay.httpPort.ToString(), "5081");
+            base.Dispose(disposing);
+        }
+
+        private static void moveGateway(string mpsFrom, string mpsTo, string httpFrom, string httpTo)
+        {
+            using (NpgsqlConnection c = new NpgsqlConnection(ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "ConnectionString")))
+            {
+                c.Open();
+                new NpgsqlCommand($"UPDATE mps_pkg.services SET mps_port = '{mpsTo}' WHERE mps_port = '{mpsFrom}'", c).ExecuteNonQuery();
+                new NpgsqlCommand($"UPDATE api_pkg.sys_service SET sv_charg_url = replace(sv_charg_url, '127.0.0.1:{httpFrom}/', '127.0.0.1:{httpTo}/')", c).ExecuteNonQuery();
+            }
+        }
+
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
             builder.ConfigureServices(s => s.AddTransient<IStartupFilter, RemoteIpFilter>());
@@ -43,16 +68,8 @@ namespace ApiProcess.Tests
             return JObject.Parse(resp.Content.ReadAsStringAsync().Result);
         }
 
-        // the test's own line to the billing stand-in (stubs/gateway.py): the next charge of the number succeeds
-        public static void arm(string msisdn)
-        {
-            using (TcpClient c = new TcpClient("127.0.0.1", 5080))
-            {
-                byte[] line = Encoding.UTF8.GetBytes("cmd=ARM&msisdn=" + msisdn + "\n");
-                c.GetStream().Write(line, 0, line.Length);
-                Assert.Contains("armed", new StreamReader(c.GetStream()).ReadToEnd());
-            }
-        }
+        // marks the number in the relay: its next charge is paid
+        public static void arm(string msisdn) { relay.mark(msisdn); }
 
         public string adminToken(string channel = "WEB")
         {

@@ -25,7 +25,7 @@ namespace ApiProcess.Tests
 
         private static readonly Random rnd = new Random();
         private static string tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-        private static string phone() { lock (rnd) return "855" + rnd.Next(10000000, 99999999); }
+        private static string phone() { lock (rnd) return "856" + rnd.Next(10000000, 99999999); }
         private static string today(int days = 0) { return DateTime.UtcNow.AddDays(days).ToString("dd/MM/yyyy"); }
 
         // rows no route makes (the edu catalogue, MPS keywords and content) and reads no route offers; first value back
@@ -292,15 +292,15 @@ namespace ApiProcess.Tests
         {
             string n = phone().Substring(3);
             Assert.Equal("0|success", mps("subRequest", "DAILY", "0" + n, "0"));                       // written with the prefix
-            Assert.Equal("5|Already registered", mps("subCheckBuy1Time", "DAILY", "855" + n, "0", "CHECK"));
-            Assert.Equal("0|success", mps("subRequest", "DAILY", "855" + n, "1"));
-            Assert.Equal("0|success", mps("subCheckBuy1Time", "DAILY", "855" + n, "0", "CHECK"));
-            Assert.Equal("6|Not registered", mps("subRequest", "DAILY", "855" + n, "1"));
-            Assert.Equal("1|Invalid username or password", mps("subRequest", "DAILY", "855" + n, "0", password: "wrong"));
+            Assert.Equal("5|Already registered", mps("subCheckBuy1Time", "DAILY", "856" + n, "0", "CHECK"));
+            Assert.Equal("0|success", mps("subRequest", "DAILY", "856" + n, "1"));
+            Assert.Equal("0|success", mps("subCheckBuy1Time", "DAILY", "856" + n, "0", "CHECK"));
+            Assert.Equal("6|Not registered", mps("subRequest", "DAILY", "856" + n, "1"));
+            Assert.Equal("1|Invalid username or password", mps("subRequest", "DAILY", "856" + n, "0", password: "wrong"));
 
-            Assert.Equal("0", soap("subUssdRequest", "username", "mps", "password", "mps@123", "servicename", "WEEKLY", "msisdn", "855" + n, "chargetime", "20240101000000",
+            Assert.Equal("0", soap("subUssdRequest", "username", "mps", "password", "mps@123", "servicename", "WEEKLY", "msisdn", "856" + n, "chargetime", "20240101000000",
                 "params", "0", "mode", "REAL", "amount", "3000", "transactionId", tag(), "other_and_more", "ussd"));
-            Assert.Equal("5|Already registered", mps("subCheckBuy1Time", "WEEKLY", "855" + n, "0", "CHECK"));
+            Assert.Equal("5|Already registered", mps("subCheckBuy1Time", "WEEKLY", "856" + n, "0", "CHECK"));
         }
 
         [Fact]

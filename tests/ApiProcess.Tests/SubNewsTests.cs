@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
+using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Npgsql;
@@ -20,7 +20,7 @@ namespace ApiProcess.Tests
 
         private static readonly Random rnd = new Random();
         private static string uid() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-        private static string msisdn() { lock (rnd) return "855" + rnd.Next(100000000, 999999999); }
+        private static string msisdn() { lock (rnd) return "856" + rnd.Next(100000000, 999999999); }
         private static string day(int days) { return DateTime.Now.AddDays(days).ToString("dd/MM/yyyy"); }
 
         // an action with the caller's token, its channel and the standard fields
@@ -59,6 +59,9 @@ namespace ApiProcess.Tests
             }
         }
 
+        // the OTP texted to the number, as the database keeps it
+        private static string otpOf(string m) { return (string)sql("SELECT otp FROM loto.otp WHERE users = $1 AND status = '0' ORDER BY id DESC LIMIT 1", m); }
+
         private static string[] values(JToken list, string field)
         {
             return list == null || list.Type == JTokenType.Null ? new string[0] : list.Select(x => (string)x[field]).ToArray();
@@ -75,14 +78,27 @@ namespace ApiProcess.Tests
             Assert.Equal("-1", (string)r["status"]);   // no rows: the action has no "No data" answer
             Assert.Equal("1", (string)call("subApi", "subGetListsubServiceCode", a, q)["status"]);
 
-            // PREFIX 855: no OTP, no gateway, the charge is recorded in the database, which registers the number
-            r = call("subApi", "mpsRequest", a, new { msisdn = m, serviceId = sv, subServiceCode = "DAILY|500" });
+            // the OTP kept in the database, then the gateway's answer: unpaid, or paid through the tests' relay
+            object step = new { msisdn = m, serviceId = sv, subServiceCode = "DAILY|500" };
+            Assert.Equal("100", (string)call("subApi", "mpsRequest", a, step)["responseCode"]);
+            r = call("subApi", "mpsRequest", a, new { msisdn = m, serviceId = sv, subServiceCode = "DAILY|500", otp = otpOf(m) });
+            Assert.Equal("-12", (string)r["responseCode"]);
+            Assert.Equal("Not enough money", (string)r["message"]);
+            Assert.Equal("100", (string)call("subApi", "mpsRequest", a, step)["responseCode"]);
+            ApiFactory.arm(m);
+            r = call("subApi", "mpsRequest", a, new { msisdn = m, serviceId = sv, subServiceCode = "DAILY|500", otp = otpOf(m) });
             Assert.Equal("0", (string)r["responseCode"]);
             Assert.Equal("Success", (string)r["message"]);
-            Assert.Equal("0", (string)call("subApi", "mpsRequest", a, new { msisdn = m, serviceId = sv, subServiceCode = "WEEKLY|3000" })["responseCode"]);
-            r = call("subApi", "mpsRequest", new[] { "made-up", "WEB" }, new { msisdn = m, serviceId = sv, subServiceCode = "DAILY|500" });
+            r = call("subApi", "mpsRequest", new[] { "made-up", "WEB" }, step);
             Assert.Equal("35", (string)r["responseCode"]);
             Assert.Equal("Token is invalid or expired", (string)r["message"]);
+            // MPS then tells the program of the subscriptions (webservice/subRequest), which registers the number
+            foreach (string code in new[] { "DAILY", "WEEKLY" })
+            {
+                string notice = "<S:Envelope xmlns:S=\"http://schemas.xmlsoap.org/soap/envelope/\"><S:Body><subRequest><username>mps</username><password>mps@123</password><serviceid>" + code
+                    + "</serviceid><msisdn>" + m + "</msisdn><chargetime>20260101000000</chargetime><params>0</params><mode>REAL</mode><amount>500</amount><command>DK</command><transaction>" + uid() + "</transaction></subRequest></S:Body></S:Envelope>";
+                Assert.Contains("0|success", api.CreateClient().PostAsync("/api/webservice/subRequest/data", new StringContent(notice, Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result);
+            }
 
             r = call("subApi", "subCheckStatus", a, q);
             Assert.Equal("0", (string)r["status"]);
@@ -94,13 +110,13 @@ namespace ApiProcess.Tests
             JToken first = r["list"][0];
             Assert.Equal(m, (string)first["msisdn"]);
             Assert.Equal("1", (string)first["isactive"]);
-            Assert.Equal("MPS", (string)first["registerChannel"]);
+            Assert.Equal("SMS", (string)first["registerChannel"]);
             Assert.Equal("SUB", (string)first["serviceCode"]);
             Assert.Equal(sv, (string)first["serviceId"]);
             r = call("subApi", "subGetListsubServiceCode", a, q);
             Assert.Equal("0", (string)r["status"]);
             Assert.Equal(new[] { "DAILY", "WEEKLY" }, values(r["listSubServiceCode"], "subServiceCode"));
-            Assert.Equal("MPS", (string)r["listSubServiceCode"][0]["channelRegister"]);
+            Assert.Equal("SMS", (string)r["listSubServiceCode"][0]["channelRegister"]);
 
             Assert.Equal("2", (string)call("subApi", "subCheckStatus", a, new { msisdn = m, serviceId = "999999" })["status"]);
             Assert.Equal("35", (string)call("subApi", "subGetList", new[] { a[0], "APP" }, q)["status"]);
@@ -115,7 +131,7 @@ namespace ApiProcess.Tests
             JObject r = call("subApi", "mpsRequestNotAuthen151080", none, step);
             Assert.Equal("100", (string)r["responseCode"]);
             Assert.Equal("OTP sent, send the request again with the OTP and the requestID", (string)r["message"]);
-            string otp = (string)sql("SELECT otp FROM loto.otp WHERE users = $1 AND status = '0' ORDER BY id DESC LIMIT 1", m);
+            string otp = otpOf(m);
 
             r = call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp = otp == "000000" ? "111111" : "000000" });
             Assert.Equal("4", (string)r["responseCode"]);
@@ -127,7 +143,7 @@ namespace ApiProcess.Tests
             Assert.Equal("40", (string)call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp })["responseCode"]);
 
             Assert.Equal("100", (string)call("subApi", "mpsRequestNotAuthen151080", none, step)["responseCode"]);
-            otp = (string)sql("SELECT otp FROM loto.otp WHERE users = $1 AND status = '0' ORDER BY id DESC LIMIT 1", m);
+            otp = otpOf(m);
             ApiFactory.arm(m);
             r = call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp });
             Assert.Equal("0", (string)r["responseCode"]);

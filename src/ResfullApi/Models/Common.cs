@@ -17,6 +17,7 @@ namespace ResfullApi.Models
         private static readonly IConfiguration config = new ConfigurationBuilder()
             .SetBasePath(AppContext.BaseDirectory)
             .AddJsonFile("appsettings.json", optional: false)
+            .AddEnvironmentVariables()
             .Build();
         private static readonly HttpClient http = new HttpClient();
 
