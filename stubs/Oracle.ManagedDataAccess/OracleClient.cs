@@ -84,7 +84,8 @@ namespace Oracle.ManagedDataAccess.Client
 
         public int ExecuteNonQuery()
         {
-            int rows = ArrayBindCount > 0 ? ArrayBindCount : 1;
+            // array values with no rows to bind: nothing to run
+            int rows = ArrayBindCount > 0 ? ArrayBindCount : Parameters.Any(p => p.Value is Array) ? 0 : 1;
             for (int r = 0; r < rows; r++)
                 run(p => ArrayBindCount > 0 && p.Value is Array a ? a.GetValue(r) : p.Value);
             return rows;

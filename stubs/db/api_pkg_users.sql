@@ -379,6 +379,14 @@ END $$;
 -- chats of v_users, last updated first; YOU_* = v_users, FREND_* = the other party
 CREATE PROCEDURE users_chat_get(v_users text, v_serviceid text, v_rowsonpay text, v_seqpage text, INOUT p_result refcursor)
 LANGUAGE plpgsql AS $$
+BEGIN
+  CALL users_chat_search(v_users, v_serviceid, v_rowsonpay, v_seqpage, NULL, p_result);
+END $$;
+
+-- the same chats narrowed by v_keyword on what the chat list shows (the title, the other party's name)
+CREATE PROCEDURE users_chat_search(v_users text, v_serviceid text, v_rowsonpay text, v_seqpage text, v_keyword text,
+  INOUT p_result refcursor)
+LANGUAGE plpgsql AS $$
 DECLARE n bigint := u_rows(v_rowsonpay); p bigint := u_page(v_seqpage); me bigint := u_uid(v_users, v_serviceid);
 BEGIN
   OPEN p_result FOR
@@ -392,6 +400,7 @@ BEGIN
     FROM users_chat c JOIN users y ON y.id = me
     JOIN users f ON f.id = CASE WHEN c.user_a = me THEN c.user_b ELSE c.user_a END
     WHERE me IN (c.user_a, c.user_b)
+      AND (u_nf(v_keyword) OR strpos(lower(c.title), lower(v_keyword)) > 0 OR strpos(lower(f.fullname), lower(v_keyword)) > 0)
     ORDER BY c.lastupdate DESC, c.id DESC
     LIMIT n OFFSET (p - 1) * n;
 END $$;

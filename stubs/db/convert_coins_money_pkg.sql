@@ -17,7 +17,7 @@ CREATE FUNCTION seq_page(v text) RETURNS bigint LANGUAGE sql IMMUTABLE
 
 -- A request to turn v_money of the user's coins into money for v_msisdn_topup: channelPayment '1' airtime top-up,
 -- '2' wallet. The coins are debited now; the request waits (status '0') for the payment job.
--- Answers status '0' and the request id as paymentCode, or '4' (bad request) / '39' (not enough coins).
+-- Answers status '0' and the request id as paymentCode, or '4' (bad request) / '-12' (not enough coins).
 CREATE PROCEDURE requestchange(v_user text, v_msisdn_topup text, v_channel text, v_channelpayment text, v_money text,
   v_language text, v_serviceid text, INOUT p_result refcursor) LANGUAGE plpgsql AS $$
 DECLARE sv text := coalesce(nullif(v_serviceid, '-1'), '1'); amount numeric; req bigint;
@@ -30,7 +30,7 @@ BEGIN
   amount := v_money::numeric;
   UPDATE loto.account SET coin = coin - amount WHERE users = v_user AND service_id = sv AND coin >= amount;
   IF NOT FOUND THEN
-    OPEN p_result FOR SELECT '39' AS status, 'Not enough coins' AS message, '' AS paymentcode;
+    OPEN p_result FOR SELECT '-12' AS status, 'Not enough coins' AS message, '' AS paymentcode;
     RETURN;
   END IF;
   INSERT INTO loto.convert_money (service_id, acount_send, acount_receive, money, channel_request, channel_payment, language)

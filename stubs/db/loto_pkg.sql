@@ -103,7 +103,7 @@ BEGIN
   OPEN p_result FOR SELECT '0' AS status, 'Success' AS mesage;
 END $$;
 
--- Checks v_otp against the user's waiting OTP: '0' confirmed, '40' none waiting, '41' expired, '4' wrong (the OTP is
+-- Checks v_otp against the user's waiting OTP: '0' confirmed, '8001' none waiting, '41' expired, '4' wrong (the OTP is
 -- void after five wrong tries).
 CREATE PROCEDURE otp_confirm(v_user text, v_serviceid text, v_channel text, v_otp text, v_language text,
   INOUT p_result refcursor) LANGUAGE plpgsql AS $$
@@ -112,7 +112,7 @@ BEGIN
   SELECT * INTO o FROM loto.otp
   WHERE users = v_user AND service_id IS NOT DISTINCT FROM v_serviceid AND status = '0' ORDER BY id DESC LIMIT 1;
   IF NOT FOUND THEN
-    OPEN p_result FOR SELECT '40' AS status, 'No OTP is waiting' AS mesage;
+    OPEN p_result FOR SELECT '8001' AS status, 'No OTP is waiting' AS mesage;
   ELSIF o.expire_at < now() THEN
     UPDATE loto.otp SET status = '2' WHERE id = o.id;
     OPEN p_result FOR SELECT '41' AS status, 'The OTP has expired' AS mesage;

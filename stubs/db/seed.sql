@@ -11,6 +11,7 @@ INSERT INTO api_pkg.err_code (code, display0, display1) VALUES
   ('0', 'Success', 'Succès'),
   ('-1', 'Err unknow', 'Erreur inconnue'),
   ('-2', 'System upgrade', 'Mise à jour du système'),
+  ('-3', 'Invalid key', 'Clé invalide'),
   ('2', 'Timeout', 'Délai dépassé'),
   ('3', 'Invalid ticket', 'Ticket invalide'),
   ('4', 'Invalid request', 'Requête invalide'),

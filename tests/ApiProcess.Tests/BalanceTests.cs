@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using Npgsql;
 using Xunit;
 
 namespace ApiProcess.Tests
@@ -16,6 +17,16 @@ namespace ApiProcess.Tests
         public BalanceTests(ApiFactory api) { this.api = api; token = api.adminToken(); }
 
         private static string uid() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        // the first value of a row that no action reads back
+        private static string sql(string q)
+        {
+            using (NpgsqlConnection c = new NpgsqlConnection(ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "ConnectionString")))
+            {
+                c.Open();
+                return Convert.ToString(new NpgsqlCommand(q, c).ExecuteScalar());
+            }
+        }
 
         // api/balance/<action>/data with the admin token and the standard fields
         private JObject call(string action, object body = null)
@@ -424,16 +435,25 @@ namespace ApiProcess.Tests
             Assert.Equal("0", status("blacklistInsertData", new { type = "1", campaignId = cam, users = "admin", data = new[] { new { msisdn = n1, action = "DEL" } } }));
             Assert.Equal(new[] { n2 }, ids(items(call("blacklistGetList", new { campaignId = cam, type = "1" }), "list"), "msisdn"));
             Assert.Empty(items(call("blacklistGetList", new { msisdn = n1 }), "list"));
+
+            // an import with no rows writes nothing
+            int all = items(call("blacklistGetList"), "list").Count;
+            Assert.Equal("0", status("blacklistInsertData", new { type = "1", campaignId = cam, users = "admin", data = new object[0] }));
+            Assert.Equal(all, items(call("blacklistGetList"), "list").Count);
         }
 
-        // TMP_INSERT/TMP_UPDATE are read back by no action: the answer is all there is to see
+        // TMP_INSERT/TMP_UPDATE write a template row that no action reads back: the test reads it
         [Fact]
-        public void promoTemplateInsertAndUpdateAnswerSuccess()
+        public void promoTemplateInsertAndUpdateWriteTheRow()
         {
-            Assert.Equal("0", status("ngamInsert", new { name = "P" + uid(), serviceId = "1", serviceAddId = "1", message = "msg", fromDate = "01/03/2030", toDate = "02/03/2030",
+            string name = "P" + uid(), q = "SELECT concat_ws('|', sv, msg, fd, td, pc, add_type, users_created, users_update) FROM balance_pkg.tmp_promo WHERE name = ";
+            Assert.Equal("0", status("ngamInsert", new { name, serviceId = "1", serviceAddId = "1", message = "msg", fromDate = "01/03/2030", toDate = "02/03/2030",
                 percent = "10", addType = "1", users = "admin" }));
-            Assert.Equal("0", status("gamUpdate", new { id = "1", name = "P" + uid(), serviceId = "1", message = "msg2", fromDate = "01/03/2030", toDate = "03/03/2030",
-                percent = "20", addType = "2", type = "0", users = "admin" }));
+            Assert.Equal("1|msg|01/03/2030|02/03/2030|10|1|admin", sql(q + $"'{name}'"));
+            string id = sql($"SELECT id FROM balance_pkg.tmp_promo WHERE name = '{name}'");
+            Assert.Equal("0", status("gamUpdate", new { id, name = name + "b", serviceId = "2", message = "msg2", fromDate = "01/03/2030", toDate = "03/03/2030",
+                percent = "20", addType = "2", type = "0", users = "editor" }));
+            Assert.Equal("2|msg2|01/03/2030|03/03/2030|20|2|admin|editor", sql(q + $"'{name}b'"));
         }
 
         [Fact]
@@ -460,11 +480,13 @@ namespace ApiProcess.Tests
             Assert.DoesNotContain(c, ids(items(call("reportByCampaign_kodung", new { status = "0" }), "list"), "code"));
         }
 
-        // pro_get_update records the request for another process: the answer is all there is to see
+        // pro_get_update records the request for another process: the test reads the request row
         [Fact]
-        public void reloadAnswersSuccess()
+        public void reloadRecordsTheRequest()
         {
-            Assert.Equal("0", status("reload", new { type = "1", users = "admin" }));
+            string users = "r" + uid();
+            Assert.Equal("0", status("reload", new { type = "7", users }));
+            Assert.Equal("7", sql($"SELECT pr_id FROM balance_pkg.pro_update WHERE users = '{users}'"));
         }
     }
 }

@@ -248,6 +248,16 @@ namespace ApiProcess.Tests
             Assert.Equal(new[] { a, b }, top["listProfile"].Select(p => (string)p["users"]));
             Assert.Equal(new[] { "MUSIC" }, top["listProfile"][0]["listInterests"].Select(i => (string)i["code"]));
             Assert.Equal(new[] { "SPORT", "TRAVEL" }, top["listProfile"][1]["listInterests"].Select(i => (string)i["code"]));
+
+            // and with the gifts it received (luckySix.cs:225 fetched the caller's): a rose from a to b, written here, as
+            // usersGiftSend needs an MPS service, which this test's service is not
+            sql($"INSERT INTO gift_send (user_send, user_receved, gift_id, pay_type) SELECT x.id, y.id, g.id, 'COIN' FROM users x, users y, gift g WHERE x.users = '{a}' AND y.users = '{b}' AND g.code = 'ROSE'", "api_pkg");
+            foreach (string caller in new[] { a, b })
+            {
+                top = api.post("luckySix", "getTopUsersBet", new { users = caller, serviceId = svc, top = "10" });
+                Assert.Null(top["listProfile"][0]["listGift"].ToObject<object>());
+                Assert.Equal(new[] { "ROSE" }, top["listProfile"][1]["listGift"].Select(g => (string)g["code"]));
+            }
         }
 
         [Fact]

@@ -6,13 +6,14 @@ using System.Net.Sockets;
 using System.Text;
 using CommonObj.common;
 using Newtonsoft.Json.Linq;
+using Npgsql;
 using ResfullApi.Models;
 using Xunit;
 
 namespace ApiProcess.Tests
 {
-    // loto and luckyGame: end users (userApi tokens on APP) buy Loto tickets through the gateway stand-in, which charges
-    // only numbers the test arms; the CMS side uses the admin token on WEB. The draws are shared: a test draws the open
+    // loto and luckyGame: end users (userApi tokens on APP) buy Loto tickets through the billing stand-in, paid (by the
+    // tests' relay) only for numbers the test arms; the CMS side uses the admin token on WEB. The draws are shared: a test draws the open
     // Loto term by hand once a run (see drawn()).
     [Collection("api")]
     public class LotoTests
@@ -231,6 +232,15 @@ namespace ApiProcess.Tests
             Assert.Equal(new[] { "1", "1", (string)page["totalRow"] }, new[] { "rowsOnPage", "seqPage", "totalPage" }.Select(f => (string)page[f]));
             Assert.Equal(d.term, (string)Assert.Single(rows(page, "listTerm"))["id"]);
             Assert.Equal("35", code(call("luckyGame", "getResultOfTerm", "made-up", new { gameId = "1", id = d.term })));
+            // the request names no service: a drawn term of another service's game (no route makes one) is listed too
+            string other = "S" + uid(), otherTerm;
+            using (NpgsqlConnection c = new NpgsqlConnection(Common.GetValuesAppSetting("webConfig", "ConnectionString")))
+            {
+                c.Open();
+                new NpgsqlCommand($"INSERT INTO loto.game (id, service_id, code, name) VALUES ('{other}', '2', '{other}', 'Other service')", c).ExecuteNonQuery();
+                otherTerm = Convert.ToString(new NpgsqlCommand($"INSERT INTO loto.term (game_id, status) VALUES ('{other}', '3') RETURNING id", c).ExecuteScalar());
+            }
+            Assert.Equal(otherTerm, (string)Assert.Single(rows(call("luckyGame", "getResultOfTerm", d.ta, new { gameId = other }), "listTerm"))["id"]);
 
             // per prize of the term: the number drawn for it and how many of the player's tickets won it
             JObject wa = call("luckyGame", "getTotalWinnerByBet", d.ta, new { serviceId = "1", gameId = "1", betId = d.term, users = d.a, key });
@@ -308,7 +318,9 @@ namespace ApiProcess.Tests
         public void otpSendAndConfirm()
         {
             string m = newMsisdn(), t = user(m);
-            Assert.Equal("40", code(call("loto", "confirmOtp", t, new { msisdn = m, otp = "000000" })));
+            JObject none = call("loto", "confirmOtp", t, new { msisdn = m, otp = "000000" });
+            Assert.Equal("8001", code(none));
+            Assert.Equal("Wrong or expired OTP code", (string)none["responseMessage"]);
             Assert.Equal("0", code(call("loto", "sendOtp", t, new { msisdn = m })));
             string msg = (string)Assert.Single(rows(cms("rpSearchDetailMtBuyMsisdn", new { msisdn = m }), "list"))["message"];
             Assert.Matches("^Your OTP code is \\d{6}, valid for 5 minutes\\.$", msg);
@@ -317,7 +329,7 @@ namespace ApiProcess.Tests
             JObject ok = call("loto", "confirmOtp", t, new { msisdn = m, otp });
             Assert.Equal("0", code(ok));
             Assert.Equal("Success", (string)ok["responseMessage"]);
-            Assert.Equal("40", code(call("loto", "confirmOtp", t, new { msisdn = m, otp })));
+            Assert.Equal("8001", code(call("loto", "confirmOtp", t, new { msisdn = m, otp })));
             // a user token serves only its own number
             Assert.Equal("35", code(call("loto", "sendOtp", t, new { msisdn = newMsisdn() })));
             Assert.Equal("35", code(call("loto", "confirmOtp", t, new { msisdn = newMsisdn(), otp })));
@@ -341,7 +353,9 @@ namespace ApiProcess.Tests
             ApiFactory.arm(wallet);
             JObject w = conv(wallet, "2", "700");
             Assert.Equal("0", code(w));
-            Assert.Equal("39", code(conv(d.a, "1", "13000"))); // 13200 coins won, 1000 converted
+            JObject poor = conv(d.a, "1", "13000"); // 13200 coins won, 1000 converted
+            Assert.Equal("-12", code(poor));
+            Assert.Equal("Not enough money", (string)poor["responseMessage"]);
             Assert.Equal("4", code(conv(d.a, "3", "10")));
             Assert.Equal("4", code(conv(d.a, "1", "0")));
             Assert.Equal("4", code(conv(null, "1", "10")));

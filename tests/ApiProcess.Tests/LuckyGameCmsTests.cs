@@ -239,6 +239,11 @@ namespace ApiProcess.Tests
             // a row without a number refuses the whole import
             Assert.Equal("-2", (string)cms("blackInsertData", new { users, data = new[] { new { msisdn = msisdn(), isLock = "1", note = "x" }, new { msisdn = "", isLock = "1", note = "x" } } })["responseCode"]);
             Assert.Equal(2, list(cms("backListGetList", new { usersName = users }), "listLotoBlackList").Count);
+
+            // an import with no rows writes nothing
+            int all = list(cms("backListGetList", new { }), "listLotoBlackList").Count;
+            Assert.Equal("0", (string)cms("blackInsertData", new { users, data = new object[0] })["responseCode"]);
+            Assert.Equal(all, list(cms("backListGetList", new { }), "listLotoBlackList").Count);
         }
 
         [Fact]
@@ -349,6 +354,7 @@ namespace ApiProcess.Tests
                 "exportInsertData", "exportWinnerGetDataById", "exportAction", "exportGetHis", "cmsGetParamList", "cmsParamUpdate" };
             foreach (string action in actions)
                 Assert.True("-3" == (string)cms(action, null, wrong)["responseCode"], action);
+            Assert.Equal("Invalid key", (string)cms("getTermList", null, wrong)["responseMessage"]);
             Assert.Equal("35", (string)cms("cmsGetTraficTotal", new { token = "made-up" })["responseCode"]);
         }
     }

@@ -140,7 +140,7 @@ namespace ApiProcess.Tests
             r = call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp });
             Assert.Equal("-12", (string)r["responseCode"]);
             Assert.Equal("Not enough money", (string)r["message"]);
-            Assert.Equal("40", (string)call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp })["responseCode"]);
+            Assert.Equal("8001", (string)call("subApi", "mpsRequestNotAuthen151080", none, new { msisdn = m, serviceId = sv, subServiceCode = "C10", otp })["responseCode"]);
 
             Assert.Equal("100", (string)call("subApi", "mpsRequestNotAuthen151080", none, step)["responseCode"]);
             otp = otpOf(m);

@@ -184,6 +184,10 @@ namespace ApiProcess.Tests
             string term = null;
             for (int i = 0; i < 20; i++)
                 term = (string)paid(token, channel, m, Enumerable.Range(5 * i, 5).Select(k => (prefix * 100 + k).ToString("D6")).ToArray())["termObj"]["id"];
+            // a free number sold in this term, by another number on another channel
+            string m2 = msisdn(), token2 = user(m2, "APP");
+            string free = (string)Assert.Single(call("getRandomListTicket", token2, "APP", new { gameId = game, total = "1" })["ticket"]);
+            paid(token2, "APP", m2, free);
 
             JToken row(string id) => rows(call("getRandomNotDraw", admin, "WEB", new { type = game })["list"]).FirstOrDefault(t => (string)t["id"] == id);
             JToken open = row(term);
@@ -211,6 +215,9 @@ namespace ApiProcess.Tests
             CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection("127.0.0.1", "6379", "");
             redis.connet();
             redis.delByKey(redis.DB_INDEX_TOKEN, "TERM_" + game);
+            // the next term offers it again
+            Assert.Contains(free, call("getRandomListTicket", token2, "APP", new { gameId = game, total = "1000" })["ticket"].Select(t => (string)t));
+            Assert.Equal("1", (string)call("startSeach", token2, "APP", new { msisdn = m2, gameId = game, ticket = free })["totalRow"]);
 
             JToken[] won = rows(cms("cmsDetailPrize", new { channelBuy = channel })["list"]);
             Assert.True(int.Parse(msg.Groups[1].Value) >= won.Length);

@@ -315,6 +315,16 @@ namespace ApiProcess.Tests
             Assert.Equal("0", (string)call("usersChatDelete", ta, new { chatId })["status"]);
             Assert.Equal("1", (string)call("usersChatDelete", ta, new { chatId })["status"]);
             Assert.Equal("1", (string)call("usersChatGet", tb, new { users = b, serviceId = sv })["status"]);
+
+            // the keyword narrows the list by the chat's title or the other party's name
+            string c = "cc" + u, tc = user(c);
+            Assert.Equal("0", (string)call("usersUpdateProfile", tc, new { users = c, serviceId = sv, fullName = "Carl " + u })["status"]);
+            string withB = (string)call("usersChatSend", ta, new { users = a, serviceId = sv, users_receved = b, message = "hi", title = "Lunch " + u })["chatId"];
+            string withC = (string)call("usersChatSend", ta, new { users = a, serviceId = sv, users_receved = c, message = "hi", title = "Work" })["chatId"];
+            Assert.Equal(new[] { withC }, values(call("usersChatGet", ta, new { users = a, serviceId = sv, keyword = "carl " + u })["listUsersChat"], "id"));
+            Assert.Equal(new[] { withB }, values(call("usersChatGet", ta, new { users = a, serviceId = sv, keyword = "Lunch" })["listUsersChat"], "id"));
+            Assert.Equal(new[] { withC, withB }, values(call("usersChatGet", ta, new { users = a, serviceId = sv, keyword = "-1" })["listUsersChat"], "id"));
+            Assert.Equal("1", (string)call("usersChatGet", ta, new { users = a, serviceId = sv, keyword = "Zed" })["status"]);
         }
 
         [Fact]
@@ -425,6 +435,10 @@ namespace ApiProcess.Tests
 
             Assert.Equal("0", (string)call("blacklistInsertData", token, new { type = "1", serviceId = svb, users = "admin", data = new[] { new { msisdn = m1, action = "DEL" } } }, "WEB")["responseCode"]);
             Assert.Equal(new[] { m2 }, values(call("blacklistGetList", token, new { type = "1", serviceId = svb }, "WEB")["list"], "msisdn"));
+            // an import with no rows writes nothing
+            int all = values(call("blacklistGetList", token, new { }, "WEB")["list"], "msisdn").Length;
+            Assert.Equal("0", (string)call("blacklistInsertData", token, new { type = "1", serviceId = svb, users = "admin", data = new object[0] }, "WEB")["responseCode"]);
+            Assert.Equal(all, values(call("blacklistGetList", token, new { }, "WEB")["list"], "msisdn").Length);
             r = call("blacklistGetList", "made-up", new { type = "1", serviceId = svb }, "WEB");
             Assert.Equal("35", (string)r["responseCode"]);
             Assert.Equal("Token is invalid or expired", (string)r["responseMessage"]);

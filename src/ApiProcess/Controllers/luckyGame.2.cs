@@ -76,7 +76,7 @@ namespace ApiProcess.Controllers
 
             try
             {
-                DataSet ds = lotoDataAccess.getRerultOfTerm("1", gameId, type, order, rowsOnPage, seqPage, id, language, fromDate, toDate);
+                DataSet ds = lotoDataAccess.getRerultOfTerm("-1", gameId, type, order, rowsOnPage, seqPage, id, language, fromDate, toDate);
                 logger.Info($"Call database getRerultOfTerm success:");
                 response.responseCode = "0";
                 response.responseMessage = "Success";

@@ -222,7 +222,7 @@ namespace ApiProcess.Controllers
 
                         //Get list gifts
                         DataSet ds2 = new DataSet();
-                        ds2 = usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(users, serviceId);
+                        ds2 = usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(tmp.users, serviceId);
                         if (ds2 != null && ds2.Tables[0].Rows.Count > 0)
                         {
                             tmp.listGift = new usersGift[ds2.Tables[0].Rows.Count];

@@ -10,17 +10,21 @@ namespace ApiProcessToken.Models.common
     public static class FunctionThaiLan
     {
         // Up to total free ticket codes of the term, at random, leaving out those already bought.
-        // The codes are loaded from the term's rows in the database when the key space is empty.
+        // The codes are loaded from the term's rows in the database when the key space is empty or holds another term's
+        // codes (each code's value is its term).
         public static List<string> getListTicketFree(redisConnection redis, short total, string termId)
         {
             List<string> codes = redis.getAllkeyByPatternRegex(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, "*");
-            if (codes.Count == 0)
+            if (codes.Count == 0 || redis.getByKey(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, codes[0]) != termId)
             {
+                foreach (string code in codes)
+                    redis.delByKey(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, code);
+                codes.Clear();
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getFreeTicket(termId);
                 if (ds != null)
                     foreach (DataRow row in ds.Tables[0].Rows)
                     {
-                        redis.setByKey(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, row["code"].ToString(), row["code"].ToString(), new TimeSpan(360, 0, 0));
+                        redis.setByKey(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, row["code"].ToString(), termId, new TimeSpan(360, 0, 0));
                         codes.Add(row["code"].ToString());
                     }
             }

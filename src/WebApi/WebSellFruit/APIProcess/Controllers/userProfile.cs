@@ -106,8 +106,8 @@ namespace ApiProcess.Controllers
                     return Ok(responePackage);
                 }
 
-                var dataResponse = usersDataAccess.USERS_CHAT_GET(user, serviceId, rowsOnPage, seqPage);
-                logger.Info($"Call database USERS_CHAT_GET success:");
+                var dataResponse = usersDataAccess.USERS_CHAT_SEARCH(user, serviceId, rowsOnPage, seqPage, key);
+                logger.Info($"Call database USERS_CHAT_SEARCH success:");
 
                 if (dataResponse != null & dataResponse.Tables[0].Rows.Count > 0)
                 {
