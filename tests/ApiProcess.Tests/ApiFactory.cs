@@ -34,11 +34,17 @@ namespace ApiProcess.Tests
 
         private static void moveGateway(string mpsFrom, string mpsTo, string httpFrom, string httpTo)
         {
+            sql($"UPDATE mps_pkg.services SET mps_port = '{mpsTo}' WHERE mps_port = '{mpsFrom}'");
+            sql($"UPDATE api_pkg.sys_service SET sv_charg_url = replace(sv_charg_url, '127.0.0.1:{httpFrom}/', '127.0.0.1:{httpTo}/')");
+        }
+
+        // the tests' own SQL, for rows no action makes or reads back: the first value of the answer
+        public static string sql(string q)
+        {
             using (NpgsqlConnection c = new NpgsqlConnection(ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "ConnectionString")))
             {
                 c.Open();
-                new NpgsqlCommand($"UPDATE mps_pkg.services SET mps_port = '{mpsTo}' WHERE mps_port = '{mpsFrom}'", c).ExecuteNonQuery();
-                new NpgsqlCommand($"UPDATE api_pkg.sys_service SET sv_charg_url = replace(sv_charg_url, '127.0.0.1:{httpFrom}/', '127.0.0.1:{httpTo}/')", c).ExecuteNonQuery();
+                return Convert.ToString(new NpgsqlCommand(q, c).ExecuteScalar());
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Npgsql;
 using Xunit;
 
 namespace ApiProcess.Tests
@@ -17,16 +16,6 @@ namespace ApiProcess.Tests
         public BalanceTests(ApiFactory api) { this.api = api; token = api.adminToken(); }
 
         private static string uid() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-        // the first value of a row that no action reads back
-        private static string sql(string q)
-        {
-            using (NpgsqlConnection c = new NpgsqlConnection(ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "ConnectionString")))
-            {
-                c.Open();
-                return Convert.ToString(new NpgsqlCommand(q, c).ExecuteScalar());
-            }
-        }
 
         // api/balance/<action>/data with the admin token and the standard fields
         private JObject call(string action, object body = null)
@@ -449,11 +438,11 @@ namespace ApiProcess.Tests
             string name = "P" + uid(), q = "SELECT concat_ws('|', sv, msg, fd, td, pc, add_type, users_created, users_update) FROM balance_pkg.tmp_promo WHERE name = ";
             Assert.Equal("0", status("ngamInsert", new { name, serviceId = "1", serviceAddId = "1", message = "msg", fromDate = "01/03/2030", toDate = "02/03/2030",
                 percent = "10", addType = "1", users = "admin" }));
-            Assert.Equal("1|msg|01/03/2030|02/03/2030|10|1|admin", sql(q + $"'{name}'"));
-            string id = sql($"SELECT id FROM balance_pkg.tmp_promo WHERE name = '{name}'");
+            Assert.Equal("1|msg|01/03/2030|02/03/2030|10|1|admin", ApiFactory.sql(q + $"'{name}'"));
+            string id = ApiFactory.sql($"SELECT id FROM balance_pkg.tmp_promo WHERE name = '{name}'");
             Assert.Equal("0", status("gamUpdate", new { id, name = name + "b", serviceId = "2", message = "msg2", fromDate = "01/03/2030", toDate = "03/03/2030",
                 percent = "20", addType = "2", type = "0", users = "editor" }));
-            Assert.Equal("2|msg2|01/03/2030|03/03/2030|20|2|admin|editor", sql(q + $"'{name}b'"));
+            Assert.Equal("2|msg2|01/03/2030|03/03/2030|20|2|admin|editor", ApiFactory.sql(q + $"'{name}b'"));
         }
 
         [Fact]
@@ -486,7 +475,7 @@ namespace ApiProcess.Tests
         {
             string users = "r" + uid();
             Assert.Equal("0", status("reload", new { type = "7", users }));
-            Assert.Equal("7", sql($"SELECT pr_id FROM balance_pkg.pro_update WHERE users = '{users}'"));
+            Assert.Equal("7", ApiFactory.sql($"SELECT pr_id FROM balance_pkg.pro_update WHERE users = '{users}'"));
         }
     }
 }

@@ -6,15 +6,14 @@ using System.Net.Sockets;
 using System.Text;
 using CommonObj.common;
 using Newtonsoft.Json.Linq;
-using Npgsql;
 using ResfullApi.Models;
 using Xunit;
 
 namespace ApiProcess.Tests
 {
     // loto and luckyGame: end users (userApi tokens on APP) buy Loto tickets through the billing stand-in, paid (by the
-    // tests' relay) only for numbers the test arms; the CMS side uses the admin token on WEB. The draws are shared: a test draws the open
-    // Loto term by hand once a run (see drawn()).
+    // tests' relay) only for numbers the test arms; the CMS side uses the admin token on WEB. The draws are shared: a
+    // test draws the open Loto term by hand once a run (see drawn()).
     [Collection("api")]
     public class LotoTests
     {
@@ -233,13 +232,9 @@ namespace ApiProcess.Tests
             Assert.Equal(d.term, (string)Assert.Single(rows(page, "listTerm"))["id"]);
             Assert.Equal("35", code(call("luckyGame", "getResultOfTerm", "made-up", new { gameId = "1", id = d.term })));
             // the request names no service: a drawn term of another service's game (no route makes one) is listed too
-            string other = "S" + uid(), otherTerm;
-            using (NpgsqlConnection c = new NpgsqlConnection(Common.GetValuesAppSetting("webConfig", "ConnectionString")))
-            {
-                c.Open();
-                new NpgsqlCommand($"INSERT INTO loto.game (id, service_id, code, name) VALUES ('{other}', '2', '{other}', 'Other service')", c).ExecuteNonQuery();
-                otherTerm = Convert.ToString(new NpgsqlCommand($"INSERT INTO loto.term (game_id, status) VALUES ('{other}', '3') RETURNING id", c).ExecuteScalar());
-            }
+            string other = "S" + uid();
+            ApiFactory.sql($"INSERT INTO loto.game (id, service_id, code, name) VALUES ('{other}', '2', '{other}', 'Other service')");
+            string otherTerm = ApiFactory.sql($"INSERT INTO loto.term (game_id, status) VALUES ('{other}', '3') RETURNING id");
             Assert.Equal(otherTerm, (string)Assert.Single(rows(call("luckyGame", "getResultOfTerm", d.ta, new { gameId = other }), "listTerm"))["id"]);
 
             // per prize of the term: the number drawn for it and how many of the player's tickets won it
