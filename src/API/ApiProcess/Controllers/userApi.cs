@@ -130,8 +130,11 @@ namespace ApiProcess.Controllers
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error("usersGetProfile error", ex);
+                result.status = "-1";
+                result.message = "Err unknow";
             }
             logger.Info("Responase to web: " + result.ToString());
             return Ok(result);
