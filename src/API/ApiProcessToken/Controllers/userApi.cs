@@ -137,8 +137,12 @@ namespace ApiProcess.Controllers
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error("usersGetTopic error: " + ex.ToString());
+
+                json.status = "-2";
+                json.message = "System Update";
             }
             logger.Info("Responase to web: " + json.ToString());
 
