@@ -120,7 +120,12 @@ namespace ApiProcess.Controllers
                     }
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                logger.Error("usersGiftGetByUsers error", ex);
+                returnJSON.status = "-2";
+                returnJSON.message = "System Update";
+            }
             logger.Info("Responase to web: " + returnJSON.ToString());
             return Ok(returnJSON);
         }
