@@ -85,8 +85,8 @@ namespace ApiProcess.Controllers
                 ipMPS = ds.Tables[0].Rows[0]["MPS_IP"].ToString();
                 portMPS = ds.Tables[0].Rows[0]["MPS_PORT"].ToString();
                 logger.Info("Start call charg money");
-                string sofile = "requestId=" + requestId + "&msisdn=" + msisdn + "&otp=" + otp + "&serviceid=" + serviceId + "&subServiceCode=" + codeBuy;
-                logger.Info("Request call charge: " + sofile.Replace("&otp=" + otp + "&", "&otp=***&"));
+                string sofile = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(msisdn) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(serviceId) + "&subServiceCode=" + Uri.EscapeDataString(codeBuy);
+                logger.Info("Request call charge: " + sofile.Replace("&otp=" + Uri.EscapeDataString(otp) + "&", "&otp=***&"));
                 string socketRespone = Common.SocketUnSyn(sofile, ipMPS, Convert.ToInt32(portMPS), 12000);
                 logger.Info("Result call charge: " + socketRespone);
                 model.mpsResponse objMpsRespone = JsonConvert.DeserializeObject<model.mpsResponse>(socketRespone); ;
