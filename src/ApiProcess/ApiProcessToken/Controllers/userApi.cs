@@ -115,7 +115,9 @@ namespace ApiProcess.Controllers
             }
             catch (Exception ex)
             {
-
+                logger.Info("usersGetInterests exception : " + ex.ToString());
+                respone.status = "-2";
+                respone.message = "System Update";
             }
             
             logger.Info("Responase to web: " + respone.ToString());
