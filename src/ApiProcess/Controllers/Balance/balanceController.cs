@@ -14,7 +14,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult camExpireInsert([FromBody] object sendData)
         {
-            logger.Info("New request income camExpireInsert :" + sendData.ToString());
+            logger.Info("New request income camExpireInsert :" + maskRequestToken(sendData));
             var response = new Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
