@@ -12,7 +12,7 @@ using Microsoft.Extensions.Caching.Memory;
 namespace ApiProcess.Controllers {
   public partial class balance : ControllerBase {
     public IActionResult listSubFileUpdate ([FromBody] object sendData) {
-      logger.Info ("New request income listSubFileUpdate :" + sendData.ToString ());
+      logger.Info ("New request income listSubFileUpdate :" + maskRequestToken (sendData));
       CommonObj.model.Response rp = new CommonObj.model.Response ();
       rp.responseCode = "-1";
       rp.responseMessage = "Err unknow";
