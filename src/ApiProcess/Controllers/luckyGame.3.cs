@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
             prizeList response = new prizeList();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getRerultOfTerm: "+sendData.ToString());
+            logger.Info("Request from UI getRerultOfTerm: "+MaskRequestSecrets(sendData));
             dynamic jsonData = JObject.Parse(sendData.ToString());
             string gameId = Convert.ToString(jsonData["gameId"]);
             string channel = Convert.ToString(jsonData["channel"]);
