@@ -23,7 +23,7 @@ namespace ApiProcess.Controllers
             datareturn.message = "Err unknow";
             try
             {
-                logger.Info("New request income newsGetByUsers :" + sendData.ToString());
+                logger.Info("New request income newsGetByUsers :" + maskSecrets(sendData.ToString()));
 
                 dynamic myObject = JObject.Parse(sendData.ToString());
                 string SV_ID = Convert.ToString(myObject["serviceId"]);
