@@ -148,7 +148,7 @@ namespace ApiProcess.Controllers
                 logJson.Remove("token");
                 logJson.Remove("otp");
                 logger.Info("New request income usersGetInterests :" + logJson.ToString());
-                mpsResp = Newtonsoft.Json.JsonConvert.DeserializeObject<mpsResponse>(received);
+                mpsResp = Newtonsoft.Json.JsonConvert.DeserializeObject<mpsResponse>(received) ?? mpsResp;
                 if (mpsResp.responseCode == "0")
                 {
                     mpsResp.message = Common.GetErrMsgByCode(mpsResp.responseCode, serviceId, channel, language);
