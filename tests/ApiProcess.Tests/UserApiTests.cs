@@ -104,6 +104,7 @@ namespace ApiProcess.Tests
             Assert.Equal("USER", (string)st["role"]);
             Assert.Equal("0", (string)st["cash_coin"]);
             Assert.Equal("0", (string)st["language"]);
+            Assert.Equal("", (string)st["pass"]);   // the stored password is not sent back
 
             Assert.Equal("0", (string)call("usersSetLanguage", token, new { users = u, serviceId = sv, language = "1" })["status"]);
             Assert.Equal("1", (string)call("usersCheckStatus", token, new { users = u, serviceId = sv })["language"]);

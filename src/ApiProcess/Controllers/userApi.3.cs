@@ -81,7 +81,7 @@ namespace ApiProcess.Controllers
                     transactions_Response.id = _ds.Tables[0].Rows[0]["id"].ToString();
                     transactions_Response.msisdn = _ds.Tables[0].Rows[0]["msisdn"].ToString();
                     transactions_Response.users = _ds.Tables[0].Rows[0]["users"].ToString();
-                    transactions_Response.pass = _ds.Tables[0].Rows[0]["pass"].ToString();
+                    transactions_Response.pass = string.Empty;
                     transactions_Response.serviceid = _ds.Tables[0].Rows[0]["serviceid"].ToString();
                     transactions_Response.dateregist = _ds.Tables[0].Rows[0]["dateregist"].ToString();
                     transactions_Response.isactive = _ds.Tables[0].Rows[0]["isactive"].ToString();
