@@ -142,9 +142,11 @@ namespace ApiProcess.Controllers
                 }
 
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-
+                logger.Error("usersGetListLike error", ex);
+                data.status = "-2";
+                data.message = "System error";
             }
             logger.Info("Responase to web: " + data.ToString());
             return Ok(data);
