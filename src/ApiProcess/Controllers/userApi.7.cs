@@ -103,9 +103,11 @@ namespace ApiProcess.Controllers
                     reqq.message = "No data";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                logger.Error("usersGetInterestsByUser error: " + ex.ToString());
+                reqq.status = "-2";
+                reqq.message = "System Update";
             }
             logger.Info("Responase to web: " + reqq.ToString());
 
