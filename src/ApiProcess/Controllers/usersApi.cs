@@ -133,8 +133,8 @@ namespace ApiProcess.Controllers
                         logger.Info("Start call charg money");
 
                         string subsserviceCode = dsValid.Tables[0].Rows[0]["CHARGE_CODE"].ToString();
-                        string sendData1 = "requestId=" + requestId + "&msisdn=" + msisdn + "&otp=" + otp + "&serviceid=" + serviceId + "&subServiceCode=" + subsserviceCode + "";
-                        logger.Info("Request call charge: " + sendData1.Replace("&otp=" + otp + "&", "&otp=***&"));
+                        string sendData1 = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(msisdn) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(serviceId) + "&subServiceCode=" + Uri.EscapeDataString(subsserviceCode) + "";
+                        logger.Info("Request call charge: " + sendData1.Replace("&otp=" + Uri.EscapeDataString(otp) + "&", "&otp=***&"));
 
                         string result = Common.SocketUnSyn(sendData1, MPSIP, Convert.ToInt32(MMSPort), 12000);
                         logger.Info("Result call charge: " + result);
