@@ -106,7 +106,7 @@ namespace ApiProcess.Controllers
                 TimeSpan t = date2 - date1;
                 int totalDays = (int)t.TotalDays;
                 List<campaignCalebdarObj> listCamCa = new List<campaignCalebdarObj>();
-                for (int i = 0; i < totalDays; i++)
+                for (int i = 0; i <= totalDays; i++)
                 {
                     var currentDate = date1.AddDays(i).ToString("dd/MM/yyyy");
                     var listCam = ApiProcessToken.Models.banlance.getListCommon.getListCamCalendar(users, currentDate, currentDate, status);
