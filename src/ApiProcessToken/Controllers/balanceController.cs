@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult svAddInsert([FromBody] object sendData)
         {
-            logger.Info("New request income balanceInsert :" + sendData.ToString());
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData));
             CommonObj.model.Response response = new CommonObj.model.Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
