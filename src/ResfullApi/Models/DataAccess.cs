@@ -11,6 +11,17 @@ namespace ResfullApi.Models
             return new OracleConnection(Common.GetValuesAppSetting("webConfig", "ConnectionString"));
         }
 
+        // The longest value of an array-bound column: the size each of its elements may take.
+        public static int maxLength(string[] values)
+        {
+            int max = 1;
+            foreach (string v in values)
+            {
+                if (v != null && v.Length > max) max = v.Length;
+            }
+            return max;
+        }
+
         public static DataSet getDataFromProcedure(string sp, string arrFields, OracleParameter[] oraParam)
         {
             OracleConnection conn = getPoolingConnection();

@@ -30,31 +30,31 @@ namespace ResfullApi.Models.balance
                     string[] v_msisdn = dataColumn[0].ToArray();
                     OracleParameter msisdns = new OracleParameter("v_msisdn", OracleDbType.NVarchar2, ParameterDirection.Input);
                     msisdns.Value = v_msisdn;
-                    msisdns.Size = v_msisdn.Length; // Number of element in col
+                    msisdns.Size = DataAccess.maxLength(v_msisdn); // Longest element in col
                     oraCmd.Parameters.Add(msisdns);
 
                     string[] v_type = dataColumn[1].ToArray();
                     OracleParameter types = new OracleParameter("v_type", OracleDbType.NVarchar2, ParameterDirection.Input);
                     types.Value = v_type;
-                    types.Size = v_type.Length; // Number of element in col
+                    types.Size = DataAccess.maxLength(v_type); // Longest element in col
                     oraCmd.Parameters.Add(types);
 
                     string[] v_sv_id = dataColumn[2].ToArray();
                     OracleParameter sid = new OracleParameter("v_sv_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     sid.Value = v_sv_id;
-                    sid.Size = v_sv_id.Length;
+                    sid.Size = DataAccess.maxLength(v_sv_id);
                     oraCmd.Parameters.Add(sid);
 
                     string[] v_action = dataColumn[3].ToArray();
                     OracleParameter actions = new OracleParameter("v_action", OracleDbType.NVarchar2, ParameterDirection.Input);
                     actions.Value = v_action;
-                    actions.Size = v_action.Length; // Number of element in col
+                    actions.Size = DataAccess.maxLength(v_action); // Longest element in col
                     oraCmd.Parameters.Add(actions);
 
                     string[] v_users = dataColumn[4].ToArray();
                     OracleParameter users = new OracleParameter("v_users", OracleDbType.NVarchar2, ParameterDirection.Input);
                     users.Value = v_users;
-                    users.Size = v_users.Length;
+                    users.Size = DataAccess.maxLength(v_users);
                     oraCmd.Parameters.Add(users);
 
 
@@ -2008,43 +2008,43 @@ namespace ResfullApi.Models.balance
                     string[] v_export_id = dataColumn[0].ToArray();
                     OracleParameter exportIds = new OracleParameter("v_export_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     exportIds.Value = v_export_id;
-                    exportIds.Size = v_export_id.Length; // Number of element in col
+                    exportIds.Size = DataAccess.maxLength(v_export_id); // Longest element in col
                     oraCmd.Parameters.Add(exportIds);
 
                     string[] v_winner_id = dataColumn[1].ToArray();
                     OracleParameter winnerIds = new OracleParameter("v_winner_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     winnerIds.Value = v_winner_id;
-                    winnerIds.Size = v_winner_id.Length; // Number of element in col
+                    winnerIds.Size = DataAccess.maxLength(v_winner_id); // Longest element in col
                     oraCmd.Parameters.Add(winnerIds);
 
                     string[] v_msisdn = dataColumn[2].ToArray();
                     OracleParameter msisdns = new OracleParameter("v_msisdn", OracleDbType.NVarchar2, ParameterDirection.Input);
                     msisdns.Value = v_msisdn;
-                    msisdns.Size = v_msisdn.Length;
+                    msisdns.Size = DataAccess.maxLength(v_msisdn);
                     oraCmd.Parameters.Add(msisdns);
 
                     string[] v_money = dataColumn[3].ToArray();
                     OracleParameter moneys = new OracleParameter("v_money", OracleDbType.NVarchar2, ParameterDirection.Input);
                     moneys.Value = v_money;
-                    moneys.Size = v_money.Length; // Number of element in col
+                    moneys.Size = DataAccess.maxLength(v_money); // Longest element in col
                     oraCmd.Parameters.Add(moneys);
 
                     string[] v_random_id = dataColumn[4].ToArray();
                     OracleParameter people = new OracleParameter("v_random_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     people.Value = v_random_id;
-                    people.Size = v_random_id.Length;
+                    people.Size = DataAccess.maxLength(v_random_id);
                     oraCmd.Parameters.Add(people);
 
                     string[] v_bet_id = dataColumn[5].ToArray();
                     OracleParameter bet = new OracleParameter("v_bet_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     bet.Value = v_bet_id;
-                    bet.Size = v_bet_id.Length;
+                    bet.Size = DataAccess.maxLength(v_bet_id);
                     oraCmd.Parameters.Add(bet);
 
                     string[] v_winner_code = dataColumn[6].ToArray();
                     OracleParameter code = new OracleParameter("v_winner_code", OracleDbType.NVarchar2, ParameterDirection.Input);
                     code.Value = v_winner_code;
-                    code.Size = v_winner_code.Length;
+                    code.Size = DataAccess.maxLength(v_winner_code);
                     oraCmd.Parameters.Add(code);
 
                     oraCmd.ExecuteNonQuery();
@@ -2082,25 +2082,25 @@ namespace ResfullApi.Models.balance
                     string[] v_users = dataColumn[0].ToArray();
                     OracleParameter usersIds = new OracleParameter("v_users", OracleDbType.NVarchar2, ParameterDirection.Input);
                     usersIds.Value = v_users;
-                    usersIds.Size = v_users.Length; // Number of element in col
+                    usersIds.Size = DataAccess.maxLength(v_users); // Longest element in col
                     oraCmd.Parameters.Add(usersIds);
 
                     string[] v_msisdn = dataColumn[1].ToArray();
                     OracleParameter msisdns = new OracleParameter("v_msisdn", OracleDbType.NVarchar2, ParameterDirection.Input);
                     msisdns.Value = v_msisdn;
-                    msisdns.Size = v_msisdn.Length;
+                    msisdns.Size = DataAccess.maxLength(v_msisdn);
                     oraCmd.Parameters.Add(msisdns);
 
                     string[] v_isLock = dataColumn[2].ToArray();
                     OracleParameter isLocks = new OracleParameter("v_isLock", OracleDbType.NVarchar2, ParameterDirection.Input);
                     isLocks.Value = v_isLock;
-                    isLocks.Size = v_isLock.Length; // Number of element in col
+                    isLocks.Size = DataAccess.maxLength(v_isLock); // Longest element in col
                     oraCmd.Parameters.Add(isLocks);
 
                     string[] v_note = dataColumn[3].ToArray();
                     OracleParameter notes = new OracleParameter("v_note", OracleDbType.NVarchar2, ParameterDirection.Input);
                     notes.Value = v_note;
-                    notes.Size = v_note.Length; // Number of element in col
+                    notes.Size = DataAccess.maxLength(v_note); // Longest element in col
                     oraCmd.Parameters.Add(notes);
 
 
