@@ -137,6 +137,9 @@ namespace ApiProcess.Tests
             Assert.Equal("398", (string)b["totalMoneyPayment"]);
             Assert.Equal("0", (string)b["isPromotion"]);
             Assert.Equal("-1", (string)b["promotionId"]);
+            // four tickets at 199 each
+            string[] four = Enumerable.Range(1, 4).Select(i => (i * 100000 + rnd.Next(0, 20000)).ToString("D6")).ToArray();
+            Assert.Equal("796", (string)buy(token, "APP", m, four)["totalMoney"]);
             // the gateway answers unpaid; the purchase is gone after its one try
             Assert.Equal("401", (string)confirm(token, "APP", (string)b["transId"], "1")["responseCode"]);
             JObject c = confirm(token, "APP", (string)b["transId"], "1");

@@ -239,7 +239,7 @@ namespace ApiProcessToken.Controllers
                         else if (reqObj.ticket.Length == 4)
                         {
                             tmpTicketMoneyPerHalfAsa = 199;
-                            tmpTotalMoney = 769;
+                            tmpTotalMoney = 796;
                         }
                         else if (reqObj.ticket.Length == 5)
                         {
