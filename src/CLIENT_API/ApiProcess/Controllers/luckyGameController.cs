@@ -66,7 +66,7 @@ namespace ApiProcess.Controllers
             betGetTermList resul = new betGetTermList();
             resul.responseCode = "-1";
             resul.responseMessage = "Err unknow";
-            logger.Info("Request from UI getTotalWinnerByBet: " + sendData.ToString());
+            logger.Info("Request from UI getTotalWinnerByBet: " + MaskRequestSecrets(sendData.ToString()));
             var readData = JObject.Parse(sendData.ToString());
             String usersName = Convert.ToString(readData["usersName"]);
             String gameId = Convert.ToString(readData["gameId"]);
