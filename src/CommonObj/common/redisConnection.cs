@@ -67,7 +67,7 @@ namespace CommonObj.common
         }
         public bool setListString(string key,string[] data)
         {
-            db.ListLeftPush(key, data.Select(x => (RedisValue)x).ToArray());
+            db.ListRightPush(key, data.Select(x => (RedisValue)x).ToArray());
 
 
 
