@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
             catch (Exception ex)
             {
                 logger.Error("[cCategoryBalance]" + ex);
-                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c06"),ex.ToString());
+                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c06"),"Internal error.");
             }
         }
 
@@ -75,7 +75,7 @@ namespace ApiProcess.Controllers
             catch (Exception ex)
             {
                 logger.Error("[cBalance]" + ex);
-                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c06"),ex.ToString());
+                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c06"),"Internal error.");
             }
         }
 
@@ -97,7 +97,7 @@ namespace ApiProcess.Controllers
             catch (Exception ex)
             {
                 logger.Error("[cWithdrawalHistory]" + ex);
-                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c10"),ex.ToString());
+                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c10"),"Internal error.");
             }
         }
 
@@ -129,7 +129,7 @@ namespace ApiProcess.Controllers
             catch (Exception ex)
             {
                 logger.Error("[cGameResult]" + ex);
-                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c15"),ex.ToString());
+                return new contentResult(false,"empty"+CommonFunc.ReplaceCode("c15"),"Internal error.");
             }
         }
 
