@@ -122,8 +122,11 @@ namespace ApiProcess.Controllers
                     usersChatList.message = "No data";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error("usersChatGet_BK error: " + ex.ToString());
+                usersChatList.status = "-2";
+                usersChatList.message = "System Update";
             }
             {
                 logger.Info("Responase to web: " + usersChatList.ToString() + "");
