@@ -233,6 +233,7 @@ namespace ApiProcessToken.Controllers
                     }
                 }
 
+                if (isPromotion != 1) pCash = 0;
                 //neu la promotion thi tru tien vao tong cash nap nhieu/it chi xet tong cash thoi
                 if (pCash >= addCash) moneyPayment = 0;
                 else moneyPayment = addCash - pCash;
@@ -259,6 +260,9 @@ namespace ApiProcessToken.Controllers
             catch (Exception ex)
             {
                 logger.Info("getCurentTerm exception: " + ex.ToString());
+                response = new CommonObj.lotoModel.buyTicketResponse();
+                response.responseCode = "-1";
+                response.responseMessage = "Err unknow";
             }
 
 
