@@ -35,39 +35,39 @@ namespace ResfullApi.Models.bet
                     OracleParameter p1 = new OracleParameter("v_evoucher_id",
                                                              OracleDbType.NVarchar2, ParameterDirection.Input);
                     p1.Value = evoucher_id;
-                    p1.Size = evoucher_id.Length;
+                    p1.Size = DataAccess.maxLength(evoucher_id);
                     cmd.Parameters.Add(p1);
                     string[] serial = dataColumn[1].ToArray();
                     OracleParameter p2 = new OracleParameter("v_serial",
                                                              OracleDbType.NVarchar2, ParameterDirection.Input);
                     p2.Value = serial;
-                    p2.Size = serial.Length;
+                    p2.Size = DataAccess.maxLength(serial);
                     cmd.Parameters.Add(p2);
 
                     string[] evoucher = dataColumn[2].ToArray();
                     OracleParameter p3 = new OracleParameter("v_evoucher",
                                                              OracleDbType.NVarchar2, ParameterDirection.Input);
                     p3.Value = evoucher;
-                    p3.Size = evoucher.Length;
+                    p3.Size = DataAccess.maxLength(evoucher);
                     cmd.Parameters.Add(p3);
                     string[] money = dataColumn[3].ToArray();
                     OracleParameter p4 = new OracleParameter("v_money",
                                                              OracleDbType.NVarchar2, ParameterDirection.Input);
                     p4.Value = money;
-                    p4.Size = money.Length;
+                    p4.Size = DataAccess.maxLength(money);
                     cmd.Parameters.Add(p4);
 
                     string[] expire_date = dataColumn[4].ToArray();
                     OracleParameter p5 = new OracleParameter("v_expire_date",
                                                              OracleDbType.NVarchar2, ParameterDirection.Input);
                     p5.Value = expire_date;
-                    p5.Size = expire_date.Length;
+                    p5.Size = DataAccess.maxLength(expire_date);
                     cmd.Parameters.Add(p5);
                     string[] create_date = dataColumn[5].ToArray();
                     OracleParameter p6 = new OracleParameter("v_create_date",
                                                              OracleDbType.NVarchar2, ParameterDirection.Input);
                     p6.Value = create_date;
-                    p6.Size = create_date.Length;
+                    p6.Size = DataAccess.maxLength(create_date);
                     cmd.Parameters.Add(p6);
 
                     cmd.ExecuteNonQuery();
