@@ -13,7 +13,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult svInsert([FromBody] object sendData)
         {
-            logger.Info("New request income balanceInsert :" + sendData.ToString());
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData));
             CommonObj.model.Response response;
             response = new CommonObj.model.Response();
             response.responseCode = "-1";
