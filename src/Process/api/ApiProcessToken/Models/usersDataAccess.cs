@@ -739,7 +739,7 @@ namespace ResfullApi.Models
         {
             String spName = "";
             spName = "api_pkg.tokenUpdate";
-            OracleParameter[] sqlParams = new OracleParameter[5 + 1];
+            OracleParameter[] sqlParams = new OracleParameter[6 + 1];
             sqlParams[0] = new OracleParameter("v_usersname", OracleDbType.NVarchar2);
             sqlParams[0].Value = usersname;
             sqlParams[1] = new OracleParameter("v_ip", OracleDbType.NVarchar2);
@@ -750,8 +750,9 @@ namespace ResfullApi.Models
             sqlParams[3].Value = message;
             sqlParams[4] = new OracleParameter("v_channel", OracleDbType.NVarchar2);
             sqlParams[4].Value = channel;
-            sqlParams[5] = new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output);
+            sqlParams[5] = new OracleParameter("v_type", OracleDbType.NVarchar2);
             sqlParams[5].Value = type;
+            sqlParams[6] = new OracleParameter("P_RESULT", OracleDbType.RefCursor, ParameterDirection.Output);
             return DataAccess.getDataFromProcedure(spName, "", sqlParams);
 
         }
