@@ -14,7 +14,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult svGetList([FromBody] object sendData)
         {
-            logger.Info("New request income balanceGetList :" + sendData.ToString());
+            logger.Info("New request income balanceGetList :" + maskRequestToken(sendData));
             Models.balance.serviceObjList serviceObj = new Models.balance.serviceObjList();
             serviceObj.responseCode = "-1";
             serviceObj.responseMessage = "Err unknow";
