@@ -19,7 +19,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult paramGetList([FromBody] dynamic sendData)
         {
-            logger.Info("New request income balanceGetList :" + sendData.ToString());
+            logger.Info("New request income balanceGetList :" + maskRequestToken(sendData));
 
             var response = new Models.balance.paramObjList();
             response.responseCode = "-1";
