@@ -574,43 +574,43 @@ namespace ResfullApi.Models.bet
                     string[] value = dataColumn[0].ToArray();
                     OracleParameter parameter = new OracleParameter("v_export_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter.Value = value;
-                    parameter.Size = value.Length;
+                    parameter.Size = DataAccess.maxLength(value);
                     cmd.Parameters.Add(parameter);
 
                     string[] value1 = dataColumn[1].ToArray();
                     OracleParameter parameter1 = new OracleParameter("v_winner_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter1.Value = value1;
-                    parameter1.Size = value1.Length;
+                    parameter1.Size = DataAccess.maxLength(value1);
                     cmd.Parameters.Add(parameter1);
 
                     string[] value2 = dataColumn[2].ToArray();
                     OracleParameter parameter2 = new OracleParameter("v_msisdn", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter2.Value = value2;
-                    parameter2.Size = value2.Length;
+                    parameter2.Size = DataAccess.maxLength(value2);
                     cmd.Parameters.Add(parameter2);
                    
                     string[] value3 = dataColumn[3].ToArray();
                     OracleParameter parameter3 = new OracleParameter("v_money", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter3.Value = value3;
-                    parameter3.Size = value3.Length;
+                    parameter3.Size = DataAccess.maxLength(value3);
                     cmd.Parameters.Add(parameter3);
                     
                     string[] value4 = dataColumn[4].ToArray();
                     OracleParameter parameter4 = new OracleParameter("v_random_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter4.Value = value4;
-                    parameter4.Size = value4.Length;
+                    parameter4.Size = DataAccess.maxLength(value4);
                     cmd.Parameters.Add(parameter4);
                     
                     string[] value5 = dataColumn[5].ToArray();
                     OracleParameter parameter5 = new OracleParameter("v_bet_id", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter5.Value = value5;
-                    parameter5.Size = value5.Length;
+                    parameter5.Size = DataAccess.maxLength(value5);
                     cmd.Parameters.Add(parameter5);
                     
                     string[] value6 = dataColumn[6].ToArray();
                     OracleParameter parameter6 = new OracleParameter("v_winner_code", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter6.Value = value6;
-                    parameter6.Size = value6.Length;
+                    parameter6.Size = DataAccess.maxLength(value6);
                     cmd.Parameters.Add(parameter6);
                     
                     cmd.ExecuteNonQuery();
@@ -646,25 +646,25 @@ namespace ResfullApi.Models.bet
                     string[] value = dataColumn[0].ToArray();
                     OracleParameter parameter = new OracleParameter("v_users", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter.Value = value;
-                    parameter.Size = value.Length;
+                    parameter.Size = DataAccess.maxLength(value);
                     cmd.Parameters.Add(parameter);
 
                     string[] value1 = dataColumn[1].ToArray();
                     OracleParameter parameter1 = new OracleParameter("v_msisdn", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter1.Value = value1;
-                    parameter1.Size = value1.Length;
+                    parameter1.Size = DataAccess.maxLength(value1);
                     cmd.Parameters.Add(parameter1);
 
                     string[] value2 = dataColumn[2].ToArray();
                     OracleParameter parameter2 = new OracleParameter("v_isLock", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter2.Value = value2;
-                    parameter2.Size = value2.Length;
+                    parameter2.Size = DataAccess.maxLength(value2);
                     cmd.Parameters.Add(parameter2);
 
                     string[] value3 = dataColumn[3].ToArray();
                     OracleParameter parameter3 = new OracleParameter("v_note", OracleDbType.NVarchar2, ParameterDirection.Input);
                     parameter3.Value = value3;
-                    parameter3.Size = value3.Length;
+                    parameter3.Size = DataAccess.maxLength(value3);
                     cmd.Parameters.Add(parameter3);
 
                     cmd.ExecuteNonQuery();
