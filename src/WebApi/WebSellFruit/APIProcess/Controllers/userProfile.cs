@@ -145,7 +145,11 @@ namespace ApiProcess.Controllers
                 }
             }
             catch (Exception e)
-            { }
+            {
+                logger.Error($"usersChatGet error : " + e.ToString());
+                responePackage.status = "-2";
+                responePackage.message = "System Update";
+            }
 
             logger.Info($"Responase to web: " + responePackage.ToString());
             return Ok(responePackage);
