@@ -333,8 +333,8 @@ namespace ApiProcess.Tests
                 JObject r = call(action, new { fromDate = "01/03/" + y, toDate = "04/03/" + y, status = "1" });
                 Assert.Equal("0", (string)r["responseCode"]);
                 List<JToken> days = items(r, "list");
-                Assert.Equal(new[] { "01/03/" + y, "02/03/" + y, "03/03/" + y }, ids(days, "date"));   // the last day is not listed
-                Assert.Equal(new[] { new[] { a }, new[] { a, b }, new[] { b } }, days.Select(running).ToArray());
+                Assert.Equal(new[] { "01/03/" + y, "02/03/" + y, "03/03/" + y, "04/03/" + y }, ids(days, "date"));
+                Assert.Equal(new[] { new[] { a }, new[] { a, b }, new[] { b }, new[] { b } }, days.Select(running).ToArray());
                 // a campaign of the day carries its maps (made today, not on that day)
                 JToken bOnDay3 = items((JObject)days[2], "list").First(x => (string)x["id"] == b);
                 Assert.Equal(sv, (string)Assert.Single(bOnDay3["listServiceMapCam"])["serviceAddId"]);
@@ -342,7 +342,7 @@ namespace ApiProcess.Tests
             }
             // without isDefault the status filter of reportTotalGetList holds
             JObject offDays = call("reportTotalGetList", new { fromDate = "01/03/" + y, toDate = "02/03/" + y, status = "0" });
-            Assert.Equal(new[] { off }, running(Assert.Single(items(offDays, "list"))));
+            Assert.Equal(new[] { new[] { off }, new[] { off } }, items(offDays, "list").Select(running).ToArray());
         }
 
         [Theory]

@@ -109,7 +109,7 @@ namespace ApiProcess.Controllers
                 TimeSpan t = lastDay - firstDay;
                 int NrOfDays = (int)t.TotalDays;
                 List<campaignCalebdarObj> campaignCalebdarList = new List<campaignCalebdarObj>();
-                for (int i = 0; i < NrOfDays; i++)
+                for (int i = 0; i <= NrOfDays; i++)
                 {
                     string date = firstDay.AddDays(i).ToString("dd/MM/yyyy");
                     List<campaignObj> listItem = getListCommon.getListCamCalendar(username, date, date, statement);
