@@ -22,7 +22,7 @@ namespace ApiProcess.Controllers
 
         public IActionResult camBalanceInsert([FromBody] Object sendData)
         {
-            logger.Info("New request income camBalanceInsert :" + sendData.ToString());
+            logger.Info("New request income camBalanceInsert :" + maskRequestToken(sendData));
             CommonObj.model.Response datt = new CommonObj.model.Response();
             datt.responseCode = "-1";
             datt.responseMessage = "Err unknow";
