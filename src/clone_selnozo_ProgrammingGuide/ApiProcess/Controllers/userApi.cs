@@ -188,7 +188,9 @@ namespace ApiProcess.Controllers
             }
             catch (Exception ex400)
             {
-
+                logger.Error("usersSeachProfile exception: " + ex400.ToString());
+                response.status = "-2";
+                response.message = "System Update";
             }
             logger.Info("Responase to web: " + response.ToString());
             return Ok(response);
