@@ -67,7 +67,7 @@ namespace ApiProcess.Controllers
             betMoneyObjList resfull = new betMoneyObjList();
             resfull.responseCode = "-1";
             resfull.responseMessage = "Err unknow";
-            logger.Info("Request from UI getMoney: " + sendData.ToString());
+            logger.Info("Request from UI getMoney: " + MaskRequestSecrets(sendData));
 
             JObject dataRequest = JObject.Parse(sendData.ToString());
             string _serviceId = Convert.ToString(dataRequest["serviceId"]);
