@@ -137,8 +137,11 @@ namespace ApiProcess.Controllers
                     resp.message = "No data";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error("usersChatDetailGet error: " + ex.ToString());
+                resp.status = "-2";
+                resp.message = "System Update";
             }
             logger.Info("Responase to web: " + resp.ToString());
             return Ok(resp);
