@@ -110,6 +110,9 @@ namespace ApiProcess.Controllers
             }
             catch (Exception ex)
             {
+                logger.Error("usersGetProvice error: " + ex.ToString());
+                res.status = "-2";
+                res.message = "System Update";
             }
             logger.Info("Responase to web: " + res.ToString());
             return Ok(res);
