@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult camGetList([FromBody] dynamic sendData)
         {
-            logger.Info("New request income camGetList :" + sendData.ToString());
+            logger.Info("New request income camGetList :" + maskRequestToken(sendData));
             ApiProcess.Models.balance.campaignObjList resObj = new ApiProcess.Models.balance.campaignObjList();
             resObj.responseCode = "-1";
             resObj.responseMessage = "Err unknow";
