@@ -13,7 +13,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult reportByCampaign([FromBody] object sendData)
         {
-            logger.Info($"New request income reportByCampaign :" + sendData.ToString());
+            logger.Info($"New request income reportByCampaign :" + maskRequestToken(sendData));
 
             ApiProcess.Models.balance.reportTotalByCampaignList obj = new ApiProcess.Models.balance.reportTotalByCampaignList();
             obj.responseCode = "-1";

@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult paramInsert([FromBody] object sendData)
         {
-            logger.Info("New request income balanceInsert :" + sendData.ToString());
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData));
             CommonObj.model.Response rs = new CommonObj.model.Response();
             rs.responseCode = "-1";
             rs.responseMessage = "Err unknow";

@@ -26,7 +26,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult camAddInsert([FromBody] object sendData)
         {
-            logger.Info("New request income balanceInsert :" + sendData.ToString());
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData));
             Response rp = new Response();
             rp.responseCode = "-1";              //0 ok khac error
             rp.responseMessage = "Err unknow";

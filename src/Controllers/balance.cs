@@ -23,7 +23,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult balanceGetList([FromBody] object sendData)
         {
-            logger.Info("New request income balanceGetList :" + sendData.ToString());
+            logger.Info("New request income balanceGetList :" + maskRequestToken(sendData));
             balanceList toSend = new balanceList();
             toSend.responseCode = "-1";
             toSend.responseMessage = "Err unknow";

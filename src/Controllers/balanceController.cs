@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers {
     public partial class balance : ControllerBase {
         [HttpPost]
         public IActionResult companyGetList ([FromBody] dynamic sendData) {
-            logger.Info ("New request income companyGetList :" + sendData.ToString ());
+            logger.Info ("New request income companyGetList :" + maskRequestToken(sendData));
 
             Models.balance.companyList companyList = new Models.balance.companyList ();
             companyList.responseCode = "-1";

@@ -24,7 +24,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.model.Response response = new CommonObj.model.Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + sendData.ToString());
+            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
             string msisdn = string.Empty;
             string conditionInput = string.Empty;
             string otp = string.Empty;

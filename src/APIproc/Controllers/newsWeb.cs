@@ -26,7 +26,7 @@ namespace ApiProcess.Controllers
 
             try
             {
-                logger.Info("New request income newsGetTop :" + sendData.ToString());
+                logger.Info("New request income newsGetTop :" + maskSecrets(sendData.ToString()));
 
                 JObject inputJson = JObject.Parse(sendData.ToString());
 

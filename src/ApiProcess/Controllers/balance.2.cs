@@ -14,7 +14,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult listSubUpdate([FromBody] Object sendData)
         {
-            logger.Info("New request income balanceUpdate :" + sendData.ToString());
+            logger.Info("New request income balanceUpdate :" + maskRequestToken(sendData));
             CommonObj.model.Response resp = new CommonObj.model.Response();
             resp.responseCode = "-1";
             resp.responseMessage = "Err unknow";

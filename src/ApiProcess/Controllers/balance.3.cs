@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult expGetList([FromBody] object sendData)
         {
-            logger.Info("New request income balanceGetList :" + sendData);
+            logger.Info("New request income balanceGetList :" + maskRequestToken(sendData));
             ApiProcess.Models.balance.expireDateList res = new ApiProcess.Models.balance.expireDateList();
 
             res.responseCode = "-1";

@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
     {    
         public IActionResult expInsert([FromBody] object sendData )
         {
-            logger.Info("New request income balanceInsert :" + sendData.ToString() );
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData) );
             CommonObj.model.Response conf =new CommonObj.model.Response();
             conf.responseCode = "-1";
             conf.responseMessage = "Err unknow";

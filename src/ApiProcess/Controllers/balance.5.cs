@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult camSubUpdate([FromBody] object sendData)
         {
-            logger.Info("New request income camSubUpdate :" + sendData.ToString());
+            logger.Info("New request income camSubUpdate :" + maskRequestToken(sendData));
             Response responseData = new Response();
             responseData.responseCode = "-1";
             responseData.responseMessage = "Err unknow";    

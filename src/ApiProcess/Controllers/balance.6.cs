@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers
 	{
         public IActionResult camExpireUpdate([FromBody] dynamic sendData)
         {
-            logger.Info("New request income camExpireUpdate :" + sendData.ToString());
+            logger.Info("New request income camExpireUpdate :" + maskRequestToken(sendData));
         
             Response response = new Response();
             response.responseCode = "-1";

@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult reportByCampaign_kodung([FromBody] object sendData)
         {
-            logger.Info("New request income reportByCampaign :" + sendData.ToString());
+            logger.Info("New request income reportByCampaign :" + maskRequestToken(sendData));
             ApiProcess.Models.balance.reportByCampaignList responseToClient = new Models.balance.reportByCampaignList();
             responseToClient.responseCode = "-1";
             responseToClient.responseMessage = "Err unknow";

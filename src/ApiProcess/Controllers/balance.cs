@@ -17,7 +17,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult companyUpdate([FromBody] object sendData)
         {
-            logger.Info("New request income companyUpdate :" + sendData.ToString());
+            logger.Info("New request income companyUpdate :" + maskRequestToken(sendData));
             model.Response er = new model.Response();
             er.responseCode = "-1";
             er.responseMessage = "Err unknow";

@@ -19,7 +19,7 @@ namespace ApiProcess.Controllers
 
         public IActionResult paramUpdate([FromBody] dynamic sendData)
         {
-            logger.Info("New request income companyGetList :"+sendData.ToString());
+            logger.Info("New request income companyGetList :"+maskRequestToken(sendData));
             Response responseOut = new Response();
             responseOut.responseCode = "-1";
             responseOut.responseMessage = "Err unknow";

@@ -60,7 +60,7 @@ namespace ApiProcess.Controllers
             ResCommnon resCommom = new ResCommnon();
             resCommom.responseCode = "-1";
             resCommom.responseMessage = "Err unknow";
-            logger.Info("Request from UI getTotalWinnerByBet: " + sendData.ToString());
+            logger.Info("Request from UI getTotalWinnerByBet: " + MaskRequestSecrets(sendData.ToString()));
             dynamic obsData = JObject.Parse(sendData.ToString());
             string gamename = Convert.ToString(obsData["usersName"]);
             string randomid = Convert.ToString(obsData["randomId"]);

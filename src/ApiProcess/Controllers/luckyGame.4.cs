@@ -17,7 +17,7 @@ namespace ApiProcess.Controllers
             ResCommnon res = new ResCommnon();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
-            logger.Info("Request from UI getExecuteSendSms: " + sendData.ToString());
+            logger.Info("Request from UI getExecuteSendSms: " + MaskRequestSecrets(sendData));
             dynamic dataObj = JObject.Parse(sendData.ToString());
             string step = "1";
             string termId = Convert.ToString(dataObj["gameId"]);

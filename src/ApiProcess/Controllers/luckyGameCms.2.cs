@@ -63,7 +63,7 @@ namespace ApiProcess.Controllers
             result.responseCode = "-1";
             result.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI getTotalWinnerByBet: " + sendData.ToString());
+            logger.Info("Request from UI getTotalWinnerByBet: " + MaskRequestSecrets(sendData.ToString()));
             JObject jsonObj = JObject.Parse(sendData.ToString());
             string usersName = Convert.ToString(jsonObj["usersName"]);
             string gameId = Convert.ToString(jsonObj["gameId"]);

@@ -63,7 +63,7 @@ namespace ApiProcess.Controllers
             ApiProcess.Models.bet.lotoBlackGetList rsGetlistBlackList = new ApiProcess.Models.bet.lotoBlackGetList();
             rsGetlistBlackList.responseCode = "-1";
             rsGetlistBlackList.responseMessage = "Err unknow";
-            logger.Info("Request from UI getTotalWinnerByBet: " + sendData.ToString());
+            logger.Info("Request from UI getTotalWinnerByBet: " + MaskRequestSecrets(sendData.ToString()));
             var objData = JObject.Parse(sendData.ToString());
             string usersName = Convert.ToString(objData["usersName"]);
             string msisdn = Convert.ToString(objData["msisdn"]);

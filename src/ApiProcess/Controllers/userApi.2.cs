@@ -6,6 +6,7 @@ using Microsoft.Extensions.Caching.Memory;
 using ResfullApi.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Text.RegularExpressions;
 
 namespace ApiProcess.Controllers
 {
@@ -24,7 +25,7 @@ namespace ApiProcess.Controllers
             {
                 usersObjRegist obj = JsonConvert.DeserializeObject<usersObjRegist>(sendData.ToString());
 
-                logger.Info("New request income usersRegister :" + obj.ToString());
+                logger.Info("New request income usersRegister :" + maskSecrets(obj.ToString()));
                 //Get params on file config
 
                 string RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
@@ -111,5 +112,11 @@ namespace ApiProcess.Controllers
             return Ok(sent);
         }
 
+
+        private static string maskSecrets(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
+        }
     }
 }

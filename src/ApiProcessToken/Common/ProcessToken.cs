@@ -22,7 +22,7 @@ namespace ApiProcessToken.Controllers
             Response response = new Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: "+sendData.ToString());
+            logger.Info("Request from UI getCurentTerm: "+maskSecrets(sendData.ToString()));
             string requestId = "";
             string lang = String.Empty;
             string regCode = String.Empty;

@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult listSubGetList([FromBody]dynamic sendData)
         {
-            logger.Info("New request income listSubGetList :" + sendData.ToString());
+            logger.Info("New request income listSubGetList :" + maskRequestToken(sendData));
             ApiProcess.Models.balance.listSubList _result = new ApiProcess.Models.balance.listSubList();
             _result.responseCode = "-1";
             _result.responseMessage = "Err unknow";

@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult caShortCodeGetList([FromBody] dynamic sendData)
         {
-            logger.Info("New request income caShortCodeGetList :" + sendData.ToString());
+            logger.Info("New request income caShortCodeGetList :" + maskRequestToken(sendData));
             Models.balance.campaignScObjList e = new Models.balance.campaignScObjList();
             e.responseCode = "-1";
             e.responseMessage = "Err unknow";

@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult usersGetList([FromBody] dynamic sendData)
         {
-            logger.Info("New request income balanceGetList :" + sendData.ToString());
+            logger.Info("New request income balanceGetList :" + maskRequestToken(sendData));
             usersObjList objlist = new usersObjList();
             objlist.responseCode = "-1";
             objlist.responseMessage = "Err unknow";

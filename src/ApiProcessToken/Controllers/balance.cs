@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
         [HttpPost]      
         public IActionResult companyInsert([FromBody] dynamic sendData)
         {
-            logger.Info("New request income companyInsert :"+sendData.ToString());
+            logger.Info("New request income companyInsert :"+maskRequestToken(sendData));
 
             Response responseWeb = new Response();
             

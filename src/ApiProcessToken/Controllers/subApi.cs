@@ -10,6 +10,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using CommonObj;
 using CommonObj.common;
+using System.Text.RegularExpressions;
 
 namespace ApiProcess.Controllers
 {
@@ -25,7 +26,7 @@ namespace ApiProcess.Controllers
             o.message = "Err unknow";
 
 
-            logger.Info("New request income changeCoins :" + sendData.ToString());
+            logger.Info("New request income changeCoins :" + maskSecrets(sendData.ToString()));
             try
             {
 
@@ -120,5 +121,11 @@ namespace ApiProcess.Controllers
             return Ok(o);
         }
 
+
+        private static string maskSecrets(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
+        }
     }
 }

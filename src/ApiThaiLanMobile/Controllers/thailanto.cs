@@ -13,6 +13,7 @@ using Oracle.ManagedDataAccess.Client;
 using ResfullApi.Models.bet;
 using System.Security.Cryptography;
 using CommonObj.common;
+using System.Text.RegularExpressions;
 
 namespace ApiProcessToken.Controllers
 {
@@ -36,7 +37,7 @@ namespace ApiProcessToken.Controllers
             {
                 CommonObj.lotoModel.buyTicketObj reqObj = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(Convert.ToString(sendData));
                 if (reqObj.language != "0" && reqObj.language != "1") reqObj.language = "0";
-                logger.Info("New request income bet :" + reqObj.ToString());
+                logger.Info("New request income bet :" + maskSecrets(reqObj.ToString()));
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
@@ -297,5 +298,11 @@ namespace ApiProcessToken.Controllers
             return Ok(re);
         }
  
+
+        private static string maskSecrets(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
+        }
     }
 }

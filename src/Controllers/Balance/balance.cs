@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult expUpdate([FromBody] dynamic sendData)
         {
-            logger.Info("New request income companyGetList :" + sendData.ToString());
+            logger.Info("New request income companyGetList :" + maskRequestToken(sendData));
             Response respon = new Response
             {
                 responseCode = "-1",

@@ -9,7 +9,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult camExpireGetList([FromBody] object sendData)
         {
-            logger.Info("New request income camExpireGetList :" + sendData.ToString());
+            logger.Info("New request income camExpireGetList :" + maskRequestToken(sendData));
             Models.balance.campaignExpObjList res = new Models.balance.campaignExpObjList();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";

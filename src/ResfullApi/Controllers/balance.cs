@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult camSubGetList([FromBody] dynamic sendData)
         {
-            logger.Info("New request income camSubGetList :" + sendData.ToString());
+            logger.Info("New request income camSubGetList :" + maskRequestToken(sendData));
             campaignSubObjList e = new campaignSubObjList();
             e.responseCode = "-1";
             e.responseMessage = "Err unknow";

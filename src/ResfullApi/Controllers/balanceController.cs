@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult camShortCodeInsert([FromBody] Object sendData)
         {
-            logger.Info("New request income camShortCodeInsert :" + "" + sendData.ToString());
+            logger.Info("New request income camShortCodeInsert :" + "" + maskRequestToken(sendData));
             model.Response response = new model.Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";

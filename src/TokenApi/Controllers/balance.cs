@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult balanceUpdate([FromBody] dynamic sendData)
         {
-            logger.Info("New request income balanceUpdate :" + sendData.ToString());
+            logger.Info("New request income balanceUpdate :" + maskRequestToken(sendData));
             Response model = new Response();
             model.responseCode = "-1";
             model.responseMessage = "Err unknow";

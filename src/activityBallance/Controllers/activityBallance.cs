@@ -19,7 +19,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult camBalanceGetList([FromBody] object sendData)
         {
-            logger.Info("New request income camBalanceGetList :" + sendData.ToString());
+            logger.Info("New request income camBalanceGetList :" + maskRequestToken(sendData));
   
             ApiProcess.Models.balance.campaignBalObjList responseObj = new ApiProcess.Models.balance.campaignBalObjList();
             responseObj.responseCode = "-1";

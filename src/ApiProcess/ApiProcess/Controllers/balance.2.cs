@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult balanceInsert([FromBody] dynamic sendData)
         {
-            logger.Info("New request income balanceInsert :" + sendData.ToString());
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData));
 
             Response rs = new Response { responseCode = "-1", responseMessage = "Err unknow" };
             try

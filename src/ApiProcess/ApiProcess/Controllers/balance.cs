@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
 		[HttpPost]
 		public IActionResult shortCodeGetList([FromBody] Object sendData)
 		{
-			logger.Info("New request income shortCodeGetList :" + sendData.ToString());
+			logger.Info("New request income shortCodeGetList :" + maskRequestToken(sendData));
 			Models.balance.shortCodeList response = new Models.balance.shortCodeList();
 			response.responseCode = "-1";
 			response.responseMessage = "Err unknow";

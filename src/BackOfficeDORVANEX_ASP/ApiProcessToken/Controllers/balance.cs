@@ -12,7 +12,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult gamUpdate([FromBody] dynamic sendData)
         {
-            logger.Info("New request income companyGetList :" + sendData.ToString());
+            logger.Info("New request income companyGetList :" + maskRequestToken(sendData));
             CommonObj.model.Response row = new CommonObj.model.Response();
             row.responseCode = "-1";
             row.responseMessage = "Err unknow";

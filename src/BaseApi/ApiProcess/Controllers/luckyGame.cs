@@ -67,7 +67,7 @@ namespace ApiProcess.Controllers
             o.responseCode = "-1";
             o.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI export_created: " + sendData.ToString());
+            logger.Info("Request from UI export_created: " + MaskRequestSecrets(sendData));
             JObject jo = JObject.Parse(sendData.ToString());
 
             string serviceId = Convert.ToString(jo["serviceId"]);

@@ -47,7 +47,7 @@ namespace ApiProcess.Controllers
             lotoTraficTotal.responseCode = "-1";
             lotoTraficTotal.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI getTotalWinnerByBet: " + sendData.ToString());
+            logger.Info("Request from UI getTotalWinnerByBet: " + MaskRequestSecrets(sendData.ToString()));
             var data = JObject.Parse(sendData.ToString());
             string gameId = Convert.ToString(data["gameId"]);
             string fromDate = Convert.ToString(data["fromDate"]);

@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
     public partial class balance : ControllerBase
     {
         public IActionResult listSubInsert([FromBody] Object sendData) {
-            logger.Info("New request income listSubInsert :" + sendData.ToString());
+            logger.Info("New request income listSubInsert :" + maskRequestToken(sendData));
             CommonObj.model.Response resp = new CommonObj.model.Response();
             resp.responseCode = "-1";
             resp.responseMessage = "Err unknow";

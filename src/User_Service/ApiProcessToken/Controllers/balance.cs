@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers
         public IActionResult camShortCodeUpdate([FromBody] dynamic sendData)
         {
 
-            logger.Info("New request income camShortCodeUpdate :" + sendData.ToString());
+            logger.Info("New request income camShortCodeUpdate :" + maskRequestToken(sendData));
             CommonObj.model.Response response = new CommonObj.model.Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";

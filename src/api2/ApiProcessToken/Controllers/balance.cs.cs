@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult reportTotalGetList([FromBody] object sendData)
         {
-            logger.Info("New request income reportTotalGetList :" + sendData.ToString());
+            logger.Info("New request income reportTotalGetList :" + maskRequestToken(sendData));
             campaignCalebdarResponse res = new campaignCalebdarResponse();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";

@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
             rs.message = "Err unknow";
             try
             {
-                logger.Info("New request income newsGetById :" + sendData.ToString());
+                logger.Info("New request income newsGetById :" + maskSecrets(sendData.ToString()));
                 dynamic data = Newtonsoft.Json.Linq.JObject.Parse(sendData.ToString());
                 string lang = Convert.ToString(data["ID"]);
                 string serviceId = Convert.ToString(data["serviceId"]);

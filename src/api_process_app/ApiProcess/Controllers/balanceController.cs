@@ -17,7 +17,7 @@ namespace ApiProcess.Controllers
         public IActionResult camInsert([FromBody] dynamic sendData)
         {
 
-            logger.Info("New request income balanceInsert :" + sendData.ToString());
+            logger.Info("New request income balanceInsert :" + maskRequestToken(sendData));
             campaignInsert responeModel = new campaignInsert();
             responeModel.responseCode = "-1";
             responeModel.responseMessage = "Err unknow";

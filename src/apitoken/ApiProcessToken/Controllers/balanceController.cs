@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
         public IActionResult listSubFileGetList([FromBody] Object sendData)
         {
             
-            logger.Info("New request income listSubFileGetList :" + sendData.ToString());
+            logger.Info("New request income listSubFileGetList :" + maskRequestToken(sendData));
 
             Models.balance.listSubFileList listCrTx = new Models.balance.listSubFileList();
             listCrTx.responseCode = "-1";

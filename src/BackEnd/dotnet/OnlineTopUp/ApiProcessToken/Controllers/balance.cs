@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
     {
         public IActionResult camSubInsert([FromBody]dynamic sendData)
         {
-            logger.Info("New request income camSubInsert :" + sendData.ToString());
+            logger.Info("New request income camSubInsert :" + maskRequestToken(sendData));
             CommonObj.model.Response r_reg = new CommonObj.model.Response();
             r_reg.responseCode = "-1";
             r_reg.responseMessage = "Err unknow";

@@ -70,7 +70,7 @@ namespace ApiProcess.Controllers
             ticketInfo.responseCode = "-1";
             ticketInfo.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI getTotalWinnerByBet: " + sendData.ToString());
+            logger.Info("Request from UI getTotalWinnerByBet: " + MaskRequestSecrets(sendData.ToString()));
 
             dynamic data = JObject.Parse(sendData.ToString());
             string gameId = Convert.ToString(data["gameId"]);
