@@ -126,8 +126,11 @@ namespace ApiProcess.Controllers
                     response.message = "No data";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error("usersGiftGetList error: " + ex.ToString());
+                response.status = "-2";
+                response.message = "System Update";
             }
             logger.Info("Responase to web: " + response.ToString());
             return Ok(response);
