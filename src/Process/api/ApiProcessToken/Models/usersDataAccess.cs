@@ -683,21 +683,21 @@ namespace ResfullApi.Models
                     OracleParameter prm_Phone = new OracleParameter("v_msisdn",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_Phone.Value = msisdn;
-                    prm_Phone.Size = msisdn.Length;
+                    prm_Phone.Size = DataAccess.maxLength(msisdn);
                     objCmd.Parameters.Add(prm_Phone);
 
                     string[] blackList = dataColumn[1].ToArray();
                     OracleParameter prm_blackList = new OracleParameter("v_isBlaclist",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_blackList.Value = blackList;
-                    prm_blackList.Size = blackList.Length;
+                    prm_blackList.Size = DataAccess.maxLength(blackList);
                     objCmd.Parameters.Add(prm_blackList);
 
                     string[] userName = dataColumn[2].ToArray();
                     OracleParameter prm_usersname = new OracleParameter("v_userName",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_usersname.Value = userName;
-                    prm_usersname.Size = userName.Length;
+                    prm_usersname.Size = DataAccess.maxLength(userName);
                     objCmd.Parameters.Add(prm_usersname);
 
                     objCmd.ExecuteNonQuery();
@@ -836,35 +836,35 @@ namespace ResfullApi.Models
                     OracleParameter prm_Phone = new OracleParameter("v_msisdn",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_Phone.Value = msisdn;
-                    prm_Phone.Size = msisdn.Length;
+                    prm_Phone.Size = DataAccess.maxLength(msisdn);
                     objCmd.Parameters.Add(prm_Phone);
 
                     string[] blackType = dataColumn[1].ToArray();
                     OracleParameter prm_blackType = new OracleParameter("v_type",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_blackType.Value = blackType;
-                    prm_blackType.Size = blackType.Length;
+                    prm_blackType.Size = DataAccess.maxLength(blackType);
                     objCmd.Parameters.Add(prm_blackType);
 
                     string[] serviceId = dataColumn[2].ToArray();
                     OracleParameter prm_serviceId = new OracleParameter("v_sv_id",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_serviceId.Value = serviceId;
-                    prm_serviceId.Size = serviceId.Length;
+                    prm_serviceId.Size = DataAccess.maxLength(serviceId);
                     objCmd.Parameters.Add(prm_serviceId);
 
                     string[] action = dataColumn[3].ToArray();
                     OracleParameter prm_action = new OracleParameter("v_action",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_action.Value = action;
-                    prm_action.Size = action.Length;
+                    prm_action.Size = DataAccess.maxLength(action);
                     objCmd.Parameters.Add(prm_action);
 
                     string[] users = dataColumn[4].ToArray();
                     OracleParameter prm_users = new OracleParameter("v_users",
                         OracleDbType.NVarchar2, ParameterDirection.Input);
                     prm_users.Value = users;
-                    prm_users.Size = users.Length;
+                    prm_users.Size = DataAccess.maxLength(users);
                     objCmd.Parameters.Add(prm_users);
 
                     objCmd.ExecuteNonQuery();
