@@ -7,6 +7,7 @@
 Billing answers unpaid, always: an OTP step (otp -1) gets 100 with a requestID, a charge gets 401 (not enough money),
 CHECK_WALLET finds no wallet. It keeps no paid state and takes no command that makes it pay."""
 import json, os, socketserver, subprocess, threading, uuid
+from urllib.parse import unquote
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 HERE = os.path.dirname(os.path.abspath(__file__))
@@ -44,7 +45,7 @@ class MpsHandler(socketserver.StreamRequestHandler):
         for part in line.split("&"):
             if "=" in part:
                 k, v = part.split("=", 1)
-                req[k] = v
+                req[k] = unquote(v)
         self.wfile.write(json.dumps(mps_answer(req)).encode("utf-8"))
 
 

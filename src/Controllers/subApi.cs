@@ -60,8 +60,8 @@ namespace ApiProcess.Controllers
                 PortMPs = ds_MPS.Tables[0].Rows[0]["MPS_PORT"].ToString();
 
                 logger.Info("Start call charg money");
-                string cmd = "requestId=" + requestId + "&msisdn=" + serviceId + "&otp=" + otp + "&serviceid=" + id + "&subServiceCode=" + subServiceCode;
-                logger.Info("Request call charge: " + cmd.Replace("&otp=" + otp + "&", "&otp=***&"));
+                string cmd = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(serviceId ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(id ?? string.Empty) + "&subServiceCode=" + Uri.EscapeDataString(subServiceCode ?? string.Empty);
+                logger.Info("Request call charge: " + cmd.Replace("&otp=" + Uri.EscapeDataString(otp) + "&", "&otp=***&"));
                 String resultEx = ResfullApi.Models.Common.SocketUnSyn(cmd, IpMPS, Convert.ToInt32(PortMPs), 12000);
                 logger.Info("Result call charge: " + resultEx);
                 mpsResponse resCharingEx = JsonConvert.DeserializeObject<mpsResponse>(resultEx);

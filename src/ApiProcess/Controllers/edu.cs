@@ -448,7 +448,7 @@ namespace ApiProcess.Controllers
                 mosp_port = dtaResult.Tables[0].Rows[0]["MPS_PORT"].ToString();
 
                 logger.Info("Start call charg money");
-                string extendinfo = "requestId=" + requestId + "&msisdn=" + MSISDN + "&otp=" + otp + "&serviceid=" + serviceID+ "&subServiceCode=" + codeBuy;
+                string extendinfo = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(MSISDN ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(serviceID ?? string.Empty)+ "&subServiceCode=" + Uri.EscapeDataString(codeBuy ?? string.Empty);
                 logger.Info("Request call charge: " + extendinfo);
                 string result_mps = ResfullApi.Models.Common.SocketUnSyn(extendinfo, mosp_Ip, Convert.ToInt32(mosp_port), 12000);
                 logger.Info("Result call charge: " + result_mps);

@@ -136,12 +136,12 @@ namespace ApiProcess.Controllers
                 ip = mps.Tables[0].Rows[0]["MPS_IP"].ToString();
                 port = mps.Tables[0].Rows[0]["MPS_PORT"].ToString();
                 string message1 =
-                    "requestId=" + requestId +
-                    "&msisdn=" + msisdn +
-                    "&otp=" + otp +
-                    "&serviceid=" + serviceId +
-                    "&subServiceCode=" + subServiceCode;
-                logger.Info("Send MPS Thuc ip :" + ip + " port: " + port + " data: " + message1.Replace("&otp=" + otp, "&otp=***"));
+                    "requestId=" + Uri.EscapeDataString(requestId) +
+                    "&msisdn=" + Uri.EscapeDataString(msisdn) +
+                    "&otp=" + Uri.EscapeDataString(otp) +
+                    "&serviceid=" + Uri.EscapeDataString(serviceId) +
+                    "&subServiceCode=" + Uri.EscapeDataString(subServiceCode);
+                logger.Info("Send MPS Thuc ip :" + ip + " port: " + port + " data: " + message1.Replace("&otp=" + Uri.EscapeDataString(otp), "&otp=***"));
 
                 string received = Common.SocketUnSyn(message1, ip, Convert.ToInt32(port), 12000);
                 JObject logJson = (JObject)sendJson.DeepClone();

@@ -181,7 +181,7 @@ namespace CommonObj.common
 
         public static string chargeMPS_THAILAN(redisConnection redis, string transId, string msisdn, string amount, string mpsIp, string mpsPort, ILog logger)
         {
-            mpsResponse resp = callGateway("cmd=CHARGE&requestId=" + transId + "&msisdn=" + msisdn + "&amount=" + amount, mpsIp, mpsPort, logger);
+            mpsResponse resp = callGateway("cmd=CHARGE&requestId=" + transId + "&msisdn=" + Uri.EscapeDataString(msisdn ?? string.Empty) + "&amount=" + amount, mpsIp, mpsPort, logger);
             return resp == null ? "-1" : resp.responseCode;
         }
 
@@ -193,14 +193,14 @@ namespace CommonObj.common
         // The subscriber's customer type (post-paid types are listed in THUEBAO_TRASAU); "unknow" when it can't be had.
         public static string chargeGWGetPackage(redisConnection redis, string guid, string msisdn, ILog logger)
         {
-            mpsResponse resp = callGateway("cmd=GET_PACKAGE&requestId=" + guid + "&msisdn=" + msisdn, Common.GetValuesAppSetting("webConfig", "MPS_IP"), Common.GetValuesAppSetting("webConfig", "MPS_PORT"), logger);
+            mpsResponse resp = callGateway("cmd=GET_PACKAGE&requestId=" + guid + "&msisdn=" + Uri.EscapeDataString(msisdn ?? string.Empty), Common.GetValuesAppSetting("webConfig", "MPS_IP"), Common.GetValuesAppSetting("webConfig", "MPS_PORT"), logger);
             return resp == null || resp.responseCode != "0" ? "unknow" : resp.message;
         }
 
         // "-1" error, "2" no wallet, "3" wallet not active, anything else: the wallet can be used.
         public static string checkExistsWallet(redisConnection redis, string guid, string msisdn, ILog logger)
         {
-            mpsResponse resp = callGateway("cmd=CHECK_WALLET&requestId=" + guid + "&msisdn=" + msisdn, Common.GetValuesAppSetting("webConfig", "MPS_IP"), Common.GetValuesAppSetting("webConfig", "MPS_PORT"), logger);
+            mpsResponse resp = callGateway("cmd=CHECK_WALLET&requestId=" + guid + "&msisdn=" + Uri.EscapeDataString(msisdn ?? string.Empty), Common.GetValuesAppSetting("webConfig", "MPS_IP"), Common.GetValuesAppSetting("webConfig", "MPS_PORT"), logger);
             return resp == null ? "-1" : resp.responseCode;
         }
     }
