@@ -9,6 +9,8 @@ using Microsoft.Extensions.Configuration.Json;
 using Microsoft.Extensions.Caching.Memory;
 using ResfullApi.Models;
 using CommonObj.model;
+using System.Text.Json.Serialization;
+using ApiProcessToken.Models;
 
 namespace ApiProcess.Controllers
 {

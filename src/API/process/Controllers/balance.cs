@@ -1,3 +1,4 @@
+#pragma warning disable 1591
 using System;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -8,9 +9,16 @@ using System.Security.Cryptography;
 using System.Xml.Serialization;
 using System.Xml;
 using Microsoft.Extensions.Caching.Memory;
+using System.Xml.XPath;
+using System.Security.Cryptography.X509Certificates;
+using ApiProcessToken.Controllers;
+using System.Runtime;
 
 namespace ApiProcess.Controllers
 {
+    /// <summary>
+    /// 餘額更正
+    /// </summary>
     [Route("api/[controller]/[action]/data")]
     [ApiController]
     public partial class balance : ControllerBase

@@ -8,6 +8,10 @@ using ResfullApi.Models;
 using CommonObj.common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using log4net.Repository.Hierarchy;
+using log4net.Appender;
+using log4net.Layout;
+using log4net.Core;
 namespace ApiProcess.Controllers
 {
     [ApiController]
