@@ -1,141 +1,170 @@
+#pragma warning disable 1591
 using System;
-using Oracle.ManagedDataAccess;
-using Oracle.ManagedDataAccess.Types;
-using Oracle.ManagedDataAccess.Client;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using log4net;
-using CommonObj;
-using CommonObj.common;
+using Microsoft.Extensions.Logging;
 using System.Data;
-using Microsoft.Extensions.Caching.Distributed;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using System.Xml;
 using Microsoft.Extensions.Caching.Memory;
-using ResfullApi.Models;
-using ResfullApi.Models.balance;
-using ApiProcess.Models;
-using ApiProcess.Models.balance;
+using System.Xml.XPath;
+using System.Security.Cryptography.X509Certificates;
+using ApiProcessToken.Controllers;
+using System.Runtime;
 
 namespace ApiProcess.Controllers
 {
+    /// <summary>
+    /// 餘額更正
+    /// </summary>
+    [Route("api/[controller]/[action]/data")]
+    [ApiController]
     public partial class balance : ControllerBase
     {
-        [HttpPost]
-        public IActionResult balanceGetList([FromBody] object sendData)
+
+        public balance(IMemoryCache memoryCache)
         {
-            logger.Info("New request income balanceGetList :" + maskRequestToken(sendData));
-            balanceList toSend = new balanceList();
-            toSend.responseCode = "-1";
-            toSend.responseMessage = "Err unknow";
+            this.memoryCache = memoryCache;
+        }
+         [HttpPost]
+
+        public IActionResult usersAdminLogin([FromBody] dynamic sendData)
+        {
+
+            logger.Info("New request income admin Login :" + MaskLoginPassword(sendData));
+            ResfullApi.Models.responseObjLogin responseObj = new ResfullApi.Models.responseObjLogin();
+            responseObj.status = "-1";
+            responseObj.message = "Err unknow";
+
             try
             {
-                dynamic data = JObject.Parse(sendData.ToString());
-                string users = Convert.ToString(data["users"]);
-                string pass = Convert.ToString(data["id"]);
-                string name = Convert.ToString(data["name"]);
-                string token = Convert.ToString(data["token"]);
+                var data = JObject.Parse(sendData.ToString());
+                string username = Convert.ToString(data["users"]);
+                string password = Convert.ToString(data["pass"]);
                 string channel = Convert.ToString(data["channel"]);
                 string language = Convert.ToString(data["language"]);
-                string code = Convert.ToString(data["code"]);
-                string fromDate = Convert.ToString(data["fromDate"]);
-                string toDate = Convert.ToString(data["toDate"]);
-                string isActive = Convert.ToString(data["isActive"]);
-                string order = Convert.ToString(data["order"]);
-                string rowsOnPage = Convert.ToString(data["rowsOnPage"]);
-                string seqPage = Convert.ToString(data["seqPage"]);
-                if (string.IsNullOrEmpty(users)) users = "-1";
-                if (string.IsNullOrEmpty(pass)) pass = "-1";
-                if (string.IsNullOrEmpty(name)) name = "-1";
-                if (string.IsNullOrEmpty(code)) code = "-1";
-                if (string.IsNullOrEmpty(fromDate)) fromDate = "-1";
-                if (string.IsNullOrEmpty(toDate)) toDate = "-1";
-                if (string.IsNullOrEmpty(isActive)) isActive = "-1";
-                if (string.IsNullOrEmpty(order)) order = "asc";
-                if (string.IsNullOrEmpty(rowsOnPage)) rowsOnPage = "1000000000000";
-                if (string.IsNullOrEmpty(seqPage)) seqPage = "1";
-                if (string.IsNullOrEmpty(language)) language = "-1";
-                string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
-                string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
-                string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redis;
-                memoryCache.TryGetValue<redisConnection>("redis", out redis);
-                if (redis == null)
+
+                if (string.IsNullOrEmpty(language)) language = "0";
+                if (string.IsNullOrEmpty(username)) username = "-1";
+                if (string.IsNullOrEmpty(password)) password = "-1";
+                if (string.IsNullOrEmpty(channel)) channel = "-1";
+                
+                string ipaddress = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
+                string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
+                string password1 = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
+
+                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis ==null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
-                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
-                        .SetPriority(CacheItemPriority.High)
-                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
-                        .SetSize(1024);
-                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                      .SetSlidingExpiration(TimeSpan.FromMinutes(2))
+                      .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
+                      .SetPriority(CacheItemPriority.High)
+                      .SetSize(1024);
+                    redis = new CommonObj.common.redisConnection(ipaddress, port, password1);
                     redis.connet();
-                    memoryCache.Set<redisConnection>("redis", redis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
+
+
                 }
 
                 if (!redis.isConnet())
                 {
-                    bool isConnect = redis.connet();
-                    if (isConnect == false)
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
-                        toSend.responseCode = "-2";
-                        toSend.responseMessage = "System Update";
-                        logger.Info("confirmTicket response : " + toSend.ToString());
-                        return Ok(toSend);
+                        responseObj.status = "-2";
+                        responseObj.message = "System Update";
+                        logger.Info("confirmTicket response : " + responseObj.ToString());
+                        return Ok(responseObj);
                     }
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
-                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
-                        .SetPriority(CacheItemPriority.High)
-                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
-                        .SetSize(1024);
-                    memoryCache.Set<redisConnection>("redis", redis, cacheEntryOptions);
+                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
+                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
+                         .SetPriority(CacheItemPriority.High)
+                         .SetSize(1024);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                CommonObj.model.tokenObj requestToken = null;
-                if (!CommonFunction.checkToken(ipClient, token, channel, redis, logger, ref requestToken))
+
+
+                if(username == "-1"||password =="-1" ||channel =="-1")
                 {
-                    logger.Info("Authen token false");
-                    toSend.responseCode = "35";
-                    toSend.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, toSend.responseCode, language);
-                    logger.Info("confirmTicket response : " + toSend.ToString());
-                    return Ok(toSend);
+                    logger.Info("Authen false" );
+                    responseObj.status = "35";
+                    responseObj.message = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, responseObj.status, "");
+                    return Ok(responseObj);
                 }
-                DataSet ds = balanceDataAccess.balGetList(pass, users, name, code, fromDate, toDate, order, rowsOnPage, seqPage, isActive);
-                logger.Info("Call database balGetList success:");
-                toSend.responseCode = "0";
-                toSend.responseMessage = "Success";
-                if (ds != null && ds.Tables[0].Rows.Count > 0)
+              
+               
+                DataSet dtData = ResfullApi.Models.balance.balanceDataAccess.ADMIN_USERS_INFO(username, ResfullApi.Models.CustomEncryption.Encrypt(password));
+                logger.Info("Call database ADMIN_USERS_INFO success:");
+                if (dtData == null || dtData.Tables[0].Rows.Count == 0) {
+                    responseObj.status = "1";
+                    responseObj.message = "Login false";
+                    responseObj.role = "";
+                    responseObj.token = "";
+                    return Ok(responseObj);
+                }
+
+                string status = dtData.Tables[0].Rows[0]["status"].ToString();
+                if(status == "0")
                 {
-                    toSend.rowsOnPage = ds.Tables[0].Rows[0]["ROW_ON_PAGE"].ToString();
-                    toSend.seqPage = ds.Tables[0].Rows[0]["SEQ_PAGE"].ToString();
-                    toSend.totalPage = ds.Tables[0].Rows[0]["TOTAL_PAGE"].ToString();
-                    toSend.list = new balanceObj[ds.Tables[0].Rows.Count];
-                    for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
+                    DataSet dtFunc = ResfullApi.Models.balance.balanceDataAccess.ADMIN_USERS_FUNCTION(dtData.Tables[0].Rows[0]["role"].ToString());
+                    if (dtFunc != null && dtFunc.Tables[0].Rows.Count>0)
                     {
-                        balanceObj rec = new balanceObj();
-                        rec.id = ds.Tables[0].Rows[i]["id"].ToString();
-                        rec.code = ds.Tables[0].Rows[i]["code"].ToString();
-                        rec.name = ds.Tables[0].Rows[i]["name"].ToString();
-                        rec.min = ds.Tables[0].Rows[i]["v_min"].ToString();
-                        rec.max = ds.Tables[0].Rows[i]["v_max"].ToString();
-                        rec.isActive = ds.Tables[0].Rows[i]["IS_ACTIVE"].ToString();
-                        rec.note = ds.Tables[0].Rows[i]["NOTE"].ToString();
-                        rec.usersCreated = ds.Tables[0].Rows[i]["USERS_CREATED"].ToString();
-                        rec.dateCreated = ds.Tables[0].Rows[i]["DATE_CREATED"].ToString();
-                        rec.usersUpdate = ds.Tables[0].Rows[i]["USERS_UPDATE"].ToString();
-                        rec.dateUpdate = ds.Tables[0].Rows[i]["DATE_UPDATE"].ToString();
-                        toSend.list[i] = rec;
+                        responseObj.function = new ResfullApi.Models.adminFunctionObj[dtFunc.Tables[0].Rows.Count];
+                        for (int i= 0; i<dtFunc.Tables[0].Rows.Count; i++)
+                        {
+                            ResfullApi.Models.adminFunctionObj fobj = new ResfullApi.Models.adminFunctionObj();
+                            fobj.id = dtFunc.Tables[0].Rows[i]["id"].ToString();
+                            fobj.role = dtFunc.Tables[0].Rows[i]["ROLE"].ToString();
+                            fobj.name = dtFunc.Tables[0].Rows[i]["NAME"].ToString();
+                            fobj.link = dtFunc.Tables[0].Rows[i]["LINK"].ToString();
+                            fobj.note = dtFunc.Tables[0].Rows[i]["NOTE"].ToString();
+                            responseObj.function[i] = fobj;
+                        }
                     }
+
+                    string token = CommonObj.common.CommonFunction.createToken(redis, username, password, channel,"LOGIN_ADMIN","", dtData.Tables[0].Rows[0]["role"].ToString()).token;
+                    responseObj.status = dtData.Tables[0].Rows[0]["status"].ToString();
+                    responseObj.message = dtData.Tables[0].Rows[0]["message"].ToString();
+                    responseObj.role = dtData.Tables[0].Rows[0]["role"].ToString();
+                    responseObj.token = token;
+                    return Ok(responseObj);
                 }
+                responseObj.status = dtData.Tables[0].Rows[0]["status"].ToString();
+                responseObj.message = dtData.Tables[0].Rows[0]["message"].ToString();
+                responseObj.role = dtData.Tables[0].Rows[0]["role"].ToString();
+                responseObj.token = "";
+                return Ok(responseObj);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                logger.Info("exception: " + ex.ToString());
-                toSend.responseCode = "-2";
-                toSend.responseMessage = "System upgrade";
+                logger.Info("Err:" + ex.ToString());
             }
-            logger.Info("Responase to web: " + toSend.ToString());
-            return Ok(toSend);
+
+            logger.Info("Responase to web: " + responseObj.ToString());
+            return Ok(responseObj);
+        }
+
+        private static string MaskLoginPassword(object sendData)
+        {
+            try
+            {
+                JObject data = JObject.Parse(Convert.ToString(sendData));
+                if (data["pass"] != null) data["pass"] = "***";
+                return data.ToString(Newtonsoft.Json.Formatting.None);
+            }
+            catch (Exception)
+            {
+                return "";
+            }
         }
     }
 }

@@ -1,132 +1,99 @@
-using CommonObj.common;
-using CommonObj.model;
 using log4net;
-using Microsoft.AspNetCore.Mvc;
+using System;
+
 using Microsoft.Extensions.Configuration;
+using Microsoft.AspNetCore.Mvc;
+using System.Data;
+using ResfullApi.Models;
+using CommonObj.common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ResfullApi.Models;
-using System;
-using System.Data;
-
+using log4net.Repository.Hierarchy;
+using log4net.Appender;
+using log4net.Layout;
+using log4net.Core;
 namespace ApiProcess.Controllers
 {
-    //+ api/[controller]/[action]/data
+    [ApiController]
+    [Route("api/[controller]/[action]/data")]
     public partial class subApi : ControllerBase
     {
-        //api/subApi/buyCoins/data
+        private static readonly ILog logger = LogManager.GetLogger(typeof(subApi));
+
+
         [HttpPost]
-        public IActionResult buyCoins([FromBody] dynamic sendData)
+        public IActionResult subGetList([FromBody] object sendData)
         {
-            mpsResponseEx response = new mpsResponseEx();
-            response.status = "-1"; response.message = "Err unknow";
-            logger.Info("New request income newsBuy");
-            String IpMPS = "127.0.0.1";
-            String PortMPs = "0000";           
+            subList sendResults = new subList();
+            sendResults.status = "-1";
+            sendResults.message = "Err unknow";
             try
             {
-                dynamic jsonInput = JObject.Parse(sendData.ToString());
-                string serviceId = Convert.ToString(jsonInput["users"]);
-                string id = Convert.ToString(jsonInput["serviceId"]);
-                string subServiceCode = Convert.ToString(jsonInput["codeCoins"]);
-                string requestId = Convert.ToString(jsonInput["requestId"]);
-                string otp = Convert.ToString(jsonInput["otp"]);
+                subObjCheckStatus subSendReq = JsonConvert.DeserializeObject<subObjCheckStatus>(sendData.ToString());
+                logger.Debug("New request income subGetList:" + subSendReq);
 
-                if (string.IsNullOrEmpty(requestId)) requestId = "-1";
-                if (string.IsNullOrEmpty(otp)) otp = "-1";
-                string language = Convert.ToString(jsonInput["language"]);
-                if (String.IsNullOrEmpty(language)) language = "0";
-                string token = Convert.ToString(jsonInput["token"]);
-                string channel = Convert.ToString(jsonInput["channel"]);
-                string _host = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
-                string _port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
-                string _password = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string _ip_call = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redis = new redisConnection(_host, _port, _password);
-                if (redis.connet() == false)
+                dynamic objTemp = JObject.Parse(sendData.ToString());
+                string token = Convert.ToString(objTemp["token"]);
+                string channel = Convert.ToString(objTemp["channel"]);
+                string language = Convert.ToString(objTemp["language"]);
+                if(string.IsNullOrEmpty(language)) language = "0";
+                string redIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
+                string redPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
+                string redPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
+                string requestIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redConn = new redisConnection(redIp, redPort, redPass);
+                if (!redConn.connet())
                 {
                     logger.Info("Connect to redis false");
-                    response.status = "-2"; response.message = "System Update";
-                    return Ok(response);
+                    sendResults.status = "-2";
+                    sendResults.message = "System Update";
+                    return Ok(sendResults);
                 }
-                if (CommonFunction.checkToken(_ip_call, token, channel, redis, logger) == false)
+                if (!CommonFunction.checkToken(requestIP, token, channel, redConn, logger))
                 {
                     logger.Info("Authen token false");
-                    response.status = "35"; response.message = "Check Authen false";
-                    return Ok(response);
+                    sendResults.status = "35";
+                    sendResults.message = "Check Authen false";
+                    return Ok(sendResults);
                 }
-                DataSet ds_MPS = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(id);
-                IpMPS = ds_MPS.Tables[0].Rows[0]["MPS_IP"].ToString();
-                PortMPs = ds_MPS.Tables[0].Rows[0]["MPS_PORT"].ToString();
 
-                logger.Info("Start call charg money");
-                string cmd = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(serviceId ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(id ?? string.Empty) + "&subServiceCode=" + Uri.EscapeDataString(subServiceCode ?? string.Empty);
-                logger.Info("Request call charge: " + cmd.Replace("&otp=" + Uri.EscapeDataString(otp) + "&", "&otp=***&"));
-                String resultEx = ResfullApi.Models.Common.SocketUnSyn(cmd, IpMPS, Convert.ToInt32(PortMPs), 12000);
-                logger.Info("Result call charge: " + resultEx);
-                mpsResponse resCharingEx = JsonConvert.DeserializeObject<mpsResponse>(resultEx);
-                if (resCharingEx.responseCode == "0")
+                DataSet dsRes = subDataAccess.SUB_API_GET_LIST(subSendReq.msisdn,subSendReq.serviceid);
+                logger.Info("Call database SUB_API_GET_LIST success:" );
+                if(dsRes != null && dsRes.Tables[0].Rows.Count > 0)
                 {
-                    logger.Info("charge money success :");
-                    DataSet data = subDataAccess.subBuyCoins(serviceId, id, subServiceCode);
-                    logger.Info("Call database newsBuy success:");
-                    if (data != null && data.Tables[0].Rows.Count > 0)
+             
+                    sendResults.status = "0";
+                    sendResults.message = "success";
+                    sendResults.list = new subObj[dsRes.Tables[0].Rows.Count];
+                    for (int i = 0; i < dsRes.Tables[0].Rows.Count; i++)
                     {
-                        response.status = data.Tables[0].Rows[0]["status"].ToString();
-                        response.message = data.Tables[0].Rows[0]["message"].ToString();
-                        response.requestId = resCharingEx.requestID;
-                        return Ok(response);
+                        subObj obj = new subObj();
+                        obj.msisdn = dsRes.Tables[0].Rows[i]["msisdn"].ToString();
+                        obj.isactive = dsRes.Tables[0].Rows[i]["isactive"].ToString();
+                        obj.registerChannel = dsRes.Tables[0].Rows[i]["kenh_dk"].ToString();
+                        obj.registerDate = dsRes.Tables[0].Rows[i]["ngay_dk"].ToString();
+                        obj.cancelChannel = dsRes.Tables[0].Rows[i]["kenh_huy"].ToString();
+                        obj.cancelDate = dsRes.Tables[0].Rows[i]["ngay_huy"].ToString();
+                        obj.chargeDate = dsRes.Tables[0].Rows[i]["ngay_update_cuoc"].ToString();
+                        obj.serviceCode = dsRes.Tables[0].Rows[i]["sv_code"].ToString();
+                        obj.serviceName = dsRes.Tables[0].Rows[i]["sv_name"].ToString();
+                        obj.serviceId = dsRes.Tables[0].Rows[i]["serviceid"].ToString();
+                        obj.subserviceId = dsRes.Tables[0].Rows[i]["subserviceid"].ToString();
+                        sendResults.list[i] = obj;
                     }
+               
                 }
-                else
-                if (resCharingEx.responseCode == "100")
-                {
-                    response.status = "100";
-                    response.message = "Send OTP success to user, pls send this function with OTP & requestID agian for finsh";
-                    response.requestId = resCharingEx.requestID;
-                    return Ok(response);
-
-                }
-                else
-                if (resCharingEx.responseCode == "401")
-                {
-                    response.status = "-12";
-                    response.message = "Not enough money ";
-                    return Ok(response);
-                }
-                else
-                if (resCharingEx.responseCode == "415")
-                {
-                    response.status = "-13";
-                    response.message = "Invalid OTP code";
-                    return Ok(response);
-                }
-                else
-                if (resCharingEx.responseCode == "416")
-                {
-                    response.status = "-14";
-                    response.message = "Incorrect OTP code/ OTP code expired";
-                    return Ok(response);
-                }
-                else
-                if (resCharingEx.responseCode == "417")
-                {
-                    response.status = "-15";
-                    response.message = "Confirm OTP via USSD time out";
-                    return Ok(response);
-                }
-                else
-                {
-                    response.status = "-10";
-                    response.message = "System err";
-                    return Ok(response);
-                }
-            }
-            catch (Exception ex)
+                
+            }catch(Exception ex)
             {
-                logger.Info("Err:" + ex.ToString());
+                logger.Info("Err:"+ ex.ToString());
             }
-            return Ok(response);
+            logger.Info("Responase to web: " + sendResults.ToString());
+
+            return Ok(sendResults);
         }
+
+
+
     }
 }

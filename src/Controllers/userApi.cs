@@ -1,122 +1,149 @@
 using System;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.Primitives;
-using ResfullApi;
-using ResfullApi.Models;
-using CommonObj;
-using Microsoft.Extensions.Caching.Memory;
-using System.Security.Cryptography;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System.Data;
+using Microsoft.AspNetCore.Mvc;
+
+using log4net;
+using Newtonsoft.Json;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Configuration.Json;
+using Microsoft.Extensions.Caching.Memory;
+using ResfullApi.Models;
+using CommonObj.model;
+using System.Text.Json.Serialization;
+using ApiProcessToken.Models;
 
 namespace ApiProcess.Controllers
 {
+    [ApiController]
+    [Route("api/[controller]/[action]/data")]
     public partial class userApi : ControllerBase
     {
-        
-        [HttpPost]
-        public IActionResult usersChatSend([FromBody] dynamic sendData)
-        {
-            usersChatSend datardata = new usersChatSend();
-            datardata.status = "-1";
-            datardata.message = "Err unknow";
 
+
+        public userApi(IMemoryCache memoryCache)
+        {
+            this.memoryCache = memoryCache;
+        }
+
+        [HttpPost]
+        public IActionResult usersAdminLogin([FromBody] dynamic sendData)
+        {
+            logger.Info("New request income admin Login :");
+            responseObjLogin responseObjLoginVar = new responseObjLogin();
+            responseObjLoginVar.status = "-1";
+            responseObjLoginVar.message = "Err unknow";
             try
             {
-                dynamic data = JObject.Parse(sendData.ToString());
-                string users = Convert.ToString(data["users"]);
-                string serviceId = Convert.ToString(data["serviceId"]);
-                string users_receved = Convert.ToString(data["users_receved"]);
-                string message = Convert.ToString(data["message"]);
-                string title = Convert.ToString(data["title"]);
-                string chatId = Convert.ToString(data["chatId"]);
-                if (String.IsNullOrEmpty(chatId)) chatId = "-1";
-                string language = Convert.ToString(data["language"]);
-                if (String.IsNullOrEmpty(language)) language = "0";
+                dynamic dataRequest = Newtonsoft.Json.Linq.JObject.Parse(sendData.ToString());
+                string username = Convert.ToString(dataRequest["users"]);
+                string password = Convert.ToString(dataRequest["pass"]);
+                string clientID = Convert.ToString(dataRequest["channel"]);
+                string lang = Convert.ToString(dataRequest["language"]);
+                if (string.IsNullOrEmpty(lang)) lang = "0";
+                if (string.IsNullOrEmpty(username)) username = "-1";
+                if (string.IsNullOrEmpty(password)) password = "-1";
+                if (string.IsNullOrEmpty(clientID)) clientID = "-1";
 
-                JObject logData = JObject.Parse(sendData.ToString());
-                if (logData["token"] != null) logData["token"] = "***";
-                logger.Info("New request income usersChatSend :" + logData.ToString());
-         
-                #region Cache connect redis
-
-                String token = Convert.ToString(data["token"]);
-                String os = Convert.ToString(data["channel"]);
-
-                string ipRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
-                string portRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
-                string passredis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var IpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                //Get instance redis
-                common.redisConnection redis;
-
-                memoryCache.TryGetValue("redis", out redis);
+                string hostName = Common.GetValuesAppSetting("webConfig", "RedisIp");
+                string port = Common.GetValuesAppSetting("webConfig", "RedisPort");
+                string pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
+                string sessionID = HttpContext.Connection.RemoteIpAddress.ToString();
+                //check caching
+                CommonObj.common.redisConnection redis;
+                this.memoryCache.TryGetValue<CommonObj.common.redisConnection>
+                ("redis", out redis);
                 if (redis == null)
                 {
-
-                    var cacheEntry = new MemoryCacheEntryOptions()
-                                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
-                                       .SetAbsoluteExpiration(DateTimeOffset.Now.AddMonths(12))
-                                        .SetPriority(CacheItemPriority.High)
-                                       .SetSize(1024);
-
-                    redis = new common.redisConnection(ipRedis, portRedis, passredis);
+                    MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions
+                    {
+                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
+                        Priority = CacheItemPriority.High,
+                        SlidingExpiration = TimeSpan.FromMinutes(2),
+                        Size = 1024,
+                    };
+                    redis = new CommonObj.common.redisConnection(hostName, port, pass);
                     redis.connet();
-                    memoryCache.Set("redis", redis, cacheEntry);
-                    
+                    this.memoryCache.Set<CommonObj.common.redisConnection>("redis", redis, cacheEntryOptions);
                 }
                 if (!redis.isConnet())
                 {
                     if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
-                        datardata.status = "-2";
-                        datardata.message = "System Update";
-                        logger.Info("confirmTicket response : " + datardata.ToString());
-                        return Ok(datardata);
+                        responseObjLoginVar.status = "-2";
+                        responseObjLoginVar.message = "System Update";
+                        logger.Info("confirmTicket response : " + responseObjLoginVar.ToString());
+                        return Ok(responseObjLoginVar);
                     }
-                    var cacheEntry = new MemoryCacheEntryOptions()
-                                      .SetSlidingExpiration(TimeSpan.FromMinutes(2))
-                                      .SetAbsoluteExpiration(DateTimeOffset.Now.AddMonths(12))
-                                      .SetPriority(CacheItemPriority.High)
-                                      .SetSize(1024);
-                    memoryCache.Set("redis", redis, cacheEntry);
+                    else
+                    {
+                        MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions
+                        {
+                            AbsoluteExpiration = DateTime.Now.AddMonths(12),
+                            Priority = CacheItemPriority.High,
+                            SlidingExpiration = TimeSpan.FromMinutes(2),
+                            Size = 1024,
+                        };
+                        this.memoryCache.Set<CommonObj.common.redisConnection>("redis", redis, cacheEntryOptions);
+                    }
+
                 }
-                if (!common.CommonFunction.checkToken(IpAddress, token, os, redis, logger))
+                if (clientID.Equals("-1") || username.Equals("-1") || password.Equals("-1"))
                 {
-                    logger.Info("Authen token false");
-                    datardata.status = "35";
-                    datardata.message = "Check Authen false";
-                    return Ok(datardata);
+                    logger.Info("Authen false");
+                    responseObjLoginVar.status = "35";
+                    responseObjLoginVar.message = CommonObj.common.CommonFunction.getErrCodeObjFromRedis
+                    (redis, clientID, responseObjLoginVar.status, "");
+                    return Ok(responseObjLoginVar);
                 }
-                
-                #endregion
-
-                DataSet wdrdata = usersDataAccess.USERS_CHAT_SEND_MSG(users,
-                                 serviceId, users_receved, message,
-                                title, chatId);
-                logger.Info("Call database USERS_CHAT_SEND_MSG success:");
-                    if (wdrdata != null && wdrdata.Tables[0].Rows.Count > 0)
-                     {
-
-                        datardata.status = wdrdata.Tables[0].Rows[0]["status"].ToString();
-                        datardata.message = wdrdata.Tables[0].Rows[0]["message"].ToString();
-                        datardata.chatId = wdrdata.Tables[0].Rows[0]["CHAT_ID"].ToString();
+                DataSet myDS2 = usersDataAccess.ADMIN_USERS_INFO(username, CustomEncryption.Encrypt(password));
+                logger.Info("Call database ADMIN_USERS_INFO success:");
+                if (myDS2 == null || myDS2.Tables[0].Rows.Count == 0)
+                {
+                    responseObjLoginVar.status = "1";
+                    responseObjLoginVar.message = "Login false";
+                    responseObjLoginVar.role = "";
+                    responseObjLoginVar.token = "";
+                    return Ok(responseObjLoginVar);
+                }
+                string status = myDS2.Tables[0].Rows[0]["status"].ToString();
+                if (status.Equals("0"))
+                {
+                    DataSet myDS3 = usersDataAccess.ADMIN_USERS_FUNCTION(myDS2.Tables[0].Rows[0]["role"].ToString());
+                    if (myDS3 != null && myDS3.Tables[0].Rows.Count > 0)
+                    {
+                        responseObjLoginVar.function = new adminFunctionObj[myDS3.Tables[0].Rows.Count];
+                        for (int i = 0; i < myDS3.Tables[0].Rows.Count; i++)
+                        {
+                            adminFunctionObj adminFunctionObjVar = new adminFunctionObj();
+                            adminFunctionObjVar.id = myDS3.Tables[0].Rows[i]["id"].ToString();
+                            adminFunctionObjVar.role = myDS3.Tables[0].Rows[i]["ROLE"].ToString();
+                            adminFunctionObjVar.name = myDS3.Tables[0].Rows[i]["NAME"].ToString();
+                            adminFunctionObjVar.link = myDS3.Tables[0].Rows[i]["LINK"].ToString();
+                            adminFunctionObjVar.note = myDS3.Tables[0].Rows[i]["NOTE"].ToString();
+                            responseObjLoginVar.function[i] = adminFunctionObjVar;
+                        }
                     }
-
+                    tokenObj tokenObjVar = CommonObj.common.CommonFunction.createToken(redis, username, password, clientID, "LOGIN_ADMIN", "", myDS2.Tables[0].Rows[0]["role"].ToString());
+                    responseObjLoginVar.status = myDS2.Tables[0].Rows[0]["status"].ToString();
+                    responseObjLoginVar.message = myDS2.Tables[0].Rows[0]["message"].ToString();
+                    responseObjLoginVar.role = myDS2.Tables[0].Rows[0]["role"].ToString();
+                    responseObjLoginVar.token = tokenObjVar.token;
+                    return Ok(responseObjLoginVar);
+                }
+                responseObjLoginVar.status = myDS2.Tables[0].Rows[0]["status"].ToString();
+                responseObjLoginVar.message = myDS2.Tables[0].Rows[0]["message"].ToString();
+                responseObjLoginVar.role = myDS2.Tables[0].Rows[0]["role"].ToString();
+                responseObjLoginVar.token = "";
+                return Ok(responseObjLoginVar);
             }
             catch (Exception ex)
             {
-                datardata.status = "-1";
                 logger.Info("Err:" + ex.ToString());
             }
-
-            logger.Info("Responase to web: " + datardata.ToString());
-            return Ok(datardata);
-
+            logger.Info("Responase to web: " + responseObjLoginVar.ToString());
+            return Ok(responseObjLoginVar);
         }
-        
+
     }
 }

@@ -1,164 +1,273 @@
 using System;
-using System.Linq;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using System.Data;
-using log4net;
-using ResfullApi.Models;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.Hosting;
+using CommonObj.common;
+using System.Net.Sockets;
+using CommonObj;
+using CommonObj.model;
+using ResfullApi.Models.bet;
 using Oracle.ManagedDataAccess.Client;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using System.Text.RegularExpressions;
-using CommonObj.model;
 using Microsoft.Extensions.Caching.Memory;
+using System.Data;
+using System.Security.Cryptography;
+using System.Dynamic;
+using Oracle.ManagedDataAccess.Types;
+using ResfullApi.Models;
 
 namespace ApiProcessToken.Controllers
 {
+    [ApiController]
+    [Route("api/[controller]/[action]/data")]
     public partial class loto : ControllerBase
     {
-        [HttpPost]
-        public IActionResult confirmTicket([FromBody] object sendData)
+
+        public loto(IMemoryCache memoryCache)
         {
-            CommonObj.lotoModel.confirmTiketResponse resp = new CommonObj.lotoModel.confirmTiketResponse();
-            resp.responseCode = "-1";
-            resp.responseMessage = "Err unknow";
-            resp.transId = CommonObj.common.CommonFunction.getGuiId();
-            logger.Info("Request from UI getCurentTerm: " + Regex.Replace(sendData.ToString(), "(\"token\"\\s*:\\s*\")[^\"]*\"", "$1***\""));
-            string responseCode = "";
-            string requestId = string.Empty;
-            string sLang = string.Empty;
-            string transIdByTicket = string.Empty;
-            string amountBet = string.Empty;
-            string channel = string.Empty;
-            string listTicket = string.Empty;
+            this.memoryCache = memoryCache;
+        }
+
+        [HttpPost]
+        public IActionResult buyTicket([FromBody] Object sendData)
+        {
+            var response = new CommonObj.lotoModel.buyTicketResponse();
+            response.responseCode = "-1";
+            response.responseMessage = "Err unknow";
+
             try
             {
-                JObject jsonObj = JObject.Parse(sendData.ToString());
-                requestId = Convert.ToString(jsonObj["requestId"]);
-                transIdByTicket = Convert.ToString(jsonObj["transIdByTicket"]);
-                amountBet = Convert.ToString(jsonObj["paymentCode"]);
-                listTicket = Convert.ToString(jsonObj["token"]);
-                channel = Convert.ToString(jsonObj["channel"]);
-                responseCode = amountBet;
-                resp.requestId = requestId;
-                string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp"); ;
-                string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
-                string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteInfo = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisConnection;
-                if (!memoryCache.TryGetValue("redis", out redisConnection))
+                CommonObj.lotoModel.buyTicketObj da = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(sendData.ToString());
+                if (da.language != "0" && da.language != "1") da.language = "0";
+                //"0":tieng viet, "1":Tieng anh"
+                logger.Info("New request income bet :" + maskSecrets(da.ToString()));
+
+                //Put redis to memory---------------start------------
+                var redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
+                var redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
+                var redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
+                var ip = HttpContext.Connection.RemoteIpAddress.ToString();
+
+                common.redisConnection redisObj;
+                memoryCache.TryGetValue("redis", out redisObj);
+                if (redisObj == null)
                 {
-                    var cacheEntryOptions = new MemoryCacheEntryOptions
-                    {
-                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
-                        Priority = CacheItemPriority.High,
-                        SlidingExpiration = TimeSpan.FromMinutes(2),
-                        Size = 1024
-                    };
-                    redisConnection = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
-                    redisConnection.connet();
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    var cacheEntryOptions = new MemoryCacheEntryOptions()
+                  .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
+                  .SetPriority(CacheItemPriority.High)
+                  .SetSlidingExpiration(TimeSpan.FromMinutes(2))
+                  .SetSize(1024);
+
+                    redisObj = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redisObj.connet();
+                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
                 }
-                if (!redisConnection.isConnet())
+
+                if (!redisObj.isConnet())
                 {
-                    if (!redisConnection.connet())
+                    if (!redisObj.connet())
                     {
                         logger.Info("Connect to redis false");
-                        resp.responseCode = "-2";
-                        resp.responseMessage = "System Update";
-                        logger.Info("confirmTicket response : " + resp.ToString());
-                        return Ok(resp);
+                        response.responseCode = "-2";
+                        response.responseMessage = "System Update";
+                        logger.Info("buyTicket response : " + response.ToString());
+                        return Ok(response);
                     }
-                    var cacheEntryOptions = new MemoryCacheEntryOptions
-                    {
-                        AbsoluteExpiration = DateTime.Now.AddMonths(12),
-                        Priority = CacheItemPriority.High,
-                        SlidingExpiration = TimeSpan.FromMinutes(2),
-                        Size = 1024
-                    };
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    var cacheEntryOptions = new MemoryCacheEntryOptions()
+                  .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
+                  .SetPriority(CacheItemPriority.High)
+                  .SetSlidingExpiration(TimeSpan.FromMinutes(2))
+                  .SetSize(1024);
+                    memoryCache.Set("redis", redisObj, cacheEntryOptions); //dat lai vao bo nho
+
                 }
-                CommonObj.model.tokenObj tokenModel = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteInfo, listTicket, channel, redisConnection, logger, ref tokenModel))
+                
+
+                //Check second  Authen token
+                tokenObj tokenO = null;
+                if (!common.CommonFunction.checkToken(ip, da.token, da.channel, redisObj, logger, ref tokenO))
                 {
                     logger.Info("Authen token false");
-                    resp.responseCode = "35";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
-                    logger.Info("confirmTicket response : " + resp.ToString());
-                    return Ok(resp);
+                    response.responseCode = "35";
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    logger.Info("buyTicket response : " + response.ToString());
+                    return Ok(response);
                 }
-                if (!redisConnection.existsByKey(Convert.ToInt16(redisConnection.DB_INDEX_DATA_USER), transIdByTicket))
-                {
-                    logger.Info("Request buy ticket not exits");
-                    resp.responseCode = "41";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
-                    logger.Info("confirmTicket response : " + resp.ToString());
-                    return Ok(resp);
-                }
-                CommonObj.lotoModel.buyTicketObj buyTicketObj = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(redisConnection.getByKey(redisConnection.DB_INDEX_DATA_USER, transIdByTicket));
-                redisConnection.delByKey(redisConnection.DB_INDEX_DATA_USER, transIdByTicket);
-                /* Call service payment */
 
-                string responsecode = "-2";
-                if (channel != "WALLET")
+                if (tokenO != null)
                 {
-                    responsecode = CommonObj.common.CommonFunction.chargeGW(redisConnection, resp.transId, buyTicketObj.msisdn, buyTicketObj.buyTicketResponse.totalMoneyPayment, logger);
-                    responseCode = resp.transId;
-                    if (responsecode != "0")
+                    if (tokenO.msisdn != da.msisdn)
                     {
-                        logger.Info("Charge false so exit");
-                        resp.responseCode = responsecode;
-                        resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
-                        logger.Info("confirmTicket response : " + resp.ToString());
-                        return Ok(resp);
+                        logger.Info("Authen token false");//giao dich thue bao khong khop voi token
+                        response.responseCode = "35";
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        logger.Info("buyTicket response : " + response.ToString());
+                        return Ok(response);
                     }
                 }
 
-                bool bInsertDb = false;
+                //check blacklist
+                var blackListObj = common.CommonFunction.getBlackListFromRedis(redisObj, "2", "-1", da.msisdn);
+                if (blackListObj != null)
+                {
+                    logger.Info("Blacklist roi" + da.msisdn);
+                    response.responseCode = "26";
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    logger.Info("buyTicket response : " + response.ToString());
+                    return Ok(response);
+                }
+                logger.Info("So nay ko blacklist" + da.msisdn);
+
+
+                //kiem tra tra sau
+                if (da.channel != "WALLET")
+                {
+                    logger.Info("Channel !=WALLET tuc la mua ve qua tai khoan goc cua thue bao: " + da.msisdn);
+                    var cusType = common.CommonFunction.chargeGWGetPackage(redisObj, CommonObj.common.CommonFunction.getGuiId(), da.msisdn, logger);
+                    if (cusType == "unknow")
+                    {
+                        logger.Info("View :" + da.msisdn + " loi nen exit with update system");
+                        response.responseCode = "-2";
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        logger.Info("buyTicket response : " + response.ToString());
+                        return Ok(response);
+                    }
+
+
+                    var traSauData = CommonObj.common.CommonFunction.getParamObjFromRedis(redisObj, "THUEBAO_TRASAU", "THUEBAO_TRASAU", "SYSTEM").values;//data like ",1,2,3,4,5,"
+                    if (traSauData.IndexOf("," + cusType + ",") >= 0)//nếu lớn hơn 0 tức là ok tìm thấy: ý nghĩa check thue bao tra sau
+                    {
+                        logger.Info("Thue bao :" + da.msisdn + " la tra sau--> not play on ussd or web channel. Tra ma loi 23");
+                        response.responseCode = "23";
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        logger.Info("buyTicket response : " + response.ToString());
+                        return Ok(response);
+                    }
+                }
+
+
+                int isPromotion = 0;
+                int promotionStatus = 0;
+                long addCash = 0;
+                long pCash = 0;
+                long promotionId = -1;
+                long moneyPayment = 0;
+
+                //Get term info.--------------------------------------
+                var termObj = common.CommonFunction.getTermObjObjFromRedis(redisObj, da.gameId);
+
+                //xử lý trường hợp phiên lỡ thì mua thêm 10 phút
+                var _endDate= new DateTime();
                 try
                 {
-                    string listTicketDetail = "";
-                    for (int i = 0; i < buyTicketObj.ticket.Length; i++)
-                    {
-                        if (i == 0)
-                            listTicketDetail = buyTicketObj.buyTicketResponse.termObj.id + "#" + buyTicketObj.ticket[i].money + "#" + buyTicketObj.ticket[i].code;
-                        else listTicketDetail = listTicketDetail + "*" + buyTicketObj.buyTicketResponse.termObj.id + "#" + buyTicketObj.ticket[i].money + "#" + buyTicketObj.ticket[i].code;
-                    }
-                    DataSet ds = ResfullApi.Models.bet.lotoDataAccess.lotoInsertBet(buyTicketObj.msisdn, buyTicketObj.buyTicketResponse.promotionId, listTicketDetail, buyTicketObj.buyTicketResponse.totalMoneyPayment, buyTicketObj.requestId, buyTicketObj.buyTicketResponse.transId, resp.requestId, resp.transId, responseCode, "Success", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), "0", buyTicketObj.gameId, buyTicketObj.channel, buyTicketObj.language);
+                     _endDate = DateTime.ParseExact(termObj.endDate, "dd/MM/yyyy HH:mm:ss", null);
+                }catch
+                {
+
+                }
+               
+
+                logger.Info("_endDate chua add 10 phut: "+ _endDate.ToString());
+                var time = new TimeSpan(0, 10, 0);
+                _endDate = _endDate.Add(time);
+                logger.Info("_endDate da add 10 phut: " + _endDate.ToString());
+
+               
+                var dNow = DateTime.Now;
+                logger.Info("dNow : " + dNow.ToString());
+                if (dNow > _endDate)
+                {
+                    logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
+                    response.responseCode = "-2";
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    logger.Info("buyTicket response : " + response.ToString());
+                    return Ok(response);
+                }
+                //date time ok
+                logger.Info("Check thoi gian da OK, xin moi tiep tuc");
+
+                // check từng ticket
+                if (!common.CommonFunction.checkTicket(da, out addCash))
+                {
+                    logger.Info("Check ticket false");
+                    response.responseCode = "3";
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    logger.Info("buyTicket response : " + response.ToString());
+                    return Ok(response);
+                }
+                if (!string.IsNullOrEmpty(da.promotionCode))
+                {
+                    DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getPromotionByCode(da.promotionCode, da.msisdn);
                     if (ds != null && ds.Tables[0].Rows.Count > 0)
                     {
-                        resp.orderId = ds.Tables[0].Rows[0]["bill_code"].ToString();
-                        resp.listTiketId = ds.Tables[0].Rows[0]["tran_code"].ToString();
-                        resp.responseCode = "0";
-                        resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
-                        logger.Info("confirmTicket response : " + resp.ToString());
-                        return Ok(resp);
+                        promotionId = Convert.ToUInt32(ds.Tables[0].Rows[0]["ID"].ToString());
+                        pCash = Convert.ToUInt32(ds.Tables[0].Rows[0]["MONEY"].ToString());
+                        promotionStatus = Convert.ToUInt16(ds.Tables[0].Rows[0]["STATUS"].ToString());
+                        if (promotionStatus == 2)
+                        {
+                            logger.Info("Promotion code have use");
+                            response.responseCode = "38";
+                            response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                            logger.Info("buyTicket response : " + response.ToString());
+                            return Ok(response);
+                        }
+                        else if (promotionStatus == 0)
+                        {
+                            logger.Info("Promotion is not active");
+                            response.responseCode = "40";
+                            response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                            logger.Info("buyTicket response : " + response.ToString());
+                            return Ok(response);
+                        }
+                        else if (promotionStatus == 1)
+                        {
+                            logger.Info("Promotion code OK");
+                            isPromotion = 1;
+                        }
+                    }
+                    else
+                    {
+                        logger.Info("Promotion code invalid");
+                        response.responseCode = "39";
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        logger.Info("buyTicket response : " + response.ToString());
+                        return Ok(response);
                     }
                 }
-                catch (Exception ex)
-                {
-                    logger.Info("Insert bet into Database errr " + ex.Message, ex);
-                    bInsertDb = false;
-                }
 
-                if (!bInsertDb)
-                {
-                    logger.Info("Insert bet into Database err so write log for revert");
-                    resp.responseCode = "-2";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
-                    logger.Info("confirmTicket response : " + resp.ToString());
-                    return Ok(resp);
-                }
+                if (isPromotion != 1) pCash = 0;
+                //neu la promotion thi tru tien vao tong cash nap nhieu/it chi xet tong cash thoi
+                if (pCash >= addCash) moneyPayment = 0;
+                else moneyPayment = addCash - pCash;
 
+                response.responseCode = "0";
+                response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                response.termObj = termObj;
+                response.requestId = da.requestId;
+                response.transId = common.CommonFunction.getGuiId();
+                response.isPromotion = isPromotion.ToString();
+                response.totalMoney = addCash.ToString();
+                response.totalMoneyPromotion = pCash.ToString();
+                response.totalMoneyPayment = moneyPayment.ToString();
+                response.promotionId = promotionId.ToString();
+                da.buyTicketResponse = response; //Luong nay dc bo nho
+
+                var timeout = Convert.ToInt16(common.CommonFunction.getParamObjFromRedis(redisObj, "TICKET_CONFIRM_TIMEOUT", "TICKET_CONFIRM_TIMEOUT", "SYSTEM").values);
+                var time1 = new TimeSpan(0, 0, timeout);
+                //Kieu du lieu: key -> value -> time expire
+                redisObj.setByKey(redisObj.DB_INDEX_DATA_USER, response.transId, da.ToString(), time1);//userdata
+
+               
             }
             catch (Exception ex)
             {
                 logger.Info("getCurentTerm exception: " + ex.ToString());
+                response = new CommonObj.lotoModel.buyTicketResponse();
+                response.responseCode = "-1";
+                response.responseMessage = "Err unknow";
             }
-            logger.Info("confirmTicket response : " + resp.ToString());
-            return Ok(resp);
+
+
+            logger.Info("buyTicket response : " + response.ToString());
+            return Ok(response);
         }
     }
 }

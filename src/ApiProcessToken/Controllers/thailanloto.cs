@@ -1,159 +1,308 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-
-using Newtonsoft.Json;
+using System.Data;
+using System.Reflection;
 using log4net;
-using Newtonsoft.Json.Linq;
-using ResfullApi.Models;
-using CommonObj;
-using CommonObj.model;
-using CommonObj.common;
-using CommonObj.lotoModel;
+using log4net.Config;
+using log4net.Repository;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Cors;
 using Microsoft.Extensions.Caching.Memory;
-using ApiProcessToken.Models.common;
+using Newtonsoft.Json;
+using Oracle.ManagedDataAccess.Client;
+using ResfullApi.Models.bet;
+using System.Security.Cryptography;
+using CommonObj.common;
+using System.Text.RegularExpressions;
 
 namespace ApiProcessToken.Controllers
 {
+    [ApiController]
+    [Route("api/[controller]/[action]/data")]
     public partial class thailanloto : ControllerBase
     {
-        [HttpPost]
-        public IActionResult getRandomListTicket([FromBody] object sendData)
+        private IMemoryCache memoryCache;
+        static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        public thailanloto(IMemoryCache memoryCache)
         {
-            getListTicketResponse response = new getListTicketResponse();
-            response.responseCode = "-1";
-            response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getRandomListTicket: " + maskSecrets(sendData.ToString()));
-
-            String index = "";
-            string requestid = string.Empty;
-            string lang = string.Empty;
-            string total = string.Empty;
-            string token = string.Empty;
-            string channel = string.Empty;
-            string gameId = string.Empty;
+            this.memoryCache = memoryCache;
+        }
+        [HttpPost]
+        public IActionResult buyTicket([FromBody] dynamic sendData)
+        {
+            CommonObj.lotoModel.buyTicketResponse re = new CommonObj.lotoModel.buyTicketResponse();
+            re.responseCode = "-1";
+            re.responseMessage = "Err unknow";
             try
-            {                
-                JObject contactObj = JObject.Parse(sendData.ToString());
-                requestid = Convert.ToString(contactObj["requestId"]);
-                lang = Convert.ToString(contactObj["language"]);
-                total = Convert.ToString(contactObj["total"]);
-                token = Convert.ToString(contactObj["token"]);
-                channel = Convert.ToString(contactObj["channel"]);
-                gameId = Convert.ToString(contactObj["gameId"]);
-                response.requestId = requestid;
-                //validate data request
-                if (string.IsNullOrEmpty(requestid)) requestid = "";
-                if (string.IsNullOrEmpty(lang)) lang = "0";
-                if (string.IsNullOrEmpty(token)) token = "";
-                if (string.IsNullOrEmpty(total)) total = "10";
-                //create cache
-                string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
-                string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
-                string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string myIp = HttpContext.Connection.RemoteIpAddress.ToString();
-                //get from cache
-                memoryCache.TryGetValue("redis", out redisConnection redisConn);
-                // hoac tao moi nho
-                if (redisConn == null)
+            {
+                CommonObj.lotoModel.buyTicketObj reqObj = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(Convert.ToString(sendData));
+                if (reqObj.language != "0" && reqObj.language != "1") reqObj.language = "0";
+                logger.Info("New request income bet :" + maskSecrets(reqObj.ToString()));
+                String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
+                String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
+                String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
+                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
-                    var cacheEntryOptions = new MemoryCacheEntryOptions()
-                            .SetSlidingExpiration(TimeSpan.FromMinutes(2))
-                                      .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
-                                      .SetPriority(CacheItemPriority.High)
-                                      .SetSize(1024);
-                    redisConn = new redisConnection(redisIp, redisPort, redisPass);
-                    redisConn.connet();
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
+                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
+                        // Make cache piority high
+                        .SetPriority(CacheItemPriority.High)
+                        // Cached will be  destroyed after 2 minutes.
+                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
+                        // Set cache memory size
+                        .SetSize(1024)
+                        ;
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    // Save cache with Set method
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-
-                //Create connect to redies
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
-                        response.responseCode = "-2";
-                        response.responseMessage = "System Update";
-                        logger.Info("confirmTicket response : " + response.ToString());
-                        return Ok(response);
+                        re.responseCode = "-2";
+                        re.responseMessage = "System Update";
+                        logger.Info("buyTicket response : " + re.ToString());
+                        return Ok(re);
                     }
-                    var cacheEntryOptions = new MemoryCacheEntryOptions()
-                            .SetSlidingExpiration(TimeSpan.FromMinutes(2))
-                                      .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
-                                      .SetPriority(CacheItemPriority.High)
-                                      .SetSize(1024);
-
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
+                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
+                        // Make cache piority high
+                        .SetPriority(CacheItemPriority.High)
+                        // Cached will be  destroyed after 2 minutes.
+                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
+                        // Set cache memory size
+                        .SetSize(1024)
+                        ;
+                    // Save cache with Set method
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                //check token valid
-                tokenObj tokenStruct = null;
-                if (!CommonFunction.checkToken(myIp, token, channel, redisConn, logger, ref tokenStruct))
+                CommonObj.model.tokenObj tObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, reqObj.token, reqObj.channel, redis, logger, ref tObj))
                 {
                     logger.Info("Authen token false");
-                    response.responseCode = "35"; //invalid token
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
-                    logger.Info("confirmTicket response : " + response.ToString());
-                    return Ok(response);
+                    re.responseCode = "35";
+                    re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                    logger.Info("buyTicket response : " + re.ToString());
+                    return Ok(re);
                 }
-                /// khi nay da dam bao ket non voi redis
+                else
+                {
+                    if (tObj != null)
+                    {
+                        if (tObj.msisdn != reqObj.msisdn)
+                        {
+                            logger.Info("Authen token false");
+                            re.responseCode = "35";
+                            re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                            logger.Info("buyTicket response : " + re.ToString());
+                            return Ok(re);
+                        }
+                    }
+                    //kiem tra so dien thoai
+                    CommonObj.model.blacklistObj bl = CommonObj.common.CommonFunction.getBlackListFromRedis(redis, "2", "-1", reqObj.msisdn);
 
-                //get current period
-                termObj currentTerm = CommonFunction.getTermObjObjFromRedis(redisConn, gameId);
-                //check timsestamp
-                DateTime _endDate = new DateTime();
-                try
-                {
-                    _endDate = DateTime.ParseExact(currentTerm.endDate, "dd/MM/yyyy HH:mm:ss", null);
-                }
-                catch
-                {
+                    if (bl != null)
+                    {
+                        logger.Info("Blacklist roi" + reqObj.msisdn);
+                        re.responseCode = "26";
+                        re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                        logger.Info("buyTicket response : " + re.ToString());
+                        return Ok(re);
+                    }
+                    else
+                    {
+                        logger.Info("So nay ko blacklist" + reqObj.msisdn);
+                    }
 
-                }
-                logger.Info("_endDate chua add 5 phut: " + _endDate.ToString());
-                TimeSpan t = new TimeSpan(0, 5, 0);
-                _endDate = _endDate + t;
-                logger.Info("_endDate da add 5 phut: " + _endDate.ToString());
-                DateTime dNow = DateTime.Now;
-                logger.Info("dNow : " + dNow.ToString());
-                //term had end;
-                if (dNow > _endDate)
-                {
-                    logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
-                    response.responseCode = "2";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
-                    logger.Info("buyTicket response : " + response.ToString());
-                    return Ok(response);
-                }
-                logger.Info("Check thoi gian da OK, xin moi tiep tuc");
-                //status # 1
-                if (currentTerm.status != "1")
-                {
-                    //Thoi gian chua mo
-                    logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
-                    response.responseCode = "2";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
-                    logger.Info("buyTicket response : " + response.ToString());
-                    return Ok(response);
+                    uint isPromotion = 0;
+                    int status = 0;//0: khong active, 1: dang su dung, 2: da su dung
+                    long value = 0;
+                    long discount = 0;
+                    long promotionId = -1;
+                    long moneyPayment = 0;
+
+                    //kiem tra thoi gian dat cuoc
+                    CommonObj.model.termObj termObj = CommonObj.common.CommonFunction.getTermObjObjFromRedis(redis, reqObj.gameId);
+                    DateTime _endDate = new DateTime();
+                    try
+                    {
+                        _endDate = DateTime.ParseExact(termObj.endDate, "dd/MM/yyyy HH:mm:ss", null);
+                    }
+                    catch
+                    {
+
+                    }
+                    //cho phep mua them 5 phut
+                    logger.Info("_endDate chua add 5 phut: " + _endDate.ToString());
+                    TimeSpan ts = new TimeSpan(0, 5, 0);
+                    _endDate = _endDate + ts;
+                    logger.Info("_endDate da add 10 phut: " + _endDate.ToString());
+
+                    DateTime dNow = DateTime.Now;
+                    logger.Info("dNow : " + dNow.ToString());
+                    if (dNow > _endDate || termObj.status != "1")
+                    {
+                        logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
+                        re.responseCode = "-2";
+                        re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                        logger.Info("buyTicket response : " + re.ToString());
+                        return Ok(re);
+                    }
+                    else
+                    {
+                        logger.Info("Check thoi gian da OK, xin moi tiep tuc");
+
+                        if (reqObj.channel == "USSD")
+                            redis.delByKey(redis.DB_INDEX_DATA_USER, "TRANS_" + reqObj.msisdn);
+
+                        if (!CommonObj.common.CommonFunction.checkTicket_THAILAN(reqObj, ref value))
+                        {
+                            logger.Info("Check ticket false");
+                            re.responseCode = "3";
+                            re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                            logger.Info("buyTicket response : " + re.ToString());
+                            return Ok(re);
+                        }
+
+                        List<string> lst = ApiProcessToken.Models.common.FunctionThaiLan.getListTicketBuy(redis, reqObj, termObj.id);
+                        if (lst.Count > 0)
+                        {
+                            logger.Info("Check ticket da co ve bi mua roi");
+                            re.responseCode = "42";
+                            re.responseMessage = String.Join(",", lst);
+                            logger.Info("buyTicket response : " + re.ToString());
+                            return Ok(re);
+                        }
+
+                        if (!String.IsNullOrEmpty(reqObj.promotionCode))
+                        {
+                            DataSet ds = lotoDataAccess.getPromotionByCode(reqObj.promotionCode, reqObj.msisdn);
+                            if (ds != null && ds.Tables[0].Rows.Count > 0)
+                            {
+                                promotionId = Convert.ToUInt32(ds.Tables[0].Rows[0]["ID"].ToString());
+                                discount = Convert.ToUInt32(ds.Tables[0].Rows[0]["MONEY"].ToString());
+                                status = Convert.ToUInt16(ds.Tables[0].Rows[0]["STATUS"].ToString());
+                                if (status == 2)
+                                {
+                                    logger.Info("Promotion code have use");
+                                    re.responseCode = "38";
+                                    re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                                    logger.Info("buyTicket response : " + re.ToString());
+                                    return Ok(re);
+                                }
+                                else if (status == 0)
+                                {
+                                    logger.Info("Promotion is not active");
+                                    re.responseCode = "40";
+                                    re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                                    logger.Info("buyTicket response : " + re.ToString());
+                                    return Ok(re);
+                                }
+                                else if (status == 1)
+                                {
+                                    logger.Info("Promotion code OK");
+                                    isPromotion = 1;
+                                }
+
+                            }
+                            else
+                            {
+                                logger.Info("Promotion code invalid");
+                                re.responseCode = "39";
+                                re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                                logger.Info("buyTicket response : " + re.ToString());
+                                return Ok(re);
+                            }
+                        }
+
+                        int tmpTicketMoneyPerHalfAsa = 0;
+                        int tmpTotalMoney = 0;
+                        if (reqObj.ticket.Length == 1)
+                        {
+                            tmpTicketMoneyPerHalfAsa = 199;
+                            tmpTotalMoney = 199;
+                        }
+                        else if (reqObj.ticket.Length == 2)
+                        {
+                            tmpTicketMoneyPerHalfAsa = 199;
+                            tmpTotalMoney = 398;
+                        }
+                        else if (reqObj.ticket.Length == 3)
+                        {
+                            tmpTicketMoneyPerHalfAsa = 199;
+                            tmpTotalMoney = 597;
+                        }
+                        else if (reqObj.ticket.Length == 4)
+                        {
+                            tmpTicketMoneyPerHalfAsa = 199;
+                            tmpTotalMoney = 796;
+                        }
+                        else if (reqObj.ticket.Length == 5)
+                        {
+                            tmpTicketMoneyPerHalfAsa = 191;
+                            tmpTotalMoney = 955;
+                        }
+                        else
+                        {
+                            logger.Info("Ticket ko qua 5 ve");
+                            re.responseCode = "3";
+                            re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                            logger.Info("buyTicket response : " + re.ToString());
+                            return Ok(re);
+                        }
+
+                        for (int i = 0; i < reqObj.ticket.Length; i++)
+                        {
+                            reqObj.ticket[i].money = tmpTicketMoneyPerHalfAsa.ToString();
+                        }
+
+                        //kiem tra so tien
+
+                        value = tmpTotalMoney;
+
+                        if (discount < value) moneyPayment = value - discount;
+                        else moneyPayment = 0;
+
+                        re.responseCode = "0";
+                        re.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, reqObj.channel, re.responseCode, reqObj.language);
+                        re.termObj = termObj;
+                        re.requestId = reqObj.requestId;
+                        if (reqObj.channel == "USSD")
+                            re.transId = "TRANS_" + reqObj.msisdn;
+                        else
+                            re.transId = "TRANS_" + CommonObj.common.CommonFunction.getGuiId();
+                        re.isPromotion = isPromotion.ToString();
+                        re.totalMoney = value.ToString();
+                        re.totalMoneyPromotion = discount.ToString();
+                        re.totalMoneyPayment = moneyPayment.ToString();
+                        re.promotionId = promotionId.ToString();
+                        reqObj.buyTicketResponse = re;
+                        int waitConfirm = Convert.ToInt16(CommonObj.common.CommonFunction.getParamObjFromRedis(redis, "TICKET_CONFIRM_TIMEOUT", "TICKET_CONFIRM_TIMEOUT", "SYSTEM").values);
+                        TimeSpan t = new TimeSpan(0, 0, waitConfirm);
+                        redis.setByKey(redis.DB_INDEX_DATA_USER, re.transId, reqObj.ToString(), t);
+                    }
                 }
 
-                List<string> ticketList = FunctionThaiLan.getListTicketFree(redisConn, Convert.ToInt16(total), currentTerm.id);
-                response.requestId = requestid;
-                response.termObj = currentTerm;
-                response.responseCode = "0";
-                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
-                response.ticket = ticketList.ToArray();
-                logger.Info("getListTicketFree response : " + response.ToString());
-                return Ok(response);
+
             }
             catch (Exception ex)
             {
                 logger.Info("getCurentTerm exception: " + ex.ToString());
             }
+            logger.Info("buyTicket response : " + re.ToString());
+            return Ok(re);
+        }
+ 
 
-            logger.Info("confirmTicket response : " + response.ToString());
-            return Ok(response);
+        private static string maskSecrets(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
         }
     }
 }
