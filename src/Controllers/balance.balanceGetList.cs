@@ -57,7 +57,7 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue<redisConnection>("redis", out redis);
                 if (redis == null)
@@ -91,8 +91,8 @@ namespace ApiProcess.Controllers
                     memoryCache.Set<redisConnection>("redis", redis, cacheEntryOptions);
                 }
 
-                CommonObj.model.tokenObj requestToken = null;
-                if (!CommonFunction.checkToken(ipClient, token, channel, redis, logger, ref requestToken))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     toSend.responseCode = "35";

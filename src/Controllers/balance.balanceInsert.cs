@@ -46,10 +46,10 @@ namespace ApiProcess.Controllers
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string returnUrl = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection rd;
-                memoryCache.TryGetValue("redis", out rd);
-                if (rd == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -58,13 +58,13 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    rd = new redisConnection(RedisIp, RedisPort, RedisPass);
-                    rd.connet();
-                    memoryCache.Set("redis", rd, cacheEntryOptions);
+                    redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!rd.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!rd.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         rs.responseCode = "-2";
@@ -79,14 +79,14 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    memoryCache.Set("redis", rd, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                tokenObj rs_1 = null;
-                if (!CommonFunction.checkToken(returnUrl, token, channel, rd, logger, ref rs_1))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     rs.responseCode = "35";
-                    rs.responseMessage = CommonFunction.getErrCodeObjFromRedis(rd, channel, rs.responseCode, language);
+                    rs.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, rs.responseCode, language);
                     logger.Info("confirmTicket response : " + rs.ToString());
                     return Ok(rs);
                 }

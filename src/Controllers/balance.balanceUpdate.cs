@@ -53,7 +53,7 @@ namespace ApiProcess.Controllers
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                String ClientIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
                 if (redis == null)
@@ -86,7 +86,7 @@ namespace ApiProcess.Controllers
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(ClientIP, token, channel, redis, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     model.responseCode = "35";

@@ -38,7 +38,7 @@ namespace ApiProcess.Controllers
             try
             {
                 JObject jsonMsg = JObject.Parse(sendData.ToString());
-                String authorization = Convert.ToString(jsonMsg["token"]);
+                String token = Convert.ToString(jsonMsg["token"]);
                 String msisdn = Convert.ToString(jsonMsg["msisdn"]);
                 String type = Convert.ToString(jsonMsg["type"]);
                 String serviceId = Convert.ToString(jsonMsg["serviceId"]);
@@ -57,10 +57,10 @@ namespace ApiProcess.Controllers
                 String RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                redisConnection redisCache;
+                redisConnection redis;
                 string key = "redis";
-                memoryCache.TryGetValue(key, out redisCache);
-                if (redisCache == null)
+                memoryCache.TryGetValue(key, out redis);
+                if (redis == null)
                 {
                     // Key not in cache, so get data.
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -70,13 +70,13 @@ namespace ApiProcess.Controllers
                         .SetSize(1024);
 
                     // Save data in cache.
-                    redisCache = new redisConnection(RedisIp, RedisPort, RedisPass);
-                    redisCache.connet();
-                    memoryCache.Set(key, redisCache, cacheEntryOptions);
+                    redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set(key, redis, cacheEntryOptions);
                 }
-                if (!redisCache.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisCache.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -91,17 +91,17 @@ namespace ApiProcess.Controllers
                       .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                       .SetPriority(CacheItemPriority.High)
                       .SetSize(1024);
-                        memoryCache.Set(key, redisCache, cacheEntryOptions);
+                        memoryCache.Set(key, redis, cacheEntryOptions);
 
 
                     }
                 }
-                tokenObj mtoken = null;
-                if (!CommonFunction.checkToken(HttpContext.Connection.RemoteIpAddress.ToString(), authorization, channel, redisCache, logger, ref mtoken))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(HttpContext.Connection.RemoteIpAddress.ToString(), token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCache, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

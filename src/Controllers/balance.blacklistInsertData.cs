@@ -48,27 +48,27 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisconns;
-                if (!memoryCache.TryGetValue<redisConnection>("redis", out redisconns))
+                redisConnection redis;
+                if (!memoryCache.TryGetValue<redisConnection>("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(System.DateTime.Now.AddMonths(12))
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
-                    redisconns = new redisConnection(redisIp, redisPort, redisPass);
-                    redisconns.connet();
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", redisconns, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
 
 
-                if (!redisconns.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisconns.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         e.responseCode = "-2";
@@ -82,16 +82,16 @@ namespace ApiProcess.Controllers
                        .SetPriority(CacheItemPriority.High)
                        .SetSize(1024);
                     // Save data in cache.
-                    memoryCache.Set("redis", redisconns, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
                 }
 
-                tokenObj objCheckToken = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ip, token, channel, redisconns, logger, ref objCheckToken))
+                tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     e.responseCode = "35";
-                    e.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisconns, channel, e.responseCode, language);
+                    e.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, e.responseCode, language);
                     logger.Info("confirmTicket response : " + e.ToString());
                     return Ok(e);
                 }

@@ -26,18 +26,18 @@ namespace ApiProcess.Controllers
             e.responseMessage = "Err unknow";
             try
             {
-                var token = JObject.Parse(sendData.ToString());
-                string users = Convert.ToString(token["users"]);
-                string id = Convert.ToString(token["id"]);
-                string campaignId = Convert.ToString(token["campaignId"]);
-                string fromDate = Convert.ToString(token["fromDate"]);
-                string toDate = Convert.ToString(token["toDate"]);
-                string order = Convert.ToString(token["order"]);
-                string rowsOnPage = Convert.ToString(token["rowsOnPage"]);
-                string seqPage = Convert.ToString(token["seqPage"]);
-                string tokenValue = Convert.ToString(token["token"]);
-                string channel = Convert.ToString(token["channel"]);
-                string language = Convert.ToString(token["language"]);
+                var json = JObject.Parse(sendData.ToString());
+                string users = Convert.ToString(json["users"]);
+                string id = Convert.ToString(json["id"]);
+                string campaignId = Convert.ToString(json["campaignId"]);
+                string fromDate = Convert.ToString(json["fromDate"]);
+                string toDate = Convert.ToString(json["toDate"]);
+                string order = Convert.ToString(json["order"]);
+                string rowsOnPage = Convert.ToString(json["rowsOnPage"]);
+                string seqPage = Convert.ToString(json["seqPage"]);
+                string token = Convert.ToString(json["token"]);
+                string channel = Convert.ToString(json["channel"]);
+                string language = Convert.ToString(json["language"]);
 
                 if (string.IsNullOrEmpty(campaignId)) campaignId = "-1";
                 if (string.IsNullOrEmpty(fromDate)) fromDate = "-1";
@@ -46,7 +46,7 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(rowsOnPage)) rowsOnPage = "1000000000000";
                 if (string.IsNullOrEmpty(seqPage)) seqPage = "1";
 
-                string key = Common.GetValuesAppSetting("webConfig", "key");
+                string _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
 
                 if (string.IsNullOrEmpty(users)) users = "-1";
                 if (string.IsNullOrEmpty(id)) id = "-1";
@@ -56,25 +56,25 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection rds;
-                memoryCache.TryGetValue("redis", out rds);
-                if (rds == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                                                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                                                        .SetPriority(CacheItemPriority.High)
                                                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                                        .SetSize(1024);
-                    rds = new common.redisConnection(redisIp, redisPort, redisPass);
-                    rds.connet();
-                    memoryCache.Set("redis", rds, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!rds.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!rds.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         e.responseCode = "-2";
@@ -88,14 +88,14 @@ namespace ApiProcess.Controllers
                                                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                                    .SetSize(1024);
 
-                    memoryCache.Set("redis", rds, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                model.tokenObj inf = null;
-                if (!common.CommonFunction.checkToken(remoteIp, tokenValue, channel, rds, logger, ref inf))
+                model.tokenObj tokenObj = null;
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     e.responseCode = "35";
-                    e.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(rds, channel, e.responseCode, language);
+                    e.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, e.responseCode, language);
                     logger.Info("confirmTicket response : " + e.ToString());
                     return Ok(e);
                 }

@@ -42,7 +42,7 @@ namespace ApiProcess.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 CommonObj.common.redisConnection redis = null;
                 if (!memoryCache.TryGetValue("redis", out redis) || redis == null)
@@ -78,7 +78,7 @@ namespace ApiProcess.Controllers
                 }
 
                 CommonObj.model.tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(remoteIp, token, channel, redis, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";

@@ -55,7 +55,7 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(seqPage))
                     seqPage = "1";
 
-                string securityKey = Common.GetValuesAppSetting("webConfig", "key");
+                string _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
                 if (string.IsNullOrEmpty(users))
                     users = "-1";
                 if (string.IsNullOrEmpty(id))
@@ -71,7 +71,7 @@ namespace ApiProcess.Controllers
                 string RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
             
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 
                 redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
@@ -109,8 +109,8 @@ namespace ApiProcess.Controllers
                         memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                tokenObj tkObj = null;
-                if (!CommonFunction.checkToken(ipClient, token, channel, redis, logger, ref tkObj))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     returnData.responseCode = "35";

@@ -55,11 +55,11 @@ namespace ApiProcess.Controllers
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipaddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 // khởi tạo kết nối redis
-                redisConnection rs;
-                var cacheData = memoryCache.TryGetValue("redis", out rs);
-                if (rs == null)
+                redisConnection redis;
+                var cacheData = memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
@@ -67,13 +67,13 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
 
-                    rs = new redisConnection(redisIp, redisPort, redisPass);
-                    rs.connet();
-                    memoryCache.Set("redis", rs, cacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (rs.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (rs.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         rp.responseCode = "-2";              //0 ok khac error
@@ -88,15 +88,15 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
 
-                    memoryCache.Set("redis", rs, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                tokenObj authenToken = null;
-                if (CommonFunction.checkToken(ipaddress, token, channel, rs, logger, ref authenToken) == false)          // function check token
+                tokenObj tokenObj = null;
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)          // function check token
                 {
                     logger.Info("Authen token false");
                     rp.responseCode = "35";              //0 ok khac error 
-                    rp.responseMessage = CommonFunction.getErrCodeObjFromRedis(rs, channel, rp.responseCode, language);
+                    rp.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, rp.responseCode, language);
                     logger.Info("confirmTicket response : " + rp);
                     return Ok((rp));
                 }

@@ -54,22 +54,22 @@ namespace ApiProcess.Controllers
                 String redis_por = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redis_pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
                 String uri = this.HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection _redisConnection;
-                memoryCache.TryGetValue("redis", out _redisConnection);
-                if (_redisConnection == null)
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheOptions = new MemoryCacheEntryOptions()
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                    _redisConnection = new CommonObj.common.redisConnection(redis_ip, redis_por, redis_pass);
-                    _redisConnection.connet();
-                    memoryCache.Set("redis", _redisConnection, cacheOptions);
+                    redis = new CommonObj.common.redisConnection(redis_ip, redis_por, redis_pass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheOptions);
                 }
-                if (!_redisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!_redisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resServ.responseCode = "-2";
@@ -84,16 +84,16 @@ namespace ApiProcess.Controllers
                             .SetPriority(CacheItemPriority.High)
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
-                        memoryCache.Set("redis", _redisConnection, cacheOptions);
+                        memoryCache.Set("redis", redis, cacheOptions);
                     }
                 }
 
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(uri, token, channel, _redisConnection, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(uri, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resServ.responseCode = "35";
-                    resServ.responseMessage = CommonFunction.getErrCodeObjFromRedis(_redisConnection, channel, resServ.responseCode,language);
+                    resServ.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, resServ.responseCode,language);
                     logger.Info("confirmTicket response : " + resServ.ToString());
                     return this.Ok(resServ);
                 }

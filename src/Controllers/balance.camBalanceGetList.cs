@@ -53,12 +53,12 @@ namespace ApiProcess.Controllers
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
-                common.redisConnection redisCon;
-                memoryCache.TryGetValue("redis", out redisCon);
-                if (redisCon == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     {
@@ -68,14 +68,14 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    redisCon = new common.redisConnection(redisIp, redisPort, redisPass);
-                    redisCon.connet();
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisCon.isConnet())
+                if (!redis.isConnet())
                 {
                     // Call check connect again
-                    if (!redisCon.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseObj.responseCode = "-2";
@@ -92,16 +92,16 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
                 // Check token ok
-                CommonObj.model.tokenObj model = null;
-                if (!common.CommonFunction.checkToken(ip, token, channel, redisCon, logger, ref model))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     responseObj.responseCode = "35";
-                    responseObj.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisCon, channel, responseObj.responseCode, language);
+                    responseObj.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, responseObj.responseCode, language);
                     logger.Info("confirmTicket response : " + responseObj.ToString());
                     return Ok(responseObj);
                 }

@@ -41,17 +41,17 @@ namespace ApiProcess.Controllers
 
                 string token = Convert.ToString(json["token"]);
                 string channel = Convert.ToString(json["channel"]);
-                string lang = Convert.ToString(json["language"]);
-                if (string.IsNullOrEmpty(lang)) lang = "-1";
+                string language = Convert.ToString(json["language"]);
+                if (string.IsNullOrEmpty(language)) language = "-1";
 
                 string REDISHOST = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string REDISPORT = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string REDISPASS = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipAdd = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection objRedisTmp;
-                if (!memoryCache.TryGetValue("redis", out objRedisTmp))
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     // Key not in cache, so get data.  
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -61,15 +61,15 @@ namespace ApiProcess.Controllers
                         .SetSize(1024);
 
 
-                    objRedisTmp = new CommonObj.common.redisConnection(REDISHOST, (REDISPORT), REDISPASS);
-                    objRedisTmp.connet();
+                    redis = new CommonObj.common.redisConnection(REDISHOST, (REDISPORT), REDISPASS);
+                    redis.connet();
                     // Save data in cache.  
-                    memoryCache.Set("redis", objRedisTmp, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (objRedisTmp.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (!objRedisTmp.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         datt.responseCode = "-2";
@@ -82,19 +82,19 @@ namespace ApiProcess.Controllers
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                         .SetPriority(CacheItemPriority.High)
                         .SetSize(1024);
-                    memoryCache.Set("redis", objRedisTmp, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                CommonObj.model.tokenObj tobjJson = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ipAdd, token, channel, objRedisTmp, logger, ref tobjJson))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     datt.responseCode = "35";
-                    datt.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(objRedisTmp, channel, datt.responseCode, lang);
+                    datt.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, datt.responseCode, language);
                     logger.Info("confirmTicket response : " + datt);
                     return Ok(datt);
                 }
-                DataSet ds = balanceDataAccess.camBalInsert(sourceId, balanceId, note, users, channel, lang);
+                DataSet ds = balanceDataAccess.camBalInsert(sourceId, balanceId, note, users, channel, language);
                 logger.Info("Call database camBalInsert success:");
                 if ((ds != null) && (ds.Tables[0].Rows.Count > 0))
                 {

@@ -42,27 +42,27 @@ namespace ApiProcess.Controllers
                 var ipResfull = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var portResfull = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var passResfull = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
 
-                redisConnection cn;
-                memoryCache.TryGetValue("redis", out cn);
-                if (cn == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var op = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                    cn = new redisConnection(ipResfull, portResfull, passResfull);
-                    cn.connet();
-                    memoryCache.Set("redis", cn, op);
+                    redis = new redisConnection(ipResfull, portResfull, passResfull);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, op);
                 }
 
-                if (!cn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!cn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         ret.responseCode = "-2";
@@ -75,16 +75,16 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                    memoryCache.Set("redis", cn, op);
+                    memoryCache.Set("redis", redis, op);
                 }
 
 
-                tokenObj token1 = null;
-                if (!CommonFunction.checkToken(ip, token, channel, cn, logger, ref token1))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     ret.responseCode = "35";
-                    ret.responseMessage = CommonFunction.getErrCodeObjFromRedis(cn, channel, ret.responseCode, language);
+                    ret.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ret.responseCode, language);
                     logger.Info("confirmTicket response : " + ret.ToString());
                     return Ok(ret);
                 }

@@ -34,7 +34,7 @@ namespace ApiProcess.Controllers
                     id = "-1";
                 if (string.IsNullOrEmpty(users))
                     users = "-1";
-                string tokenSt = Convert.ToString(tmp["token"]);
+                string token = Convert.ToString(tmp["token"]);
                 string channel = Convert.ToString(tmp["channel"]);
                 string language = Convert.ToString(tmp["language"]);
 
@@ -46,24 +46,24 @@ namespace ApiProcess.Controllers
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass2 = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string clientIPAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection _redisConnection;
-                memoryCache.TryGetValue("redis", out _redisConnection);
-                if (_redisConnection == null)
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                       .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                       .SetPriority(CacheItemPriority.High)
                       .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                       .SetSize(1024);
-                    _redisConnection = new CommonObj.common.redisConnection(redisIP, redisPort, redisPass2);
-                    _redisConnection.connet();
-                    memoryCache.Set("redis", _redisConnection, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIP, redisPort, redisPass2);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!_redisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!_redisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         objResp.responseCode = "-2";
@@ -78,16 +78,16 @@ namespace ApiProcess.Controllers
                           .SetPriority(CacheItemPriority.High)
                           .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                           .SetSize(1024);
-                        memoryCache.Set("redis", _redisConnection, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                CommonObj.model.tokenObj token = null;
-                if (!CommonObj.common.CommonFunction.checkToken(clientIPAddress, tokenSt, channel, _redisConnection, logger, ref token))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     objResp.responseCode = "35";
-                    objResp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(_redisConnection, channel, objResp.responseCode, language);
+                    objResp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, objResp.responseCode, language);
                     logger.Info("confirmTicket response : " + objResp.ToString());
                     return Ok(objResp);
                 }

@@ -41,7 +41,7 @@ namespace ApiProcess.Controllers
                     rowsOnPage = "1000000000000";
                 if (string.IsNullOrEmpty(seqPage))
                     seqPage = "1";
-                string key = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                string _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
                 if (string.IsNullOrEmpty(operatorUsr))
                     operatorUsr = "-1";
                 if (string.IsNullOrEmpty(language))
@@ -49,7 +49,7 @@ namespace ApiProcess.Controllers
                 string ipRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string portRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
                 if (redis == null)
@@ -87,8 +87,8 @@ namespace ApiProcess.Controllers
                         memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                CommonObj.model.tokenObj r = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, token, channel, redis, logger, ref r))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";

@@ -35,7 +35,7 @@ namespace ApiProcess.Controllers
                 string ip=ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port=ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass=ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string nflIP=HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp=HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
                  if (redis == null)
@@ -66,9 +66,9 @@ namespace ApiProcess.Controllers
                         .SetSize(1024);
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                tokenObj getToken=null;
+                tokenObj tokenObj=null;
                 //kiểm tra token hợp lệ
-                if (!CommonFunction.checkToken(nflIP, token, channel, redis, logger, ref getToken))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";

@@ -53,13 +53,13 @@ namespace ApiProcess.Controllers
                 string port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string password = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redis_ip;
+                redisConnection redis;
 
-                memoryCache.TryGetValue("redis", out redis_ip);
+                memoryCache.TryGetValue("redis", out redis);
 
-                if (redis_ip == null)
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -67,15 +67,15 @@ namespace ApiProcess.Controllers
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                        .SetSize(1024);
 
-                    redis_ip = new redisConnection(host, port, password);
-                    redis_ip.connet();
+                    redis = new redisConnection(host, port, password);
+                    redis.connet();
 
-                    memoryCache.Set("redis", redis_ip, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redis_ip.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redis_ip.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
 
@@ -94,18 +94,18 @@ namespace ApiProcess.Controllers
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                        .SetSize(1024);
 
-                        memoryCache.Set("redis", redis_ip, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                CommonObj.model.tokenObj coin = null;
+                CommonObj.model.tokenObj tokenObj = null;
 
-                if (!CommonFunction.checkToken(ipClient, token, channel, redis_ip, logger, ref coin))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
 
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis_ip, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
 
                     logger.Info("confirmTicket response : " + response.ToString());
 

@@ -61,7 +61,7 @@ namespace ApiProcess.Controllers
                 var redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis;
                 if (!memoryCache.TryGetValue("redis", out redis) || redis == null)
                 {
@@ -101,7 +101,7 @@ namespace ApiProcess.Controllers
                 }
 
                 tokenObj tokenObj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ip, token, channel, redis,logger, ref tokenObj))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis,logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resObj.responseCode = "35";

@@ -43,9 +43,9 @@ namespace ApiProcess.Controllers
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisFunction;
-                _ = memoryCache.TryGetValue("redis", out redisFunction);
-                if (redisFunction == null)
+                common.redisConnection redis;
+                _ = memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -55,13 +55,13 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                     };
 
-                    redisFunction = new common.redisConnection(redisIp, redisPort, redisPass);
-                    redisFunction.connet();
-                    memoryCache.Set("redis", redisFunction, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (redisFunction.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (redisFunction.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -78,17 +78,17 @@ namespace ApiProcess.Controllers
                             Priority = CacheItemPriority.High,
                             SlidingExpiration = TimeSpan.FromMinutes(2),
                         };
-                        memoryCache.Set("redis", redisFunction, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
 
                 }
 
-                model.tokenObj tokenOb = null;
-                if (common.CommonFunction.checkToken(clientIp, token, channel, redisFunction, logger, ref tokenOb) == false)
+                model.tokenObj tokenObj = null;
+                if (common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisFunction, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

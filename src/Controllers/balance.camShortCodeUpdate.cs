@@ -50,27 +50,27 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");          
-                string clientIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisObj;
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
 
-                memoryCache.TryGetValue("redis", out redisObj);
-                if (redisObj == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                                      .SetSize(1024)
                                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                     .SetPriority(CacheItemPriority.High);
-                    redisObj = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    redisObj.connet();
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
                 }
 
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
 
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -86,17 +86,17 @@ namespace ApiProcess.Controllers
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetPriority(CacheItemPriority.High);                      
 
-                        memoryCache.Set("redis", redisObj , cacheEntryOptions);
+                        memoryCache.Set("redis", redis , cacheEntryOptions);
 
                     }
                 }
                 CommonObj.model.tokenObj tokenObj = null;
 
-                if (!CommonObj.common.CommonFunction.checkToken(clientIpAddress, token, channel, redisObj, logger, ref tokenObj))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisObj, channel, response.responseCode, language);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

@@ -49,17 +49,17 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(order)) order = "asc";
                 if (string.IsNullOrEmpty(rowsOnPage)) rowsOnPage = "1000000000000";
                 if (string.IsNullOrEmpty(seqPage)) seqPage = "1";
-                    string cipher = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                    string _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
                 if (string.IsNullOrEmpty(users)) users = "-1";
                 if (string.IsNullOrEmpty(idCampaign)) idCampaign = "-1";
                     if (string.IsNullOrEmpty(language)) language = "-1";
                     string _redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                     string _redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                     string _redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                    var ipSource = HttpContext.Connection.RemoteIpAddress.ToString();
-                    redisConnection redisConn;
-                    memoryCache.TryGetValue("redis", out redisConn);
-                    if (redisConn == null)
+                    var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                    redisConnection redis;
+                    memoryCache.TryGetValue("redis", out redis);
+                    if (redis == null)
                     {
                         var cacheEntryOption = new MemoryCacheEntryOptions()
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -67,13 +67,13 @@ namespace ApiProcess.Controllers
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
 
-                        redisConn = new redisConnection(_redisIp, _redisPort, _redisPass);
-                        redisConn.connet();
-                        memoryCache.Set("redis", redisConn, cacheEntryOption);
+                        redis = new redisConnection(_redisIp, _redisPort, _redisPass);
+                        redis.connet();
+                        memoryCache.Set("redis", redis, cacheEntryOption);
                     }
-                    if (!redisConn.isConnet())
+                    if (!redis.isConnet())
                     {
-                        if (!redisConn.connet())
+                        if (!redis.connet())
                         {
                             logger.Info("Connect to redis false");
                             e.responseCode = "-2";
@@ -87,14 +87,14 @@ namespace ApiProcess.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", redisConn, cacheEntryOption);
+                        memoryCache.Set("redis", redis, cacheEntryOption);
                     }
-                    CommonObj.model.tokenObj tokenObject = null;
-                    if (!CommonFunction.checkToken(ipSource, token, channel, redisConn, logger, ref tokenObject))
+                    CommonObj.model.tokenObj tokenObj = null;
+                    if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                     {
                         logger.Info("Authen token false");
                         e.responseCode = "35";
-                        e.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, e.responseCode, language);
+                        e.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, e.responseCode, language);
                     logger.Info("confirmTicket response : " + e.ToString());
                     return Ok(e);
                     }

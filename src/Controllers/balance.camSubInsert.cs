@@ -39,7 +39,7 @@ namespace ApiProcess.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 memoryCache.TryGetValue("redis", out redisConnection redis);
                 if (redis == null)
@@ -76,8 +76,8 @@ namespace ApiProcess.Controllers
 
                 }
 
-                tokenObj t_claz = null;
-                if (!CommonFunction.checkToken(remoteIP, token, channel, redis, logger, ref t_claz))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     r_reg.responseCode = "35";

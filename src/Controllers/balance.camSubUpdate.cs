@@ -35,16 +35,16 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(id)) id = "-1";
                 if (string.IsNullOrEmpty(type)) type = "-1";
                 if (string.IsNullOrEmpty(users)) users = "-1";
-                string dtClientApiKey = Convert.ToString(jsonData["token"]);
-                string dtClientPartnerID = Convert.ToString(jsonData["channel"]);
+                string token = Convert.ToString(jsonData["token"]);
+                string channel = Convert.ToString(jsonData["channel"]);
                 string language = Convert.ToString(jsonData["language"]);
                 if (string.IsNullOrEmpty(language)) language = "-1";
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisObj;
-                if (!memoryCache.TryGetValue("redis", out redisObj) || redisObj == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis) || redis == null)
                 {
 
                     MemoryCacheEntryOptions cacheOptions = new MemoryCacheEntryOptions()
@@ -55,14 +55,14 @@ namespace ApiProcess.Controllers
                         Size = 1024
                     };
 
-                    redisObj = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    redisObj.connet();
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", redisObj, cacheOptions);
+                    memoryCache.Set("redis", redis, cacheOptions);
                 }
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseData.responseCode = "-2";
@@ -79,18 +79,18 @@ namespace ApiProcess.Controllers
                     };
 
                     // Save data in cache.
-                    memoryCache.Set("redis", redisObj, cacheOptions);
+                    memoryCache.Set("redis", redis, cacheOptions);
                 }
-                tokenObj ret = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, dtClientApiKey, dtClientPartnerID, redisObj, logger, ref ret))
+                tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     responseData.responseCode = "35";
-                    responseData.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisObj, dtClientPartnerID, responseData.responseCode, language);
+                    responseData.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, responseData.responseCode, language);
                     logger.Info("confirmTicket response : " + responseData.ToString());
                     return Ok(responseData);
                 }
-                System.Data.DataSet dsRegist = ResfullApi.Models.balance.balanceDataAccess.camSubUpdate(campaignId, subId, note, users, dtClientPartnerID, language, id, type);
+                System.Data.DataSet dsRegist = ResfullApi.Models.balance.balanceDataAccess.camSubUpdate(campaignId, subId, note, users, channel, language, id, type);
                 logger.Info("Call database camBalanceUpdate success:");
                 if ((dsRegist != null) && (dsRegist.Tables[0].Rows.Count > 0))
                 {

@@ -73,9 +73,9 @@ namespace ApiProcess.Controllers
                 var redisip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var redisport = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var redispass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection vRedis;
-                if (!memoryCache.TryGetValue("redis", out vRedis))
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
 
                     // Set cache options.
@@ -85,15 +85,15 @@ namespace ApiProcess.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSize(1024);
 
-                    vRedis = new redisConnection(redisip, redisport, redispass);
-                    vRedis.connet();
+                    redis = new redisConnection(redisip, redisport, redispass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", vRedis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!vRedis.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!vRedis.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseToAGW.responseCode = "-2";
@@ -111,19 +111,19 @@ namespace ApiProcess.Controllers
                         .SetSize(1024);
 
                         // Save data in cache.
-                        memoryCache.Set("redis", vRedis, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }//end                  
 
                 //--------------- Check token  
-                tokenObj tokenData = null;
+                tokenObj tokenObj = null;
 
-                if (!CommonFunction.checkToken(ip, token, channel, vRedis, logger, ref tokenData))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
 
                     logger.Info("Authen token false");
                     responseToAGW.responseCode = "35";
-                    responseToAGW.responseMessage = CommonFunction.getErrCodeObjFromRedis(vRedis, channel, responseToAGW.responseCode, language);
+                    responseToAGW.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responseToAGW.responseCode, language);
                     logger.Info("confirmTicket response : " + responseToAGW.ToString());
                     return Ok(responseToAGW);
 

@@ -47,13 +47,13 @@ namespace ApiProcess.Controllers{
                     status = "-1";
                 string token = Convert.ToString(jobj["token"]);
                 string channel = Convert.ToString(jobj["channel"]);
-                string _language = Convert.ToString(jobj["language"]);
-                if (string.IsNullOrEmpty(_language))
-                    _language = "-1";
+                string language = Convert.ToString(jobj["language"]);
+                if (string.IsNullOrEmpty(language))
+                    language = "-1";
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");//redis_ip
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");//redis_port;
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");//redis_pass;
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 memoryCache.TryGetValue("redis", out redisConnection myRedis);
                 if (myRedis == null)
                 {
@@ -83,13 +83,13 @@ namespace ApiProcess.Controllers{
                         .SetSize(1024);
                     memoryCache.Set("redis", myRedis, cacheEntryOptions);
                 }
-                tokenObj objUser = null;
-                if (!CommonFunction.checkToken(ip, token, channel, myRedis, logger,ref objUser))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, myRedis, logger,ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
                     response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(myRedis,
-                                channel, response.responseCode, _language);
+                                channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

@@ -57,12 +57,12 @@ namespace ApiProcess.Controllers {
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting ("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting ("webConfig", "RedisPass");
 
-                string remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString ();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString ();
 
-                common.redisConnection cache;
+                common.redisConnection redis;
 
-                memoryCache.TryGetValue ("redis", out cache);
-                if (cache == null) {
+                memoryCache.TryGetValue ("redis", out redis);
+                if (redis == null) {
                     var cacheEntryOptions = new MemoryCacheEntryOptions {
                         AbsoluteExpiration = DateTime.Now.AddMonths (12),
                         Priority = CacheItemPriority.High,
@@ -70,13 +70,13 @@ namespace ApiProcess.Controllers {
                         Size = 1024
                     };
 
-                    cache = new common.redisConnection (redisIp, redisPort, redisPass);
-                    cache.connet ();
-                    memoryCache.Set ("redis", cache, cacheEntryOptions);
+                    redis = new common.redisConnection (redisIp, redisPort, redisPass);
+                    redis.connet ();
+                    memoryCache.Set ("redis", redis, cacheEntryOptions);
                 }
 
-                if (!cache.isConnet ()) {
-                    if (!cache.connet ()) {
+                if (!redis.isConnet ()) {
+                    if (!redis.connet ()) {
                         logger.Info ("Connect to redis false");
                         companyList.responseCode = "-2";
                         companyList.responseMessage = "System Update";
@@ -91,14 +91,14 @@ namespace ApiProcess.Controllers {
                         Size = 1024
                     };
 
-                    memoryCache.Set ("redis", cache, cacheEntryOptions);
+                    memoryCache.Set ("redis", redis, cacheEntryOptions);
                 }
 
                 CommonObj.model.tokenObj tokenObj = null;
-                if (!common.CommonFunction.checkToken (remoteIpAddress, token, channel, cache, logger, ref tokenObj)) {
+                if (!common.CommonFunction.checkToken (clientIp, token, channel, redis, logger, ref tokenObj)) {
                     logger.Info ("Authen token false");
                     companyList.responseCode = "35";
-                    companyList.responseMessage = common.CommonFunction.getErrCodeObjFromRedis (cache, channel, companyList.responseCode, language);
+                    companyList.responseMessage = common.CommonFunction.getErrCodeObjFromRedis (redis, channel, companyList.responseCode, language);
                     logger.Info ("confirmTicket response : " + companyList.ToString ());
                     return Ok (companyList);
                 }

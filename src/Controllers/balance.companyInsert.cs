@@ -57,12 +57,12 @@ namespace ApiProcess.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig","RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig","RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig","RedisPass");
-                string ipPublic= HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp= HttpContext.Connection.RemoteIpAddress.ToString();
       
-                redisConnection rc;
+                redisConnection redis;
    
-                memoryCache.TryGetValue("redis", out rc);
-                if (rc == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
 
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -71,13 +71,13 @@ namespace ApiProcess.Controllers
                                     .SetPriority(CacheItemPriority.High)
                                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                     .SetSize(1024);
-                    rc = new redisConnection(redisIp,redisPort,redisPass);
-                    rc.connet();
-                    memoryCache.Set("redis", rc, cacheEntryOptions);
+                    redis = new redisConnection(redisIp,redisPort,redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                 if (!rc.isConnet())
+                 if (!redis.isConnet())
                 {
-                    if (!rc.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseWeb.responseCode = "-2";
@@ -92,15 +92,15 @@ namespace ApiProcess.Controllers
                                     .SetPriority(CacheItemPriority.High)
                                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                     .SetSize(1024);
-                     memoryCache.Set("redis", rc, cacheEntryOptions);
+                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(ipPublic, token, channel, rc, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     responseWeb.responseCode = "35";
-                    responseWeb.responseMessage = CommonFunction.getErrCodeObjFromRedis(rc, channel, responseWeb.responseCode,language);
+                    responseWeb.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responseWeb.responseCode,language);
                     logger.Info("confirmTicket response : " + responseWeb.ToString());
                   
                     return Ok(responseWeb);

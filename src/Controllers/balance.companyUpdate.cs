@@ -49,21 +49,21 @@ namespace ApiProcess.Controllers
 
                 string token = Convert.ToString(json["token"]);
                 string channel = Convert.ToString(json["channel"]);
-                string lang = Convert.ToString(json["language"]);
+                string language = Convert.ToString(json["language"]);
 
-                if (string.IsNullOrEmpty(lang)) lang = "-1";
+                if (string.IsNullOrEmpty(language)) language = "-1";
 
                 // connect to redis
                 string redis_ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redis_pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //check if connection havent set , set it
-                redisConnection r;
-                memoryCache.TryGetValue("redis", out r);
-                if (r == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
 
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -72,14 +72,14 @@ namespace ApiProcess.Controllers
                                              .SetSlidingExpiration(offset: TimeSpan.FromMinutes(2))
                                              .SetSize(size: 1024);
 
-                    r = new redisConnection(redis_ip, redis_port, redis_pass);
-                    r.connet();
+                    redis = new redisConnection(redis_ip, redis_port, redis_pass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", r, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!r.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!r.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         er.responseCode = "-2";
@@ -98,15 +98,15 @@ namespace ApiProcess.Controllers
 
 
                     // Save data in cache.
-                    memoryCache.Set("redis", r, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
                 }
-                tokenObj obj = null;
-                if (!CommonFunction.checkToken(ip, token, channel, r, logger, ref obj))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     er.responseCode = "35";
-                    er.responseMessage = CommonFunction.getErrCodeObjFromRedis(r, channel, er.responseCode, lang);
+                    er.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, er.responseCode, language);
 
                     logger.Info("confirmTicket response : " + er.ToString());
                     return Ok(er);

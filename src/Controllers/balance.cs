@@ -55,7 +55,7 @@ namespace ApiProcess.Controllers
                 string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string password1 = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 CommonObj.common.redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);

@@ -66,9 +66,9 @@ namespace ApiProcess.Controllers
                 string cmd = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string env = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection myTestApp_RedisConnection;
-                if (!memoryCache.TryGetValue("redis", out myTestApp_RedisConnection))
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
 
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -77,14 +77,14 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
 
-                    myTestApp_RedisConnection = new redisConnection(cmd, env, pass);
-                    myTestApp_RedisConnection.connet();
-                    memoryCache.Set("redis", myTestApp_RedisConnection, cacheEntryOptions);
+                    redis = new redisConnection(cmd, env, pass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!myTestApp_RedisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!myTestApp_RedisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         res.responseCode = "-2";
@@ -99,17 +99,17 @@ namespace ApiProcess.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", myTestApp_RedisConnection, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
                 //check token
-                tokenObj objInfo = null;
-                if (!CommonFunction.checkToken(remoteIp, token, channel, myTestApp_RedisConnection, logger, ref objInfo))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(myTestApp_RedisConnection, channel, res.responseCode, language);
+                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("confirmTicket response : " + res);
                     return Ok(res);
                 }

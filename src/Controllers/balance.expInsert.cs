@@ -45,31 +45,31 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig","RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig","RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig","RedisPass");
-                string where = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisCon;
-                memoryCache.TryGetValue("redis", out redisCon);
-                if (redisCon == null  )
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null  )
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetAbsoluteExpiration(System.DateTime.Now.AddMonths(12))
                         .SetPriority(CacheItemPriority.High)
                         .SetSize(1024);
-                    redisCon = new CommonObj.common.redisConnection(redisIp,redisPort,redisPass);
-                    redisCon.connet();
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp,redisPort,redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 
-                if( ! redisCon.isConnet() )
+                if( ! redis.isConnet() )
                 {
-                    if (redisCon.connet())
+                    if (redis.connet())
                     {
                         var cacheEntryOptions = new MemoryCacheEntryOptions()
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetAbsoluteExpiration(System.DateTime.Now.AddMonths(12))
                             .SetPriority(CacheItemPriority.High)
                             .SetSize(1024);
-                        memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }else
                     {
                         logger.Info("Connect to redis false" );
@@ -79,12 +79,12 @@ namespace ApiProcess.Controllers
                     }
                 }
                 
-                CommonObj.model.tokenObj TokenObj = null ;
-                if( ! CommonObj.common.CommonFunction.checkToken(where, token, channel, redisCon, logger, ref TokenObj) )
+                CommonObj.model.tokenObj tokenObj = null ;
+                if( ! CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) )
                 {
                     logger.Info("Authen token false" );
                     conf.responseCode = "35";
-                    conf.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisCon,channel,conf.responseCode, language);
+                    conf.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis,channel,conf.responseCode, language);
                     logger.Info("confirmTicket response : "+ conf.ToString());  return Ok(conf);
                 }
 

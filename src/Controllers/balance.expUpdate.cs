@@ -56,13 +56,13 @@ namespace ApiProcess.Controllers
                     users = "-1";
                 string token = Convert.ToString(jsonObj["token"]);
                 string channel = Convert.ToString(jsonObj["channel"]);
-                string lang = Convert.ToString(jsonObj["language"]);
-                if (string.IsNullOrEmpty(lang))
-                    lang = "-1";
+                string language = Convert.ToString(jsonObj["language"]);
+                if (string.IsNullOrEmpty(language))
+                    language = "-1";
                 string redisip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisport = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redispass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string check = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
@@ -96,12 +96,12 @@ namespace ApiProcess.Controllers
                     }
                 }
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(check, token, channel, redis, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
 
                     logger.Info("Authen token false");
                     respon.responseCode = "35";
-                    respon.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, respon.responseCode, lang);
+                    respon.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, respon.responseCode, language);
                     logger.Info("confirmTicket response : " + respon.ToString());
                     return Ok(respon);
                 }

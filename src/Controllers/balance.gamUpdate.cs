@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
                 string redis_ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passReid = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string IPAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 #endregion
                 #region connect redis
                 //Kiểm tra xem high cache đã tồn tại hay chưa?
@@ -95,8 +95,8 @@ namespace ApiProcess.Controllers
 
                 #endregion
                 #region checkIpCheckToken
-                CommonObj.model.tokenObj tk = null;
-                if (!CommonObj.common.CommonFunction.checkToken(IPAddress, token, channel_code, _redis, logger, ref tk))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel_code, _redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     row.responseCode = "35";

@@ -107,8 +107,8 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                tokenObj tokenCheck = null;
-                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenCheck))
+                tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     listCrTx.responseCode = "35";

@@ -25,7 +25,7 @@ namespace ApiProcess.Controllers
             {
                 JObject sendData_obj = JObject.Parse(sendData.ToString());
                 //Load information
-                string channel = Convert.ToString(sendData_obj["code"]);
+                string code = Convert.ToString(sendData_obj["code"]);
                 string billid = Convert.ToString(sendData_obj["name"]);
                 string subId = Convert.ToString(sendData_obj["subId"]);
                 string sub_3_name = Convert.ToString(sendData_obj["fileId"]);
@@ -33,10 +33,10 @@ namespace ApiProcess.Controllers
                 string sub_6_name = Convert.ToString(sendData_obj["note"]);
                 string mode = Convert.ToString(sendData_obj["users"]);
                 string token = Convert.ToString(sendData_obj["token"]);
-                string channelIp = Convert.ToString(sendData_obj["channel"]);
+                string channel = Convert.ToString(sendData_obj["channel"]);
                 string language = Convert.ToString(sendData_obj["language"]);
 
-                if (string.IsNullOrEmpty(channel)) channel = "-1";
+                if (string.IsNullOrEmpty(code)) code = "-1";
                 if (string.IsNullOrEmpty(billid)) billid = "-1";
                 if (string.IsNullOrEmpty(subId)) subId = "-1";
                 if (string.IsNullOrEmpty(sub_6_name)) sub_6_name = "-1";
@@ -46,7 +46,7 @@ namespace ApiProcess.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redispass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
                 CommonObj.common.redisConnection redis;
@@ -82,14 +82,14 @@ namespace ApiProcess.Controllers
                         memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                CommonObj.model.tokenObj userLogin = null;
+                CommonObj.model.tokenObj tokenObj = null;
 
                 //Check token
-                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, token, channelIp, redis, logger, ref userLogin))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     tmp.responseCode = "35";
-                    tmp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channelIp, tmp.responseCode, language);
+                    tmp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, tmp.responseCode, language);
                     logger.Info("confirmTicket response : " + tmp.ToString());
                     return base.Ok(tmp);
                 }
@@ -97,7 +97,7 @@ namespace ApiProcess.Controllers
 
               
                 //Call database
-                DataSet dataResponse = balanceDataAccess.blistSubFileInsert(channel, billid, sub_6_name, mode, subId, sub_3_name, sub_4_name);
+                DataSet dataResponse = balanceDataAccess.blistSubFileInsert(code, billid, sub_6_name, mode, subId, sub_3_name, sub_4_name);
                 logger.Info("Call database listSubFileInsert success:");
                 if (dataResponse != null && dataResponse.Tables[0].Rows.Count > 0)
                 {

@@ -46,7 +46,7 @@ namespace ApiProcess.Controllers {
         var redisPort = ResfullApi.Models.Common.GetValuesAppSetting ("webConfig", "RedisPort");
         var redisPass = ResfullApi.Models.Common.GetValuesAppSetting ("webConfig", "RedisPass");
 
-        var iplink = HttpContext.Connection.RemoteIpAddress.ToString ();
+        var clientIp = HttpContext.Connection.RemoteIpAddress.ToString ();
         //get ip access api
         redisConnection redis;
         memoryCache.TryGetValue ("redis", out redis);
@@ -81,7 +81,7 @@ namespace ApiProcess.Controllers {
 
         tokenObj tokenObj = null;
 
-        if (!CommonFunction.checkToken (iplink, token, channel, redis, logger, ref tokenObj)) {
+        if (!CommonFunction.checkToken (clientIp, token, channel, redis, logger, ref tokenObj)) {
           logger.Info ("Authen token false");
           rp.responseCode = "35";
           rp.responseMessage = CommonFunction.getErrCodeObjFromRedis (redis, channel, rp.responseCode, language);

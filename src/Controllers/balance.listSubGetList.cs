@@ -74,10 +74,10 @@ namespace ApiProcess.Controllers
 
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisCon;
+                redisConnection redis;
 
-                memoryCache.TryGetValue("redis", out redisCon);
-                if (redisCon == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheExpiryOption = new MemoryCacheEntryOptions
                     {
@@ -86,14 +86,14 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024,
                     };
-                    redisCon = new redisConnection(_redisIp, _redisPort, _redisPass);
-                    redisCon.connet();
-                    memoryCache.Set("redis", redisCon, cacheExpiryOption);
+                    redis = new redisConnection(_redisIp, _redisPort, _redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheExpiryOption);
                 }
 
-                if (!redisCon.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisCon.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         _result.responseCode = "-2";
@@ -111,17 +111,17 @@ namespace ApiProcess.Controllers
                             SlidingExpiration = TimeSpan.FromMinutes(2),
                             Size = 1024,
                         };
-                        memoryCache.Set("redis", redisCon, cacheExpiryOption);
+                        memoryCache.Set("redis", redis, cacheExpiryOption);
                     }
                 }
 
-                CommonObj.model.tokenObj resultToken = null;
+                CommonObj.model.tokenObj tokenObj = null;
 
-                if (!CommonFunction.checkToken(clientIp, token, channel, redisCon, logger, ref resultToken))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     _result.responseCode = "35";
-                    _result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, _result.responseCode, lang);
+                    _result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, _result.responseCode, lang);
                     logger.Info("confirmTicket response : " + _result);
 
                     return Ok(_result);

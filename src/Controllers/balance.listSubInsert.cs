@@ -37,11 +37,11 @@ namespace ApiProcess.Controllers
 
 
 
-                string ip = Convert.ToString(jsonData["token"]);
+                string token = Convert.ToString(jsonData["token"]);
 
-                string ch = Convert.ToString(jsonData["channel"]);
+                string channel = Convert.ToString(jsonData["channel"]);
 
-                string lang = Convert.ToString(jsonData["language"]);
+                string language = Convert.ToString(jsonData["language"]);
                 
 
                 if (string.IsNullOrEmpty(balance_nid))
@@ -54,15 +54,15 @@ namespace ApiProcess.Controllers
                     note = "-1";
                 if (string.IsNullOrEmpty(status))
                     status = "-1";
-                if (string.IsNullOrEmpty(lang))
-                    lang = "-1";
+                if (string.IsNullOrEmpty(language))
+                    language = "-1";
 
                 //get host ip
                 string RedisIPAddress = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPasswd = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string hostIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 memoryCache.TryGetValue("redis", out redisConnection redisClient);
                 if (redisClient == null)
@@ -99,12 +99,12 @@ namespace ApiProcess.Controllers
                     memoryCache.Set("redis", redisClient, cacheEntryOptions);
                 }
 
-                CommonObj.model.tokenObj tokenO = null;
-                if (!CommonObj.common.CommonFunction.checkToken(hostIP, ip, ch, redisClient,logger,ref tokenO))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redisClient,logger,ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resp.responseCode = "35";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisClient, ch, resp.responseCode,lang);
+                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisClient, channel, resp.responseCode,language);
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }

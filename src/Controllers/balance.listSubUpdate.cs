@@ -52,13 +52,13 @@ namespace ApiProcess.Controllers
                 var requestIp = ResfullApi.Models.Common.GetValuesAppSetting(env: "webConfig", id: "RedisIp");
                 var requestPort = ResfullApi.Models.Common.GetValuesAppSetting(env: "webConfig", id: "RedisPort");
                 var requestPass = ResfullApi.Models.Common.GetValuesAppSetting(env: "webConfig", id: "RedisPass");
-                var distAdd = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 // Kiểm tra token
-                CommonObj.common.redisConnection redisCache;
-                memoryCache.TryGetValue<CommonObj.common.redisConnection>("redis", out redisCache);
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue<CommonObj.common.redisConnection>("redis", out redis);
 
-                if (redisCache == null)
+                if (redis == null)
                 {
                     //Set redis cache
                     var redisCacheOptions = new MemoryCacheEntryOptions()
@@ -69,13 +69,13 @@ namespace ApiProcess.Controllers
                         Size = 1024,
                     };
 
-                    redisCache = new CommonObj.common.redisConnection(requestIp, requestPort, requestPass);
-                    redisCache.connet();
-                    memoryCache.Set("redis", redisCache, redisCacheOptions);
+                    redis = new CommonObj.common.redisConnection(requestIp, requestPort, requestPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, redisCacheOptions);
                 }
-                if (!redisCache.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisCache.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resp.responseCode = "-2";
@@ -90,14 +90,14 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024,
                     };
-                    memoryCache.Set("redis", redisCache, redisCacheOptions);
+                    memoryCache.Set("redis", redis, redisCacheOptions);
                 }
-                CommonObj.model.tokenObj denyToken = null;
-                if (!CommonObj.common.CommonFunction.checkToken(distAdd, token, channel, redisCache, logger, ref denyToken))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resp.responseCode = "35";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisCache, channel, resp.responseCode, language);
+                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, language);
                     logger.Info("confirmTicket response : " + resp);
                     return Ok(resp);
                 }

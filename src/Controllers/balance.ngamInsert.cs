@@ -33,8 +33,8 @@ namespace ApiProcess.Controllers
                 if (String.IsNullOrEmpty(users)) users = "-1";
                 string token = Convert.ToString(request["token"]);
                 string channel = Convert.ToString(request["channel"]);
-                string lang = Convert.ToString(request["language"]);
-                if (String.IsNullOrEmpty(lang)) lang = "-1";
+                string language = Convert.ToString(request["language"]);
+                if (String.IsNullOrEmpty(language)) language = "-1";
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
@@ -73,12 +73,12 @@ namespace ApiProcess.Controllers
                         memoryCache.Set<CommonObj.common.redisConnection>("redis", redis, cacheEntryOptions);
                     }
                 }
-                CommonObj.model.tokenObj tokenFromRedis = null;
-                if (!CommonObj.common.CommonFunction.checkToken(IP, token, channel, redis, logger, ref tokenFromRedis))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(IP, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resObj.responseCode = "35";
-                    resObj.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resObj.responseCode, lang);
+                    resObj.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resObj.responseCode, language);
                     logger.Info("confirmTicket response : " + resObj.ToString());
                     return Ok(resObj);
                 }

@@ -45,11 +45,11 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipAddr = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisConn;
-                memoryCache.TryGetValue("redis", out redisConn);
-                if (redisConn == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -57,14 +57,14 @@ namespace ApiProcess.Controllers
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
                     //Get thong tin redis va tao moi object redis
-                    redisConn = new common.redisConnection(redisIp, redisPort, redisPass);
-                    redisConn.connet();
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -80,16 +80,16 @@ namespace ApiProcess.Controllers
                                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                 .SetSize(1024);
 
-                        memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                CommonObj.model.tokenObj tokenObject = null;
-                if (!common.CommonFunction.checkToken(ipAddr, token, channel, redisConn, logger, ref tokenObject))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, language);
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

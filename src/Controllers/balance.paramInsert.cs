@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(users)) users = "-1";
 
                 // Validate token
-                String env = Convert.ToString(reqInsert["token"]);
+                String token = Convert.ToString(reqInsert["token"]);
                 String channel = Convert.ToString(reqInsert["channel"]);
                 String language = Convert.ToString(reqInsert["language"]);
                 if (String.IsNullOrEmpty(language)) language = "-1";
@@ -52,12 +52,12 @@ namespace ApiProcess.Controllers
                 String REDIS_HOST = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String REDIS_PORT = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String REDIS_PASSWORD = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string userIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 bool checkToken = false;
                 /// Redis connection 
-                redisConnection redisConn;
-                memoryCache.TryGetValue("redis", out redisConn);
-                if (redisConn == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
 
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -68,15 +68,15 @@ namespace ApiProcess.Controllers
                     //Connect to Redis
 
 
-                    redisConn = new redisConnection(REDIS_HOST, REDIS_PORT, REDIS_PASSWORD);
-                    redisConn.connet();
+                    redis = new redisConnection(REDIS_HOST, REDIS_PORT, REDIS_PASSWORD);
+                    redis.connet();
 
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
 
@@ -90,17 +90,17 @@ namespace ApiProcess.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 CommonObj.model.tokenObj tokenObj=null;
-                checkToken = CommonFunction.checkToken(userIp, env, channel, redisConn, logger, ref tokenObj);
+                checkToken = CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj);
 
                 if (!checkToken)
                 {
                     logger.Info("Authen token false");
 
                     rs.responseCode = "35";
-                    rs.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, rs.responseCode, language);
+                    rs.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, rs.responseCode, language);
                     logger.Info("confirmTicket response : " + rs.ToString());
                     return Ok(rs);
                 }

@@ -43,7 +43,7 @@ namespace ApiProcess.Controllers
                 string cmd = Convert.ToString(objJson["channelParam"]);
                 string env = Convert.ToString(objJson["type"]);
                 string @for = Convert.ToString(objJson["users"]);
-                string get = Convert.ToString(objJson["token"]);
+                string token = Convert.ToString(objJson["token"]);
                 string channel = Convert.ToString(objJson["channel"]);
                 string language = Convert.ToString(objJson["language"]);
                 if (String.IsNullOrEmpty(account_id)) account_id = "-1";
@@ -55,11 +55,11 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection RedisConnect;
-                memoryCache.TryGetValue("redis", out RedisConnect);
-                if (RedisConnect == null)
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryStoreDb = new MemoryCacheEntryOptions
                     {
@@ -68,14 +68,14 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024,
                     };
-                    RedisConnect = new CommonObj.common.redisConnection(redisIP, redisPort, redisPass);
-                    RedisConnect.connet();
-                    memoryCache.Set("redis", RedisConnect, cacheEntryStoreDb);
+                    redis = new CommonObj.common.redisConnection(redisIP, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryStoreDb);
                 }
 
-                if (!RedisConnect.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!RedisConnect.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseOut.responseCode = "-2";
@@ -90,14 +90,14 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024,
                     };
-                    memoryCache.Set("redis", RedisConnect, cacheEntryStoreDb);
+                    memoryCache.Set("redis", redis, cacheEntryStoreDb);
                 }
-                tokenObj tokenData = null;
-                if (!CommonFunction.checkToken(remoteIp, get, channel, RedisConnect, logger, ref tokenData))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     responseOut.responseCode = "35";
-                    responseOut.responseMessage = CommonFunction.getErrCodeObjFromRedis(RedisConnect, channel, responseOut.responseCode, language);
+                    responseOut.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responseOut.responseCode, language);
                     logger.Info("confirmTicket response : " + responseOut.ToString());
                     return Ok(responseOut);
                 }

@@ -39,7 +39,7 @@ namespace ApiProcess.Controllers
                 string URL = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                     redisConnection redis; memoryCache.TryGetValue("redis", out redis);
                     if (redis == null)
                     {
@@ -70,8 +70,8 @@ namespace ApiProcess.Controllers
                  memoryCache.Set("redis", redis, cacheEntryOptions);
 
              }
-                 tokenObj obj = null;
-                 if ( ! CommonFunction.checkToken(ip, token, channel, redis, logger, ref obj)
+                 tokenObj tokenObj = null;
+                 if ( ! CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj)
                   )
              {
                     logger.Info("Authen token false");

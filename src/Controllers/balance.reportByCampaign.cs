@@ -48,10 +48,10 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string clientIP = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisConnector;
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
 
-                if (!memoryCache.TryGetValue("redis", out redisConnector))
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -59,14 +59,14 @@ namespace ApiProcess.Controllers
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
 
-                    redisConnector = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    redisConnector.connet();
-                    memoryCache.Set("redis", redisConnector, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisConnector.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConnector.connet())
+                    if (!redis.connet())
                     {
                         logger.Info($"Connect to redis false");
 
@@ -85,17 +85,17 @@ namespace ApiProcess.Controllers
                                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                 .SetSize(1024);
 
-                        memoryCache.Set("redis", redisConnector, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                CommonObj.model.tokenObj checkToken = null;
-                if (!CommonObj.common.CommonFunction.checkToken(clientIP, token, channel, redisConnector, logger, ref checkToken))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info($"Authen token false");
 
                     obj.responseCode = "35";
-                    obj.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnector, channel, obj.responseCode, language);
+                    obj.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, obj.responseCode, language);
 
                     logger.Info("confirmTicket response : " + obj.ToString());
 

@@ -26,8 +26,8 @@ namespace ApiProcess.Controllers
             {
                 dynamic obj = JObject.Parse(sendData.ToString());
                 string language = Convert.ToString(obj["language"]);
-                string ip = Convert.ToString(obj["token"]);
-                string token = Convert.ToString(obj["channel"]);
+                string token = Convert.ToString(obj["token"]);
+                string channel = Convert.ToString(obj["channel"]);
                 string cp = Convert.ToString(obj["status"]);
                 string requestId = Convert.ToString(obj["users"]);
                 string service = Convert.ToString(obj["fromDate"]);
@@ -37,28 +37,28 @@ namespace ApiProcess.Controllers
                 if(string.IsNullOrEmpty(service)) service="-1";
                 if(string.IsNullOrEmpty(serviceType))serviceType = "-1";
                 if (string.IsNullOrEmpty(language)) language = "-1";
-                string ipRemote = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 string ipRedis = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string portRedis = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passwordRedis = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                redisConnection redisConnect;
-                memoryCache.TryGetValue("redis", out redisConnect);// get connect redis
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);// get connect redis
 
-                if (redisConnect == null)
+                if (redis == null)
                 {
                     var cacheEntryOptions1 = new MemoryCacheEntryOptions()
                                .SetSlidingExpiration(TimeSpan.FromMinutes(2))// gian cach thoi gian reset data cache
                                .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                                .SetPriority(CacheItemPriority.High)
                                .SetSize(1024);
-                    redisConnect = new redisConnection(ipRedis, portRedis, passwordRedis);
-                    redisConnect.connet();
-                    memoryCache.Set("redis", redisConnect, cacheEntryOptions1);
+                    redis = new redisConnection(ipRedis, portRedis, passwordRedis);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions1);
                 }
-                if (!redisConnect.isConnet())// check ket noi redis
+                if (!redis.isConnet())// check ket noi redis
                 {
-                    if (!redisConnect.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseToClient.responseCode = "-2";
@@ -73,15 +73,15 @@ namespace ApiProcess.Controllers
                               .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                               .SetPriority(CacheItemPriority.High)
                               .SetSize(1024);
-                        memoryCache.Set("redis", redisConnect, cacheEntryOptions1);
+                        memoryCache.Set("redis", redis, cacheEntryOptions1);
                     }
                 }
-                tokenObj tokenobject = null;
-                if (!CommonFunction.checkToken(ipRemote, ip, token, redisConnect, logger, ref tokenobject))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     responseToClient.responseCode = "35";
-                    responseToClient.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConnect, token, responseToClient.responseCode, language);
+                    responseToClient.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responseToClient.responseCode, language);
                     logger.Info("confirmTicket response : " + responseToClient.ToString());
                     return Ok(responseToClient);
                 }

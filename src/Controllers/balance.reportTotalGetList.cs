@@ -35,7 +35,7 @@ namespace ApiProcess.Controllers
                 if (String.IsNullOrEmpty(username)) username = "-1";
                 if (String.IsNullOrEmpty(statement)) statement = "-1";
                 if (String.IsNullOrEmpty(isDefault)) isDefault = "-1";
-                string tokenId = Convert.ToString(revData["token"]);
+                string token = Convert.ToString(revData["token"]);
                 string channel = Convert.ToString(revData["channel"]);
                 string language = Convert.ToString(revData["language"]);
                 if (String.IsNullOrEmpty(language)) language = "-1";
@@ -82,8 +82,8 @@ namespace ApiProcess.Controllers
                 }
 
                 //Check token
-                tokenObj token = null;
-                if (!CommonFunction.checkToken(clientIp, tokenId, channel, redis, logger, ref token))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";

@@ -45,22 +45,22 @@ namespace ApiProcess.Controllers
 
 				  string clientIp = this.HttpContext.Connection.RemoteIpAddress.ToString();
 
-				redisConnection client;
-				this.memoryCache.TryGetValue("redis", out client);
-				if (client == null) { // Không tìm thấy key 
+				redisConnection redis;
+				this.memoryCache.TryGetValue("redis", out redis);
+				if (redis == null) { // Không tìm thấy key 
 
 					var cacheEntryOptions = new MemoryCacheEntryOptions()
 				.SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
 				.SetPriority(CacheItemPriority.High)
 				.SetSlidingExpiration(TimeSpan.FromMinutes(2))
 				.SetSize(1024);
-					client = new redisConnection(ip, port, pass);
-					client.connet();
-					this.memoryCache.Set("redis", client, cacheEntryOptions);
+					redis = new redisConnection(ip, port, pass);
+					redis.connet();
+					this.memoryCache.Set("redis", redis, cacheEntryOptions);
 				}
 
-				if (!client.isConnet()) {
-					if (!client.connet()) {
+				if (!redis.isConnet()) {
+					if (!redis.connet()) {
 						logger.Info("Connect to redis false");
 						response.responseCode = "-2";
 						response.responseMessage =  "System Update";
@@ -73,15 +73,15 @@ namespace ApiProcess.Controllers
 	 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
 	 .SetSize(1024);
 
-						this.memoryCache.Set("redis", client, cacheEntryOptions);
+						this.memoryCache.Set("redis", redis, cacheEntryOptions);
 					}
 				}
 
-				tokenObj accessTokenObj = null;
-				if (!CommonFunction.checkToken(clientIp, token, channel, client, logger, ref accessTokenObj)) {
+				tokenObj tokenObj = null;
+				if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj)) {
 					logger.Info("Authen token false");
 					response.responseCode = "35";
-					response.responseMessage = CommonFunction.getErrCodeObjFromRedis(client, channel, response.responseCode, language);
+					response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
 					logger.Info("confirmTicket response : " + response.ToString());
 					return Ok(response);
 				}

@@ -52,24 +52,24 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection redisConnection;
-                memoryCache.TryGetValue("redis", out redisConnection);
-                if (redisConnection == null)
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                       .SetSize(1024)
                       .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                       .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                       .SetPriority(CacheItemPriority.High);
-                    redisConnection = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    redisConnection.connet();
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -85,16 +85,16 @@ namespace ApiProcess.Controllers
                      .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                      .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                      .SetPriority(CacheItemPriority.High);
-                        memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
                 CommonObj.model.tokenObj tokenObj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ipAddress, token, channel, redisConnection, logger, ref tokenObj))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, response.responseCode, language);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
                 string address = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //connect to redis
                 CommonObj.common.redisConnection redis;
@@ -87,8 +87,8 @@ namespace ApiProcess.Controllers
                         memoryCache.Set("redis", redis, options);
                     }
                 }
-                tokenObj outModel = null;
-                if (!CommonFunction.checkToken(ipClient, token, channel, redis, logger, ref outModel))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";

@@ -48,9 +48,9 @@ namespace ApiProcess.Controllers
                 String REDIS_IP_Conf = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String REDIS_PORT_Conf = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String REDIS_PASS_Conf = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisObj;
-                if (!memoryCache.TryGetValue("redis", out redisObj))
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     // Absolute expiration - the time relative to now when the cache entry should be evicted.
@@ -62,15 +62,15 @@ namespace ApiProcess.Controllers
                      .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                             // Size - the size of this particular cache item.
                                             .SetSize(1024);
-                    redisObj = new CommonObj.common.redisConnection(REDIS_IP_Conf, REDIS_PORT_Conf, REDIS_PASS_Conf);
-                    redisObj.connet();
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(REDIS_IP_Conf, REDIS_PORT_Conf, REDIS_PASS_Conf);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
 
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         myRes.responseCode = "-2";
@@ -88,14 +88,14 @@ namespace ApiProcess.Controllers
                      .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                             // Size - the size of this particular cache item.
                                             .SetSize(1024);
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                tokenObj token_obj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ipClient, token, channel, redisObj, logger,ref token_obj))
+                tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger,ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     myRes.responseCode = "35";
-                    myRes.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisObj, channel, myRes.responseCode, language);
+                    myRes.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, myRes.responseCode, language);
                     logger.Info("confirmTicket response : " + myRes.ToString());
                     return Ok(myRes);
                 }

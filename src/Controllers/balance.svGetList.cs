@@ -35,9 +35,9 @@ namespace ApiProcess.Controllers
                 String seqPage = Convert.ToString(jsonObj["seqPage"]);
                 //end
                 String isActive = Convert.ToString(jsonObj["isActive"]);
-                String uToken = Convert.ToString(jsonObj["token"]);
+                String token = Convert.ToString(jsonObj["token"]);
                 String channel = Convert.ToString(jsonObj["channel"]);
-                String lang = Convert.ToString(jsonObj["language"]);
+                String language = Convert.ToString(jsonObj["language"]);
 
 
                 //check value null set to "-1"
@@ -51,7 +51,7 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(isActive)) isActive = "-1";
                 if (string.IsNullOrEmpty(uName)) uName = "-1";
                 if (string.IsNullOrEmpty(name)) name = "-1";
-                if (string.IsNullOrEmpty(lang)) lang = "-1";
+                if (string.IsNullOrEmpty(language)) language = "-1";
 
                 //get config redis and check, create connect to redis
                 string REDIS_IP = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
@@ -94,12 +94,12 @@ namespace ApiProcess.Controllers
                 }
 
                 //check token
-                CommonObj.model.tokenObj tokenInfo = null;
-                if (!CommonObj.common.CommonFunction.checkToken(hostIp, uToken, channel, redis, logger, ref tokenInfo))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(hostIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     serviceObj.responseCode = "35";
-                    serviceObj.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, serviceObj.responseCode, lang);
+                    serviceObj.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, serviceObj.responseCode, language);
                     logger.Info("confirmTicket response : " + serviceObj.ToString());
                     return Ok(serviceObj);
                 }

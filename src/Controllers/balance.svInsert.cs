@@ -50,24 +50,24 @@ namespace ApiProcess.Controllers
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string clientIP = this.HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection redisConn;
+                CommonObj.common.redisConnection redis;
                 var options = new MemoryCacheEntryOptions()
                 .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                 .SetPriority(CacheItemPriority.High)
                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                 .SetSize(1024);
 
-                memoryCache.TryGetValue("redis", out redisConn);
-                if (redisConn == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
-                    redisConn = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    redisConn.connet();
-                    memoryCache.Set("redis", redisConn, options);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, options);
                 }
 
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -75,16 +75,16 @@ namespace ApiProcess.Controllers
                         logger.Info("confirmTicket response : " + response.ToString());
                         return Ok(response);
                     }
-                    else memoryCache.Set("redis", redisConn, options);
+                    else memoryCache.Set("redis", redis, options);
                 }
 
                 /***************** Authen token ********************/
-                CommonObj.model.tokenObj usersName = null;
-                if (!CommonObj.common.CommonFunction.checkToken(clientIP, token, channel, redisConn, logger, ref usersName))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIP, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, language);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
 
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);

@@ -60,10 +60,10 @@ namespace ApiProcess.Controllers
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection _redis;
-                memoryCache.TryGetValue("redis", out _redis);
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
 
-                if (_redis == null)
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                             .SetSize(1024)
@@ -71,13 +71,13 @@ namespace ApiProcess.Controllers
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2));
 
-                    _redis = new redisConnection(redisIp, redisPort, redisPass);
-                    _redis.connet();
-                    memoryCache.Set("redis", _redis, cacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!_redis.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!_redis.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resp.responseCode = "-2";
@@ -90,14 +90,14 @@ namespace ApiProcess.Controllers
                             .SetPriority(CacheItemPriority.High)
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2));
-                    memoryCache.Set("redis", _redis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                CommonObj.model.tokenObj tk = null;
-                if (!CommonFunction.checkToken(clientIp, token, channel, _redis, logger, ref tk))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resp.responseCode = "35";
-                    resp.responseMessage = CommonFunction.getErrCodeObjFromRedis(_redis, channel, resp.responseCode, language);
+                    resp.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, language);
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }

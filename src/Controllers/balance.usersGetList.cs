@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
                 dynamic obj = JsonConvert.DeserializeObject(sendData.ToString());
                 string isLock = Convert.ToString(obj["users"]);
                 string userType = Convert.ToString(obj["id"]);
-                string idGet = Convert.ToString(obj["token"]);
+                string token = Convert.ToString(obj["token"]);
                 string channel = Convert.ToString(obj["channel"]);
                 string language = Convert.ToString(obj["language"]);
 
@@ -34,13 +34,13 @@ namespace ApiProcess.Controllers
                 string getIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string getPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string getPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //
                 //connect to redis
                 //
-                CommonObj.common.redisConnection redisCon;
-                bool isInMemmory = memoryCache.TryGetValue("redis", out redisCon);
+                CommonObj.common.redisConnection redis;
+                bool isInMemmory = memoryCache.TryGetValue("redis", out redis);
                 if (isInMemmory == false)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -49,14 +49,14 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
 
-                    redisCon = new CommonObj.common.redisConnection(getIp, getPort, getPass);
-                    redisCon.connet();
+                    redis = new CommonObj.common.redisConnection(getIp, getPort, getPass);
+                    redis.connet();
                     // Keep in cache for this time, reset time if accessed.
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (redisCon.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (redisCon.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         objlist.responseCode = "-2";
@@ -71,16 +71,16 @@ namespace ApiProcess.Controllers
                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                    .SetSize(1024);
                     // Keep in cache for this time, reset time if accessed.
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
                 }
 
                 CommonObj.model.tokenObj tokenObj = null;
-                if (CommonObj.common.CommonFunction.checkToken(ip, idGet, channel, redisCon, logger, ref tokenObj) == false)
+                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     objlist.responseCode = "35";
-                    objlist.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisCon, channel, objlist.responseCode, language);
+                    objlist.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, objlist.responseCode, language);
                     logger.Info("confirmTicket response : " + objlist.ToString());
                     return Ok(objlist);
                 }

@@ -48,11 +48,11 @@ namespace ApiProcess.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPassword = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string userIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection shareMemory;
+                redisConnection redis;
 
-                if (!memoryCache.TryGetValue("redis", out shareMemory))
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -62,13 +62,13 @@ namespace ApiProcess.Controllers
                         Size = 1024,
                     };
                     // key does not exist, new up an instance of our CachedItem 
-                    shareMemory = new redisConnection(redisIp, redisPort, redisPassword);
-                    shareMemory.connet();
-                    memoryCache.Set("redis", shareMemory, cacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPassword);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!shareMemory.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!shareMemory.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resp.responseCode = "-2";
@@ -83,17 +83,17 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024,
                     };
-                    memoryCache.Set("redis", shareMemory, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
 
-                tokenObj authenToken = null;
+                tokenObj tokenObj = null;
 
-                if (!CommonFunction.checkToken(userIp, token, channel, shareMemory, logger, ref authenToken))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resp.responseCode = "35";
-                    resp.responseMessage = CommonFunction.getErrCodeObjFromRedis(shareMemory, channel, resp.responseCode, language);
+                    resp.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, language);
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }

@@ -37,31 +37,31 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(strid)) strid = "-1";
                 if (string.IsNullOrEmpty(strtype)) strtype = "0";
                 if (string.IsNullOrEmpty(strusers)) strusers = "-1";
-                String strtoken = Convert.ToString(data.token);
+                String token = Convert.ToString(data.token);
                 String strchannel = Convert.ToString(data.channel);
                 String strlanguage = Convert.ToString(data.language);
                 if (string.IsNullOrEmpty(strlanguage)) strlanguage = "-1";
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String imei = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection mmem;
-                memoryCache.TryGetValue("redis", out mmem);
-                if (mmem == null)
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                    mmem = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    mmem.connet();
-                    memoryCache.Set("redis", mmem, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!mmem.isConnet())
+                if (!redis.isConnet())
                 {
                     //reconnect to redis
-                    if (!mmem.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -77,16 +77,16 @@ namespace ApiProcess.Controllers
                                     .SetPriority(CacheItemPriority.High)
                                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                     .SetSize(1024);
-                        memoryCache.Set("redis", mmem, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
 
                 }
-                CommonObj.model.tokenObj token = null;
-                if (!CommonObj.common.CommonFunction.checkToken(imei,strtoken,strchannel,mmem,logger,ref token))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp,token,strchannel,redis,logger,ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(mmem, strchannel, response.responseCode,strlanguage);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, strchannel, response.responseCode,strlanguage);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

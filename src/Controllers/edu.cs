@@ -29,14 +29,14 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string categoryID = Convert.ToString(mRequest["categoryCode"]);
                 if (string.IsNullOrEmpty(categoryID))
                     categoryID = "-1";
                 if (string.IsNullOrEmpty(userName))
                     userName = "-1";
                 logger.Info("New request income getLessonOfCategory :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.CATEGORY_GET(userName, serviceID, categoryID);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.CATEGORY_GET(userName, serviceId, categoryID);
                 logger.Info("Call database CATEGORY_GET success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {
@@ -54,7 +54,7 @@ namespace ApiProcess.Controllers
                         sCat.ICON_PATH = dtaResult.Tables[0].Rows[j]["ICON_PATH"].ToString();
                         sCat.SERVICE_ID = dtaResult.Tables[0].Rows[j]["SERVICE_ID"].ToString();
                         //get course
-                        System.Data.DataSet dtaResult1 = ResfullApi.Models.edu.lotoDataAccess.COURSE_GET(userName, serviceID, dtaResult.Tables[0].Rows[j]["ID"].ToString());
+                        System.Data.DataSet dtaResult1 = ResfullApi.Models.edu.lotoDataAccess.COURSE_GET(userName, serviceId, dtaResult.Tables[0].Rows[j]["ID"].ToString());
                         if (dtaResult1 != null & dtaResult1.Tables[0].Rows.Count > 0)
                         {
                             sCat.LIST_COURSE = new ResfullApi.Models.edu.COURSE[dtaResult1.Tables[0].Rows.Count];
@@ -72,7 +72,7 @@ namespace ApiProcess.Controllers
                                 sCourse.LOGO_PAHT = dtaResult1.Tables[0].Rows[i]["LOGO_PAHT"].ToString();
                                 sCourse.CATEGORY_ID = dtaResult1.Tables[0].Rows[i]["CATEGORY_ID"].ToString();
                                 //get lesson
-                                System.Data.DataSet dtaResult2 = ResfullApi.Models.edu.lotoDataAccess.LESSON_GET(userName, serviceID, dtaResult1.Tables[0].Rows[i]["ID"].ToString());
+                                System.Data.DataSet dtaResult2 = ResfullApi.Models.edu.lotoDataAccess.LESSON_GET(userName, serviceId, dtaResult1.Tables[0].Rows[i]["ID"].ToString());
                                 if (dtaResult2 != null & dtaResult2.Tables[0].Rows.Count > 0)
                                 {
                                     sCourse.LIST_LESSON = new ResfullApi.Models.edu.LESSON[dtaResult2.Tables[0].Rows.Count];
@@ -126,14 +126,14 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string lessonId = Convert.ToString(mRequest["lessonId"]);
                 if (string.IsNullOrEmpty(lessonId))
                     lessonId = "-1";
                 if (string.IsNullOrEmpty(userName))
                     userName = "-1";
                 logger.Info("New request income getContentOfVocabulary :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.VOCABULARY_GET(userName, serviceID, lessonId);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.VOCABULARY_GET(userName, serviceId, lessonId);
                 logger.Info("Call database VOCABULARY_GET success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {
@@ -189,14 +189,14 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string lessonId = Convert.ToString(mRequest["lessonId"]);
                 if (string.IsNullOrEmpty(userName))
                     userName = "-1";
                 if (string.IsNullOrEmpty(lessonId))
                     lessonId = "-1";
                 logger.Info("New request income getContentOfVocabulary :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.LISTEN_GET(userName, serviceID, lessonId);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.LISTEN_GET(userName, serviceId, lessonId);
                 logger.Info("Call database VOCABULARY_GET success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {
@@ -247,14 +247,14 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string lessonId = Convert.ToString(mRequest["lessonId"]);
                 if (string.IsNullOrEmpty(lessonId))
                     lessonId = "-1";
                 if (string.IsNullOrEmpty(userName))
                     userName = "-1";
                 logger.Info("New request income getContentOfVocabulary :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.GRAMMAR_GET(userName, serviceID, lessonId);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.GRAMMAR_GET(userName, serviceId, lessonId);
                 logger.Info("Call database VOCABULARY_GET success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {
@@ -272,7 +272,7 @@ namespace ApiProcess.Controllers
                         sGRAMMAR.LESSON_ID = dtaResult.Tables[0].Rows[j]["LESSON_ID"].ToString();
 
                         //get grammar_ex
-                        System.Data.DataSet dtaResult1 = ResfullApi.Models.edu.lotoDataAccess.GRAMMAR_EX_GET(userName, serviceID, dtaResult.Tables[0].Rows[j]["ID"].ToString());
+                        System.Data.DataSet dtaResult1 = ResfullApi.Models.edu.lotoDataAccess.GRAMMAR_EX_GET(userName, serviceId, dtaResult.Tables[0].Rows[j]["ID"].ToString());
                         if (dtaResult1 != null && dtaResult1.Tables[0].Rows.Count > 0)
                         {
                             sGRAMMAR.LIST_GRAMMAR_EX = new ResfullApi.Models.edu.GRAMMAR_EX[dtaResult1.Tables[0].Rows.Count];
@@ -322,14 +322,14 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string lessonId = Convert.ToString(mRequest["lessonId"]);
                 if (string.IsNullOrEmpty(lessonId))
                     lessonId = "-1";
                 if (string.IsNullOrEmpty(userName))
                     userName = "-1";
                 logger.Info("New request income getContentOfQuestion :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.QUESTION_GET(userName, serviceID, lessonId);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.QUESTION_GET(userName, serviceId, lessonId);
                 logger.Info("Call database VOCABULARY_GET success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {
@@ -428,7 +428,7 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string courseId = Convert.ToString(mRequest["courseId"]);
                 string codeBuy = Convert.ToString(mRequest["codeBuy"]);
                 string MSISDN = userName;
@@ -441,14 +441,14 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(otp))
                     otp = "-1";
 
-                System.Data.DataSet dtaResult = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(serviceID);
+                System.Data.DataSet dtaResult = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(serviceId);
 
                 //get ip port mps from db
                 mosp_Ip = dtaResult.Tables[0].Rows[0]["MPS_IP"].ToString();
                 mosp_port = dtaResult.Tables[0].Rows[0]["MPS_PORT"].ToString();
 
                 logger.Info("Start call charg money");
-                string extendinfo = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(MSISDN ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(serviceID ?? string.Empty)+ "&subServiceCode=" + Uri.EscapeDataString(codeBuy ?? string.Empty);
+                string extendinfo = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(MSISDN ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(serviceId ?? string.Empty)+ "&subServiceCode=" + Uri.EscapeDataString(codeBuy ?? string.Empty);
                 logger.Info("Request call charge: " + extendinfo);
                 string result_mps = ResfullApi.Models.Common.SocketUnSyn(extendinfo, mosp_Ip, Convert.ToInt32(mosp_port), 12000);
                 logger.Info("Result call charge: " + result_mps);
@@ -456,7 +456,7 @@ namespace ApiProcess.Controllers
                 if (mpsResult.responseCode == "0")
                 {
                     logger.Info("charge money success :");
-                    System.Data.DataSet responseInsertCoure = ResfullApi.Models.edu.lotoDataAccess.COURSE_BUY(MSISDN, serviceID, courseId, codeBuy);
+                    System.Data.DataSet responseInsertCoure = ResfullApi.Models.edu.lotoDataAccess.COURSE_BUY(MSISDN, serviceId, courseId, codeBuy);
                     logger.Info("Call database COURSE_BUY success:");
                     if (responseInsertCoure != null & responseInsertCoure.Tables[0].Rows.Count > 0)
                     {
@@ -538,10 +538,10 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 string categoryID = Convert.ToString(mRequest["categoryCode"]);
                 logger.Info("New request income getCourseHis :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.COURSE_GET_HIS(userName, serviceID, categoryID);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.COURSE_GET_HIS(userName, serviceId, categoryID);
                 logger.Info("Call database COURSE_GET_HIS success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {
@@ -596,9 +596,9 @@ namespace ApiProcess.Controllers
                 //check field in JSON request
                 dynamic mRequest = JObject.Parse(sendData.ToString());
                 string userName = Convert.ToString(mRequest["users"]);
-                string serviceID = Convert.ToString(mRequest["serviceId"]);
+                string serviceId = Convert.ToString(mRequest["serviceId"]);
                 logger.Info("New request income getRanking :" + sendData);
-                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.RANKINGE_GET_LIST(userName, serviceID);
+                System.Data.DataSet dtaResult = ResfullApi.Models.edu.lotoDataAccess.RANKINGE_GET_LIST(userName, serviceId);
                 logger.Info("Call database RANKINGE_GET_LIST success:");
                 if (dtaResult != null & dtaResult.Tables[0].Rows.Count > 0)
                 {

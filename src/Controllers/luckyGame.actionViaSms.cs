@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
         {
             string urlPostGetErrCodeMessage = string.Empty;
             string keyPostGetErrCodeMessage = string.Empty;
-            string keyStatic = string.Empty;
+            string _keyConfig = string.Empty;
 
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlPostGetErrCodeMessage);
             if (string.IsNullOrEmpty(urlPostGetErrCodeMessage))
@@ -48,8 +48,8 @@ namespace ApiProcess.Controllers
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, cacheEntryOption);
             }
 
-            memoryCache.TryGetValue("_keyConfig", out keyStatic);
-            if (string.IsNullOrEmpty(keyStatic))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOption = new MemoryCacheEntryOptions
                 {
@@ -59,8 +59,8 @@ namespace ApiProcess.Controllers
                     Size = 1024
                 };
 
-                keyStatic = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", keyStatic, cacheEntryOption);
+                _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOption);
             }
 
             ApiProcess.Models.bet.ResCommnon o = new Models.bet.ResCommnon();
@@ -116,8 +116,8 @@ namespace ApiProcess.Controllers
                 try
                 {
 
-                    string keyApp = ResfullApi.Models.CustomEncryption.Decrypt(key);
-                    if (keyApp != keyStatic)
+                    string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                    if (keyDecrypted != _keyConfig)
                     {
                         o.responseCode = "-3"; //ERR_INVALID_KEY
                         o.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(o.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");

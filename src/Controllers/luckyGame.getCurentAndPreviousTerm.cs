@@ -84,7 +84,7 @@ namespace ApiProcess.Controllers
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string Ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
                 if (!redis.connet())
                 {
@@ -93,7 +93,7 @@ namespace ApiProcess.Controllers
                     result.responseMessage = "System Update";
                     return Ok(result);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(Ip, token, channel, redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";

@@ -44,10 +44,10 @@ namespace ApiProcess.Controllers
             string ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
             string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
             string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-            string ipClient = HttpContext.Connection.RemoteIpAddress.ToString(); ;
-            CommonObj.common.redisConnection redCon;
-            memoryCache.TryGetValue("redis", out redCon);
-            if (redCon == null)
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString(); ;
+            CommonObj.common.redisConnection redis;
+            memoryCache.TryGetValue("redis", out redis);
+            if (redis == null)
             {
                 var options = new MemoryCacheEntryOptions
                 {
@@ -57,13 +57,13 @@ namespace ApiProcess.Controllers
                     Size = 1024
                 };
 
-                redCon = new CommonObj.common.redisConnection(ip, port, pass);
-                redCon.connet();
-                memoryCache.Set<CommonObj.common.redisConnection>("redis", redCon, options);
+                redis = new CommonObj.common.redisConnection(ip, port, pass);
+                redis.connet();
+                memoryCache.Set<CommonObj.common.redisConnection>("redis", redis, options);
             }
-            if (!redCon.isConnet())
+            if (!redis.isConnet())
             {
-                if (!redCon.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     res.responseCode = "-2";
@@ -81,19 +81,19 @@ namespace ApiProcess.Controllers
                         Size = 1024
                     };
 
-                    memoryCache.Set<CommonObj.common.redisConnection>("redis", redCon, options);
+                    memoryCache.Set<CommonObj.common.redisConnection>("redis", redis, options);
                 }
 
             }
-            CommonObj.model.tokenObj tokenssobj = null;
-            if (CommonObj.common.CommonFunction.checkToken(ipClient, token, channel, redCon, logger, ref tokenssobj))
+            CommonObj.model.tokenObj tokenObj = null;
+            if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
             {
                 try
                 {
                     DataSet dataSet = ResfullApi.Models.bet.lotoDataAccess.getExecuteSendSms(step, termId, msisdn, totalRows, channel,type);
                     logger.Info("Call database getRerultTopSendSms success:");
                     res.responseCode = "0";
-                    res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redCon, channel, res.responseCode, language);
+                    res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
 
                 }
                 catch (Exception ex)
@@ -112,7 +112,7 @@ namespace ApiProcess.Controllers
             {
                 logger.Info("Authen token false");
                 res.responseCode = "35";
-                res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redCon, channel, res.responseCode, language);
+                res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                 logger.Info("confirmTicket response : " + res.ToString());
                 return Ok(res);
             }

@@ -70,31 +70,31 @@ namespace ApiProcess.Controllers
             logger.Info("Request from UI getMoney: " + MaskRequestSecrets(sendData));
 
             JObject dataRequest = JObject.Parse(sendData.ToString());
-            string _serviceId = Convert.ToString(dataRequest["serviceId"]);
+            string serviceId = Convert.ToString(dataRequest["serviceId"]);
             string _gameId = Convert.ToString(dataRequest["gameId"]);
-            string _language = Convert.ToString(dataRequest["language"]);
-            string _key = Convert.ToString(dataRequest["key"]);
-            string _channel = Convert.ToString(dataRequest["channel"]);
+            string language = Convert.ToString(dataRequest["language"]);
+            string key = Convert.ToString(dataRequest["key"]);
+            string channel = Convert.ToString(dataRequest["channel"]);
             if (string.IsNullOrEmpty(_gameId) == true)
                 _gameId = "-1";
 
-            if (string.IsNullOrEmpty(_key) == true)
-                _key = "-1";
+            if (string.IsNullOrEmpty(key) == true)
+                key = "-1";
 
-            if (string.IsNullOrEmpty(_language) == true)
-                _language = "0";
+            if (string.IsNullOrEmpty(language) == true)
+                language = "0";
 
-            if (string.IsNullOrEmpty(_channel) == true)
-                _channel = "APP";
+            if (string.IsNullOrEmpty(channel) == true)
+                channel = "APP";
 
             JObject objParse = JObject.Parse(sendData.ToString());
-            string _token = Convert.ToString(objParse["token"]);
+            string token = Convert.ToString(objParse["token"]);
 
 
             string _server = Common.GetValuesAppSetting("webConfig", "RedisIp");
             string _port = Common.GetValuesAppSetting("webConfig", "RedisPort");
             string _pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-            string IP = HttpContext.Connection.RemoteIpAddress.ToString();
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
             var redisConnection = new CommonObj.common.redisConnection(_server, _port, _pass);
 
             if (!redisConnection.connet())
@@ -106,7 +106,7 @@ namespace ApiProcess.Controllers
             }
             else
             {
-                if (!CommonObj.common.CommonFunction.checkToken(IP, _token, _channel, redisConnection, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redisConnection, logger))
                 {
                     logger.Info("Authen token false");
                     resfull.responseCode = "35";
@@ -117,16 +117,16 @@ namespace ApiProcess.Controllers
                 {
                     try
                     {
-                        string token = CustomEncryption.Decrypt(_key);
-                        if (token != _keyConfig)
+                        string keyDecrypted = CustomEncryption.Decrypt(key);
+                        if (keyDecrypted != _keyConfig)
                         {
                             resfull.responseCode = "-3";
-                            resfull.responseMessage = Common.GetErrMessageFromErrCode(resfull.responseCode, _language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, _channel);
+                            resfull.responseMessage = Common.GetErrMessageFromErrCode(resfull.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channel);
                             logger.Info("Responase to web: " + resfull.ToString());
                             return Ok(resfull);
                         }
 
-                        DataSet dsGetDataFromDB = lotoDataAccess.getMoney(_serviceId, _gameId, _language);
+                        DataSet dsGetDataFromDB = lotoDataAccess.getMoney(serviceId, _gameId, language);
                         logger.Info("Call database getMoney success:");
 
 
@@ -156,7 +156,7 @@ namespace ApiProcess.Controllers
                         logger.Info("getMoney exception: " + e.ToString());
                         resfull.responseCode = "-2";
                         resfull.responseMessage = "System upgrade";
-                        resfull.responseMessage = Common.GetErrMessageFromErrCode(resfull.responseCode,_language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage,_channel);
+                        resfull.responseMessage = Common.GetErrMessageFromErrCode(resfull.responseCode,language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage,channel);
 
                     }
                 }

@@ -51,9 +51,9 @@ namespace ApiProcess.Controllers
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, objCachePostGetErrCodeMessage);
             }
 
-            string keyCofing;
-            memoryCache.TryGetValue("_keyConfig", out keyCofing);
-            if (string.IsNullOrEmpty(keyCofing))
+            string _keyConfig;
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 var objCache = new MemoryCacheEntryOptions
                 {
@@ -63,8 +63,8 @@ namespace ApiProcess.Controllers
                     Size = 1024
                 };
 
-                keyCofing = Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", keyCofing, objCache);
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, objCache);
             }
 
             objParams objectResult = new objParams();
@@ -75,37 +75,37 @@ namespace ApiProcess.Controllers
             
             JObject jobj = JObject.Parse(sendData.ToString());
            
-            string channel = Convert.ToString(jobj["serviceId"]);
+            string serviceId = Convert.ToString(jobj["serviceId"]);
             string gameId = Convert.ToString(jobj["gameId"]);
             string groupCode = Convert.ToString(jobj["groupCode"]);
             String code = Convert.ToString(jobj["code"]);
             string language = Convert.ToString(jobj["language"]);
-            String _hashKey = Convert.ToString(jobj["key"]);
-            string channelKind = Convert.ToString(jobj["channel"]);
+            String key = Convert.ToString(jobj["key"]);
+            string channel = Convert.ToString(jobj["channel"]);
 
             if (string.IsNullOrEmpty(gameId))
                 gameId = "-1";
-            if (string.IsNullOrEmpty(_hashKey))
-                _hashKey = "-1";
+            if (string.IsNullOrEmpty(key))
+                key = "-1";
             if (string.IsNullOrEmpty(language))
                 language = "0";
 
             if (string.IsNullOrEmpty(groupCode)) groupCode = "-1";
             if (string.IsNullOrEmpty(code)) code = "-1";
-            if (string.IsNullOrEmpty(channelKind)) channelKind = "APP";
+            if (string.IsNullOrEmpty(channel)) channel = "APP";
 
             try
             {
-                var _plainText = CustomEncryption.Decrypt(_hashKey);
-                if (_plainText != keyCofing)
+                var keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     objectResult.responseCode = "-3";
-                    objectResult.responseMessage = Common.GetErrMessageFromErrCode(objectResult.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channelKind);                    
+                    objectResult.responseMessage = Common.GetErrMessageFromErrCode(objectResult.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channel);                    
                     logger.Info("Responase to web: " + objectResult.ToString());
                     return Ok(objectResult);
                 }                
 
-                var _ds = lotoDataAccess.getParams(channel, gameId, language, groupCode, code);
+                var _ds = lotoDataAccess.getParams(serviceId, gameId, language, groupCode, code);
                 logger.Info("Call database getMoney success:");
                 objectResult.responseCode = "0";
                 objectResult.responseMessage = "Success";
@@ -136,7 +136,7 @@ namespace ApiProcess.Controllers
                 logger.Info("getParam exception: " + ex.ToString());
                 objectResult.responseCode = "-2";
                 objectResult.responseMessage = "System upgrade";
-                objectResult.responseMessage = Common.GetErrMessageFromErrCode(objectResult.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channelKind);
+                objectResult.responseMessage = Common.GetErrMessageFromErrCode(objectResult.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channel);
             }
 
             return Ok(objectResult);

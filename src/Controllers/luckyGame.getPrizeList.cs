@@ -28,8 +28,8 @@ namespace ApiProcess.Controllers
             dynamic jsonData = JObject.Parse(sendData.ToString());
             string gameId = Convert.ToString(jsonData["gameId"]);
             string channel = Convert.ToString(jsonData["channel"]);
-            string lang = Convert.ToString(jsonData["language"]);
-            if (string.IsNullOrEmpty(lang)) lang = "1";
+            string language = Convert.ToString(jsonData["language"]);
+            if (string.IsNullOrEmpty(language)) language = "1";
             if (string.IsNullOrEmpty(gameId)) gameId = "-1";
             if (string.IsNullOrEmpty(channel)) channel = "-1";
             string token = Convert.ToString(jsonData["token"]);
@@ -38,10 +38,10 @@ namespace ApiProcess.Controllers
             string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
             string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-            string ipAddress = (HttpContext.Connection.RemoteIpAddress).ToString();
+            string clientIp = (HttpContext.Connection.RemoteIpAddress).ToString();
 
-            redisConnection redisCon = new redisConnection(redisIp, redisPort, redisPass);
-            if (!redisCon.connet())
+            redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
+            if (!redis.connet())
             {
                 logger.Info("Connect to redis false");
                 response.responseCode = "-2";
@@ -50,12 +50,12 @@ namespace ApiProcess.Controllers
                 return Ok(response);
             }
 
-            tokenObj tempToken = null;
-            if (!CommonFunction.checkToken(ipAddress, token, channel, redisCon, logger, ref tempToken))
+            tokenObj tokenObj = null;
+            if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
             {
                 logger.Info("Authen token false");
                 response.responseCode = "35";
-                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, lang);
+                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                 logger.Info("confirmTicket response : "+response.ToString());
                 return Ok(response);
             }

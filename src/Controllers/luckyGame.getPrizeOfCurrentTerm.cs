@@ -37,11 +37,11 @@ namespace ApiProcess.Controllers
             string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
 
             string password = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-            string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-            redisConnection clientRedis = new redisConnection(ip, port, password);
+            redisConnection redis = new redisConnection(ip, port, password);
 
-            if (clientRedis.connet() == false)
+            if (redis.connet() == false)
             {
                 logger.Info("Connect to redis false");
                 response.responseCode = "-2";
@@ -52,12 +52,12 @@ namespace ApiProcess.Controllers
 
             else
             {
-                tokenObj token_info = null;
-                if (CommonFunction.checkToken(ipClient, token, channel, clientRedis, logger, ref token_info) == false)
+                tokenObj tokenObj = null;
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";//Token không hợp lệ
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(clientRedis, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

@@ -53,7 +53,7 @@ namespace ApiProcess.Controllers
             string key = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
             string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
             string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-            string ipAddr = HttpContext.Connection.RemoteIpAddress.ToString();
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
             CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(key, port, pass);
             if (!redis.connet())
@@ -64,8 +64,8 @@ namespace ApiProcess.Controllers
                 logger.Info("confirmTicket response : " + response.ToString());
                 return Ok(response);
             }
-            CommonObj.model.tokenObj tokenResult = null;
-            if (!CommonObj.common.CommonFunction.checkToken(ipAddr, token, channel, redis, logger, ref tokenResult))
+            CommonObj.model.tokenObj tokenObj = null;
+            if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
             {
                 logger.Info($"Authen token false");
                 response.responseCode = "35";

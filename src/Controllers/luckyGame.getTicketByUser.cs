@@ -47,7 +47,7 @@ namespace ApiProcess.Controllers
             string gameIdFilter = Convert.ToString(jsonObject["gameId"]);
 
 
-            string id = Convert.ToString(jsonObject["msisdn"]);
+            string msisdn = Convert.ToString(jsonObject["msisdn"]);
             string terminalId = Convert.ToString(jsonObject["id"]);
             string type = Convert.ToString(jsonObject["type"]);
             string order = Convert.ToString(jsonObject["order"]);
@@ -70,8 +70,8 @@ namespace ApiProcess.Controllers
                 terminalId = "-1";
             if (string.IsNullOrEmpty(gameIdFilter))
                 gameIdFilter = "-1";
-            if (string.IsNullOrEmpty(id))
-                id = "-1";
+            if (string.IsNullOrEmpty(msisdn))
+                msisdn = "-1";
             if (string.IsNullOrEmpty(type))
                 type = "-1";
             if (string.IsNullOrEmpty(order))
@@ -81,29 +81,29 @@ namespace ApiProcess.Controllers
             string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
             string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-            string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
-            redisConnection redisConnection;
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+            redisConnection redis;
 
-            memoryCache.TryGetValue("redis", out redisConnection);
+            memoryCache.TryGetValue("redis", out redis);
 
 
-            tokenObj loginObject;
+            tokenObj tokenObj;
 
-            if (redisConnection == null)
+            if (redis == null)
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                                          .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                         .SetPriority(Microsoft.Extensions.Caching.Memory.CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                redisConnection = new redisConnection(ip, port, pass);
-                redisConnection.connet();
-                memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                redis = new redisConnection(ip, port, pass);
+                redis.connet();
+                memoryCache.Set("redis", redis, cacheEntryOptions);
             }
 
-            if (!redisConnection.isConnet())
+            if (!redis.isConnet())
             {
-                if (!redisConnection.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     result.responseCode = "-2";
@@ -118,17 +118,17 @@ namespace ApiProcess.Controllers
                           .SetPriority(Microsoft.Extensions.Caching.Memory.CacheItemPriority.High)
                           .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                           .SetSize(1024);
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
             }
 
-            loginObject = null;
+            tokenObj = null;
             //Kiểm tra mã token đăng nhập
-            if (CommonFunction.checkToken(remoteIp, token, channel, redisConnection, logger, ref loginObject)== false)
+            if (CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj)== false)
             {
                 logger.Info("Authen token false");
                 result.responseCode = "35";
-                result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, result.responseCode, language);
+                result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                 logger.Info("confirmTicket response : " + result.ToString());
                 return Ok(result);
             }
@@ -136,11 +136,11 @@ namespace ApiProcess.Controllers
             {
                 try
                 {
-                    DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getTicketByUser(gameId, gameIdFilter, id, type, order, rowsOnPage, seqPage, terminalId, language);
+                    DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getTicketByUser(gameId, gameIdFilter, msisdn, type, order, rowsOnPage, seqPage, terminalId, language);
                     logger.Info("Call database getTicketByUser success:");
 
                     result.responseCode = "0";
-                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, result.responseCode, language);
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
 
 
                     if ((ds != null) && (ds.Tables[0].Rows.Count > 0))
@@ -190,7 +190,7 @@ namespace ApiProcess.Controllers
                 {
                     logger.Info("search ticket by user false");
                     result.responseCode = "-2";
-                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, result.responseCode, language);
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                     logger.Info("confirmTicket response : " + result.ToString());
                     return Ok(result);
                 }

@@ -54,11 +54,11 @@ namespace ApiProcess.Controllers
             string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
             string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
             string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-            string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
             //Connect to redis
-            CommonObj.common.redisConnection redis_con = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-            if (redis_con.connet() == false)
+            CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+            if (redis.connet() == false)
             {
                 logger.Info("Connect to redis false");
                 response.responseCode = "-2";
@@ -70,11 +70,11 @@ namespace ApiProcess.Controllers
             //Check token is expire or not? 
             //Call function checkToken
             CommonObj.model.tokenObj tokenObj = null;
-            if (CommonObj.common.CommonFunction.checkToken(remoteIp, token, channel, redis_con, logger, ref tokenObj) == false)
+            if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
             {
                 logger.Info("Authen token false");
                 response.responseCode = "35";
-                response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis_con, channel, response.responseCode, language);// đặt hàm ở common
+                response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);// đặt hàm ở common
                 logger.Info("confirmTicket response : " + response.ToString());
                 return Ok(response);
             }

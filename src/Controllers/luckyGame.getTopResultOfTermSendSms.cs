@@ -28,7 +28,7 @@ namespace ApiProcess.Controllers
             if (logData["token"] != null) logData["token"] = "***";
             logger.Info("Request from UI getTopResultOfTermSendSms: " + logData.ToString());
             string type = "1";
-            string phoneNumber = Convert.ToString(js["msisdn"]);
+            string msisdn = Convert.ToString(js["msisdn"]);
             string gameId = Convert.ToString(js["gameId"]);
             string totalRows = Convert.ToString(js["totalRows"]);
             string channel = Convert.ToString(js["channel"]);
@@ -39,9 +39,9 @@ namespace ApiProcess.Controllers
             string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
             string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
             string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-            string Ip = HttpContext.Connection.RemoteIpAddress.ToString();
-            CommonObj.common.redisConnection redisHandle;
-            if (!memoryCache.TryGetValue("redis", out redisHandle))
+            string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+            CommonObj.common.redisConnection redis;
+            if (!memoryCache.TryGetValue("redis", out redis))
             {
                 // Key not in cache, so get data.
                 var redisCacheOptions = new MemoryCacheEntryOptions()
@@ -49,14 +49,14 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                redisHandle = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                redisHandle.connet();
+                redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                redis.connet();
                 // Save data in cache.
-                memoryCache.Set("redis", redisHandle, redisCacheOptions);
+                memoryCache.Set("redis", redis, redisCacheOptions);
             }
-            if (!redisHandle.isConnet())
+            if (!redis.isConnet())
             {
-                if (redisHandle.connet() == false)
+                if (redis.connet() == false)
                 {
                     logger.Info("Connect to redis false");
                     responeMeg.responseCode = "-2";
@@ -71,25 +71,25 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
                     // Save data in cache.
-                    memoryCache.Set("redis", redisHandle, redisCacheOptions);
+                    memoryCache.Set("redis", redis, redisCacheOptions);
                 }
             }
 
-            tokenObj tokenData = null;
-            if (!CommonFunction.checkToken(Ip, token, channel, redisHandle, logger, ref tokenData))
+            tokenObj tokenObj = null;
+            if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
             {
                 logger.Info("Authen token false");
                 responeMeg.responseCode = "35";
-                responeMeg.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisHandle, channel, responeMeg.responseCode, language);
+                responeMeg.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responeMeg.responseCode, language);
                 logger.Info("confirmTicket response : " + responeMeg.ToString());
                 return Ok(responeMeg);
             }
             try
             {
-                DataSet dt = ResfullApi.Models.bet.lotoDataAccess.getRerultTopSendSms(type, gameId, phoneNumber, totalRows, channel);
+                DataSet dt = ResfullApi.Models.bet.lotoDataAccess.getRerultTopSendSms(type, gameId, msisdn, totalRows, channel);
                 logger.Info("Call database getRerultTopSendSms success:");
                 responeMeg.responseCode = "0";
-                responeMeg.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisHandle, channel, responeMeg.responseCode, language);
+                responeMeg.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responeMeg.responseCode, language);
             }
             catch (Exception ex)
             {

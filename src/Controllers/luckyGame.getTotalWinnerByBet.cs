@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers
         {
             string gameCodex = "";
             string errMessageFromDb = "";
-            string keyLoto = "";
+            string _keyConfig = "";
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out gameCodex);
             if (String.IsNullOrEmpty(gameCodex))
             {
@@ -43,16 +43,16 @@ namespace ApiProcess.Controllers
                 errMessageFromDb = Common.GetValuesAppSetting("webConfig", "keyPostGetErrCodeMessage");
                 memoryCache.Set("keyPostGetErrCodeMessage", errMessageFromDb, cacheEntryOptions);
             }
-            memoryCache.TryGetValue("_keyConfig", out keyLoto);
-            if (String.IsNullOrEmpty(keyLoto))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (String.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                  .SetAbsoluteExpiration(DateTime.Now.AddMinutes(5))
                  .SetPriority(CacheItemPriority.High)
                  .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                  .SetSize(1024);
-                keyLoto =Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", keyLoto, cacheEntryOptions);
+                _keyConfig =Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
             ApiProcess.Models.bet.prizeOfTermList result = new ApiProcess.Models.bet.prizeOfTermList();
             result.responseCode = "-1";
@@ -79,13 +79,13 @@ namespace ApiProcess.Controllers
             if (String.IsNullOrEmpty(key)) key = "-1";
             if (String.IsNullOrEmpty(channel)) channel = "APP";
             String token = Convert.ToString(joLogin["token"]);
-            String remoteIpAddress = "";
+            String clientIp = "";
             String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
             String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
             String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-            remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-            redisConnection redisConnect = new redisConnection(redisIp, redisPort, redisPass);
-            if (!redisConnect.connet())
+            clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+            redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
+            if (!redis.connet())
             {
                 logger.Info("Connect to redis false");
                 result.responseCode = "-2";
@@ -94,7 +94,7 @@ namespace ApiProcess.Controllers
             }
 
             ///// Check authen
-            if (!CommonObj.common.CommonFunction.checkToken(remoteIpAddress, token, channel, redisConnect, logger))
+            if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
             {
                 logger.Info("Authen token false");
                 result.responseCode = "35";
@@ -104,8 +104,8 @@ namespace ApiProcess.Controllers
 
             try
             {
-                String enkey = CustomEncryption.Decrypt(key);
-                if (enkey != keyLoto)
+                String keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     result.responseCode = "-3";
                     result.responseMessage = Common.GetErrMessageFromErrCode(result.responseCode, language, gameCodex, errMessageFromDb, channel);

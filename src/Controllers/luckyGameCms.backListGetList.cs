@@ -97,24 +97,24 @@ namespace ApiProcess.Controllers
                 string _redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection foo = new CommonObj.common.redisConnection(_redisIp, _redisPort, _redisPass);
-                if (foo.connet() == false)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(_redisIp, _redisPort, _redisPass);
+                if (redis.connet() == false)
                 {
                     logger.Info("Connect to redis false");
                     rsGetlistBlackList.responseCode = "-2";
                     rsGetlistBlackList.responseMessage = "System Update";
                     return Ok(rsGetlistBlackList);
                 }
-                else if (CommonObj.common.CommonFunction.checkToken(ipClient, token, channel, foo, logger) == false)
+                else if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     rsGetlistBlackList.responseCode = "35";
                     rsGetlistBlackList.responseMessage = "Check Authen false";
                     return Ok(rsGetlistBlackList);
                 }
-                string _encryptKey = ResfullApi.Models.CustomEncryption.Decrypt(key);
-                if (_encryptKey != _keyConfig)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     rsGetlistBlackList.responseCode = "-3";
                     rsGetlistBlackList.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(rsGetlistBlackList.responseCode, "0", urlCheckTokenTHRTHR, keyConfigTHRTHR, "APP");

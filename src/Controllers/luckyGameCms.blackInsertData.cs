@@ -90,11 +90,11 @@ namespace ApiProcess.Controllers
                 string ipConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string portConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection c = new CommonObj.common.redisConnection(ipConfig, portConfig, passConfig);
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(ipConfig, portConfig, passConfig);
 
-                if (!c.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
 
@@ -104,7 +104,7 @@ namespace ApiProcess.Controllers
                     return Ok(result);
                 }
 
-                if (!CommonObj.common.CommonFunction.checkToken(ipClient, token, channel, c, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
 
@@ -115,9 +115,9 @@ namespace ApiProcess.Controllers
                 }
                 #endregion
 
-                var decryptKey = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                var keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
 
-                if (decryptKey != _keyConfig)
+                if (keyDecrypted != _keyConfig)
                 {
                     result.responseCode = "-3";
                     result.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(result.responseCode, "0", urlPost, keyPost, "APP");

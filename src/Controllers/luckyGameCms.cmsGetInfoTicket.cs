@@ -74,7 +74,7 @@ namespace ApiProcess.Controllers
 
             dynamic data = JObject.Parse(sendData.ToString());
             string gameId = Convert.ToString(data["gameId"]);
-            string id = Convert.ToString(data["msisdn"]);
+            string msisdn = Convert.ToString(data["msisdn"]);
             string fromDate = Convert.ToString(data["fromDate"]);
             string toDate = Convert.ToString(data["toDate"]);
             string rowsOnPage = Convert.ToString(data["rowsOnPage"]);
@@ -83,8 +83,8 @@ namespace ApiProcess.Controllers
             
             if (string.IsNullOrEmpty(gameId))
                 gameId = "-1";
-            if (string.IsNullOrEmpty(id))
-                id = "-1";
+            if (string.IsNullOrEmpty(msisdn))
+                msisdn = "-1";
             if (string.IsNullOrEmpty(fromDate))
                 fromDate = "-1";
             if (string.IsNullOrEmpty(toDate))
@@ -106,7 +106,7 @@ namespace ApiProcess.Controllers
                 string REDIS_ID = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string REDIS_PORT = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string REDIS_PASS = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string clientIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 redisConnection redis = new redisConnection(REDIS_ID, REDIS_PORT, REDIS_PASS);
                 if (!redis.connet())
@@ -121,7 +121,7 @@ namespace ApiProcess.Controllers
                 }
                 else
                 {
-                    if (!CommonFunction.checkToken(clientIpAddress, token, channel, redis, logger))
+                    if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                     {
                         logger.Info("Authen token false");
                         ticketInfo.responseCode = "35";
@@ -130,8 +130,8 @@ namespace ApiProcess.Controllers
                     }
                 }
                
-                string key1 = CustomEncryption.Decrypt(key);
-                if (key1 != _keyConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     ticketInfo.responseCode = "-3";
                     ticketInfo.responseMessage = Common.GetErrMessageFromErrCode(ticketInfo.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");
@@ -139,7 +139,7 @@ namespace ApiProcess.Controllers
                     return Ok(ticketInfo);
                 }
 
-                DataSet dataSet = balanceDataAccess.cmsGetInfoTicket(gameId, id, fromDate, toDate, rowsOnPage, seqPage);
+                DataSet dataSet = balanceDataAccess.cmsGetInfoTicket(gameId, msisdn, fromDate, toDate, rowsOnPage, seqPage);
                 logger.Info("Call database cmsGetInfoTicket success:");
                 if (dataSet != null & dataSet.Tables[0].Rows.Count > 0)
                 {

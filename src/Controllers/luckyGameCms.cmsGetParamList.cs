@@ -73,29 +73,29 @@ namespace ApiProcess.Controllers
 
             logger.Info("Request from UI cmsGetParamList received");
             dynamic param1 = JObject.Parse(sendData.ToString());
-            string appTokenKey = Convert.ToString(param1["channel"]);
+            string channel = Convert.ToString(param1["channel"]);
             string userId = Convert.ToString(param1["codeGroup"]);
-            string channel = Convert.ToString(param1["code"]);
-            string token = Convert.ToString(param1["key"]);
+            string code = Convert.ToString(param1["code"]);
+            string key = Convert.ToString(param1["key"]);
 
-            if (string.IsNullOrEmpty(appTokenKey)) appTokenKey = "-1";
-            if (string.IsNullOrEmpty(userId)) userId = "-1";
             if (string.IsNullOrEmpty(channel)) channel = "-1";
-            if (string.IsNullOrEmpty(token)) token = "-1";
+            if (string.IsNullOrEmpty(userId)) userId = "-1";
+            if (string.IsNullOrEmpty(code)) code = "-1";
+            if (string.IsNullOrEmpty(key)) key = "-1";
             string language = Convert.ToString(param1["language"]);
             if (string.IsNullOrEmpty(language)) language = "0";
 
             try
             {
-                string token1 = Convert.ToString(param1["token"]);
+                string token = Convert.ToString(param1["token"]);
                 string redit_ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redit_auth = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIpAddress;
+                string clientIp;
 
-                remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection _redisConnect = new redisConnection(redit_ip, redis_port, redit_auth);
-                if (_redisConnect.connet() == false)
+                clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(redit_ip, redis_port, redit_auth);
+                if (redis.connet() == false)
                 {
                     logger.Info("Connect to redis false");
                     returnResult.responseCode = "-2";
@@ -103,7 +103,7 @@ namespace ApiProcess.Controllers
                     return Ok(returnResult);
                 }
 
-                if (CommonFunction.checkToken(remoteIpAddress, token1, appTokenKey, _redisConnect, logger) == false)
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     returnResult.responseCode = "35";
@@ -112,8 +112,8 @@ namespace ApiProcess.Controllers
                 }
 
                 /**Check key **/
-                string valueofHash = CustomEncryption.Decrypt(token);
-                if (valueofHash != _keyConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     returnResult.responseCode = "-3";
                     returnResult.responseMessage = Common.GetErrMessageFromErrCode(returnResult.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");
@@ -122,7 +122,7 @@ namespace ApiProcess.Controllers
                     return Ok(returnResult);
                 }
 
-                DataSet result = ResfullApi.Models.bet.balanceDataAccess.param_get_list(appTokenKey, userId, channel);
+                DataSet result = ResfullApi.Models.bet.balanceDataAccess.param_get_list(channel, userId, code);
 
                 logger.Info("Call database param_get_list success:");
                 if (result != null && result.Tables[0].Rows.Count > 0)

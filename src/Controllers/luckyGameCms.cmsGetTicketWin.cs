@@ -16,7 +16,7 @@ namespace ApiProcess.Controllers
         public IActionResult cmsGetTicketWin([FromBody] object sendData) {
             string urlGetMsgErrDb = string.Empty;
             string keyGetMsgErrDb = string.Empty;
-            string key = string.Empty;
+            string _keyConfig = string.Empty;
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlGetMsgErrDb);
             if (string.IsNullOrEmpty(urlGetMsgErrDb))
             {
@@ -39,16 +39,16 @@ namespace ApiProcess.Controllers
                 keyGetMsgErrDb = Common.GetValuesAppSetting("webConfig", "keyPostGetErrCodeMessage");
                 memoryCache.Set("keyPostGetErrCodeMessage", keyGetMsgErrDb, cacheEntryOptions);
             }            
-            memoryCache.TryGetValue("_keyConfig", out key);
-            if (string.IsNullOrEmpty(key))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(DateTime.Now.AddMinutes(5))
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                key = Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", key, cacheEntryOptions);
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
 
             ApiProcess.Models.bet.cmsTicketWinList result = new ApiProcess.Models.bet.cmsTicketWinList();
@@ -58,55 +58,55 @@ namespace ApiProcess.Controllers
             reqLog.Remove("token"); reqLog.Remove("key");
             logger.Info("Request from UI getTotalWinnerByBet: "+reqLog.ToString());
             String fromBy = Convert.ToString(req["gameId"]);
-            String winnerId = Convert.ToString(req["msisdn"]);
-            String msisdn = Convert.ToString(req["subId"]);
+            String msisdn = Convert.ToString(req["msisdn"]);
+            String subId = Convert.ToString(req["subId"]);
             String levelWin = Convert.ToString(req["fromDate"]);
             String betId = Convert.ToString(req["toDate"]);
             string iType = Convert.ToString(req["rowsOnPage"]);
             string szQuery = Convert.ToString(req["seqPage"]);
-            string token = Convert.ToString(req["language"]);
-            if (string.IsNullOrEmpty(token)) token = "0";
-            string key_pass = Convert.ToString(req["key"]);
+            string language = Convert.ToString(req["language"]);
+            if (string.IsNullOrEmpty(language)) language = "0";
+            string key = Convert.ToString(req["key"]);
             if (string.IsNullOrEmpty(fromBy)) fromBy = "-1";
-            if (string.IsNullOrEmpty(winnerId)) winnerId = "-1";
             if (string.IsNullOrEmpty(msisdn)) msisdn = "-1";
+            if (string.IsNullOrEmpty(subId)) subId = "-1";
             if (string.IsNullOrEmpty(levelWin)) levelWin = "-1";
             if (string.IsNullOrEmpty(betId)) betId = "-1";
-            if (string.IsNullOrEmpty(key_pass)) key_pass = "-1";
+            if (string.IsNullOrEmpty(key)) key = "-1";
             if (string.IsNullOrEmpty(iType)) iType = "1000000000";
             if (string.IsNullOrEmpty(szQuery)) szQuery = "1";
             try
             {
-                string privatekey = Convert.ToString(req["token"]);
+                string token = Convert.ToString(req["token"]);
                 string channel = Convert.ToString(req["channel"]);
                 string RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisObj = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
-                if (!redisObj.connet())
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     result.responseCode = "-2";
                     result.responseMessage = "System Update";
                     return Ok(result);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(clientIp, privatekey, channel, redisObj, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";
                     result.responseMessage = "Check Authen false";
                     return Ok(result);
                 }
-                string keyLastOfApp = CustomEncryption.Decrypt(key_pass);
-                if (keyLastOfApp != key)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     result.responseCode = "-3";
                     result.responseMessage = Common.GetErrMessageFromErrCode(result.responseCode, "0", urlGetMsgErrDb, keyGetMsgErrDb, "APP");
                     logger.Info("Responase to web: "+result.ToString());
                     return Ok(result);
                 }
-                DataSet ds = ResfullApi.Models.bet.balanceDataAccess.cmsGetTicketWin(fromBy, winnerId, msisdn, levelWin,betId,iType,szQuery);
+                DataSet ds = ResfullApi.Models.bet.balanceDataAccess.cmsGetTicketWin(fromBy, msisdn, subId, levelWin,betId,iType,szQuery);
                 logger.Info("Call database cmsGetTicketWin success:");
                 if (ds != null & ds.Tables[0].Rows.Count > 0)
                 {

@@ -36,12 +36,12 @@ namespace ApiProcess.Controllers
                 keyPostGetErrCodeMessage = Common.GetValuesAppSetting("webConfig", "keyPostGetErrCodeMessage");
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, cacheEntryOptions);
             }
-            string _keyCfg = string.Empty;
-            if (!memoryCache.TryGetValue("_keyConfig", out _keyCfg) || string.IsNullOrEmpty(_keyCfg))
+            string _keyConfig = string.Empty;
+            if (!memoryCache.TryGetValue("_keyConfig", out _keyConfig) || string.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(DateTime.Now.AddMinutes(5)).SetPriority(CacheItemPriority.High).SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
-                _keyCfg = Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", _keyCfg, cacheEntryOptions);
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
             lotoTopCusList objRes = new lotoTopCusList();
             objRes.responseCode = "-1";
@@ -77,24 +77,24 @@ namespace ApiProcess.Controllers
                 string _RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string IpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection RdsDb = new CommonObj.common.redisConnection(_RedisIp, _RedisPort, _RedisPass);
-                if (!RdsDb.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(_RedisIp, _RedisPort, _RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     objRes.responseCode = "-2";// system update
                     objRes.responseMessage = "System Update";
                     return Ok(objRes);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(IpAddress, token, channel, RdsDb, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     objRes.responseCode = "35";//Check authen false
                     objRes.responseMessage = "Check Authen false";
                     return Ok(objRes);
                 }
-                var keyCusTmp = CustomEncryption.Decrypt(key);
-                if (keyCusTmp != _keyCfg)
+                var keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     objRes.responseCode = "-3";//Check authen false
                     objRes.responseMessage = Common.GetErrMessageFromErrCode(objRes.responseCode, "0", errMessage, keyPostGetErrCodeMessage, "APP");

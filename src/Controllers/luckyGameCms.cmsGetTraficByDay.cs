@@ -21,7 +21,7 @@ namespace ApiProcess.Controllers
         {
             string urlConfig = "";
             string keyPassConfig = "";
-            string key = "";
+            string _keyConfig = "";
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlConfig);
             if (string.IsNullOrEmpty(urlConfig))
             {
@@ -38,13 +38,13 @@ namespace ApiProcess.Controllers
                 keyPassConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "keyPostGetErrCodeMessage");
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPassConfig, cacheEntryOptions);
             }
-            memoryCache.TryGetValue("_keyConfig", out key);
-            if (string.IsNullOrEmpty(key))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions
                  { AbsoluteExpiration = DateTime.Now.AddMinutes(5), Priority = CacheItemPriority.High, SlidingExpiration = TimeSpan.FromMinutes(2), Size = 1024 };
-                key = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", key, cacheEntryOptions);
+                _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
             cmsRevenueList bo = new cmsRevenueList();
             bo.responseCode = "-1";
@@ -59,12 +59,12 @@ namespace ApiProcess.Controllers
             string toDate = Convert.ToString(jsonData["toDate"]);
             string rowsOnPage = Convert.ToString(jsonData["rowsOnPage"]);
             string seqPage = Convert.ToString(jsonData["seqPage"]);
-            string keyGet = Convert.ToString(jsonData["key"]);
+            string key = Convert.ToString(jsonData["key"]);
             string language = Convert.ToString(jsonData["language"]);
             if (string.IsNullOrEmpty(gameId)) gameId = "-1";
             if (string.IsNullOrEmpty(fromDate)) fromDate = "-1";
             if (string.IsNullOrEmpty(toDate)) toDate = "-1";
-            if (string.IsNullOrEmpty(keyGet)) keyGet = "-1";
+            if (string.IsNullOrEmpty(key)) key = "-1";
 
             if (string.IsNullOrEmpty(rowsOnPage)) rowsOnPage = "1000000000";
             if (string.IsNullOrEmpty(seqPage)) seqPage = "1";
@@ -73,28 +73,28 @@ namespace ApiProcess.Controllers
             {
                 //Authen ban than truoc
                 string token = Convert.ToString(jsonData["token"]);
-                string channelcl = Convert.ToString(jsonData["channel"]);
+                string channel = Convert.ToString(jsonData["channel"]);
                 string redisIpend = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPortend = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPassend = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipCliend = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection _redisConnection = new CommonObj.common.redisConnection(redisIpend, redisPortend, redisPassend);
-                if (!_redisConnection.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redisIpend, redisPortend, redisPassend);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     bo.responseCode = "-2";
                     bo.responseMessage = "System Update";
                     return Ok(bo);
                 }
-                if (!CommonFunction.checkToken(ipCliend, token, channelcl, _redisConnection, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     bo.responseCode = "35";
                     bo.responseMessage = "Check Authen false";
                     return Ok(bo);
                 }
-                string tokenNe = ResfullApi.Models.CustomEncryption.Decrypt(keyGet);
-                if (tokenNe != key)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     bo.responseCode = "-3";
                     bo.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(bo.responseCode, "0", urlConfig, keyPassConfig, "APP");

@@ -61,22 +61,22 @@ namespace ApiProcess.Controllers
                 toDate = "-1";
             if (string.IsNullOrEmpty(key))
                 key = "-1";
-            string _language = Convert.ToString(data["language"]);
-            if (string.IsNullOrEmpty(_language))
-                _language = "0";
+            string language = Convert.ToString(data["language"]);
+            if (string.IsNullOrEmpty(language))
+                language = "0";
 
             try
             {
-                string _userName = Convert.ToString(data["token"]);
-                string _channel = Convert.ToString(data["channel"]);
+                string token = Convert.ToString(data["token"]);
+                string channel = Convert.ToString(data["channel"]);
 
                 string _RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string _ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection objConnectRedis = new CommonObj.common.redisConnection(_RedisIp, _RedisPort, _RedisPass);
-                bool bl = objConnectRedis.connet();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(_RedisIp, _RedisPort, _RedisPass);
+                bool bl = redis.connet();
                 if (bl == false)
                 {
                     logger.Info("Connect to redis false");
@@ -84,7 +84,7 @@ namespace ApiProcess.Controllers
                     lotoTraficTotal.responseMessage = "System Update";
                     return Ok(lotoTraficTotal);
                 }
-                bool check = CommonObj.common.CommonFunction.checkToken(_ip, _userName, _channel, objConnectRedis, logger);
+                bool check = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                 if (check == false)
                 {
                     logger.Info("Authen token false");
@@ -92,8 +92,8 @@ namespace ApiProcess.Controllers
                     lotoTraficTotal.responseMessage = "Check Authen false";
                     return Ok(lotoTraficTotal);
                 }
-                string request = ResfullApi.Models.CustomEncryption.Decrypt(key);
-                if (request != _keyConfig)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     lotoTraficTotal.responseCode = "-3";
                     lotoTraficTotal.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(lotoTraficTotal.responseCode, "0", urlPostOut, keyPostOut, "APP");

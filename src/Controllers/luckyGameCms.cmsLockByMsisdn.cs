@@ -106,25 +106,25 @@ namespace ApiProcess.Controllers
                 string _RedisIP = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var _Ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection rediscon = new CommonObj.common.redisConnection(_RedisIP, _RedisPort, _RedisPass);
-                if (!rediscon.connet())
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(_RedisIP, _RedisPort, _RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     repon.responseCode = "-2";
                     repon.responseMessage = "System Update";
                     return Ok(repon);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(_Ip, token, channel, rediscon, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     repon.responseCode = "35";
                     repon.responseMessage = "Check Authen false";
                     return Ok(repon);
                 }
-                string errkey = ResfullApi.Models.CustomEncryption.Decrypt(key);
-                if (errkey != _keyConfig)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     repon.responseCode = "-3";
                     repon.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(repon.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");

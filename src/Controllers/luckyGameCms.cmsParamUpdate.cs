@@ -81,7 +81,7 @@ namespace ApiProcess.Controllers
             string SpecialNumber3 = Convert.ToString(request["display3"]);
             string SpecialNumber4 = Convert.ToString(request["display4"]);
             string SpecialNumber5 = Convert.ToString(request["display5"]);
-            string BetValueMax = Convert.ToString(request["key"]);
+            string key = Convert.ToString(request["key"]);
 
             if (string.IsNullOrEmpty(betLimitLower)) betLimitLower = "-1";
             if (string.IsNullOrEmpty(betLimitMedium)) betLimitMedium = "-1";
@@ -92,10 +92,10 @@ namespace ApiProcess.Controllers
             if (string.IsNullOrEmpty(SpecialNumber3)) SpecialNumber3 = "-1";
             if (string.IsNullOrEmpty(SpecialNumber4)) SpecialNumber4 = "-1";
             if (string.IsNullOrEmpty(SpecialNumber5)) SpecialNumber5 = "-1";
-            if (string.IsNullOrEmpty(BetValueMax)) BetValueMax = "-1";
+            if (string.IsNullOrEmpty(key)) key = "-1";
 
-            string cmd = Convert.ToString(request["language"]);
-            if (string.IsNullOrEmpty(cmd)) cmd = "0";
+            string language = Convert.ToString(request["language"]);
+            if (string.IsNullOrEmpty(language)) language = "0";
             try
             {
                 string token = Convert.ToString(request["token"]);
@@ -105,9 +105,9 @@ namespace ApiProcess.Controllers
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipRemote = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection rdconn = new redisConnection(RedisIp, RedisPort, RedisPass);
-                if (!rdconn.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     r.responseCode = "-2";
@@ -115,7 +115,7 @@ namespace ApiProcess.Controllers
                     return Ok(r);
                 }
 
-                if (!CommonFunction.checkToken(ipRemote, token, channel, rdconn, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     r.responseCode = "35";
@@ -123,9 +123,9 @@ namespace ApiProcess.Controllers
                     return Ok(r);
                 }
 
-                string betValue = ResfullApi.Models.CustomEncryption.Decrypt(BetValueMax);
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
 
-                if (betValue != _keyConfig)
+                if (keyDecrypted != _keyConfig)
                 {
 
                     r.responseCode = "-3";

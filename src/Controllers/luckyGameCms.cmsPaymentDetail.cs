@@ -88,10 +88,10 @@ namespace ApiProcess.Controllers
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection myRedisConection = new redisConnection(redisIp, redisPort, redisPass);
-                if (!myRedisConection.connet())
+                redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     resultOfTerm.responseCode = "-2";
@@ -99,7 +99,7 @@ namespace ApiProcess.Controllers
                     return Ok(resultOfTerm);
                 }
 
-                if (!CommonFunction.checkToken(ip, token, channel, myRedisConection, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resultOfTerm.responseCode = "35";
@@ -107,8 +107,8 @@ namespace ApiProcess.Controllers
                     return Ok(resultOfTerm);
                 }
 
-                string keyBE1 = ResfullApi.Models.CustomEncryption.Decrypt(key);
-                if(keyBE1 != _keyConfig)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if(keyDecrypted != _keyConfig)
                 {
                     resultOfTerm.responseCode = "-3";
                     resultOfTerm.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(resultOfTerm.responseCode

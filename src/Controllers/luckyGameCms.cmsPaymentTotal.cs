@@ -17,7 +17,7 @@ namespace ApiProcess.Controllers
         {
             string urlPostGetErrCodeMessage = string.Empty;
             string keyPostGetErrCodeMessage = string.Empty;
-            string key = string.Empty;
+            string _keyConfig = string.Empty;
 
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlPostGetErrCodeMessage);
             if (string.IsNullOrEmpty(urlPostGetErrCodeMessage))
@@ -44,16 +44,16 @@ namespace ApiProcess.Controllers
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, cacheEntryOptions);
             }
 
-            memoryCache.TryGetValue("_keyConfig", out key);
-            if (string.IsNullOrEmpty(key))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                      .SetAbsoluteExpiration(DateTimeOffset.Now.AddMinutes(5))
                      .SetPriority(CacheItemPriority.High)
                      .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                      .SetSize(1024);
-                key = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", key, cacheEntryOptions);
+                _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
 
             }
             ApiProcess.Models.bet.cmsTraficTotalList data = new Models.bet.cmsTraficTotalList();
@@ -69,7 +69,7 @@ namespace ApiProcess.Controllers
             string gameId = Convert.ToString(parsed["gameId"]);
             string fromDate = Convert.ToString(parsed["fromDate"]);
             string toDate = Convert.ToString(parsed["toDate"]);
-            string signature = Convert.ToString(parsed["key"]);
+            string key = Convert.ToString(parsed["key"]);
             string language = Convert.ToString(parsed["language"]);
 
             if (string.IsNullOrEmpty(channel)) channel = "-1";
@@ -77,22 +77,22 @@ namespace ApiProcess.Controllers
             if (string.IsNullOrEmpty(gameId)) gameId = "-1";
             if (string.IsNullOrEmpty(fromDate)) fromDate = "-1";
             if (string.IsNullOrEmpty(toDate)) toDate = "-1";
-            if (string.IsNullOrEmpty(signature)) signature = "-1";
+            if (string.IsNullOrEmpty(key)) key = "-1";
             if (string.IsNullOrEmpty(language)) language = "0";
             try
             {
-                string hash = Convert.ToString(parsed["token"]);
+                string token = Convert.ToString(parsed["token"]);
 
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipaddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection obj = new CommonObj.common.redisConnection(redisIp,
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redisIp,
                            redisPort, redisPass);
                 
-                if (obj.connet() == false)
+                if (redis.connet() == false)
                 {
                     logger.Info("Connect to redis false");
                     data.responseCode = "-2";
@@ -100,7 +100,7 @@ namespace ApiProcess.Controllers
                     return Ok(data);
                 }
 
-                if (!CommonObj.common.CommonFunction.checkToken(ipaddress, hash, channel, obj, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     data.responseCode = "35";
@@ -108,8 +108,8 @@ namespace ApiProcess.Controllers
                     return Ok(data);
 
                 }
-                string commonSignature = ResfullApi.Models.CustomEncryption.Decrypt(signature);
-                if (commonSignature != key)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     data.responseCode = "-3";
 

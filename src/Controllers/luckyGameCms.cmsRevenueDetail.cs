@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
         {
             string urlErrCodeMes = string.Empty;
             string keyErrCodeMes = string.Empty;
-            string key_config = string.Empty;
+            string _keyConfig = string.Empty;
 
             //--------------------GET PARAM IN WEBCONFIG---------------------------
 
@@ -55,16 +55,16 @@ namespace ApiProcess.Controllers
             }
 
             //_keyConfig Config
-            memoryCache.TryGetValue("_keyConfig", out key_config);
-            if (string.IsNullOrEmpty(key_config))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
-                key_config = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
                 var cacheOptions = new MemoryCacheEntryOptions()
                 .SetAbsoluteExpiration(DateTime.Now.AddMinutes(5))
                 .SetPriority(CacheItemPriority.High)
                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                 .SetSize(1024);
-                memoryCache.Set("_keyConfig", key_config, cacheOptions);
+                memoryCache.Set("_keyConfig", _keyConfig, cacheOptions);
             }
 
             cmsTraficDetailList mResult = new cmsTraficDetailList();
@@ -77,15 +77,15 @@ namespace ApiProcess.Controllers
             logger.Info("Request from UI cmsGetParamList: " + logRequest.ToString());
             var objRequest = JObject.Parse(Convert.ToString(sendData));
 
-            string paymentCode = Convert.ToString(objRequest["channel"]);
+            string channel = Convert.ToString(objRequest["channel"]);
             string serviceId = Convert.ToString(objRequest["serviceId"]);
             string gameId = Convert.ToString(objRequest["gameId"]);
             string fromDate = Convert.ToString(objRequest["fromDate"]);
             string toDate = Convert.ToString(objRequest["toDate"]);
             string key = Convert.ToString(objRequest["key"]);
 
-            if (string.IsNullOrEmpty(paymentCode))
-                paymentCode = "-1";
+            if (string.IsNullOrEmpty(channel))
+                channel = "-1";
 
             if (string.IsNullOrEmpty(serviceId))
                 serviceId = "-1";
@@ -112,10 +112,10 @@ namespace ApiProcess.Controllers
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection rconn = new redisConnection(RedisIp, RedisPort, RedisPass);
-                if (!rconn.connet())
+                redisConnection redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     mResult.responseCode = "-2";
@@ -124,7 +124,7 @@ namespace ApiProcess.Controllers
                 }
                 else
                 {
-                    if (!CommonFunction.checkToken(ip, token, paymentCode, rconn, logger))
+                    if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                     {
                         logger.Info("Authen token false");
                         mResult.responseCode = "35";
@@ -133,8 +133,8 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                string keyCMS = CustomEncryption.Decrypt(key);
-                if (keyCMS != key_config)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     mResult.responseCode = "-3";
                     mResult.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(mResult.responseCode, "0", urlErrCodeMes, keyErrCodeMes, "APP");
@@ -142,7 +142,7 @@ namespace ApiProcess.Controllers
                     return Ok(mResult);
                 }
 
-                var respDoanhThuChiTiet = ResfullApi.Models.bet.balanceDataAccess.cmsDoanhThuChiTiet(paymentCode, serviceId, gameId, fromDate, toDate);
+                var respDoanhThuChiTiet = ResfullApi.Models.bet.balanceDataAccess.cmsDoanhThuChiTiet(channel, serviceId, gameId, fromDate, toDate);
 
                 logger.Info("Call database param_get_list success:");
 

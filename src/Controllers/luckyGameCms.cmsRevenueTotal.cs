@@ -89,16 +89,16 @@ namespace ApiProcess.Controllers
             if (string.IsNullOrEmpty(key))
                 key = "-1";
 
-            string langOut = Convert.ToString(requestData["language"]);
-            if (string.IsNullOrEmpty(langOut))
-                langOut = "0";
+            string language = Convert.ToString(requestData["language"]);
+            if (string.IsNullOrEmpty(language))
+                language = "0";
             try
             {
-                var tokenClient = Convert.ToString(requestData["token"]);
+                var token = Convert.ToString(requestData["token"]);
                 var redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 var conntRedis = new redisConnection(redisIp, redisPort, redisPass);
                 if (conntRedis.connet() == false)
                 {
@@ -109,7 +109,7 @@ namespace ApiProcess.Controllers
                 }
                 else
                 {
-                    if (!CommonObj.common.CommonFunction.checkToken(remoteIp, tokenClient, channel, conntRedis, logger))
+                    if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, conntRedis, logger))
                     {
                         logger.Info("Authen token false");
                         output.responseCode = "35";
@@ -118,8 +118,8 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                var keyServer = CustomEncryption.Decrypt(key);
-                if (keyServer != _keyConfig)
+                var keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     output.responseCode = "-3"; // Lỗi dữ liệu(-3)
                     output.responseMessage = Common.GetErrMessageFromErrCode(output.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");

@@ -19,7 +19,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult cmsSearMsisdn([FromBody] dynamic sendData)
         {
-            string urlPostGetErrCodeMessage = string.Empty, keyPostGetErrCodeMessage = string.Empty, key = string.Empty;
+            string urlPostGetErrCodeMessage = string.Empty, keyPostGetErrCodeMessage = string.Empty, _keyConfig = string.Empty;
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlPostGetErrCodeMessage);
             if (String.IsNullOrEmpty(urlPostGetErrCodeMessage))
             {
@@ -46,8 +46,8 @@ namespace ApiProcess.Controllers
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, cacheEntryOptions);
             }
 
-            memoryCache.TryGetValue("_keyConfig", out key);
-            if (String.IsNullOrEmpty(key))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (String.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                 .SetAbsoluteExpiration(DateTime.Now.AddMinutes(5))
@@ -55,8 +55,8 @@ namespace ApiProcess.Controllers
                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                 .SetSize(1024);
 
-                key = Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", key, cacheEntryOptions);
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
 
             cmsSearchMsisdnList obj = new cmsSearchMsisdnList();
@@ -65,7 +65,7 @@ namespace ApiProcess.Controllers
             dynamic dataRequest = JObject.Parse(sendData.ToString());
             String subId = Convert.ToString(dataRequest["subId"]);
             String msisdn = Convert.ToString(dataRequest["msisdn"]);
-            String requestKey = Convert.ToString(dataRequest["key"]);
+            String key = Convert.ToString(dataRequest["key"]);
             logger.Info("Request from UI getTotalWinnerByBet: subId=" + subId + ", msisdn=" + msisdn);
 
             if (String.IsNullOrEmpty(subId))
@@ -76,9 +76,9 @@ namespace ApiProcess.Controllers
             {
                 msisdn = "-1";
             }
-            if (String.IsNullOrEmpty(requestKey))
+            if (String.IsNullOrEmpty(key))
             {
-                requestKey = "-1";
+                key = "-1";
             }
 
             string language = Convert.ToString(dataRequest["language"]);
@@ -94,18 +94,18 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 
-                redisConnection redisudp = new redisConnection(redisIp, redisPort, redisPass);
+                redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
                 
-                if (!redisudp.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     obj.responseCode = "-2";
                     obj.responseMessage = "System Update";
                     return Ok(obj);
                 }
-                if (!CommonFunction.checkToken(ipAddress, token, channel, redisudp, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     obj.responseCode = "35";
@@ -113,8 +113,8 @@ namespace ApiProcess.Controllers
                     return Ok(obj);
                 }
 
-                string requestKeyDecrypt = CustomEncryption.Decrypt(requestKey);
-                if (requestKeyDecrypt != key)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     obj.responseCode = "-3";
                     obj.responseMessage = Common.GetErrMessageFromErrCode(obj.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");

@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers
         {
             string urlPostGetErrCodeMessage = string.Empty;
             string keyPostGetErrCodeMessage = string.Empty;
-            string keyConfig = string.Empty;
+            string _keyConfig = string.Empty;
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlPostGetErrCodeMessage);
             if (string.IsNullOrEmpty(urlPostGetErrCodeMessage))
             {
@@ -46,8 +46,8 @@ namespace ApiProcess.Controllers
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, cacheEntryOptions);
             }
 
-            memoryCache.TryGetValue("_keyConfig", out keyConfig);
-            if (string.IsNullOrEmpty(keyConfig))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 // Key not in cache, so get data.
                 MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -55,10 +55,10 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
                 ;
 
-                memoryCache.Set("_keyConfig", keyConfig, cacheEntryOptions);
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
 
             cmsTotalByTermList responseObj = new cmsTotalByTermList();
@@ -96,7 +96,7 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 common.redisConnection redis = new common.redisConnection(redisIp, redisPort, redisPass);
                 Boolean check = redis.connet();
                 if (!check)
@@ -107,7 +107,7 @@ namespace ApiProcess.Controllers
                     return Ok(responseObj);
                 }
 
-                check = common.CommonFunction.checkToken(ip, token, channel, redis, logger);
+                check = common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                 if (!check)
                 {
                     logger.Info("Authen token false");
@@ -116,8 +116,8 @@ namespace ApiProcess.Controllers
                     return Ok(responseObj);
                 }
 
-                string encKey = CustomEncryption.Decrypt(key);
-                if (encKey != keyConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     responseObj.responseCode = "-3";
                     responseObj.responseMessage =

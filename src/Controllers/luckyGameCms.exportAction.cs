@@ -88,7 +88,7 @@ namespace ApiProcess.Controllers
                 string ipRedis = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string portRedis = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passRedis = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIpAddr = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 var RedisConnection = new redisConnection(ipRedis, portRedis, passRedis);
                 var connect = RedisConnection.connet();
                 if (!connect)
@@ -98,15 +98,15 @@ namespace ApiProcess.Controllers
                     t.responseMessage = "System Update";
                     return Ok(t);
                 }
-                if (!CommonFunction.checkToken(remoteIpAddr, token, channel, RedisConnection, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, RedisConnection, logger))
                 {
                     logger.Info("Authen token false");
                     t.responseCode = "35";
                     t.responseMessage = "Check Authen false";
                     return Ok(t);
                 }
-                string descrypt = CustomEncryption.Decrypt(key);
-                if (descrypt != _keyConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     t.responseCode = "-3";
                     t.responseMessage = Common.GetErrMessageFromErrCode(t.responseCode, "0", _url, _key, "APP");

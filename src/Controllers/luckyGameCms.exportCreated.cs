@@ -28,7 +28,7 @@ namespace ApiProcess.Controllers
         {
             string postValueGetErrMessage = string.Empty;
             string keyValueGetErrMessage = string.Empty;
-            string key = string.Empty;
+            string _keyConfig = string.Empty;
 
             ResCommnon output;
             memoryCache.TryGetValue<string>("urlPostGetErrCodeMessage", out postValueGetErrMessage);
@@ -61,8 +61,8 @@ namespace ApiProcess.Controllers
                 memoryCache.Set<string>("keyPostGetErrCodeMessage", keyValueGetErrMessage, cacheOptions);
             }
 
-            memoryCache.TryGetValue<string>("_keyConfig", out key);
-            if (string.IsNullOrEmpty(key))
+            memoryCache.TryGetValue<string>("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 MemoryCacheEntryOptions cacheOptions = new MemoryCacheEntryOptions
                 {
@@ -71,9 +71,9 @@ namespace ApiProcess.Controllers
                     SlidingExpiration = TimeSpan.FromMinutes(2.0),
                     Size = new long?(1024L)
                 };
-                key = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
                 // Save data in cache.
-                memoryCache.Set<string>("_keyConfig", key, cacheOptions);
+                memoryCache.Set<string>("_keyConfig", _keyConfig, cacheOptions);
             }
 
             output = new ResCommnon();
@@ -91,7 +91,7 @@ namespace ApiProcess.Controllers
             String name = Convert.ToString(jsonObj["name"]);
             String fromDate = Convert.ToString(jsonObj["fromDate"]);
             String toDate = Convert.ToString(jsonObj["toDate"]);
-            String token  = Convert.ToString(jsonObj["key"]);
+            String key  = Convert.ToString(jsonObj["key"]);
             String language = Convert.ToString(jsonObj["language"]);
             if (string.IsNullOrEmpty(language))
                 language = "0";
@@ -105,29 +105,29 @@ namespace ApiProcess.Controllers
                 fromDate = "-1";
             if (string.IsNullOrEmpty(toDate))
                 toDate = "";
-            if (string.IsNullOrEmpty(token))
-                token = "-1";
+            if (string.IsNullOrEmpty(key))
+                key = "-1";
             
 
 
             try
             {
 
-                String usertoken = Convert.ToString(jsonObj["token"]);
+                String token = Convert.ToString(jsonObj["token"]);
                 String channel = Convert.ToString(jsonObj["channel"]);
                 String RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ipAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redisConn = new redisConnection(RedisIp, RedisPort, RedisPass);
-                if (!redisConn.connet())
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     output.responseCode = "-2";
                     output.responseMessage = "System Update";
                     return Ok(output);
                 }
-                if (!CommonFunction.checkToken(ipAddress, usertoken, channel, redisConn, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     output.responseCode = "35";
@@ -135,8 +135,8 @@ namespace ApiProcess.Controllers
                     return Ok(output);
                 }
 
-                String inputValue = CustomEncryption.Decrypt(token);
-                if (inputValue != key)
+                String keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     output.responseCode = "-3";
                     output.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(output.responseCode, "0", postValueGetErrMessage, keyValueGetErrMessage, "APP");

@@ -81,12 +81,12 @@ namespace ApiProcess.Controllers
 
             try
             {
-                string tokent = Convert.ToString(jsonObject["token"]);
-                string keyChannel = Convert.ToString(jsonObject["channel"]);
+                string token = Convert.ToString(jsonObject["token"]);
+                string channel = Convert.ToString(jsonObject["channel"]);
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort= Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass= Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipFromUi = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redisIp,redisPort, redisPass);
                 if (!redis.connet())
                 {
@@ -97,7 +97,7 @@ namespace ApiProcess.Controllers
                 }
                 else
                 {
-                    bool checkKey = CommonObj.common.CommonFunction.checkToken(ipFromUi, tokent, keyChannel, redis, logger);
+                    bool checkKey = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                     if (checkKey == false)
                     {
                         logger.Info("Authen token false");
@@ -106,8 +106,8 @@ namespace ApiProcess.Controllers
                         return Ok(lotomessage);
                     }
                 }
-               var  keyLocal = CustomEncryption.Decrypt(key);
-                if (keyLocal != _keyConfig)
+               var  keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                    lotomessage.responseCode = "-3";
                     lotomessage.responseMessage = Common.GetErrMessageFromErrCode(lotomessage.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");

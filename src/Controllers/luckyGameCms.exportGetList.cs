@@ -107,17 +107,17 @@ namespace ApiProcess.Controllers
             try
             {
                 //  Check Auth
-                string flowToken = Convert.ToString(jrequestObject["token"]);
-                string strChannel = Convert.ToString(jrequestObject["channel"]);
+                string token = Convert.ToString(jrequestObject["token"]);
+                string channel = Convert.ToString(jrequestObject["channel"]);
 
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisConn = new redisConnection(redisIp, redisPort, redisPass);
+                redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
                 //  Connect to redis
-                if (!redisConn.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     lExportGetList.responseCode = "-2";
@@ -126,7 +126,7 @@ namespace ApiProcess.Controllers
                 }
 
                 //  Check token
-                if (!CommonFunction.checkToken(clientIp, flowToken, strChannel, redisConn, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     lExportGetList.responseCode = "35";
@@ -136,8 +136,8 @@ namespace ApiProcess.Controllers
 
 
                 //  Check key APP
-                string dKey = CustomEncryption.Decrypt(key);
-                if (dKey != _keyConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     lExportGetList.responseCode = "-3";
                     lExportGetList.responseMessage = Common.GetErrMessageFromErrCode(lExportGetList.responseCode, "0", urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, "APP");

@@ -20,7 +20,7 @@ namespace ApiProcess.Controllers
         {
             var webConfigGetErrorCodeMessage = string.Empty;
             var keyConfigGetErrorCodeMessage = string.Empty;
-            var apiConfig = string.Empty;
+            var _keyConfig = string.Empty;
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out webConfigGetErrorCodeMessage);
 
             if (string.IsNullOrEmpty(webConfigGetErrorCodeMessage))
@@ -45,15 +45,15 @@ namespace ApiProcess.Controllers
             }
 
 
-            memoryCache.TryGetValue("_keyConfig", out apiConfig);
-            if (string.IsNullOrEmpty(apiConfig))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                 .SetAbsoluteExpiration(DateTime.Now.AddMinutes(5))
                 .SetPriority(CacheItemPriority.High)
                 .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
-                apiConfig = Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", apiConfig, cacheEntryOptions);
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
 
             ResCommnon responseData = new ResCommnon();
@@ -65,11 +65,11 @@ namespace ApiProcess.Controllers
             logger.Info("Request from UI export_created: " + requestLog.ToString());
             dynamic jdata = JObject.Parse(sendData.ToString());
             lotoImportDataList exportData = JsonConvert.DeserializeObject<lotoImportDataList>(sendData.ToString());
-            string encryptData = Convert.ToString(jdata["key"]);
-            string msisdn = Convert.ToString(jdata["language"]);
+            string key = Convert.ToString(jdata["key"]);
+            string language = Convert.ToString(jdata["language"]);
 
-            if (string.IsNullOrEmpty(msisdn)) msisdn = "0";
-            if (string.IsNullOrEmpty(encryptData)) encryptData = "-1";
+            if (string.IsNullOrEmpty(language)) language = "0";
+            if (string.IsNullOrEmpty(key)) key = "-1";
 
             try
             {
@@ -78,10 +78,10 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string apiIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisConnect = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
 
-                if (!redisConnect.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     responseData.responseCode = "-2";
@@ -89,7 +89,7 @@ namespace ApiProcess.Controllers
                     return Ok(responseData);
                 }
 
-                if (!CommonObj.common.CommonFunction.checkToken(apiIpAddress, token, channel, redisConnect, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     responseData.responseCode = "35";
@@ -97,8 +97,8 @@ namespace ApiProcess.Controllers
                     return Ok(responseData);
                 }
 
-                string _decEncryptData = CustomEncryption.Decrypt(encryptData);
-                if (_decEncryptData != apiConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     responseData.responseCode = "-3";
                     responseData.responseMessage = Common.GetErrMessageFromErrCode(responseData.responseCode, "0", webConfigGetErrorCodeMessage, keyConfigGetErrorCodeMessage, "APP");

@@ -22,7 +22,7 @@ namespace ApiProcess.Controllers
         {
             string addErrCodeUrl = string.Empty;
             string addErrCodeKey = string.Empty;
-            string _key = string.Empty;
+            string _keyConfig = string.Empty;
             if (!memoryCache.TryGetValue("urlPostGetErrCodeMessage", out addErrCodeUrl) || String.IsNullOrEmpty(addErrCodeUrl))
             {
                 // Key not in cache, so get data.
@@ -47,7 +47,7 @@ namespace ApiProcess.Controllers
                 memoryCache.Set("keyPostGetErrCodeMessage", addErrCodeKey, cacheEntryOptions);
             }
 
-            if (!memoryCache.TryGetValue("_keyConfig", out _key) || String.IsNullOrEmpty(_key))
+            if (!memoryCache.TryGetValue("_keyConfig", out _keyConfig) || String.IsNullOrEmpty(_keyConfig))
             {
                 // Key not in cache, so get data.
                 MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -55,8 +55,8 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                _key = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", _key, cacheEntryOptions);
+                _keyConfig = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
 
             lotoExportDataList result = new lotoExportDataList();
@@ -73,7 +73,7 @@ namespace ApiProcess.Controllers
             string rowsOnPage = Convert.ToString(jsonObj["rowsOnPage"]);
             string seqPage = Convert.ToString(jsonObj["seqPage"]);
             string isPayType = Convert.ToString(jsonObj["isPayType"]);
-            string app = Convert.ToString(jsonObj["key"]);
+            string key = Convert.ToString(jsonObj["key"]);
             
 
             if (string.IsNullOrEmpty(usersName))
@@ -92,32 +92,32 @@ namespace ApiProcess.Controllers
                 seqPage = "1";
             if (string.IsNullOrEmpty(isPayType))
                 isPayType = "-1";
-            string bet = Convert.ToString(jsonObj["language"]);
-            if (string.IsNullOrEmpty(bet))
-                bet = "0";
+            string language = Convert.ToString(jsonObj["language"]);
+            if (string.IsNullOrEmpty(language))
+                language = "0";
 
 
-            if (string.IsNullOrEmpty(app))
-                app = "-1";
+            if (string.IsNullOrEmpty(key))
+                key = "-1";
            
             try
             {
-                string user = Convert.ToString(jsonObj["token"]);
-                string systemUser = Convert.ToString(jsonObj["channel"]);
+                string token = Convert.ToString(jsonObj["token"]);
+                string channel = Convert.ToString(jsonObj["channel"]);
 
                 string ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string password = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection cnn = new CommonObj.common.redisConnection(ip, port, password);
-                if (cnn.connet() == false)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(ip, port, password);
+                if (redis.connet() == false)
                 {
                     logger.Info("Connect to redis false");
                     result.responseCode = "-2";
                     result.responseMessage = "System Update";
                     return Ok(result);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, user, systemUser, cnn, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";
@@ -125,8 +125,8 @@ namespace ApiProcess.Controllers
                     return Ok(result);
                 }
 
-                string appDecr = ResfullApi.Models.CustomEncryption.Decrypt(app);
-                if (appDecr != _key)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     result.responseCode = "-3";
                     result.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(result.responseCode, "0", addErrCodeUrl, addErrCodeKey, "APP");

@@ -96,8 +96,8 @@ namespace ApiProcess.Controllers
                 string _redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                CommonObj.common.redisConnection _redisConn = new CommonObj.common.redisConnection(_redisIp, _redisPort, _redisPass);
-                if (!_redisConn.connet())
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(_redisIp, _redisPort, _redisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     resultDeault.responseCode = "-2";
@@ -105,7 +105,7 @@ namespace ApiProcess.Controllers
                     return Ok(resultDeault);
                 }
 
-                if (!CommonObj.common.CommonFunction.checkToken(ip, token, channel, _redisConn, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(ip, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resultDeault.responseCode = "35";

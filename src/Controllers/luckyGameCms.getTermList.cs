@@ -21,7 +21,7 @@ namespace ApiProcess.Controllers
         {
             string urlPostGetErrCodeMessage = String.Empty;
             string keyPostGetErrCodeMessage = String.Empty;
-            string gKeyDycrptConfigDB = String.Empty;
+            string _keyConfig = String.Empty;
             //Get from cached
             memoryCache.TryGetValue("urlPostGetErrCodeMessage", out urlPostGetErrCodeMessage);
             if (string.IsNullOrEmpty(urlPostGetErrCodeMessage))
@@ -49,8 +49,8 @@ namespace ApiProcess.Controllers
                 keyPostGetErrCodeMessage = Common.GetValuesAppSetting("webConfig", "keyPostGetErrCodeMessage");
                 memoryCache.Set("keyPostGetErrCodeMessage", keyPostGetErrCodeMessage, cacheEntryOptions);
             }
-            memoryCache.TryGetValue("_keyConfig", out gKeyDycrptConfigDB);
-            if (string.IsNullOrEmpty(gKeyDycrptConfigDB))
+            memoryCache.TryGetValue("_keyConfig", out _keyConfig);
+            if (string.IsNullOrEmpty(_keyConfig))
             {
                 // Key not in cache, so get data.
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -59,8 +59,8 @@ namespace ApiProcess.Controllers
                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                 .SetSize(1024);
 
-                gKeyDycrptConfigDB = Common.GetValuesAppSetting("webConfig", "key");
-                memoryCache.Set("_keyConfig", gKeyDycrptConfigDB, cacheEntryOptions);
+                _keyConfig = Common.GetValuesAppSetting("webConfig", "key");
+                memoryCache.Set("_keyConfig", _keyConfig, cacheEntryOptions);
             }
             
             betGetTermList resul = new betGetTermList();
@@ -96,20 +96,20 @@ namespace ApiProcess.Controllers
 
             try
             {
-                string gKeyEncrpt = Convert.ToString(readData["token"]);
+                string token = Convert.ToString(readData["token"]);
                 String RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string _hostProcess = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisCon = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass); 
-                if (!redisCon.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass); 
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     resul.responseCode = "-2";
                     resul.responseMessage = "System Update";
                     return Ok(resul);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(_hostProcess, gKeyEncrpt, channel, redisCon, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resul.responseCode = "35";
@@ -117,9 +117,9 @@ namespace ApiProcess.Controllers
                     return Ok(resul);
                 }
                 //Check param
-                string _keydecrypt = CustomEncryption.Decrypt(key);
+                string keyDecrypted = CustomEncryption.Decrypt(key);
 
-                if (_keydecrypt != gKeyDycrptConfigDB)
+                if (keyDecrypted != _keyConfig)
                 {
                     resul.responseCode = "-3";
                     resul.responseMessage = Common.GetErrMessageFromErrCode(resul.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channel);

@@ -69,8 +69,8 @@ namespace ApiProcess.Controllers
             if (string.IsNullOrEmpty(key)) key = "-1";
             try
             {
-                string de_key = ResfullApi.Models.CustomEncryption.Decrypt(key);
-                if (de_key != _keyConfig)
+                string keyDecrypted = ResfullApi.Models.CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     result.responseCode = "-3";
                     result.responseMessage = ResfullApi.Models.Common.GetErrMessageFromErrCode(result.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channel);

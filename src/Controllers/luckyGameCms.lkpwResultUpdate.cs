@@ -82,28 +82,28 @@ namespace ApiProcess.Controllers
             if (string.IsNullOrEmpty(language)) language = "0";
             try
             {
-                string tokenValue = Convert.ToString(obsData["token"]);
+                string token = Convert.ToString(obsData["token"]);
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteAddrOfClient = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redisConn = new redisConnection(redisIp, redisPort, redisPass);
-                if (!redisConn.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     resCommom.responseCode = "-2";
                     resCommom.responseMessage = "System Update";
                     return Ok(resCommom);
                 }
-                if (!CommonFunction.checkToken(remoteAddrOfClient, tokenValue, channel, redisConn, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resCommom.responseCode = "35";
                     resCommom.responseMessage = "Check Authen false";
                     return Ok(resCommom);
                 }
-                string _key = CustomEncryption.Decrypt(key);
-                if (_key != _keyConfig)
+                string keyDecrypted = CustomEncryption.Decrypt(key);
+                if (keyDecrypted != _keyConfig)
                 {
                     resCommom.responseCode = "-3";
                     resCommom.responseMessage = Common.GetErrMessageFromErrCode(resCommom.responseCode, language, urlPostGetErrCodeMessage, keyPostGetErrCodeMessage, channel);

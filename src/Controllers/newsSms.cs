@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip_worker = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //Connect to redis
                 common.redisConnection redis;
@@ -85,7 +85,7 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(ip_worker, token, channel, redis, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";
@@ -133,7 +133,7 @@ namespace ApiProcess.Controllers
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip_worker = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //Connect to redis
                 common.redisConnection redis;
@@ -174,7 +174,7 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(ip_worker, token, channel, redis, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";
@@ -221,7 +221,7 @@ namespace ApiProcess.Controllers
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip_worker = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //Connect to redis
                 common.redisConnection redis;
@@ -262,7 +262,7 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(ip_worker, token, channel, redis, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

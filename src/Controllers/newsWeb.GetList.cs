@@ -29,32 +29,32 @@ namespace ApiProcess.Controllers
                 if (!String.IsNullOrEmpty(obj.top)) top = obj.top;
                 dynamic json = JObject.Parse(sendData.ToString());
                 
-                string tokenID = Convert.ToString(json["token"]);
-                string chanel = Convert.ToString(json["channel"]);
+                string token = Convert.ToString(json["token"]);
+                string channel = Convert.ToString(json["channel"]);
                 string language = Convert.ToString(json["language"]);
                 if (String.IsNullOrEmpty(language)) language = "0";
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
                 
-                string ipRequest = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 
-                CommonObj.common.redisConnection objredis;
-                if (!memoryCache.TryGetValue("redis", out objredis))
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(new DateTimeOffset(DateTime.Now.AddMonths(12)))
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                    objredis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    objredis.connet();
-                    memoryCache.Set("redis", objredis, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (objredis.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
 
-                    if (objredis.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         objresponse.status = "-2";
@@ -69,12 +69,12 @@ namespace ApiProcess.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", objredis, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
 
                 }
 
-                if (CommonObj.common.CommonFunction.checkToken(ipRequest, tokenID, chanel, objredis, logger) == false)
+                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     objresponse.status = "35";

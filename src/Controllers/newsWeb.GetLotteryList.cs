@@ -33,7 +33,7 @@ namespace ApiProcess.Controllers
                 string RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string userOwn = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue<redisConnection>("redis", out redis);
                 if (redis == null)   
@@ -64,7 +64,7 @@ namespace ApiProcess.Controllers
                         memoryCache.Set("redis", redis, cacheEntryOptionsTemp);    
                     }
                 }
-                if (!CommonFunction.checkToken(userOwn, token,channel, redis, logger))
+                if (!CommonFunction.checkToken(clientIp, token,channel, redis, logger))
                 {
                        logger.Info("Authen token false");
                     responseData.status = "35";

@@ -36,7 +36,7 @@ namespace ApiProcess.Controllers
                 string TokenPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string TokenPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string Ipaddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 //get ip conect
 
                 CommonObj.common.redisConnection redis;
@@ -76,7 +76,7 @@ namespace ApiProcess.Controllers
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!CommonObj.common.CommonFunction.checkToken(Ipaddress, value, corpId, redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, value, corpId, redis, logger))
                 {
                     logger.Info("Authen token false");
                     res.status = "35";

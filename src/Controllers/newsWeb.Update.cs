@@ -37,23 +37,23 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                var ipAdd = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisConnect;
-                memoryCache.TryGetValue("redis", out redisConnect);
-                if (redisConnect == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12)).SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
 
-                    redisConnect = new common.redisConnection(redisIp, redisPort, redisPass);
-                    redisConnect.connet();
-                    memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisConnect.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConnect.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responseObj.status = "-2";
@@ -67,11 +67,11 @@ namespace ApiProcess.Controllers
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12)).SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
 
-                        memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(ipAdd, token, channel, redisConnect,logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis,logger))
                 {
                     logger.Info("Authen token false");
                     responseObj.status = "35";

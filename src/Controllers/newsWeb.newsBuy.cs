@@ -43,9 +43,9 @@ namespace ApiProcess.Controllers
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection value;
-                memoryCache.TryGetValue("redis", out value);
-                if (value == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var memoryCacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -53,13 +53,13 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
 
-                    value = new redisConnection(redisIp, redisPort, redisPass);
-                    value.connet();
-                    memoryCache.Set("redis", value, memoryCacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, memoryCacheEntryOptions);
                 }
-                if (value.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (value.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         respon.status = "-2";
@@ -72,9 +72,9 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                    memoryCache.Set("redis", value, memoryCacheEntryOptions);
+                    memoryCache.Set("redis", redis, memoryCacheEntryOptions);
                 }
-                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, value, logger) == false)
+                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     respon.status = "35";

@@ -31,30 +31,30 @@ namespace ApiProcess.Controllers
                 string token = Convert.ToString(data["token"]);
                 string channel = Convert.ToString(data["channel"]);
                 //Get ip of remote machine
-                string redisIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 string redisServerIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                CommonObj.common.redisConnection _Redis;
+                CommonObj.common.redisConnection redis;
                 //Get Connection To Redis
-                memoryCache.TryGetValue("redis", out _Redis);
-                if (_Redis == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                            .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                             .SetPriority(CacheItemPriority.High)
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
-                    _Redis = new CommonObj.common.redisConnection(redisServerIp, redisPort, redisPass);
-                    _Redis.connet();
-                    memoryCache.Set("redis", _Redis, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisServerIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 //Check connection
-                if (!_Redis.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!_Redis.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         rs.status = "-2";
@@ -67,11 +67,11 @@ namespace ApiProcess.Controllers
                             .SetPriority(CacheItemPriority.High)
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
-                    memoryCache.Set("redis", _Redis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
 
-                if (!CommonObj.common.CommonFunction.checkToken(redisIp, token, channel, _Redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     rs.status = "35";

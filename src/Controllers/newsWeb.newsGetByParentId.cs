@@ -35,7 +35,7 @@ namespace ApiProcess.Controllers
                 logger.Info("ketthuc:");
                 dynamic jsonBody = JObject.Parse(sendData.ToString());
                 string ID = Convert.ToString(jsonBody["ID"]);
-                string SV_ID = Convert.ToString(jsonBody["serviceId"]);
+                string serviceId = Convert.ToString(jsonBody["serviceId"]);
 
                 string usename = Convert.ToString(jsonBody["users"]);
                 string rowsOnPage = Convert.ToString(jsonBody["rowsOnPage"]);
@@ -99,12 +99,12 @@ namespace ApiProcess.Controllers
 
                 if (string.IsNullOrEmpty(isGetChildById)) isGetChildById = "0";
 
-                logger.Info("ID=" + ID + " SV_ID=" + SV_ID + " USERS=" + usename + " rowsOnPage=" + rowsOnPage + " seqPage=" + seqPage + " isGetContet=" + isGetContet + " isShow=" + isShow + " type=" + type);
-                string remoteIP = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection _redisConnection;
+                logger.Info("ID=" + ID + " SV_ID=" + serviceId + " USERS=" + usename + " rowsOnPage=" + rowsOnPage + " seqPage=" + seqPage + " isGetContet=" + isGetContet + " isShow=" + isShow + " type=" + type);
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
 
-                memoryCache.TryGetValue("redis", out _redisConnection);
-                if (_redisConnection == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -112,15 +112,15 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
 
-                    _redisConnection = new redisConnection(redisIP, redisPort, redisPass);
-                    _redisConnection.connet();
-                    memoryCache.Set("redis", _redisConnection, cacheEntryOptions);
+                    redis = new redisConnection(redisIP, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
 
-                if (!_redisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!_redisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         _resML.status = "-2";
@@ -134,10 +134,10 @@ namespace ApiProcess.Controllers
                    .SetPriority(CacheItemPriority.High)
                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                    .SetSize(1024);
-                    memoryCache.Set("redis", _redisConnection, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!CommonFunction.checkToken(remoteIP, token, channel, _redisConnection, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     _resML.status = "35";
@@ -145,7 +145,7 @@ namespace ApiProcess.Controllers
                     return Ok(_resML);
                 }
 
-                DataSet ds = newsWebDataAccess.sv_news_getByParentId(ID, SV_ID, usename, rowsOnPage, seqPage, isGetContet, isShow, type, channel, language, code, isGetChildById);
+                DataSet ds = newsWebDataAccess.sv_news_getByParentId(ID, serviceId, usename, rowsOnPage, seqPage, isGetContet, isShow, type, channel, language, code, isGetChildById);
                 logger.Info("Call database sv_news_getByParentId success:");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {

@@ -26,7 +26,7 @@ namespace ApiProcess.Controllers
                 logger.Info("New request income newsGetByUsers :" + maskSecrets(sendData.ToString()));
 
                 dynamic myObject = JObject.Parse(sendData.ToString());
-                string SV_ID = Convert.ToString(myObject["serviceId"]);
+                string serviceId = Convert.ToString(myObject["serviceId"]);
                 string USERS = Convert.ToString(myObject["users"]);
                 string rowsOnPage = Convert.ToString(myObject["rowsOnPage"]);
                 string seqPage = Convert.ToString(myObject["seqPage"]);
@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
                 string language = Convert.ToString(myObject["language"]);
                 if (string.IsNullOrEmpty(language)) language = "0";
 
-                logger.Info(" SV_ID=" + SV_ID
+                logger.Info(" SV_ID=" + serviceId
                     + " USERS=" + USERS
                     + " rowsOnPage=" + rowsOnPage
                     + " seqPage=" + seqPage
@@ -61,25 +61,25 @@ namespace ApiProcess.Controllers
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
 
-                string ipResquest = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection _redis = null;
-                memoryCache.TryGetValue("redis", out _redis);
-                if (_redis == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = null;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
               .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
               .SetPriority(CacheItemPriority.High)
               .SetSlidingExpiration(TimeSpan.FromMinutes(2))
               .SetSize(1024);
-                    _redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    _redis.connet();
-                    memoryCache.Set("redis", _redis, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!_redis.isConnet())
+                if (!redis.isConnet())
 
                 {
-                    if (!_redis.connet()) //Try connect Redis
+                    if (!redis.connet()) //Try connect Redis
                     {
                         logger.Info("Connect to redis false");
                         datareturn.status = "-2";
@@ -94,7 +94,7 @@ namespace ApiProcess.Controllers
                   .SetPriority(CacheItemPriority.High)
                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                   .SetSize(1024);
-                        memoryCache.Set("redis", _redis, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
 
 
@@ -102,7 +102,7 @@ namespace ApiProcess.Controllers
                 }
 
 
-                if (!CommonObj.common.CommonFunction.checkToken(ipResquest, token, channel, _redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     datareturn.status = "35";
@@ -111,7 +111,7 @@ namespace ApiProcess.Controllers
                 }
 
 
-                DataSet ds = newsWebDataAccess.sv_news_getByUsers(SV_ID, USERS, rowsOnPage, seqPage, isGetContet, isShow, language);
+                DataSet ds = newsWebDataAccess.sv_news_getByUsers(serviceId, USERS, rowsOnPage, seqPage, isGetContet, isShow, language);
                 logger.Info("Call database sv_news_getByUsers success:");
                 if ((ds != null) & (ds.Tables[0].Rows.Count > 0))
                 {

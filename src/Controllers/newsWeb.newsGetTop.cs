@@ -30,35 +30,35 @@ namespace ApiProcess.Controllers
 
                 JObject inputJson = JObject.Parse(sendData.ToString());
 
-                string psevcId = Convert.ToString(inputJson["serviceId"]);
+                string serviceId = Convert.ToString(inputJson["serviceId"]);
 
                 string psUser = Convert.ToString(inputJson["users"]);
                 string psTop = Convert.ToString(inputJson["top"]);
 
                 string psLevel = Convert.ToString(inputJson["level"]);
 
-                string psToken = Convert.ToString(inputJson["channel"]);
+                string channel = Convert.ToString(inputJson["channel"]);
                 string psIsGetContent = Convert.ToString(inputJson["isGetContet"]);
-                string psLanguage = Convert.ToString(inputJson["language"]);
-                string psToken_ssid = Convert.ToString(inputJson["token"]);
+                string language = Convert.ToString(inputJson["language"]);
+                string token = Convert.ToString(inputJson["token"]);
 
                 if (string.IsNullOrEmpty(psTop)) psTop = "100";
                 if (string.IsNullOrEmpty(psIsGetContent)) psIsGetContent = "-1";
                 if (string.IsNullOrEmpty(psLevel)) psLevel = "-1";
 
-                if (string.IsNullOrEmpty(psLanguage)) psLanguage = "0";
+                if (string.IsNullOrEmpty(language)) language = "0";
 
 
                 string redisIpAddr = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string callIpAdr = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection _redisConn;
-                memoryCache.TryGetValue("redis", out _redisConn);
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
 
 
-                if (_redisConn == null)
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
@@ -66,15 +66,15 @@ namespace ApiProcess.Controllers
                                     .SetPriority(CacheItemPriority.High)
                                     .SetSize(1024);
 
-                    _redisConn = new redisConnection(redisIpAddr, redisPort, redisPass);
-                    _redisConn.connet();
-                    memoryCache.Set("redis", _redisConn, cacheEntryOptions);
+                    redis = new redisConnection(redisIpAddr, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
                 }
 
-                if (!_redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!_redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.status = "-2";
@@ -93,11 +93,11 @@ namespace ApiProcess.Controllers
                               .SetSize(1024);
 
                         // Save data in cache.
-                        memoryCache.Set("redis", _redisConn, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                if (!CommonFunction.checkToken(callIpAdr, psToken_ssid, psToken, _redisConn, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";
@@ -106,7 +106,7 @@ namespace ApiProcess.Controllers
                 }
 
 
-                DataSet ds = ResfullApi.Models.newsWebDataAccess.newsGetTop(psevcId, psUser, psTop, psIsGetContent, psLevel, psLanguage);
+                DataSet ds = ResfullApi.Models.newsWebDataAccess.newsGetTop(serviceId, psUser, psTop, psIsGetContent, psLevel, language);
 
                 logger.Info("Call database newsGetTop success:");
 

@@ -27,7 +27,7 @@ namespace ApiProcess.Controllers
                 logger.Info("New request income newsInsert :" + logData.ToString());
                 dynamic obj = JObject.Parse(sendData.ToString());
                 string users = Convert.ToString(obj["users"]);
-                string svId = Convert.ToString(obj["serviceId"]);
+                string serviceId = Convert.ToString(obj["serviceId"]);
                 string id = Convert.ToString(obj["PARENT_ID"]);
                 string code = Convert.ToString(obj["CODE"]);
                 string name_global = Convert.ToString(obj["NAME_GLOBAL"]);
@@ -76,11 +76,11 @@ namespace ApiProcess.Controllers
                 string portRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipRequest = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection dtSSO;
-                memoryCache.TryGetValue("redis", out dtSSO);
-                if (dtSSO == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheOptions = new MemoryCacheEntryOptions
                     {
@@ -90,14 +90,14 @@ namespace ApiProcess.Controllers
                         Size = 1024,
                     };
 
-                    dtSSO = new redisConnection(ipRedis, portRedis, passRedis);
-                    dtSSO.connet();
+                    redis = new redisConnection(ipRedis, portRedis, passRedis);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", dtSSO, cacheOptions);
+                    memoryCache.Set("redis", redis, cacheOptions);
                 }
-                if (!dtSSO.isConnet())
+                if (!redis.isConnet())
                 {
-                    bool isconnectRedis = dtSSO.connet();
+                    bool isconnectRedis = redis.connet();
                     if (!isconnectRedis)
                     {
                         logger.Info("Connect to redis false");
@@ -113,9 +113,9 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024,
                     };
-                    memoryCache.Set("redis", dtSSO, cacheOptions);
+                    memoryCache.Set("redis", redis, cacheOptions);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(ipRequest, token, channel, dtSSO, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     restultResponse.status = "35";
@@ -123,8 +123,8 @@ namespace ApiProcess.Controllers
                     return Ok(restultResponse);
                 }
                 // Call sp
-                logger.Info("SV_ID=" + svId + " PARENT_ID=" + id + " CODE=" + code + " PROVINCE_ID=" + env + " TOPIC_ID=" + topicId + " IS_SHOW=" + is_show + " TYPE=" + type);
-                DataSet dtSP = ResfullApi.Models.newsWebDataAccess.sv_news_insert(svId, id, code, name_global, name_local, des_global, des_local, introducsion_global, introducsion_local, icon, logo, content, content_type, env, topicId, fromDate, toDate, is_show, type, users, note, name_global1, name_global2, des_global1, des_global2, content_global, introducsion_global2b, introducsion_global2c, introducsion_global1, introducsion_global2);
+                logger.Info("SV_ID=" + serviceId + " PARENT_ID=" + id + " CODE=" + code + " PROVINCE_ID=" + env + " TOPIC_ID=" + topicId + " IS_SHOW=" + is_show + " TYPE=" + type);
+                DataSet dtSP = ResfullApi.Models.newsWebDataAccess.sv_news_insert(serviceId, id, code, name_global, name_local, des_global, des_local, introducsion_global, introducsion_local, icon, logo, content, content_type, env, topicId, fromDate, toDate, is_show, type, users, note, name_global1, name_global2, des_global1, des_global2, content_global, introducsion_global2b, introducsion_global2c, introducsion_global1, introducsion_global2);
                 logger.Info("Call database sv_news_insert success:");
                 if (dtSP != null && dtSP.Tables[0].Rows.Count > 0)
                 {

@@ -32,7 +32,7 @@ namespace ApiProcess.Controllers
                 JObject logData = (JObject)junks.DeepClone();
                 logData.Remove("token");
                 logger.Info("New request income newsSearchProTopDate :" + logData.ToString());
-                string idgetajun = Convert.ToString(junks["serviceId"]);
+                string serviceId = Convert.ToString(junks["serviceId"]);
                 string usersgetajun = Convert.ToString(junks["users"]);
                 string provinceIdgetajun = Convert.ToString(junks["proviceId"]);
                 string topicIdgetajun = Convert.ToString(junks["topicId"]);
@@ -63,24 +63,24 @@ namespace ApiProcess.Controllers
                 string IP = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string Port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string Pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipCLient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection db;
-                if (!memoryCache.TryGetValue("redis", out db))
+                redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                    .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                    .SetPriority(CacheItemPriority.High)
                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                    .SetSize(1024);
-                    db = new redisConnection(IP, Port, Pass);
-                    db.connet();
+                    redis = new redisConnection(IP, Port, Pass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", db, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!db.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!db.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responase.status = "-2";
@@ -97,18 +97,18 @@ namespace ApiProcess.Controllers
                          .SetSize(1024);
 
                         // Save data in cache.
-                        memoryCache.Set("redis", db, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                if (!CommonFunction.checkToken(ipCLient, token, channel, db, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     responase.status = "35";
                     responase.message = "Check Authen false";
                     return Ok(responase);
                 }
-                DataSet ds = newsWebDataAccess.newsSearchProTopDate(idgetajun,
+                DataSet ds = newsWebDataAccess.newsSearchProTopDate(serviceId,
                                                                     usersgetajun,
                                                                     provinceIdgetajun,
                                                                     topicIdgetajun,

@@ -26,15 +26,15 @@ namespace ApiProcess.Controllers
                 String userId = Convert.ToString(requestData["users"]);
                 String serviceId = Convert.ToString(requestData["serviceId"]);
                 String id = Convert.ToString(requestData["NEWS_ID"]);
-                String lang = Convert.ToString(requestData["language"]);
-                if (string.IsNullOrEmpty(lang)) lang = "0";
+                String language = Convert.ToString(requestData["language"]);
+                if (string.IsNullOrEmpty(language)) language = "0";
                 String token = Convert.ToString(requestData["token"]);
 
                 String redConnectionString = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
                 String redPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String channel = Convert.ToString(requestData["channel"]);
-                String clientIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 common.redisConnection redis;
 
@@ -73,7 +73,7 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                Boolean checkT = common.CommonFunction.checkToken(clientIP, token, channel, redis, logger);
+                Boolean checkT = common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                 if (checkT == false)
                 {
                     logger.Info("Authen token false");

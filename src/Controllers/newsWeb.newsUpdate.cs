@@ -70,7 +70,7 @@ namespace ApiProcess.Controllers
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue<redisConnection>("redis", out redis);
                 if (redis == null)
@@ -101,7 +101,7 @@ namespace ApiProcess.Controllers
                           .SetSize(1024);
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!CommonFunction.checkToken(ip, token, channel, redis, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resp.status = "35";

@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult newsUpdateRead([FromBody] dynamic sendData)
         {
-            CommonObj.common.redisConnection redConn;
+            CommonObj.common.redisConnection redis;
             var responese = new ResfullApi.Models.responseObjUtil();
             responese.status = "-1";
             responese.message = "Err unknow";
@@ -34,20 +34,20 @@ namespace ApiProcess.Controllers
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var remoteIpAddress = HttpContext.Connection.RemoteIpAddress;
-                String clientIPAddress = remoteIpAddress.ToString();
-                if(!memoryCache.TryGetValue("redis", out redConn))
+                var clientIp = HttpContext.Connection.RemoteIpAddress;
+                String clientIPAddress = clientIp.ToString();
+                if(!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new Microsoft.Extensions.Caching.Memory.MemoryCacheEntryOptions()
                           .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                           .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024).SetPriority(Microsoft.Extensions.Caching.Memory.CacheItemPriority.High);
-                    redConn = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    redConn.connet();
-                    memoryCache.Set("redis", redConn, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         responese.status = "-2";
@@ -60,10 +60,10 @@ namespace ApiProcess.Controllers
                         var cacheEntryOptions = new Microsoft.Extensions.Caching.Memory.MemoryCacheEntryOptions()
                          .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                          .SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024).SetPriority(Microsoft.Extensions.Caching.Memory.CacheItemPriority.High);
-                        memoryCache.Set("redis", redConn, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(clientIPAddress, token, channel, redConn, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIPAddress, token, channel, redis, logger))
                 {
 
                     logger.Info("Authen token false");

@@ -26,8 +26,8 @@ namespace ApiProcess.Controllers
             try
             {
                 dynamic jsonInput = JObject.Parse(sendData.ToString());
-                string serviceId = Convert.ToString(jsonInput["users"]);
-                string id = Convert.ToString(jsonInput["serviceId"]);
+                string msisdn = Convert.ToString(jsonInput["users"]);
+                string serviceId = Convert.ToString(jsonInput["serviceId"]);
                 string subServiceCode = Convert.ToString(jsonInput["codeCoins"]);
                 string requestId = Convert.ToString(jsonInput["requestId"]);
                 string otp = Convert.ToString(jsonInput["otp"]);
@@ -41,7 +41,7 @@ namespace ApiProcess.Controllers
                 string _host = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _password = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string _ip_call = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis = new redisConnection(_host, _port, _password);
                 if (redis.connet() == false)
                 {
@@ -49,18 +49,18 @@ namespace ApiProcess.Controllers
                     response.status = "-2"; response.message = "System Update";
                     return Ok(response);
                 }
-                if (CommonFunction.checkToken(_ip_call, token, channel, redis, logger) == false)
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     response.status = "35"; response.message = "Check Authen false";
                     return Ok(response);
                 }
-                DataSet ds_MPS = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(id);
+                DataSet ds_MPS = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(serviceId);
                 IpMPS = ds_MPS.Tables[0].Rows[0]["MPS_IP"].ToString();
                 PortMPs = ds_MPS.Tables[0].Rows[0]["MPS_PORT"].ToString();
 
                 logger.Info("Start call charg money");
-                string cmd = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(serviceId ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(id ?? string.Empty) + "&subServiceCode=" + Uri.EscapeDataString(subServiceCode ?? string.Empty);
+                string cmd = "requestId=" + Uri.EscapeDataString(requestId) + "&msisdn=" + Uri.EscapeDataString(msisdn ?? string.Empty) + "&otp=" + Uri.EscapeDataString(otp) + "&serviceid=" + Uri.EscapeDataString(serviceId ?? string.Empty) + "&subServiceCode=" + Uri.EscapeDataString(subServiceCode ?? string.Empty);
                 logger.Info("Request call charge: " + cmd.Replace("&otp=" + Uri.EscapeDataString(otp) + "&", "&otp=***&"));
                 String resultEx = ResfullApi.Models.Common.SocketUnSyn(cmd, IpMPS, Convert.ToInt32(PortMPs), 12000);
                 logger.Info("Result call charge: " + resultEx);
@@ -68,7 +68,7 @@ namespace ApiProcess.Controllers
                 if (resCharingEx.responseCode == "0")
                 {
                     logger.Info("charge money success :");
-                    DataSet data = subDataAccess.subBuyCoins(serviceId, id, subServiceCode);
+                    DataSet data = subDataAccess.subBuyCoins(msisdn, serviceId, subServiceCode);
                     logger.Info("Call database newsBuy success:");
                     if (data != null && data.Tables[0].Rows.Count > 0)
                     {

@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
             {
                 dynamic json = JObject.Parse(sendData.ToString());
                 string user_id = Convert.ToString(json["users"]);
-                string service_id = Convert.ToString(json["serviceId"]);
+                string serviceId = Convert.ToString(json["serviceId"]);
                 string type_channel = Convert.ToString(json["codeCoins"]);
                 string type = Convert.ToString(json["type"]);
                 string language = Convert.ToString(json["language"]);
@@ -32,7 +32,7 @@ namespace ApiProcess.Controllers
                 string channel = Convert.ToString(json["channel"]);
 
                 if (string.IsNullOrEmpty(user_id)) user_id = "-1";
-                if (string.IsNullOrEmpty(service_id)) service_id = "-1";
+                if (string.IsNullOrEmpty(serviceId)) serviceId = "-1";
                 if (string.IsNullOrEmpty(type_channel)) type_channel = "-1";
                 if (string.IsNullOrEmpty(type)) type = "-1";
                 if (string.IsNullOrEmpty(language)) language = "0";
@@ -40,9 +40,9 @@ namespace ApiProcess.Controllers
                 string strIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string strPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string strPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection oRedis = new CommonObj.common.redisConnection(strIp, strPort, strPass);
-                if (!oRedis.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(strIp, strPort, strPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     response.status = "-2";
@@ -52,7 +52,7 @@ namespace ApiProcess.Controllers
                 else
                 {
 
-                    if (!CommonObj.common.CommonFunction.checkToken(ip, token, channel, oRedis, logger))
+                    if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                     {
                         logger.Info("Authen token false");
                         response.status = "35";
@@ -60,7 +60,7 @@ namespace ApiProcess.Controllers
                         return Ok(response);
                     }
                 }
-                DataSet ds = subDataAccess.subChangeCoins(user_id, service_id, type_channel, type);
+                DataSet ds = subDataAccess.subChangeCoins(user_id, serviceId, type_channel, type);
                 logger.Info("Call database subChangeCoins success:");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {

@@ -40,16 +40,16 @@ namespace ApiProcess.Controllers
                 string redIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string requestIP = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redConn = new redisConnection(redIp, redPort, redPass);
-                if (!redConn.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(redIp, redPort, redPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     sendResults.status = "-2";
                     sendResults.message = "System Update";
                     return Ok(sendResults);
                 }
-                if (!CommonFunction.checkToken(requestIP, token, channel, redConn, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     sendResults.status = "35";

@@ -41,11 +41,11 @@ namespace ApiProcess.Controllers
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                var clientip = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection redisConn = new CommonObj.common.redisConnection(RedisIP,RedisPort,RedisPass);
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(RedisIP,RedisPort,RedisPass);
 
-                if (!redisConn.connet()) {
+                if (!redis.connet()) {
                     logger.Info("Connect to redis false");
                     sendWinList.status = "-2";
                     sendWinList.message = "System Update";
@@ -53,7 +53,7 @@ namespace ApiProcess.Controllers
                 }
 
                 //Authen token 
-                if (!CommonObj.common.CommonFunction.checkToken(clientip, token, channel, redisConn, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     sendWinList.status = "35";

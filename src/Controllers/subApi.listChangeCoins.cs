@@ -51,7 +51,7 @@ namespace ApiProcess.Controllers
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
                 if (!redis.connet())
@@ -62,7 +62,7 @@ namespace ApiProcess.Controllers
                     return Ok(o);
                 }
 
-                if (!CommonFunction.checkToken(remoteIp, token, channel, redis, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     o.status = "35";

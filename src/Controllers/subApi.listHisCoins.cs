@@ -36,27 +36,27 @@ namespace ApiProcess.Controllers
                     fromDate = "01/01/1990";
                 if(string.IsNullOrEmpty(toDate))
                     toDate = "01/01/1990";
-                string Language = Convert.ToString(inputs["language"]);
-                if (string.IsNullOrEmpty(Language))
-                    Language = "0";
-                string Token = Convert.ToString(inputs["token"]);
-                string Channel = Convert.ToString(inputs["channel"]);
+                string language = Convert.ToString(inputs["language"]);
+                if (string.IsNullOrEmpty(language))
+                    language = "0";
+                string token = Convert.ToString(inputs["token"]);
+                string channel = Convert.ToString(inputs["channel"]);
 
 
                 string REDISIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string REDISPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string REDISPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string userIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection objRedis = new CommonObj.common.redisConnection(REDISIp, REDISPort, REDISPass);
-                if (!objRedis.connet())
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(REDISIp, REDISPort, REDISPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     subRes.status = "-2";
                     subRes.message = "System Update";
                     return Ok(subRes);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(userIP, Token, Channel, objRedis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     subRes.status = "35";

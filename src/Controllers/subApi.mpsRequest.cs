@@ -45,10 +45,10 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string _remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redisConnect = new redisConnection(redisIp, redisPort, redisPass);
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
                 //check connect to redis
-                if (!redisConnect.connet())
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     mpsResp.responseCode = "-2";
@@ -56,7 +56,7 @@ namespace ApiProcess.Controllers
                     return Ok(mpsResp);
                 }
                 //check authen token
-                if (!CommonObj.common.CommonFunction.checkToken(_remoteIpAddress, token, channel, redisConnect, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     mpsResp.responseCode = "35";

@@ -24,8 +24,8 @@ namespace ApiProcess.Controllers
             {
                 dynamic _JsonData = JObject.Parse(sendData.ToString());
 
-                string vMSISDN = Convert.ToString(_JsonData["msisdn"]);
-                string vSERVICEID = Convert.ToString(_JsonData["serviceId"]);
+                string msisdn = Convert.ToString(_JsonData["msisdn"]);
+                string serviceId = Convert.ToString(_JsonData["serviceId"]);
                 string vSUB_SERVICECODE = Convert.ToString(_JsonData["subServiceCode"]);
                 string vREQUESTID = Convert.ToString(_JsonData["requestId"]);
                 if (string.IsNullOrEmpty(vREQUESTID)) vREQUESTID = "-1";
@@ -33,34 +33,34 @@ namespace ApiProcess.Controllers
                 string vOTP = Convert.ToString(_JsonData["otp"]);
                 if (string.IsNullOrEmpty(vOTP)) vOTP = "-1";
 
-                string vLANG = Convert.ToString(_JsonData["language"]);
-                if (string.IsNullOrEmpty(vLANG)) vLANG = "0";
+                string language = Convert.ToString(_JsonData["language"]);
+                if (string.IsNullOrEmpty(language)) language = "0";
 
-                string vTOKEN = Convert.ToString(_JsonData["token"]);
+                string token = Convert.ToString(_JsonData["token"]);
 
-                string vCHANNEL = Convert.ToString(_JsonData["channel"]);
+                string channel = Convert.ToString(_JsonData["channel"]);
 
-                _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                 string redis_ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redis_pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string requestIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
-                CommonObj.common.redisConnection _redis = new CommonObj.common.redisConnection(redis_ip, redis_port, redis_pass);
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redis_ip, redis_port, redis_pass);
 
 
                 string prefix = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "PREFIX");
                 if (vOTP == "-1")
                 {
                     //send OTP
-                    DataSet _dataCheckInvalidNumber = ResfullApi.Models.DataAccess.SEND_OTP(vMSISDN, vSERVICEID, vCHANNEL, vLANG);
+                    DataSet _dataCheckInvalidNumber = ResfullApi.Models.DataAccess.SEND_OTP(msisdn, serviceId, channel, language);
                     if (_dataCheckInvalidNumber == null || _dataCheckInvalidNumber.Tables[0].Rows.Count == 0)
                     {
                         logger.Info("Check send OTP err");
                         _result.responseCode = "-2";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                         return Ok(_result);
                     }
@@ -75,18 +75,18 @@ namespace ApiProcess.Controllers
                     }
                     logger.Info("Check send OTP success!!!");
                     _result.responseCode = "100";
-                    _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                    _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
                     return Ok(_result);
 
                 }
                 else
                 {
-                    DataSet _dataCheckInvalidNumber = ResfullApi.Models.DataAccess.CONFIRM_OTP(vMSISDN, vSERVICEID, vCHANNEL, vLANG, vOTP);
+                    DataSet _dataCheckInvalidNumber = ResfullApi.Models.DataAccess.CONFIRM_OTP(msisdn, serviceId, channel, language, vOTP);
                     if (_dataCheckInvalidNumber == null || _dataCheckInvalidNumber.Tables[0].Rows.Count == 0)
                     {
                         logger.Info("Check send OTP err");
                         _result.responseCode = "-2";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
                         return Ok(_result);
                     }
                     string v_STATUS = _dataCheckInvalidNumber.Tables[0].Rows[0]["status"].ToString();
@@ -100,13 +100,13 @@ namespace ApiProcess.Controllers
                     }
                     logger.Info("Check confirm OTP success!!!");
 
-                    DataSet _dataMPS_INFO = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(vSERVICEID);
+                    DataSet _dataMPS_INFO = ResfullApi.Models.DataAccess.MPS_GET_BY_ID(serviceId);
                     mps_ip = _dataMPS_INFO.Tables[0].Rows[0]["MPS_IP"].ToString();
                     mps_port = _dataMPS_INFO.Tables[0].Rows[0]["MPS_PORT"].ToString();
                     string vDATA = "requestId=" + Uri.EscapeDataString(vREQUESTID ?? string.Empty)
-                        + "&msisdn=" + Uri.EscapeDataString(vMSISDN ?? string.Empty)
+                        + "&msisdn=" + Uri.EscapeDataString(msisdn ?? string.Empty)
                         + "&otp=" + Uri.EscapeDataString(vOTP ?? string.Empty)
-                        + "&serviceid=" + Uri.EscapeDataString(vSERVICEID ?? string.Empty)
+                        + "&serviceid=" + Uri.EscapeDataString(serviceId ?? string.Empty)
                         + "&subServiceCode=" + Uri.EscapeDataString(vSUB_SERVICECODE ?? string.Empty);
 
                     logger.Info("Send MPS Thuc ip :" + mps_ip + " port: " + mps_port + " data: " + vDATA);
@@ -115,27 +115,27 @@ namespace ApiProcess.Controllers
                     _result = JsonConvert.DeserializeObject<CommonObj.model.mpsResponse>(_sendMPS_result) ?? _result;
                     if (_result.responseCode == "0")
                     {
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
                     }
                     if (_result.responseCode == "100")
                     {
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
                     }
                     else if (_result.responseCode == "401")
                     {
                         _result.responseCode = "-12";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
                     }
                     else if (_result.responseCode == "415")
                     {
                         _result.responseCode = "8001";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
@@ -143,7 +143,7 @@ namespace ApiProcess.Controllers
                     else if (_result.responseCode == "416")
                     {
                         _result.responseCode = "8001";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
@@ -151,7 +151,7 @@ namespace ApiProcess.Controllers
                     else if (_result.responseCode == "417")
                     {
                         _result.responseCode = "-15";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
@@ -159,7 +159,7 @@ namespace ApiProcess.Controllers
                     else if (_result.responseCode == "408")
                     {
                         _result.responseCode = "2";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
@@ -167,7 +167,7 @@ namespace ApiProcess.Controllers
                     else if (_result.responseCode == "411" || _result.responseCode == "412" || _result.responseCode == "414" || _result.responseCode == "204" || _result.responseCode == "205")
                     {
                         _result.responseCode = "0";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
 
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
@@ -175,7 +175,7 @@ namespace ApiProcess.Controllers
                     else
                     {
                         _result.responseCode = "-10";
-                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, vSERVICEID, vCHANNEL, vLANG);
+                        _result.message = ResfullApi.Models.Common.GetErrMsgByCode(_result.responseCode, serviceId, channel, language);
                         logger.Info("Responase to web: " + _result.ToString());
                         return Ok(_result);
                     }

@@ -30,10 +30,10 @@ namespace ApiProcess.Controllers
                 string _RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string _remoteIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection rd = new redisConnection(_RedisIp, _RedisPort, _RedisPass);
-                if (!rd.connet())
+                redisConnection redis = new redisConnection(_RedisIp, _RedisPort, _RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     response.status = "-2";
@@ -41,7 +41,7 @@ namespace ApiProcess.Controllers
                     return Ok(response);
                 }
                
-                if (!CommonObj.common.CommonFunction.checkToken(_remoteIP, _token, _channel, rd,  logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, _token, _channel, redis,  logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

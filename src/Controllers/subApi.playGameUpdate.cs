@@ -34,10 +34,10 @@ namespace ApiProcess.Controllers
                 string ipServer = Common.GetValuesAppSetting("webConfig", "RedisIp"); //get from web.config
                 string portRedis = Common.GetValuesAppSetting("webConfig", "RedisPort");//get from web.config
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");//get from web.config
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 //get IP information
-                redisConnection redisCache = new redisConnection(ipServer, portRedis, redisPass);
-                if (!redisCache.connet())//if connect to redis false
+                redisConnection redis = new redisConnection(ipServer, portRedis, redisPass);
+                if (!redis.connet())//if connect to redis false
                 {
                     logger.Info("Connect to redis false");
                     res.status = "-2";
@@ -45,7 +45,7 @@ namespace ApiProcess.Controllers
                     return Ok(res);//retun false
                 }
                 //checktoken
-                if (!CommonFunction.checkToken(ipClient, token, channel, redisCache, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     res.status = "35";

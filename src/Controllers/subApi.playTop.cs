@@ -38,7 +38,7 @@ namespace ApiProcess.Controllers
                     String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                     String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                     String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                    String ipOfUser = HttpContext.Connection.RemoteIpAddress.ToString();
+                    String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                     redisConnection redis = new redisConnection(redisIp, redisPort, redisPass);
                     if (!redis.connet())
                     {
@@ -49,7 +49,7 @@ namespace ApiProcess.Controllers
                     }
                     else
                     {
-                        if (!CommonFunction.checkToken(ipOfUser, token, channel, redis, logger))
+                        if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                         {
                             logger.Info("Authen token false");
                             up.status = "35";

@@ -26,15 +26,15 @@ namespace ApiProcess.Controllers
                 JObject jObjectbody = JObject.Parse(sendData.ToString());
                 string token = Convert.ToString(jObjectbody["token"]);
                 string channel = Convert.ToString(jObjectbody["channel"]);
-                string lang = Convert.ToString(jObjectbody["language"]);
-                if (string.IsNullOrEmpty(lang)) lang = "0";
+                string language = Convert.ToString(jObjectbody["language"]);
+                if (string.IsNullOrEmpty(language)) language = "0";
                 string RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipRemote = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection RedisConnection = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
-                if (!RedisConnection.connet())
+                CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     meraage.status = "-2";
@@ -42,7 +42,7 @@ namespace ApiProcess.Controllers
                     return Ok(meraage);
                 }
 
-                bool check = CommonObj.common.CommonFunction.checkToken(ipRemote, token, channel, RedisConnection, logger);
+                bool check = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                 if (!check)
                 {
                     logger.Info("Authen token false");

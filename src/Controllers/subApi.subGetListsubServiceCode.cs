@@ -24,14 +24,14 @@ namespace ApiProcess.Controllers
                 JObject logRequest = JObject.Parse(sendData.ToString());
                 if (logRequest["token"] != null) logRequest["token"] = "***";
                 logger.Info("New request income subGetListsubServiceCode :" + logRequest);
-                string languague = Convert.ToString(dataRequest["language"]);
-                if (string.IsNullOrEmpty(languague)) languague = "0";
-                string strToken = Convert.ToString(dataRequest["token"]);
-                string strChannel = Convert.ToString(dataRequest["channel"]);
+                string language = Convert.ToString(dataRequest["language"]);
+                if (string.IsNullOrEmpty(language)) language = "0";
+                string token = Convert.ToString(dataRequest["token"]);
+                string channel = Convert.ToString(dataRequest["channel"]);
                 string strIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string strPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string strPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string strclientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(strIp, strPort, strPass);
                 if (!redis.connet())
                 {
@@ -40,7 +40,7 @@ namespace ApiProcess.Controllers
                     response.message = "System Update";
                     return Ok(response);
                 }
-                if (!CommonObj.common.CommonFunction.checkToken(strclientIp, strToken, strChannel, redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35"; //Key khong hop le

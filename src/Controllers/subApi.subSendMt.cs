@@ -31,9 +31,9 @@ namespace ApiProcess.Controllers
                 string redisip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPassword = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection r = new redisConnection(redisip, redisPort, redisPassword);
-                if (!r.connet())
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = new redisConnection(redisip, redisPort, redisPassword);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     respons.status = "-2";
@@ -42,7 +42,7 @@ namespace ApiProcess.Controllers
                 }
                 else
                 {
-                    if (!CommonObj.common.CommonFunction.checkToken(ip, token, channel, r, logger))
+                    if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                     {
                         logger.Info("Authen token false");
                         respons.status = "35";

@@ -43,10 +43,10 @@ namespace ApiProcess.Controllers
                 string RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string IpClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisClient = new common.redisConnection(RedisIp, RedisPort, RedisPass);
-                if (!redisClient.connet())
+                common.redisConnection redis = new common.redisConnection(RedisIp, RedisPort, RedisPass);
+                if (!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     responseObj.status = "-2";
@@ -55,7 +55,7 @@ namespace ApiProcess.Controllers
                     return Ok(responseObj);
                 }
 
-                if (!common.CommonFunction.checkToken(IpClient, token, channel, redisClient, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     responseObj.status = "35";

@@ -28,12 +28,12 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string channelIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 //connect redis
-                common.redisConnection objconnect;
-                memoryCache.TryGetValue("redis", out objconnect);
-                if (objconnect == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheExpirationOptions = new MemoryCacheEntryOptions
                     {
@@ -43,13 +43,13 @@ namespace ApiProcess.Controllers
                         Size = 1024
                     };
 
-                    objconnect = new common.redisConnection(redisIp, redisPort, redisPass); objconnect.connet();
-                    memoryCache.Set("redis", objconnect, cacheExpirationOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass); redis.connet();
+                    memoryCache.Set("redis", redis, cacheExpirationOptions);
                 }
 
-                if (!objconnect.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!objconnect.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.status = "-2";
@@ -66,11 +66,11 @@ namespace ApiProcess.Controllers
                             SlidingExpiration = TimeSpan.FromMinutes(2),
                             Size = 1024
                         };
-                        memoryCache.Set("redis", objconnect, cacheExpirationOptions);
+                        memoryCache.Set("redis", redis, cacheExpirationOptions);
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(channelIp, token, channel, objconnect, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

@@ -37,16 +37,16 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(type)) type = "-1";
                 if (string.IsNullOrEmpty(serviceId)) serviceId = "-1";
                 string channel = Convert.ToString(check["channel"]);
-                string token = Convert.ToString(check["token"]), languageCode = Convert.ToString(check["language"]);
-                if (string.IsNullOrEmpty(languageCode)) languageCode = "-1";
+                string token = Convert.ToString(check["token"]), language = Convert.ToString(check["language"]);
+                if (string.IsNullOrEmpty(language)) language = "-1";
 
                 string redis_ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redis_pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipAdress = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisConn;
-                memoryCache.TryGetValue<CommonObj.common.redisConnection>("redis", out redisConn);
-                if (redisConn == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue<CommonObj.common.redisConnection>("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -55,13 +55,13 @@ namespace ApiProcess.Controllers
                         .SetSize(1024);
                     // Save data in cache.
 
-                    redisConn = new CommonObj.common.redisConnection(redis_ip, redis_port, redis_pass);
-                    redisConn.connet();
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redis_ip, redis_port, redis_pass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         ret.responseCode = "-2";
@@ -77,17 +77,17 @@ namespace ApiProcess.Controllers
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
                         // Save data in cache.
-                        memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
 
                     }
 
                 }
-                CommonObj.model.tokenObj tokenRes = null;
-                if (!CommonObj.common.CommonFunction.checkToken(ipAdress, token, channel, redisConn, logger, ref tokenRes))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     ret.responseCode = "35";
-                    ret.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConn, channel, ret.responseCode, languageCode);
+                    ret.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, ret.responseCode, language);
                     logger.Info("confirmTicket response : " + ret.ToString());
                     return Ok(ret);
                 }

@@ -34,7 +34,7 @@ namespace ApiProcess.Controllers
             try
             {
                 string token = Convert.ToString(objJsonReq["token"]);
-                string fromChannel = Convert.ToString(objJsonReq["channel"]);
+                string channel = Convert.ToString(objJsonReq["channel"]);
                 string language = Convert.ToString(objJsonReq["language"]);
 
 
@@ -48,10 +48,10 @@ namespace ApiProcess.Controllers
 
 
 
-                string reqIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection rC;
-                if (!memoryCache.TryGetValue("redis", out rC))
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
 
 
@@ -67,11 +67,11 @@ namespace ApiProcess.Controllers
                      .SetSize(1024)
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12));
 
-                    rC = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    rC.connet();
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
 
 
-                    memoryCache.Set("redis", rC, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
 
 
@@ -79,9 +79,9 @@ namespace ApiProcess.Controllers
 
                 }
 
-                if (rC.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (rC.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         commonRss.responseCode = "-2";
@@ -102,16 +102,16 @@ namespace ApiProcess.Controllers
                      .SetSize(1024)
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12));
 
-                    memoryCache.Set("redis", rC, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
 
-                CommonObj.model.tokenObj tokenInfo = null;
-                if (CommonObj.common.CommonFunction.checkToken(reqIp, token, fromChannel, rC, logger, ref tokenInfo) == false)
+                CommonObj.model.tokenObj tokenObj = null;
+                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     commonRss.responseCode = "35";
-                    commonRss.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(rC, fromChannel, commonRss.responseCode, language);
+                    commonRss.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, commonRss.responseCode, language);
 
                     logger.Info("confirmTicket response : " + commonRss.ToString());//log response
                     return Ok(commonRss);

@@ -37,17 +37,17 @@ namespace ApiProcess.Controllers
                 dynamic dataRequest = Newtonsoft.Json.Linq.JObject.Parse(sendData.ToString());
                 string username = Convert.ToString(dataRequest["users"]);
                 string password = Convert.ToString(dataRequest["pass"]);
-                string clientID = Convert.ToString(dataRequest["channel"]);
-                string lang = Convert.ToString(dataRequest["language"]);
-                if (string.IsNullOrEmpty(lang)) lang = "0";
+                string channel = Convert.ToString(dataRequest["channel"]);
+                string language = Convert.ToString(dataRequest["language"]);
+                if (string.IsNullOrEmpty(language)) language = "0";
                 if (string.IsNullOrEmpty(username)) username = "-1";
                 if (string.IsNullOrEmpty(password)) password = "-1";
-                if (string.IsNullOrEmpty(clientID)) clientID = "-1";
+                if (string.IsNullOrEmpty(channel)) channel = "-1";
 
                 string hostName = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string sessionID = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 //check caching
                 CommonObj.common.redisConnection redis;
                 this.memoryCache.TryGetValue<CommonObj.common.redisConnection>
@@ -88,12 +88,12 @@ namespace ApiProcess.Controllers
                     }
 
                 }
-                if (clientID.Equals("-1") || username.Equals("-1") || password.Equals("-1"))
+                if (channel.Equals("-1") || username.Equals("-1") || password.Equals("-1"))
                 {
                     logger.Info("Authen false");
                     responseObjLoginVar.status = "35";
                     responseObjLoginVar.message = CommonObj.common.CommonFunction.getErrCodeObjFromRedis
-                    (redis, clientID, responseObjLoginVar.status, "");
+                    (redis, channel, responseObjLoginVar.status, "");
                     return Ok(responseObjLoginVar);
                 }
                 DataSet myDS2 = usersDataAccess.ADMIN_USERS_INFO(username, CustomEncryption.Encrypt(password));
@@ -124,7 +124,7 @@ namespace ApiProcess.Controllers
                             responseObjLoginVar.function[i] = adminFunctionObjVar;
                         }
                     }
-                    tokenObj tokenObjVar = CommonObj.common.CommonFunction.createToken(redis, username, password, clientID, "LOGIN_ADMIN", "", myDS2.Tables[0].Rows[0]["role"].ToString());
+                    tokenObj tokenObjVar = CommonObj.common.CommonFunction.createToken(redis, username, password, channel, "LOGIN_ADMIN", "", myDS2.Tables[0].Rows[0]["role"].ToString());
                     responseObjLoginVar.status = myDS2.Tables[0].Rows[0]["status"].ToString();
                     responseObjLoginVar.message = myDS2.Tables[0].Rows[0]["message"].ToString();
                     responseObjLoginVar.role = myDS2.Tables[0].Rows[0]["role"].ToString();

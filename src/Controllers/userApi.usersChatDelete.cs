@@ -32,7 +32,7 @@ namespace ApiProcess.Controllers
                 logData.Remove("token");
                 logger.Info("New request income usersChatDelete :" + logData.ToString());
                 ////------------Authen
-                var authenToken = Convert.ToString(jsonData["token"]);
+                var token = Convert.ToString(jsonData["token"]);
                 var channel = Convert.ToString(jsonData["channel"]);
                 var redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
@@ -69,7 +69,7 @@ namespace ApiProcess.Controllers
                     .SetSize(1024);
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!CommonFunction.checkToken(remoteIpAddress, authenToken, channel, redis, logger))
+                if (!CommonFunction.checkToken(remoteIpAddress, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     outData.status = "35";

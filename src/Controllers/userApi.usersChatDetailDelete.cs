@@ -29,31 +29,31 @@ namespace ApiProcess.Controllers
                 logData.Remove("token");
                 logger.Info("New request income usersChatDetailDelete :" + logData.ToString());
                 // Check Token
-                String authen = Convert.ToString(jsonIn["token"]);
+                String token = Convert.ToString(jsonIn["token"]);
                 String channel = Convert.ToString(jsonIn["channel"]);
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection conn = null;
-                memoryCache.TryGetValue<redisConnection>("redis", out conn);
-                if (conn == null)
+                redisConnection redis = null;
+                memoryCache.TryGetValue<redisConnection>("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                        .SetPriority(CacheItemPriority.High)
                        .SetSize(1024);
-                    conn = new redisConnection(redisIp, redisPort, redisPass);
-                    conn.connet();
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", conn, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!conn.isConnet())
+                if (!redis.isConnet())
                 {
                     // Connect to server when not connected
-                    if (!conn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         output.status = "-2";
@@ -67,10 +67,10 @@ namespace ApiProcess.Controllers
                        .SetPriority(CacheItemPriority.High)
                        .SetSize(1024);
                     // Save data in cache.
-                    memoryCache.Set("redis", conn, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (CommonFunction.checkToken(ip, authen, channel, conn, logger) != true)
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger) != true)
                 {
                     logger.Info("Authen token false");
                     output.status = "35";

@@ -61,24 +61,24 @@ namespace ApiProcess.Controllers
                 string RedisHost = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string app = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisPool;
-                memoryCache.TryGetValue("redis", out redisPool);
-                if (redisPool == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                             .SetPriority(CacheItemPriority.High)
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
-                    redisPool = new common.redisConnection(RedisHost, RedisPort, RedisPass);
-                    redisPool.connet();
-                    memoryCache.Set("redis", redisPool, cacheEntryOptions);
+                    redis = new common.redisConnection(RedisHost, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisPool.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisPool.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resp.status = "-2";
@@ -93,10 +93,10 @@ namespace ApiProcess.Controllers
                            .SetPriority(CacheItemPriority.High)
                            .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                            .SetSize(1024);
-                        memoryCache.Set("redis", redisPool, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                if (!CommonFunction.checkToken(app, token, channel, redisPool, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resp.status = "35";

@@ -37,7 +37,7 @@ namespace ApiProcess.Controllers
                 string redisIP = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 // Look for cache key.
                 memoryCache.TryGetValue("redis", out common.redisConnection redis);
@@ -79,7 +79,7 @@ namespace ApiProcess.Controllers
                 #endregion
 
                 //Check request is autharize
-                if (common.CommonFunction.checkToken(ipClient, token, channel, redis, logger) == false)
+                if (common.CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

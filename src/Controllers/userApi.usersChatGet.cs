@@ -52,7 +52,7 @@ namespace ApiProcess.Controllers
                 string redisServerPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
            
-                string app = HttpContext.Connection.RemoteIpAddress.ToString(); //IP ของไคลเอนต์ ที่ใช้งาน application(web)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString(); //IP ของไคลเอนต์ ที่ใช้งาน application(web)
 
                 memoryCache.TryGetValue("redis", out common.redisConnection connection);
                 if (connection == null)
@@ -97,7 +97,7 @@ namespace ApiProcess.Controllers
                 }
 
                 // check authen token
-                bool checkTokenAuthen = common.CommonFunction.checkToken(app, tokenValue, mobile, connection, logger);
+                bool checkTokenAuthen = common.CommonFunction.checkToken(clientIp, tokenValue, mobile, connection, logger);
                 if (checkTokenAuthen == false) //ไม่ผ่านการ authen token
                 {
                     logger.Info($"Authen token false");

@@ -41,27 +41,27 @@ namespace ApiProcess.Controllers
                 string strRedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string strRedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string strRedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipaddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
 
-                common.redisConnection redisConnection;
-                memoryCache.TryGetValue("redis", out redisConnection);
-                if (redisConnection == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                        .SetPriority(CacheItemPriority.High)
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                        .SetSize(1024);
-                    redisConnection = new common.redisConnection(strRedisIp, strRedisPort, strRedisPass);
+                    redis = new common.redisConnection(strRedisIp, strRedisPort, strRedisPass);
                     // Connect Redis
-                    redisConnection.connet();
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (redisConnection.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (redisConnection.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         usersChatList.status = "-2";
@@ -76,10 +76,10 @@ namespace ApiProcess.Controllers
                        .SetPriority(CacheItemPriority.High)
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                        .SetSize(1024);
-                        memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                if (common.CommonFunction.checkToken(ipaddress, token, channel, redisConnection, logger) == false)
+                if (common.CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
                     logger.Info("Authen token false");
                     usersChatList.status = "35";

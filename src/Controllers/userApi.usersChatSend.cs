@@ -43,12 +43,12 @@ namespace ApiProcess.Controllers
                 #region Cache connect redis
 
                 String token = Convert.ToString(data["token"]);
-                String os = Convert.ToString(data["channel"]);
+                String channel = Convert.ToString(data["channel"]);
 
                 string ipRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string portRedis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string passredis = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var IpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 //Get instance redis
                 common.redisConnection redis;
 
@@ -84,7 +84,7 @@ namespace ApiProcess.Controllers
                                       .SetSize(1024);
                     memoryCache.Set("redis", redis, cacheEntry);
                 }
-                if (!common.CommonFunction.checkToken(IpAddress, token, os, redis, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     datardata.status = "35";

@@ -32,23 +32,23 @@ namespace ApiProcess.Controllers
                 string redisServer = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remortIP = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection objConnection;
-                memoryCache.TryGetValue("redis", out objConnection);
-                if (objConnection == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var options = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                    objConnection = new redisConnection(redisServer, redisPort, redisPass);
-                    objConnection.connet();
-                    memoryCache.Set("redis", objConnection, options);
+                    redis = new redisConnection(redisServer, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, options);
                 }
-                if (!objConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!objConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         transactions_Response.status = "-2";
@@ -63,10 +63,10 @@ namespace ApiProcess.Controllers
                            .SetPriority(CacheItemPriority.High)
                            .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                            .SetSize(1024);
-                        memoryCache.Set("redis", objConnection, options);
+                        memoryCache.Set("redis", redis, options);
                     }
                 }
-                if (!CommonFunction.checkToken(remortIP, token, channel, objConnection,logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis,logger))
                 {
                     logger.Info("Authen token false");
                     transactions_Response.status = "35";

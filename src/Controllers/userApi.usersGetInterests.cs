@@ -18,12 +18,12 @@ namespace ApiProcess.Controllers
             try
             {
                 dynamic data = JObject.Parse(sendData.ToString());
-                String lang = Convert.ToString(data["language"]);
-                if (String.IsNullOrEmpty(lang))
+                String language = Convert.ToString(data["language"]);
+                if (String.IsNullOrEmpty(language))
                 {
-                    lang = "0";
+                    language = "0";
                 }
-                logger.Info("New request income usersGetInterests, language :" + lang);
+                logger.Info("New request income usersGetInterests, language :" + language);
                 String token = Convert.ToString(data["token"]);
                 String channel = Convert.ToString(data["channel"]);
 
@@ -32,7 +32,7 @@ namespace ApiProcess.Controllers
                 String iPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
 
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 common.redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
@@ -79,7 +79,7 @@ namespace ApiProcess.Controllers
 
 
 
-                if (!common.CommonFunction.checkToken(ipClient, token, channel, redis, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                       logger.Info("Authen token false");
                         respone.status = "35";
@@ -87,7 +87,7 @@ namespace ApiProcess.Controllers
                         return Ok(respone);
 
                 }
-                var ds = usersDataAccess.USERS_GET_INTERESTS(lang);
+                var ds = usersDataAccess.USERS_GET_INTERESTS(language);
                 logger.Info("Call database USERS_GET_INTERESTS success:");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {

@@ -32,7 +32,7 @@ namespace ApiProcess.Controllers
                 string redis_ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redis_pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip_remote = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
                 if (redis == null)
@@ -70,7 +70,7 @@ namespace ApiProcess.Controllers
                     };
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (CommonFunction.checkToken(ip_remote, token, channel, redis, logger) == false)
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger) == false)
                 {
 
 

@@ -49,19 +49,19 @@ namespace ApiProcess.Controllers
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string RemoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection connectRedis;
-                memoryCache.TryGetValue("redis", out connectRedis);
-                if (connectRedis == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(System.DateTime.Now.AddMonths(12)).SetPriority(CacheItemPriority.High).SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
-                    connectRedis = new redisConnection(RedisIp, RedisPort, RedisPass);
-                    connectRedis.connet();
-                    memoryCache.Set("redis", connectRedis, cacheEntryOptions);
+                    redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!connectRedis.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!connectRedis.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         data.status = "-2";
@@ -71,10 +71,10 @@ namespace ApiProcess.Controllers
                     }
                     {
                         var cacheEntryOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(System.DateTime.Now.AddMonths(12)).SetPriority(CacheItemPriority.High).SetSlidingExpiration(TimeSpan.FromMinutes(2)).SetSize(1024);
-                        memoryCache.Set("redis", connectRedis, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                if (!CommonFunction.checkToken(RemoteIpAddress, token, channel, connectRedis, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     data.status = "35";

@@ -37,7 +37,7 @@ namespace ApiProcess.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPassword = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPassword);
                 if (redis.connet() != true)
                 {
@@ -49,7 +49,7 @@ namespace ApiProcess.Controllers
                 else
                 {
 
-                    bool blackip = CommonObj.common.CommonFunction.checkToken(ip, token, channel, redis, logger);
+                    bool blackip = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                     if (blackip != true)
                     {
                         logger.Info("Authen token false");

@@ -22,7 +22,7 @@ namespace ApiProcess.Controllers
                 dynamic objData = JObject.Parse(sendData.ToString());
                 string USER_ID = Convert.ToString(objData["users"]);
                 string PARTNER_ID = Convert.ToString(objData["usersQuery"]);
-                string SERVICEID = Convert.ToString(objData["serviceId"]);
+                string serviceId = Convert.ToString(objData["serviceId"]);
                 string language = Convert.ToString(objData["language"]);
                 if (string.IsNullOrEmpty(language)) language = "0";
 
@@ -39,7 +39,7 @@ namespace ApiProcess.Controllers
                 string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipCaller = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 redisConnection redis = new redisConnection(ip, port, pass);
                 if (!redis.connet())
@@ -51,7 +51,7 @@ namespace ApiProcess.Controllers
                     
                 }//End test connect to Redis    
                
-                if (!CommonFunction.checkToken(ipCaller, token, channel, redis, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     result.status = "35";
@@ -60,7 +60,7 @@ namespace ApiProcess.Controllers
                 }
                 
                 System.Data.DataSet ds = new System.Data.DataSet();
-                ds = ResfullApi.Models.usersDataAccess.USERS_GET_PROFILE(USER_ID, SERVICEID, PARTNER_ID);
+                ds = ResfullApi.Models.usersDataAccess.USERS_GET_PROFILE(USER_ID, serviceId, PARTNER_ID);
                 logger.Info("Call database usersGetProfile success:");
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
@@ -91,7 +91,7 @@ namespace ApiProcess.Controllers
                     result.lookingFor = ds.Tables[0].Rows[0]["LOOKING_FOR"].ToString();
 
                     System.Data.DataSet ds1 = new System.Data.DataSet();
-                    ds1 = ResfullApi.Models.usersDataAccess.USERS_GET_INTERESTS_BY_USER(language, result.users, SERVICEID);
+                    ds1 = ResfullApi.Models.usersDataAccess.USERS_GET_INTERESTS_BY_USER(language, result.users, serviceId);
                     if (ds1 != null && ds1.Tables[0].Rows.Count > 0)
                     {
                         result.listInterests = new ResfullApi.Models.usersInterests[ds1.Tables[0].Rows.Count];
@@ -109,7 +109,7 @@ namespace ApiProcess.Controllers
 
 
                     System.Data.DataSet ds2 = new System.Data.DataSet();
-                    ds2 = ResfullApi.Models.usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(result.users, SERVICEID);
+                    ds2 = ResfullApi.Models.usersDataAccess.USERS_GIFT_GET_BUY_TOTAL_USERS(result.users, serviceId);
                     if (ds2 != null && ds2.Tables[0].Rows.Count > 0)
                     {
                         result.listGift = new ResfullApi.Models.usersGift[ds2.Tables[0].Rows.Count];

@@ -27,7 +27,7 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(language)) language = "0";
                 logger.Info("New request income usersGetProvice : language=" + language + ", serviceId=" + serviceId);
                 var token = Convert.ToString(ob["token"]);
-                var chanel = Convert.ToString(ob["channel"]);
+                var channel = Convert.ToString(ob["channel"]);
 
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
@@ -74,7 +74,7 @@ namespace ApiProcess.Controllers
 
                 }
 
-                if (!CommonFunction.checkToken(clientIp, token, chanel, redis, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     res.status = "35";

@@ -49,13 +49,13 @@ namespace ApiProcess.Controllers
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string IpRemote = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection objRedis;
+                common.redisConnection redis;
 
-                memoryCache.TryGetValue("redis", out objRedis);
+                memoryCache.TryGetValue("redis", out redis);
 
-                if (objRedis == null)
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetPriority(CacheItemPriority.High)
@@ -63,16 +63,16 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
 
-                    objRedis = new common.redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis = new common.redisConnection(RedisIp, RedisPort, RedisPass);
 
-                    objRedis.connet();
+                    redis.connet();
 
-                    memoryCache.Set("redis", objRedis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!objRedis.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!objRedis.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
 
@@ -92,11 +92,11 @@ namespace ApiProcess.Controllers
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
 
-                        memoryCache.Set("redis", objRedis, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(IpRemote, token, channel, objRedis, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
 

@@ -38,9 +38,9 @@ namespace ApiProcess.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string clientIP = HttpContext.Connection.RemoteIpAddress.ToString();
-                common.redisConnection redisConn;
-                if (!memoryCache.TryGetValue("redis", out redisConn))
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -49,13 +49,13 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2) /*if item not request -> remove after 2p*/,
                         Size = 1024,
                     };
-                    redisConn = new common.redisConnection(redisIp, redisPort, redisPass);
-                    redisConn.connet();
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         returnJSON.status = "-2";
@@ -70,9 +70,9 @@ namespace ApiProcess.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2), /*if item not request -> remove after 2p*/
                         Size = 1024,
                     };
-                    memoryCache.Set("redis", redisConn, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!common.CommonFunction.checkToken(clientIP, token, channel, redisConn, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     returnJSON.status = "35";

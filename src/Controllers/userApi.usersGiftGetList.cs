@@ -43,10 +43,10 @@ namespace ApiProcess.Controllers
                 String redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
                 /* Check connection: */
-                String iPCaller = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection rc;
-                memoryCache.TryGetValue("redis", out rc);
-                if (rc == null) /* Neu du lieu cache null thi connect va add vao memoryCache */
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null) /* Neu du lieu cache null thi connect va add vao memoryCache */
                 {
                     MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetSize(1024) //Size amount
@@ -58,17 +58,17 @@ namespace ApiProcess.Controllers
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12));
 
                     //Tao connect
-                    rc = new redisConnection(redisIp, redisPort, redisPass);
-                    rc.connet();
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
 
                     //them connect da tao vao cache
-                    memoryCache.Set("redis", rc, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
                 //check connection:
-                if (!rc.isConnet()) //Kiem tra connection
+                if (!redis.isConnet()) //Kiem tra connection
                 {
-                    if (!rc.connet()) //Neu ket noi bij loi thi tra ve loi
+                    if (!redis.connet()) //Neu ket noi bij loi thi tra ve loi
                     {
                         logger.Info("Connect to redis false");
                         response.status = "-2";
@@ -85,12 +85,12 @@ namespace ApiProcess.Controllers
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12)); //Remove from cache after this time, regardless of sliding expiration
 
                         //them connect da tao vao cache
-                        memoryCache.Set("redis", rc, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
                 //Check Authen
-                if (!CommonFunction.checkToken(iPCaller, token, channel, rc, logger))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

@@ -47,24 +47,24 @@ namespace ApiProcess.Controllers
                 string portRedis = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
               
-                CommonObj.common.redisConnection redisObj;
-                if (!memoryCache.TryGetValue("redis", out redisObj))
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
                    .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                    .SetSize(1024)
                    .SetPriority(CacheItemPriority.High);
-                    redisObj = new CommonObj.common.redisConnection(redisHost, portRedis, redisPass);
-                    redisObj.connet();
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisHost, portRedis, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         res.status = "-2";
@@ -79,11 +79,11 @@ namespace ApiProcess.Controllers
                       .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                       .SetSize(1024)
                       .SetPriority(CacheItemPriority.High);
-                        memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
                
-                if (!CommonObj.common.CommonFunction.checkToken(ipClient, token, channel, redisObj, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     res.status = "35";

@@ -37,25 +37,25 @@ namespace ApiProcess.Controllers
                 string REDIS_IP = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string REDIS_PORT = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string REDIS_PASS = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var clientIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisAdapter;
-                memoryCache.TryGetValue("redis", out redisAdapter);
-                if (redisAdapter == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var options = new MemoryCacheEntryOptions()
                                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                                         .SetPriority(CacheItemPriority.High)
                                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                         .SetSize(1024);
-                    redisAdapter = new common.redisConnection(REDIS_IP, REDIS_PORT, REDIS_PASS);
+                    redis = new common.redisConnection(REDIS_IP, REDIS_PORT, REDIS_PASS);
                     //Save data in cache.
-                    redisAdapter.connet();
-                    memoryCache.Set("redis", redisAdapter, options);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, options);
                 }
-                if (!redisAdapter.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisAdapter.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resMsg.status = "-2";
@@ -68,10 +68,10 @@ namespace ApiProcess.Controllers
                                         .SetPriority(CacheItemPriority.High)
                                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                         .SetSize(1024);
-                    memoryCache.Set("redis", redisAdapter, options);
+                    memoryCache.Set("redis", redis, options);
                 }
 
-                if (!common.CommonFunction.checkToken(clientIP, token, channel, redisAdapter, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     resMsg.status = "35";

@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
             {
                 JObject jsonData = JObject.Parse(sendData.ToString());
                 var _token = Convert.ToString(jsonData["users"]);
-                var _users = Convert.ToString(jsonData["serviceId"]);
+                var serviceId = Convert.ToString(jsonData["serviceId"]);
                 var _userName = Convert.ToString(jsonData["messageId"]);
                 var _userType = Convert.ToString(jsonData["isSend"]);
                 var _nodecode = Convert.ToString(jsonData["langegua"]);
@@ -33,24 +33,24 @@ namespace ApiProcess.Controllers
 
                 var _flightDate = Convert.ToString(jsonData["rowsOnPage"]);
                 var _datasync = Convert.ToString(jsonData["seqPage"]);
-                var _datafleet = Convert.ToString(jsonData["language"]);
+                var language = Convert.ToString(jsonData["language"]);
                 if (string.IsNullOrEmpty(_nodecode)) _nodecode = "0";
                 if (string.IsNullOrEmpty(_token)) _token = "-1";
-                if (string.IsNullOrEmpty(_users)) _users = "-1";
+                if (string.IsNullOrEmpty(serviceId)) serviceId = "-1";
                 if (string.IsNullOrEmpty(_userName)) _userName = "-1";
                 if (string.IsNullOrEmpty(_userType)) _userType = "1";
                 if (string.IsNullOrEmpty(_branchno)) _branchno = "-1";
                 if (string.IsNullOrEmpty(_cashdrawer)) _cashdrawer = "-1";
                 if (string.IsNullOrEmpty(_flightDate)) _flightDate = "1000000";
                 if (string.IsNullOrEmpty(_datasync)) _datasync = "1";
-                if (string.IsNullOrEmpty(_datafleet)) _datafleet = "0";
+                if (string.IsNullOrEmpty(language)) language = "0";
 
                 JObject logData = new JObject(jsonData);
                 logData.Remove("token");
                 logger.Info("New request income usersMesageSend :" + logData.ToString());
-                var _sessionToken = Convert.ToString(jsonData["token"]);
-                var _channel = Convert.ToString(jsonData["channel"]);
-                string _IPAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                var token = Convert.ToString(jsonData["token"]);
+                var channel = Convert.ToString(jsonData["channel"]);
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
@@ -88,14 +88,14 @@ namespace ApiProcess.Controllers
                     }
                 }
                 //Check IP address, check session
-                if (!CommonObj.common.CommonFunction.checkToken(_IPAddress, _sessionToken, _channel, redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     result.status = "35";
                     result.message = "Check Authen false";
                     return Ok(result);
                 }
-                var dsUsersMesage = usersDataAccess.USERS_MSG_GET(_token, _users, _userType, _userName, _datafleet, _branchno, _cashdrawer, _flightDate, _datasync);
+                var dsUsersMesage = usersDataAccess.USERS_MSG_GET(_token, serviceId, _userType, _userName, language, _branchno, _cashdrawer, _flightDate, _datasync);
                 logger.Info("Call database USERS_MSG_SEND success:");
                 if (dsUsersMesage != null && dsUsersMesage.Tables[0].Rows.Count > 0)
                 {

@@ -38,13 +38,13 @@ namespace ApiProcess.Controllers
                 var logObj = (JObject)obj.DeepClone();
                 logObj.Remove("token");
                 logger.Info("New request income usersMesageSend :" + logObj.ToString());
-                string tokenId = Convert.ToString(obj["token"]);
+                string token = Convert.ToString(obj["token"]);
                 string channel = Convert.ToString(obj["channel"]);
                 string redisIP =  Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort =  Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass =  Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                        var remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                        var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                         if (!memoryCache.TryGetValue("redis", out redisConnection resConectCache))
                         {
                             var cacheEntryOptionsredis = new MemoryCacheEntryOptions()
@@ -75,7 +75,7 @@ namespace ApiProcess.Controllers
                                 memoryCache.Set("redis", resConectCache, cacheEntryOptionsredis);
                             }
                         }
-                        bool checkAuthen = CommonObj.common.CommonFunction.checkToken(remoteIp, tokenId, channel, resConectCache, logger);
+                        bool checkAuthen = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, resConectCache, logger);
                         if(!checkAuthen)
                         {
                             logger.Info("Authen token false");

@@ -37,9 +37,9 @@ namespace ApiProcess.Controllers
                 JObject manageData = JObject.Parse(sendData.ToString());
                 
                 string id = Convert.ToString(manageData["picId"]);
-                string lang = Convert.ToString(manageData["language"]);
-                if(string.IsNullOrEmpty(lang))
-                    lang  = "0";
+                string language = Convert.ToString(manageData["language"]);
+                if(string.IsNullOrEmpty(language))
+                    language  = "0";
                 
                 JObject logData = (JObject)manageData.DeepClone();
                 logData.Remove("token");
@@ -50,27 +50,27 @@ namespace ApiProcess.Controllers
                 string ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-            common.redisConnection redisConnect;
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+            common.redisConnection redis;
            
-            memoryCache.TryGetValue("redis", out redisConnect);
-            if (redisConnect == null)
+            memoryCache.TryGetValue("redis", out redis);
+            if (redis == null)
             {
                 var cacheEntryOptions2 = new MemoryCacheEntryOptions()
     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
     .SetPriority(CacheItemPriority.High)
     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
     .SetSize(1024);
-            redisConnect = new common.redisConnection(ip, port, pass);
-                redisConnect.connet();
-                memoryCache.Set("redis", redisConnect, cacheEntryOptions2);
+            redis = new common.redisConnection(ip, port, pass);
+                redis.connet();
+                memoryCache.Set("redis", redis, cacheEntryOptions2);
             }
           
             
             
-            if (!redisConnect.isConnet())
+            if (!redis.isConnet())
             {
-                if(!redisConnect.connet())
+                if(!redis.connet())
                 {
                     logger.Info("Connect to redis false");
                     returnObj.status = "-2";
@@ -86,11 +86,11 @@ namespace ApiProcess.Controllers
     // before evicting cache entries with a higher priority.
     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
     .SetSize(1024);
-                memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                memoryCache.Set("redis", redis, cacheEntryOptions);
 
             }
             
-            if (!common.CommonFunction.checkToken(ipAddress,token,channel,redisConnect,logger))
+            if (!common.CommonFunction.checkToken(clientIp,token,channel,redis,logger))
             {
                     logger.Info("Authen token false");
                     returnObj.status = "35";

@@ -36,25 +36,25 @@ namespace ApiProcess.Controllers
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection memorycontainer;
-                bool isConnecRedis = memoryCache.TryGetValue("redis", out memorycontainer);
-                if (memorycontainer == null)
+                CommonObj.common.redisConnection redis;
+                bool isConnecRedis = memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                            .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                            .SetPriority(CacheItemPriority.High)
                            .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                            .SetSize(1024);
-                    memorycontainer = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
-                    memorycontainer.connet();
-                    memoryCache.Set("redis", memorycontainer, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                var isConnect = memorycontainer.isConnet();
+                var isConnect = redis.isConnet();
                 if (!isConnect)
                 {
-                    var isConnectNew = memorycontainer.connet();
+                    var isConnectNew = redis.connet();
                     if (!isConnectNew)
                     {
                         logger.Info("Connect to redis false");
@@ -70,10 +70,10 @@ namespace ApiProcess.Controllers
                                .SetPriority(CacheItemPriority.High)
                                .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                .SetSize(1024);
-                        memoryCache.Set("redis", memorycontainer, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                bool checkTokenIp = CommonObj.common.CommonFunction.checkToken(ip, token, channel, memorycontainer, logger);
+                bool checkTokenIp = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                 if (!checkTokenIp)
                 {
                     logger.Info("Authen token false");

@@ -55,7 +55,7 @@ namespace ApiProcess.Controllers
                 string ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipClient = HttpContext.Connection.RemoteIpAddress.ToString(); ;
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString(); ;
                 var options = new MemoryCacheEntryOptions
                 {
                     AbsoluteExpiration = DateTime.Now.AddMonths(12),
@@ -64,17 +64,17 @@ namespace ApiProcess.Controllers
                     Size = 1024,
                 };
 
-                common.redisConnection redis_connect;
-                memoryCache.TryGetValue("redis", out redis_connect);
-                if (redis_connect == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
-                    redis_connect = new common.redisConnection(ip, port, redisPass);
-                    redis_connect.connet();
-                    memoryCache.Set("redis", redis_connect, options);
+                    redis = new common.redisConnection(ip, port, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, options);
                 }
-                if (!redis_connect.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redis_connect.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         sendEnv.status = "-2";
@@ -84,10 +84,10 @@ namespace ApiProcess.Controllers
                     }
                     else
                     {
-                        memoryCache.Set("redis", redis_connect, options);
+                        memoryCache.Set("redis", redis, options);
                     }
                 }
-                bool resultCheckT = common.CommonFunction.checkToken(ipClient, token, channel, redis_connect, logger);
+                bool resultCheckT = common.CommonFunction.checkToken(clientIp, token, channel, redis, logger);
                 if (!resultCheckT)
                 {
                     logger.Info("Authen token false");

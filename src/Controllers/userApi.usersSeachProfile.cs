@@ -57,9 +57,9 @@ namespace ApiProcess.Controllers
                 String env = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
                 String ip = Request.HttpContext.Connection.RemoteIpAddress.ToString();
-                common.redisConnection rc;
+                common.redisConnection redis;
 
-                if (!memoryCache.TryGetValue("redis", out rc))
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                    .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -67,15 +67,15 @@ namespace ApiProcess.Controllers
                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                    .SetSize(1024);
                     //Init data redis
-                    rc = new common.redisConnection(cmd, env, pass);
-                    rc.connet();
-                    memoryCache.Set("redis", rc, cacheEntryOptions);
+                    redis = new common.redisConnection(cmd, env, pass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
 
                 }
 
-                if (!rc.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!rc.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.status = "-2";
@@ -90,12 +90,12 @@ namespace ApiProcess.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                        memoryCache.Set("redis", rc, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
 
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(ip, token, channel, rc, logger))
+                if (!common.CommonFunction.checkToken(ip, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

@@ -35,9 +35,9 @@ namespace ApiProcess.Controllers
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
                 string remoteIp = Request.HttpContext.Connection.RemoteIpAddress.ToString();
-                common.redisConnection redisBase;
-                memoryCache.TryGetValue("redis", out redisBase);
-                if (redisBase == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     // Key not in cache, so get data.
                     MemoryCacheEntryOptions cacheEntryOptions;
@@ -50,15 +50,15 @@ namespace ApiProcess.Controllers
                       // Set cache item priority
                       .SetPriority(CacheItemPriority.High);
 
-                    redisBase = new common.redisConnection(redisIP, redisPort, redisPass);
-                    redisBase.connet();
+                    redis = new common.redisConnection(redisIP, redisPort, redisPass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", redisBase, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 
-                if (!redisBase.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisBase.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         rs.status = "-2";
@@ -77,11 +77,11 @@ namespace ApiProcess.Controllers
                           // Set cache item priority
                           .SetPriority(CacheItemPriority.High);
                         // Save data in cache.
-                        memoryCache.Set("redis", redisBase, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(remoteIp, token, channel, redisBase, logger))
+                if (!common.CommonFunction.checkToken(remoteIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     rs.status = "35";

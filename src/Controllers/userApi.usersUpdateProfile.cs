@@ -41,28 +41,28 @@ namespace ApiProcess.Controllers
                 string redis_ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redis_pass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip_server = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 
-                common.redisConnection redisConn;
+                common.redisConnection redis;
                
                 
-                memoryCache.TryGetValue("redis", out redisConn);
-                if (redisConn == null)
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     MemoryCacheEntryOptions cacheEntryOptions = new MemoryCacheEntryOptions()
                   .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                   .SetPriority(CacheItemPriority.High)
                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                   .SetSize(1024);
-                    redisConn = new common.redisConnection(redis_ip, redis_port, redis_pass);
-                    redisConn.connet();
+                    redis = new common.redisConnection(redis_ip, redis_port, redis_pass);
+                    redis.connet();
 
-                    memoryCache.Set<common.redisConnection>("redis", redisConn, cacheEntryOptions);
+                    memoryCache.Set<common.redisConnection>("redis", redis, cacheEntryOptions);
 
                 }
-                if (!redisConn.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConn.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         outObj.status = "-2";
@@ -79,11 +79,11 @@ namespace ApiProcess.Controllers
                       .SetSize(1024);
 
 
-                        memoryCache.Set<common.redisConnection>("redis", redisConn, cacheEntryOptions);
+                        memoryCache.Set<common.redisConnection>("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(ip_server, token, channel, redisConn, logger))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     outObj.status = "35";

@@ -44,7 +44,7 @@ namespace ApiProcess.Controllers
                 var redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string clientIP = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 CommonObj.common.redisConnection redis = null;
                 memoryCache.TryGetValue<CommonObj.common.redisConnection>("redis", out redis);
@@ -83,7 +83,7 @@ namespace ApiProcess.Controllers
 
 
 
-                if (!CommonObj.common.CommonFunction.checkToken(clientIP, token, channel, redis, logger))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
                 {
                     logger.Info("Authen token false");
                     response.status = "35";

@@ -26,7 +26,7 @@ namespace ApiProcessToken.Controllers
             response.responseMessage = "Err unknow";
             logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
             string msisdn = string.Empty;
-            string conditionInput = string.Empty;
+            string language = string.Empty;
             string otp = string.Empty;
             string token = string.Empty;
             string channel = string.Empty;
@@ -37,12 +37,12 @@ namespace ApiProcessToken.Controllers
                 token = Convert.ToString(dataGet["token"]);
                 channel = Convert.ToString(dataGet["channel"]);
                 otp = Convert.ToString(dataGet["otp"]);
-                conditionInput = Convert.ToString(dataGet["language"]);
-                if (string.IsNullOrEmpty(conditionInput)) conditionInput = "-1";
+                language = Convert.ToString(dataGet["language"]);
+                if (string.IsNullOrEmpty(language)) language = "-1";
                 string ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
                 if (redis == null)
@@ -73,28 +73,28 @@ namespace ApiProcessToken.Controllers
                           .SetSize(1024);   //Setting up the cache size  
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                CommonObj.model.tokenObj resValidToken = null;
-                if (CommonObj.common.CommonFunction.checkToken(remoteIp, token, channel, redis, logger, ref resValidToken) == false)
+                CommonObj.model.tokenObj tokenObj = null;
+                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, conditionInput);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
-                if (resValidToken != null && resValidToken.role == "USER")
+                if (tokenObj != null && tokenObj.role == "USER")
                 {
-                    if (resValidToken.msisdn != msisdn)
+                    if (tokenObj.msisdn != msisdn)
                     {
                         logger.Info("Authen token false");
                         response.responseCode = "35";
-                        response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, conditionInput);
+                        response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                         logger.Info("buyTicket response : " + response.ToString());
                         return Ok(response);
                     }
                 }
 
-                DataSet result = ResfullApi.Models.bet.lotoDataAccess.otpConfirm(msisdn, "1", channel, otp, conditionInput);
+                DataSet result = ResfullApi.Models.bet.lotoDataAccess.otpConfirm(msisdn, "1", channel, otp, language);
                 if (result != null && result.Tables[0].Rows.Count > 0)
                 {
                     string stus = result.Tables[0].Rows[0]["status"].ToString();
@@ -102,7 +102,7 @@ namespace ApiProcessToken.Controllers
 
                     logger.Info("Send OTP success");
                     response.responseCode = stus;
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, conditionInput);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -110,7 +110,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Send OTP not sucess");
                     response.responseCode = "-2";
-                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, conditionInput);
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

@@ -32,23 +32,23 @@ namespace ApiProcessToken.Controllers
             string transIdByTicket = string.Empty;
             string amountBet = string.Empty;
             string channel = string.Empty;
-            string listTicket = string.Empty;
+            string token = string.Empty;
             try
             {
                 JObject jsonObj = JObject.Parse(sendData.ToString());
                 requestId = Convert.ToString(jsonObj["requestId"]);
                 transIdByTicket = Convert.ToString(jsonObj["transIdByTicket"]);
                 amountBet = Convert.ToString(jsonObj["paymentCode"]);
-                listTicket = Convert.ToString(jsonObj["token"]);
+                token = Convert.ToString(jsonObj["token"]);
                 channel = Convert.ToString(jsonObj["channel"]);
                 responseCode = amountBet;
                 resp.requestId = requestId;
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp"); ;
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteInfo = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisConnection;
-                if (!memoryCache.TryGetValue("redis", out redisConnection))
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -57,13 +57,13 @@ namespace ApiProcessToken.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    redisConnection = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
-                    redisConnection.connet();
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         resp.responseCode = "-2";
@@ -78,39 +78,39 @@ namespace ApiProcessToken.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    memoryCache.Set("redis", redisConnection, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                CommonObj.model.tokenObj tokenModel = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteInfo, listTicket, channel, redisConnection, logger, ref tokenModel))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     resp.responseCode = "35";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
+                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, sLang);
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }
-                if (!redisConnection.existsByKey(Convert.ToInt16(redisConnection.DB_INDEX_DATA_USER), transIdByTicket))
+                if (!redis.existsByKey(Convert.ToInt16(redis.DB_INDEX_DATA_USER), transIdByTicket))
                 {
                     logger.Info("Request buy ticket not exits");
                     resp.responseCode = "41";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
+                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, sLang);
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }
-                CommonObj.lotoModel.buyTicketObj buyTicketObj = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(redisConnection.getByKey(redisConnection.DB_INDEX_DATA_USER, transIdByTicket));
-                redisConnection.delByKey(redisConnection.DB_INDEX_DATA_USER, transIdByTicket);
+                CommonObj.lotoModel.buyTicketObj buyTicketObj = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(redis.getByKey(redis.DB_INDEX_DATA_USER, transIdByTicket));
+                redis.delByKey(redis.DB_INDEX_DATA_USER, transIdByTicket);
                 /* Call service payment */
 
                 string responsecode = "-2";
                 if (channel != "WALLET")
                 {
-                    responsecode = CommonObj.common.CommonFunction.chargeGW(redisConnection, resp.transId, buyTicketObj.msisdn, buyTicketObj.buyTicketResponse.totalMoneyPayment, logger);
+                    responsecode = CommonObj.common.CommonFunction.chargeGW(redis, resp.transId, buyTicketObj.msisdn, buyTicketObj.buyTicketResponse.totalMoneyPayment, logger);
                     responseCode = resp.transId;
                     if (responsecode != "0")
                     {
                         logger.Info("Charge false so exit");
                         resp.responseCode = responsecode;
-                        resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
+                        resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, sLang);
                         logger.Info("confirmTicket response : " + resp.ToString());
                         return Ok(resp);
                     }
@@ -132,7 +132,7 @@ namespace ApiProcessToken.Controllers
                         resp.orderId = ds.Tables[0].Rows[0]["bill_code"].ToString();
                         resp.listTiketId = ds.Tables[0].Rows[0]["tran_code"].ToString();
                         resp.responseCode = "0";
-                        resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
+                        resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, sLang);
                         logger.Info("confirmTicket response : " + resp.ToString());
                         return Ok(resp);
                     }
@@ -147,7 +147,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Insert bet into Database err so write log for revert");
                     resp.responseCode = "-2";
-                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, resp.responseCode, sLang);
+                    resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, sLang);
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }

@@ -29,12 +29,12 @@ namespace ApiProcessToken.Controllers
             string channel = String.Empty;
             string token = String.Empty;
             string channelPayment = String.Empty;
-            string isVirtual = String.Empty;
+            string serviceId = String.Empty;
             string otp = String.Empty;
             try
             {
                 dynamic jObj = JObject.Parse(sendData.ToString());
-                isVirtual = Convert.ToString(jObj["serviceId"]);
+                serviceId = Convert.ToString(jObj["serviceId"]);
                 msisdn = Convert.ToString(jObj["msisdn"]);
                 msisdnReceive = Convert.ToString(jObj["msisdnReceive"]);
                 token = Convert.ToString(jObj["token"]);
@@ -48,19 +48,19 @@ namespace ApiProcessToken.Controllers
                 if (String.IsNullOrEmpty(language)) language = "1";
                 if (String.IsNullOrEmpty(money)) money = "0";
                 if (String.IsNullOrEmpty(channelPayment)) channelPayment = "-1";
-                if (String.IsNullOrEmpty(isVirtual)) isVirtual = "1";
+                if (String.IsNullOrEmpty(serviceId)) serviceId = "1";
 
 
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string clientIpaddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
-                redisConnection cmd;
-                memoryCache.TryGetValue("redis", out cmd);
-                if (cmd == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     MemoryCacheEntryOptions ce = new MemoryCacheEntryOptions()
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -68,13 +68,13 @@ namespace ApiProcessToken.Controllers
                                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                   .SetSize(1024);
 
-                    cmd = new redisConnection(redisIp, redisPort, redisPass);
-                    cmd.connet();
-                    memoryCache.Set<redisConnection>("redis", cmd, ce);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set<redisConnection>("redis", redis, ce);
                 }
-                if (!cmd.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!cmd.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         ticketConfirmResponseObj.responseCode = "-2";
@@ -88,29 +88,29 @@ namespace ApiProcessToken.Controllers
                                  .SetPriority(CacheItemPriority.High)
                                  .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                  .SetSize(1024);
-                    memoryCache.Set<redisConnection>("redis", cmd, cError);
+                    memoryCache.Set<redisConnection>("redis", redis, cError);
                 }
 
-                tokenObj _tokenObj = null;
-                bool checkToken = CommonFunction.checkToken(clientIpaddress, token, channel, cmd, logger, ref _tokenObj);
+                tokenObj tokenObj = null;
+                bool checkToken = CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj);
                 if (!checkToken)
                 {
                     logger.Info("Authen token false");
                     ticketConfirmResponseObj.responseCode = "35";
-                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                     logger.Info("confirmTicket response : " + ticketConfirmResponseObj.ToString());
                     return Ok(ticketConfirmResponseObj);
                 }
 
-                if (_tokenObj != null)
+                if (tokenObj != null)
                 {
-                    if (_tokenObj.role == "USER")
+                    if (tokenObj.role == "USER")
                     {
-                        if (_tokenObj.msisdn != msisdn)
+                        if (tokenObj.msisdn != msisdn)
                         {
                             logger.Info("_tokenObj.msisdn != msisdn Authen token false");
                             ticketConfirmResponseObj.responseCode = "35";
-                            ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                            ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                             return Ok(ticketConfirmResponseObj);
                         }
                     }
@@ -121,33 +121,33 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Tham so sai");
                     ticketConfirmResponseObj.responseCode = "4";
-                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                     return Ok(ticketConfirmResponseObj);
                 }
 
                 if (channelPayment == "2")
                 {
                     string guiId = CommonFunction.getGuiId();
-                    string walletStatus = CommonFunction.checkExistsWallet(cmd, guiId, msisdnReceive, logger);
+                    string walletStatus = CommonFunction.checkExistsWallet(redis, guiId, msisdnReceive, logger);
                     if(walletStatus == "-1")
                     {
                         logger.Info("Khong check vi duoc");
                         ticketConfirmResponseObj.responseCode = "-2";
-                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                         return Ok(ticketConfirmResponseObj);
                     }
                     if (walletStatus == "2")
                     {
                         logger.Info("Vi khong ton tai");
                         ticketConfirmResponseObj.responseCode = "20";
-                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                         return Ok(ticketConfirmResponseObj);
                     }
                     if (walletStatus == "3")
                     {
                         logger.Info("Vi khong active");
                         ticketConfirmResponseObj.responseCode = "21";
-                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                         return Ok(ticketConfirmResponseObj);
                     }
                 }
@@ -156,7 +156,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("msisdnReceive is null");
                     ticketConfirmResponseObj.responseCode = "4";
-                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                     return Ok(ticketConfirmResponseObj);
                 }
 
@@ -167,7 +167,7 @@ namespace ApiProcessToken.Controllers
                     {
                         logger.Info("msisdnReceive is null");
                         ticketConfirmResponseObj.responseCode = "4";
-                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                        ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                         return Ok(ticketConfirmResponseObj);
                     }
                 }
@@ -175,16 +175,16 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("msisdnReceive is null");
                     ticketConfirmResponseObj.responseCode = "4";
-                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                     return Ok(ticketConfirmResponseObj);
                 }
 
-                var res = ResfullApi.Models.bet.lotoDataAccess.convertMoney(msisdn, msisdnReceive, channel, channelPayment, money, language, isVirtual);
+                var res = ResfullApi.Models.bet.lotoDataAccess.convertMoney(msisdn, msisdnReceive, channel, channelPayment, money, language, serviceId);
                 if (res != null && res.Tables[0].Rows.Count > 0)
                 {
                     logger.Info("Chuyen tien thanh cong");
                     ticketConfirmResponseObj.responseCode = res.Tables[0].Rows[0]["status"].ToString();
-                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                     ticketConfirmResponseObj.paymentCode = res.Tables[0].Rows[0]["paymentCode"].ToString();
 
                     return Ok(ticketConfirmResponseObj);
@@ -193,7 +193,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Send convert coins to money not sucess");
                     ticketConfirmResponseObj.responseCode = "-2";
-                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, ticketConfirmResponseObj.responseCode, language);
+                    ticketConfirmResponseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, ticketConfirmResponseObj.responseCode, language);
                     logger.Info("confirmTicket response : " + ticketConfirmResponseObj.ToString());
                     return Ok(ticketConfirmResponseObj);
                 }

@@ -44,11 +44,11 @@ namespace ApiProcessToken.Controllers
                 var redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                common.redisConnection redisObj;
-                memoryCache.TryGetValue("redis", out redisObj);
-                if (redisObj == null)
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                   .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
@@ -56,14 +56,14 @@ namespace ApiProcessToken.Controllers
                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                   .SetSize(1024);
 
-                    redisObj = new common.redisConnection(redisIp, redisPort, redisPass);
-                    redisObj.connet();
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -76,41 +76,41 @@ namespace ApiProcessToken.Controllers
                   .SetPriority(CacheItemPriority.High)
                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                   .SetSize(1024);
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions); //dat lai vao bo nho
+                    memoryCache.Set("redis", redis, cacheEntryOptions); //dat lai vao bo nho
 
                 }
                 
 
                 //Check second  Authen token
-                tokenObj tokenO = null;
-                if (!common.CommonFunction.checkToken(ip, da.token, da.channel, redisObj, logger, ref tokenO))
+                tokenObj tokenObj = null;
+                if (!common.CommonFunction.checkToken(clientIp, da.token, da.channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
 
-                if (tokenO != null)
+                if (tokenObj != null)
                 {
-                    if (tokenO.msisdn != da.msisdn)
+                    if (tokenObj.msisdn != da.msisdn)
                     {
                         logger.Info("Authen token false");//giao dich thue bao khong khop voi token
                         response.responseCode = "35";
-                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                         logger.Info("buyTicket response : " + response.ToString());
                         return Ok(response);
                     }
                 }
 
                 //check blacklist
-                var blackListObj = common.CommonFunction.getBlackListFromRedis(redisObj, "2", "-1", da.msisdn);
+                var blackListObj = common.CommonFunction.getBlackListFromRedis(redis, "2", "-1", da.msisdn);
                 if (blackListObj != null)
                 {
                     logger.Info("Blacklist roi" + da.msisdn);
                     response.responseCode = "26";
-                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -121,23 +121,23 @@ namespace ApiProcessToken.Controllers
                 if (da.channel != "WALLET")
                 {
                     logger.Info("Channel !=WALLET tuc la mua ve qua tai khoan goc cua thue bao: " + da.msisdn);
-                    var cusType = common.CommonFunction.chargeGWGetPackage(redisObj, CommonObj.common.CommonFunction.getGuiId(), da.msisdn, logger);
+                    var cusType = common.CommonFunction.chargeGWGetPackage(redis, CommonObj.common.CommonFunction.getGuiId(), da.msisdn, logger);
                     if (cusType == "unknow")
                     {
                         logger.Info("View :" + da.msisdn + " loi nen exit with update system");
                         response.responseCode = "-2";
-                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                         logger.Info("buyTicket response : " + response.ToString());
                         return Ok(response);
                     }
 
 
-                    var traSauData = CommonObj.common.CommonFunction.getParamObjFromRedis(redisObj, "THUEBAO_TRASAU", "THUEBAO_TRASAU", "SYSTEM").values;//data like ",1,2,3,4,5,"
+                    var traSauData = CommonObj.common.CommonFunction.getParamObjFromRedis(redis, "THUEBAO_TRASAU", "THUEBAO_TRASAU", "SYSTEM").values;//data like ",1,2,3,4,5,"
                     if (traSauData.IndexOf("," + cusType + ",") >= 0)//nếu lớn hơn 0 tức là ok tìm thấy: ý nghĩa check thue bao tra sau
                     {
                         logger.Info("Thue bao :" + da.msisdn + " la tra sau--> not play on ussd or web channel. Tra ma loi 23");
                         response.responseCode = "23";
-                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                         logger.Info("buyTicket response : " + response.ToString());
                         return Ok(response);
                     }
@@ -152,7 +152,7 @@ namespace ApiProcessToken.Controllers
                 long moneyPayment = 0;
 
                 //Get term info.--------------------------------------
-                var termObj = common.CommonFunction.getTermObjObjFromRedis(redisObj, da.gameId);
+                var termObj = common.CommonFunction.getTermObjObjFromRedis(redis, da.gameId);
 
                 //xử lý trường hợp phiên lỡ thì mua thêm 10 phút
                 var _endDate= new DateTime();
@@ -177,7 +177,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
                     response.responseCode = "-2";
-                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -189,7 +189,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Check ticket false");
                     response.responseCode = "3";
-                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                    response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -205,7 +205,7 @@ namespace ApiProcessToken.Controllers
                         {
                             logger.Info("Promotion code have use");
                             response.responseCode = "38";
-                            response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                            response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                             logger.Info("buyTicket response : " + response.ToString());
                             return Ok(response);
                         }
@@ -213,7 +213,7 @@ namespace ApiProcessToken.Controllers
                         {
                             logger.Info("Promotion is not active");
                             response.responseCode = "40";
-                            response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                            response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                             logger.Info("buyTicket response : " + response.ToString());
                             return Ok(response);
                         }
@@ -227,7 +227,7 @@ namespace ApiProcessToken.Controllers
                     {
                         logger.Info("Promotion code invalid");
                         response.responseCode = "39";
-                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                        response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                         logger.Info("buyTicket response : " + response.ToString());
                         return Ok(response);
                     }
@@ -239,7 +239,7 @@ namespace ApiProcessToken.Controllers
                 else moneyPayment = addCash - pCash;
 
                 response.responseCode = "0";
-                response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisObj, da.channel, response.responseCode, da.language);
+                response.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, da.channel, response.responseCode, da.language);
                 response.termObj = termObj;
                 response.requestId = da.requestId;
                 response.transId = common.CommonFunction.getGuiId();
@@ -250,10 +250,10 @@ namespace ApiProcessToken.Controllers
                 response.promotionId = promotionId.ToString();
                 da.buyTicketResponse = response; //Luong nay dc bo nho
 
-                var timeout = Convert.ToInt16(common.CommonFunction.getParamObjFromRedis(redisObj, "TICKET_CONFIRM_TIMEOUT", "TICKET_CONFIRM_TIMEOUT", "SYSTEM").values);
+                var timeout = Convert.ToInt16(common.CommonFunction.getParamObjFromRedis(redis, "TICKET_CONFIRM_TIMEOUT", "TICKET_CONFIRM_TIMEOUT", "SYSTEM").values);
                 var time1 = new TimeSpan(0, 0, timeout);
                 //Kieu du lieu: key -> value -> time expire
-                redisObj.setByKey(redisObj.DB_INDEX_DATA_USER, response.transId, da.ToString(), time1);//userdata
+                redis.setByKey(redis.DB_INDEX_DATA_USER, response.transId, da.ToString(), time1);//userdata
 
                
             }

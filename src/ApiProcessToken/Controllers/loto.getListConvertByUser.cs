@@ -42,8 +42,8 @@ namespace ApiProcessToken.Controllers
                 string fromDate = Convert.ToString(data["fromDate"]);
                 string toDate = Convert.ToString(data["toDate"]);
                 string channelPayment = Convert.ToString(data["channelPayment"]);
-                string lang = Convert.ToString(data["language"]);
-                if (string.IsNullOrEmpty(lang)) lang = "1";
+                string language = Convert.ToString(data["language"]);
+                if (string.IsNullOrEmpty(language)) language = "1";
                 if (string.IsNullOrEmpty(rowsOnPage)) rowsOnPage = "1000000000";
                 if (string.IsNullOrEmpty(seqPage)) seqPage = "1";
                 if (string.IsNullOrEmpty(serviceId)) serviceId = "-1";
@@ -56,23 +56,23 @@ namespace ApiProcessToken.Controllers
                 string redisIP = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
-                common.redisConnection redisService;
-                if(!memoryCache.TryGetValue("redis", out redisService))                
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                common.redisConnection redis;
+                if(!memoryCache.TryGetValue("redis", out redis))                
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                     .SetPriority(CacheItemPriority.High)
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                     .SetSize(1024);
-                    redisService = new common.redisConnection(redisIP, redisPort, redisPass);
-                    redisService.connet();
-                    memoryCache.Set("redis", redisService, cacheEntryOptions);
+                    redis = new common.redisConnection(redisIP, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                    
                 }
-                if (!redisService.isConnet())
+                if (!redis.isConnet())
                 {
-                    if(!redisService.connet())
+                    if(!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         res.responseCode = "-2";
@@ -87,32 +87,32 @@ namespace ApiProcessToken.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", redisService, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                   
                 }
-                tokenObj infoToken =null;
-                if (!common.CommonFunction.checkToken(ip, token, channel, redisService, logger, ref infoToken))
+                tokenObj tokenObj =null;
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, channel, res.responseCode, lang);
+                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("confirmTicket response : " + res.ToString());
                     return Ok(res);
                 }
-                if(infoToken!= null && infoToken.role == "USER")
+                if(tokenObj!= null && tokenObj.role == "USER")
                 {
-                    if(infoToken.msisdn != msisdn)
+                    if(tokenObj.msisdn != msisdn)
                     {
                         logger.Info("Authen token false");
                         res.responseCode = "35";
-                        res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, channel, res.responseCode, lang);
+                        res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                         return Ok(res);
                     }
                 }
-                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getListConvertByUser(serviceId, msisdn, status, orderBy, rowsOnPage, seqPage, channel, lang, fromDate, toDate, channelPayment);
+                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getListConvertByUser(serviceId, msisdn, status, orderBy, rowsOnPage, seqPage, channel, language, fromDate, toDate, channelPayment);
                 res.responseCode = "0";
-                res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redisService, channel, res.responseCode, lang);
+                res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     res.rowsOnPage = ds.Tables[0].Rows[0]["ROW_ON_PAGE"].ToString();

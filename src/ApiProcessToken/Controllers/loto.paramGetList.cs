@@ -38,11 +38,11 @@ namespace ApiProcessToken.Controllers
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisService;
-                memoryCache.TryGetValue<redisConnection>("redis", out redisService);
-                if (redisService == null)
+                redisConnection redis;
+                memoryCache.TryGetValue<redisConnection>("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -51,14 +51,14 @@ namespace ApiProcessToken.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    redisService = new redisConnection(redisIp, redisPort, redisPass);
-                    redisService.connet();
-                    memoryCache.Set("redis", redisService, cacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 //check connect
-                if (!redisService.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisService.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         result.responseCode = "-2";
@@ -73,15 +73,15 @@ namespace ApiProcessToken.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    memoryCache.Set("redis", redisService, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 //check token authen. ip xac thuc su dung token duy nhat dc call.
-                tokenObj objToken = null;
-                if (!CommonFunction.checkToken(ip, token, channel, redisService, logger, ref objToken))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";
-                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisService, channel, result.responseCode, language);
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                     logger.Info("confirmTicket response : " + result.ToString());
                     return Ok(result);
                 }

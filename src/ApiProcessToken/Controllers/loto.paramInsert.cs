@@ -37,29 +37,29 @@ namespace ApiProcessToken.Controllers
                 string colum9 = Convert.ToString(data["display4"]);
                 string colum10 = Convert.ToString(data["display5"]);
                 string colum11 = Convert.ToString(data["gameId"]);
-                string colum12 = Convert.ToString(data["channel"]);
+                string channel = Convert.ToString(data["channel"]);
                 string token = Convert.ToString(data["token"]);
                 string collection = Convert.ToString(data["users"]);
-                string outcome = Convert.ToString(data["key"]);
-                string createBy = Convert.ToString(data["language"]);
+                string key = Convert.ToString(data["key"]);
+                string language = Convert.ToString(data["language"]);
 
              
 
                 if (string.IsNullOrEmpty(code)) code = "-1";
                 if (string.IsNullOrEmpty(colum4)) colum4 = "-1";
-                if (string.IsNullOrEmpty(createBy)) createBy = "1";
+                if (string.IsNullOrEmpty(language)) language = "1";
                 if (string.IsNullOrEmpty(collection)) collection = "-1";
-                if (string.IsNullOrEmpty(outcome)) outcome = "-1";
+                if (string.IsNullOrEmpty(key)) key = "-1";
 
                 //Redis config;
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ipServer = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisIns;
-                memoryCache.TryGetValue("redis", out redisIns);
-                if (redisIns == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     // Ins not found init  
                     MemoryCacheEntryOptions mcOption = new MemoryCacheEntryOptions();
@@ -67,18 +67,18 @@ namespace ApiProcessToken.Controllers
                     mcOption.Priority = CacheItemPriority.High;
                     mcOption.SlidingExpiration = TimeSpan.FromMinutes(2);
                     mcOption.Size = 1024;
-                    redisIns = new redisConnection(
+                    redis = new redisConnection(
                     redisIp, redisPort, redisPass);
-                    redisIns.connet();
+                    redis.connet();
                     // Save data in cache.  
-                    memoryCache.Set("redis", redisIns, mcOption);
+                    memoryCache.Set("redis", redis, mcOption);
 
                 }
                 //check connect to redis before authentication
-                if (!redisIns.isConnet())
+                if (!redis.isConnet())
                 {
                     //reconnect
-                    if (!redisIns.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -94,30 +94,30 @@ namespace ApiProcessToken.Controllers
                         mcOption.SlidingExpiration = TimeSpan.FromMinutes(2);
                         mcOption.Size = 1024;
                         // Save data in cache.  
-                        memoryCache.Set("redis", redisIns, mcOption);
+                        memoryCache.Set("redis", redis, mcOption);
                     }
                 }
-                tokenObj tokenIns = null;
-                if (!CommonFunction.checkToken(ipServer,
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp,
                         token,
-                        colum12,
-                        redisIns,
+                        channel,
+                        redis,
                         logger,
-                        ref tokenIns
+                        ref tokenObj
                         ))
                 {
                     logger.Info("Authen token false");
 
                     response.responseCode = "35";
                     response.responseMessage =
-                        CommonFunction.getErrCodeObjFromRedis(redisIns,
-                        colum12,
+                        CommonFunction.getErrCodeObjFromRedis(redis,
+                        channel,
                         response.responseCode,
-                        createBy);
+                        language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
-                DataSet result = ResfullApi.Models.bet.lotoDataAccess.paramInsert(code, colum1, colum2, colum3, colum4, colum5, colum6, colum7, colum8, colum9, colum10, colum11, colum12, collection);
+                DataSet result = ResfullApi.Models.bet.lotoDataAccess.paramInsert(code, colum1, colum2, colum3, colum4, colum5, colum6, colum7, colum8, colum9, colum10, colum11, channel, collection);
                 logger.Info("Call database balInsert success:");
                 response.responseCode = "0";
                 response.responseMessage = "Success";

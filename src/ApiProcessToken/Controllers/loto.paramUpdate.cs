@@ -60,7 +60,7 @@ namespace ApiProcessToken.Controllers
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ipRequest = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 
 
                 CommonObj.common.redisConnection redis = null;
@@ -100,8 +100,8 @@ namespace ApiProcessToken.Controllers
                     }
                 }
                 
-                tokenObj tokenobj = null;
-                if (CommonFunction.checkToken(ipRequest, token, channel, redis, logger, ref tokenobj) == false)
+                tokenObj tokenObj = null;
+                if (CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     s.responseCode = "35";

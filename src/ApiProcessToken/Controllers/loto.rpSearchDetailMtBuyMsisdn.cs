@@ -35,11 +35,11 @@ namespace ApiProcessToken.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisConnection;
-                memoryCache.TryGetValue("redis", out redisConnection);
-                if (redisConnection == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOption = new MemoryCacheEntryOptions
                     {
@@ -48,13 +48,13 @@ namespace ApiProcessToken.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    redisConnection = new redisConnection(redisIp, redisPort, redisPass);
-                    redisConnection.connet();
-                    memoryCache.Set("redis", redisConnection, cacheEntryOption);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOption);
                 }
-                if (!redisConnection.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConnection.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         result.responseCode = "-2";
@@ -71,21 +71,21 @@ namespace ApiProcessToken.Controllers
                             SlidingExpiration = TimeSpan.FromMinutes(2),
                             Size = 1024
                         };
-                        memoryCache.Set("redis", redisConnection, cacheEntryOption);
+                        memoryCache.Set("redis", redis, cacheEntryOption);
                     }
                 }
-                CommonObj.model.tokenObj returnValue = null;
-                if (!CommonFunction.checkToken(remoteAddress, token, channel, redisConnection, logger, ref returnValue))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";
-                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, result.responseCode, language);
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                     logger.Info("confirmTicket response : " + result.ToString());
                     return Ok(result);
                 }
                 System.Data.DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reSearDeatailMt(msisdn, fromDate, toDate);
                 result.responseCode = "0";
-                result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConnection, channel, result.responseCode, language);
+                result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     result.list = new CommonObj.lotoModel.mtObj[ds.Tables[0].Rows.Count];

@@ -37,9 +37,9 @@ namespace ApiProcessToken.Controllers
                 string toDate = Convert.ToString(jsonResult["toDate"]);
                 string isWin = Convert.ToString(jsonResult["isWin"]);
                 string token = Convert.ToString(jsonResult["token"]);
-                string Language = Convert.ToString(jsonResult["language"]);
+                string language = Convert.ToString(jsonResult["language"]);
                 string channelPayment = Convert.ToString(jsonResult["channelPayment"]);
-                if (string.IsNullOrEmpty(Language)) Language = "1";
+                if (string.IsNullOrEmpty(language)) language = "1";
                 if (string.IsNullOrEmpty(msisdn)) msisdn = "-1";
                 if (string.IsNullOrEmpty(gameId)) gameId = "-1";
                 if (string.IsNullOrEmpty(gameType)) gameType = "-1";
@@ -96,7 +96,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, Language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -104,7 +104,7 @@ namespace ApiProcessToken.Controllers
 
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reSearDeatailBet(msisdn, fromDate, toDate, gameId, gameType, isEvening, channelPayment, isWin);
                 response.responseCode = "0";
-                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, Language);
+                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     response.list = new reSearchDetailBetObj[ds.Tables[0].Rows.Count];

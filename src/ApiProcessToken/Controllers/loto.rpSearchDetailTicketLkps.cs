@@ -57,10 +57,10 @@ namespace ApiProcessToken.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
-                redisConnection redisCon = null;
-                memoryCache.TryGetValue("redis", out redisCon);
-                if (redisCon == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                redisConnection redis = null;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     // Keep in cache for this time, reset time if accessed.
@@ -74,13 +74,13 @@ namespace ApiProcessToken.Controllers
 
                     // Priority on removing when reaching size limit (memory pressure)
                     .SetPriority(CacheItemPriority.High);
-                    redisCon = new redisConnection(redisIp, redisPort, redisPass);
-                    redisCon.connet();
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisCon.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (redisCon.connet()) {
+                    if (redis.connet()) {
                         var cacheEntryOptions = new MemoryCacheEntryOptions()
                         // Keep in cache for this time, reset time if accessed.
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
@@ -93,7 +93,7 @@ namespace ApiProcessToken.Controllers
 
                         // Priority on removing when reaching size limit (memory pressure)
                         .SetPriority(CacheItemPriority.High);
-                        memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     } else {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -103,19 +103,19 @@ namespace ApiProcessToken.Controllers
                     }
                     
                 }
-                tokenObj outToken = null;
-                if (!CommonFunction.checkToken(ip, token, channel, redisCon, logger, ref outToken))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
 
                 DataSet ds = lotoDataAccess.reSearDeatailBetLkps(msisdn, fromDate, toDate, channelPayment, isWin);
                 response.responseCode = "0";
-                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, language);
+                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     response.list = new reSearchDetailBetObj[ds.Tables[0].Rows.Count];

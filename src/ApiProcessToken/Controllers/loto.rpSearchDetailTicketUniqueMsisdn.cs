@@ -65,7 +65,7 @@ namespace ApiProcessToken.Controllers
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection? redis;
                 if (!memoryCache.TryGetValue("redis", out redis))
                 {
@@ -98,7 +98,7 @@ namespace ApiProcessToken.Controllers
 
                 }
                 CommonObj.model.tokenObj? tokenObj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteClient, token, channel, redis, logger, ref tokenObj))
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";

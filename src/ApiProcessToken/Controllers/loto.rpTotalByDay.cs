@@ -33,9 +33,9 @@ namespace ApiProcessToken.Controllers
                 string fromDate = Convert.ToString(jObj["fromDate"]);
                 string toDate = Convert.ToString(jObj["toDate"]);
                 string token = Convert.ToString(jObj["token"]);
-                string lang = Convert.ToString(jObj["language"]);
+                string language = Convert.ToString(jObj["language"]);
                 string channelPayment = Convert.ToString(jObj["channelPayment"]);
-                if (string.IsNullOrEmpty(lang)) lang = "1";
+                if (string.IsNullOrEmpty(language)) language = "1";
 
                 if (string.IsNullOrEmpty(msisdn)) msisdn = "-1";
                 if (string.IsNullOrEmpty(gameId)) gameId = "-1";
@@ -50,11 +50,11 @@ namespace ApiProcessToken.Controllers
                 string ip_redis = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string port_redis = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string pass_redis = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection redisCache;
-                memoryCache.TryGetValue("redis", out redisCache);
-                if (redisCache == null)
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
@@ -62,14 +62,14 @@ namespace ApiProcessToken.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
 
-                    redisCache = new CommonObj.common.redisConnection(ip_redis, port_redis, pass_redis);
-                    redisCache.connet();
+                    redis = new CommonObj.common.redisConnection(ip_redis, port_redis, pass_redis);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", redisCache, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisCache.isConnet())
+                if (!redis.isConnet())
                 {
-                    bool success = redisCache.connet();
+                    bool success = redis.connet();
                     if (!success)
                     {
                         logger.Info("Connect to redis false");
@@ -83,16 +83,16 @@ namespace ApiProcessToken.Controllers
                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
-                    memoryCache.Set("redis", redisCache, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                tokenObj jToken = null;
-                bool resultAuthen = CommonObj.common.CommonFunction.checkToken(remoteIpAddress, token, channel, redisCache, logger, ref jToken);
+                tokenObj tokenObj = null;
+                bool resultAuthen = CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj);
                 if (!resultAuthen)
                 {
                     // An error occurred 
                     logger.Info("Authen token false");
                     rp.responseCode = "35";
-                    rp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisCache, channel, rp.responseCode, lang);
+                    rp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, rp.responseCode, language);
                     logger.Info("confirmTicket response : " + rp.ToString());
                     return Ok(rp);
                 }
@@ -100,7 +100,7 @@ namespace ApiProcessToken.Controllers
                 DataSet ds = lotoDataAccess.reTotalByDay(msisdn, fromDate, toDate, gameId, gameType, isEvening, channelPayment);
 
                 rp.responseCode = "0";
-                rp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redisCache, channel, rp.responseCode, lang);
+                rp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, rp.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     rp.list = new rpTotalByDayObj[ds.Tables[0].Rows.Count];

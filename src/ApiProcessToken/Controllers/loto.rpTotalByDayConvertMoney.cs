@@ -43,23 +43,23 @@ namespace ApiProcessToken.Controllers
                 var redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
 
-                String reftId = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection cacheValue;
-                memoryCache.TryGetValue("redis", out cacheValue);
-                if (cacheValue == null)
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                    cacheValue = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
-                    cacheValue.connet();
-                    memoryCache.Set("redis", cacheValue, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!cacheValue.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!cacheValue.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -74,16 +74,16 @@ namespace ApiProcessToken.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", cacheValue, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
 
-                tokenObj tokenInfor = null;
-                if (!CommonFunction.checkToken(reftId, token, channel, cacheValue, logger, ref tokenInfor))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(cacheValue, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -92,7 +92,7 @@ namespace ApiProcessToken.Controllers
 
                     DataSet lstResult = lotoDataAccess.reTotalByDayConvertMoney(fromDate, toDate, channelPayment);
                     response.responseCode = "0";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(cacheValue, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     if (lstResult != null && lstResult.Tables[0].Rows.Count > 0)
                     {
                         response.list = new CommonObj.lotoModel.rpTotalByDayConvetMoneyObj[lstResult.Tables[0].Rows.Count];

@@ -20,7 +20,7 @@ namespace ApiProcessToken.Controllers
             try
             {
                 var json = JObject.Parse(sendData.ToString());
-                string phoneNumber = Convert.ToString(json["msisdn"]);
+                string msisdn = Convert.ToString(json["msisdn"]);
                 string channel = Convert.ToString(json["channel"]);
                 string txtDate = Convert.ToString(json["fromDate"]);
                 string txtEndDdate = Convert.ToString(json["toDate"]);
@@ -28,7 +28,7 @@ namespace ApiProcessToken.Controllers
                 string language = Convert.ToString(json["language"]);
                 if (String.IsNullOrEmpty(language)) language = "1";
 
-                if (String.IsNullOrEmpty(phoneNumber)) phoneNumber = "-1";
+                if (String.IsNullOrEmpty(msisdn)) msisdn = "-1";
                 if (String.IsNullOrEmpty(txtDate)) txtDate = "-1";
                 if (String.IsNullOrEmpty(txtEndDdate)) txtEndDdate = "-1";
                 if (String.IsNullOrEmpty(channel)) channel = "-1";
@@ -41,7 +41,7 @@ namespace ApiProcessToken.Controllers
                 var redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                String host = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 CommonObj.common.redisConnection redis;
                 memoryCache.TryGetValue<CommonObj.common.redisConnection>("redis", out redis);
                 if (redis == null)
@@ -77,8 +77,8 @@ namespace ApiProcessToken.Controllers
                         memoryCache.Set("redis", redis, cacheOptions);
                     }
                 }
-                CommonObj.model.tokenObj checkTk = null;
-                if (!CommonObj.common.CommonFunction.checkToken(host, token, channel, redis, logger, ref checkTk))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
@@ -87,7 +87,7 @@ namespace ApiProcessToken.Controllers
                     return Ok(res);
                 }
 
-                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reTotalByDayLkps(phoneNumber, txtDate, txtEndDdate, channelPayment);
+                DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reTotalByDayLkps(msisdn, txtDate, txtEndDdate, channelPayment);
                 res.responseCode = "0";
                 res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)

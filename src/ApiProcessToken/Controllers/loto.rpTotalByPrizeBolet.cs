@@ -40,7 +40,7 @@ namespace ApiProcessToken.Controllers
                 String channel = Convert.ToString(jsonToken["channel"]);
                 String fromDate = Convert.ToString(jsonToken["fromDate"]);
                 String toDate = Convert.ToString(jsonToken["toDate"]);
-                String tokenKey = Convert.ToString(jsonToken["token"]);
+                String token = Convert.ToString(jsonToken["token"]);
                 String language = Convert.ToString(jsonToken["language"]);
                 String channelPayment = Convert.ToString(jsonToken["channelPayment"]);
                 
@@ -63,12 +63,12 @@ namespace ApiProcessToken.Controllers
                 if (String.IsNullOrEmpty(channelPayment))
                     channelPayment = "-1";
                 
-                redisConnection cmd = null;
+                redisConnection redis = null;
                 String ipRedis = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String portRedis = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String passRedis = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
-                if (!memoryCache.TryGetValue("redis", out cmd))
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                if (!memoryCache.TryGetValue("redis", out redis))
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                        .SetPriority(CacheItemPriority.High)
@@ -76,13 +76,13 @@ namespace ApiProcessToken.Controllers
                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2));
                     // Save data in cache.
-                    cmd = new CommonObj.common.redisConnection(ipRedis, portRedis, passRedis);
-                    cmd.connet();
-                    memoryCache.Set("redis", cmd, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(ipRedis, portRedis, passRedis);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!cmd.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!cmd.connet())
+                    if (!redis.connet())
                     {
 
                         logger.Info("Connect to redis false");
@@ -97,23 +97,23 @@ namespace ApiProcessToken.Controllers
                      .SetSize(1024)
                      .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                      .SetSlidingExpiration(TimeSpan.FromMinutes(2));
-                    memoryCache.Set("redis", cmd, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                     
                 }
                 // Step 1 : Authen token
-                tokenObj tmp = null;
-                if (!CommonFunction.checkToken(remoteIpAddress, tokenKey, channel, cmd, logger, ref tmp))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     responseObj.responseCode = "35";
-                    responseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, responseObj.responseCode, language);
+                    responseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responseObj.responseCode, language);
                     logger.Info("confirmTicket response : " + responseObj.ToString());
                     return Ok(responseObj);
                 }
 
                 var dt = lotoDataAccess.reTotalByDayPrizeBolet(msisdn, fromDate, toDate, gameType, isEvening, channelPayment);
                 responseObj.responseCode = "0";
-                responseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(cmd, channel, responseObj.responseCode, language);
+                responseObj.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, responseObj.responseCode, language);
                 if (dt != null && dt.Tables[0].Rows.Count > 0)
                 {
                     responseObj.list = new CommonObj.lotoModel.rpTotalByDayPrizeBoletObj[dt.Tables[0].Rows.Count];

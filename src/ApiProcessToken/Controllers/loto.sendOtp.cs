@@ -44,22 +44,22 @@ namespace ApiProcessToken.Controllers
                 string RedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
                 string Host = this.HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection redisCon;
-                memoryCache.TryGetValue("redis", out redisCon);
-                if (redisCon == null)
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                   .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                   .SetPriority(CacheItemPriority.High)
                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                   .SetSize(1024);
-                    redisCon = new redisConnection(RedisIp, RedisPort, RedisPass);
-                    redisCon.connet();
-                    memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                    redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisCon.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisCon.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -74,24 +74,24 @@ namespace ApiProcessToken.Controllers
                   .SetPriority(CacheItemPriority.High)
                   .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                   .SetSize(1024);
-                        memoryCache.Set("redis", redisCon, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                tokenObj tk = null;
-                if (!CommonFunction.checkToken(Host, token, channel, redisCon, logger, ref tk))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(Host, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
 
-                if (tk != null && tk.msisdn != msisdn && tk.role == "USER")
+                if (tokenObj != null && tokenObj.msisdn != msisdn && tokenObj.role == "USER")
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -101,7 +101,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Send OTP success");
                     response.responseCode = "0";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -109,7 +109,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("Send OTP not sucess");
                     response.responseCode = "-2";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisCon, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
 
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);

@@ -28,25 +28,25 @@ namespace ApiProcessToken.Controllers
                 string strSeasionTicket = Convert.ToString(objData["termId"]);
                 string strResult = Convert.ToString(objData["result"]);
                 string strUser = Convert.ToString(objData["users"]);
-                string strChanel = Convert.ToString(objData["channel"]);
-                string strToken = Convert.ToString(objData["token"]);
-                string strLanguage = Convert.ToString(objData["language"]);
+                string channel = Convert.ToString(objData["channel"]);
+                string token = Convert.ToString(objData["token"]);
+                string language = Convert.ToString(objData["language"]);
 
-                if (string.IsNullOrEmpty(strLanguage)) strLanguage = "1";
+                if (string.IsNullOrEmpty(language)) language = "1";
                 if (string.IsNullOrEmpty(strSeasionTicket)) strSeasionTicket = "-1";
                 if (string.IsNullOrEmpty(strResult)) strResult = "-1";
                 if (string.IsNullOrEmpty(strUser)) strUser = "-1";
-                if (string.IsNullOrEmpty(strChanel)) strChanel = "-1";
+                if (string.IsNullOrEmpty(channel)) channel = "-1";
 
                 string strRedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string strRedisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string strRedisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string strIpClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                CommonObj.common.redisConnection strRedis;
-                _ = memoryCache.TryGetValue("redis", out strRedis);
-                if (strRedis == null)
+                CommonObj.common.redisConnection redis;
+                _ = memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
@@ -54,14 +54,14 @@ namespace ApiProcessToken.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
 
-                    strRedis = new CommonObj.common.redisConnection(strRedisIp, strRedisPort, strRedisPass);
-                    strRedis.connet();
+                    redis = new CommonObj.common.redisConnection(strRedisIp, strRedisPort, strRedisPass);
+                    redis.connet();
                     // Save data in cache.
-                    memoryCache.Set("redis", strRedis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (strRedis.isConnet() == false)
+                if (redis.isConnet() == false)
                 {
-                    if (strRedis.connet() == false)
+                    if (redis.connet() == false)
                     {
                         logger.Info("Connect to redis false");
                         s.responseCode = "-2";
@@ -75,15 +75,15 @@ namespace ApiProcessToken.Controllers
                     .SetPriority(CacheItemPriority.High)
                     .SetSize(1024);
                      // Save data in cache.
-                    memoryCache.Set("redis", strRedis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                CommonObj.model.tokenObj c = null;
-                if (CommonObj.common.CommonFunction.checkToken(strIpClient, strToken, strChanel, strRedis, logger, ref c) == false)
+                CommonObj.model.tokenObj tokenObj = null;
+                if (CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj) == false)
                 {
                     logger.Info("Authen token false");
                     s.responseCode = "35";
-                    s.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(strRedis, strChanel, s.responseCode, strLanguage);
+                    s.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, s.responseCode, language);
                     logger.Info("confirmTicket response : " + s.ToString());
                     return Ok(s);
                 }

@@ -61,7 +61,7 @@ namespace ApiProcessToken.Controllers
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                string ip = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 memoryCache.TryGetValue("redis", out redis);
                 if (redis == null)

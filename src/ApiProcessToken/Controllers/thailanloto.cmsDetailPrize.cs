@@ -30,7 +30,7 @@ namespace ApiProcessToken.Controllers
             
             string token = String.Empty, channelBuy = String.Empty, fromDate = String.Empty, toDate = String.Empty, 
                 msisdn = String.Empty, channel = String.Empty, winnerCode = String.Empty, prizeMoney = String.Empty,
-                redisIp, redisPort, redisPass, ipRequest;
+                redisIp, redisPort, redisPass, clientIp;
             try
             {
                 JObject JOSendData = JObject.Parse(sendData.ToString());
@@ -56,11 +56,11 @@ namespace ApiProcessToken.Controllers
                 redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                ipRequest = HttpContext.Connection.RemoteIpAddress.ToString();
+                clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection objRedis;
-                memoryCache.TryGetValue("redis", out objRedis);
-                if (objRedis == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions
                     {
@@ -69,13 +69,13 @@ namespace ApiProcessToken.Controllers
                         SlidingExpiration = TimeSpan.FromMinutes(2),
                         Size = 1024
                     };
-                    objRedis = new redisConnection(redisIp, redisPort, redisPass);
-                    objRedis.connet();
-                    memoryCache.Set("redis", objRedis, cacheEntryOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!objRedis.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!objRedis.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         res.responseCode = "-2";
@@ -92,7 +92,7 @@ namespace ApiProcessToken.Controllers
                     };
 
                     // Save data in cache.
-                    memoryCache.Set("redis", objRedis, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
                 DataSet ds = lotoDataAccess.THAILAN_CMS_DETAIL_PRIZE(fromDate, toDate, msisdn, channelBuy, prizeMoney);

@@ -45,7 +45,7 @@ namespace ApiProcessToken.Controllers
                 var app = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 var app1 = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 var app2 = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                var app3 = HttpContext.Connection.RemoteIpAddress.ToString();
+                var clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 if (!memoryCache.TryGetValue("redis", out redisConnection infoRedisCache) || infoRedisCache == null)
                 {

@@ -31,35 +31,35 @@ namespace ApiProcessToken.Controllers
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
             logger.Info("Request from UI cmsTotalEvoucher: " + maskSecrets(sendData.ToString()));
-            string type = string.Empty;
+            string token = string.Empty;
             string fromdate = string.Empty;
             string todate = string.Empty;
             string terms = string.Empty;
             string status = string.Empty;
-            string spinNumber = string.Empty;
+            string channel = string.Empty;
             string scheduleTime = string.Empty;
             string merchantCode = string.Empty;
             string countryCode = string.Empty;
             try
             {
                 JObject json = JObject.Parse(sendData.ToString());
-                type = Convert.ToString(json["token"]);
-                spinNumber = Convert.ToString(json["channel"]);
+                token = Convert.ToString(json["token"]);
+                channel = Convert.ToString(json["channel"]);
                 fromdate = Convert.ToString(json["fromDate"]);
                 todate = Convert.ToString(json["toDate"]);
                 status = Convert.ToString(json["status"]);
 
-                if (string.IsNullOrEmpty(spinNumber)) spinNumber = "-1";
+                if (string.IsNullOrEmpty(channel)) channel = "-1";
                 if (string.IsNullOrEmpty(fromdate)) fromdate = "-1";
                 if (string.IsNullOrEmpty(todate)) todate = "-1";
                 if (string.IsNullOrEmpty(status)) status = "-1";
                 string redisip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisport = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redispass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ip_client = HttpContext.Connection.RemoteIpAddress.ToString();
-                common.redisConnection cmd;
-                memoryCache.TryGetValue("redis", out cmd);
-                if (cmd == null)
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
@@ -67,14 +67,14 @@ namespace ApiProcessToken.Controllers
                        .SetPriority(CacheItemPriority.High)
                        .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                        .SetSize(1024);
-                    cmd = new common.redisConnection(redisip, redisport, redispass);
-                    cmd.connet();
-                    memoryCache.Set("redis", cmd, cacheEntryOptions);
+                    redis = new common.redisConnection(redisip, redisport, redispass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!cmd.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!cmd.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -89,7 +89,7 @@ namespace ApiProcessToken.Controllers
                    .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                    .SetSize(1024);
                     
-                    memoryCache.Set("redis", cmd, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 DataSet totalEvoucherObj = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_EVOUCHER(fromdate, todate, status);
                 response.responseCode = "0";

@@ -65,12 +65,12 @@ namespace ApiProcessToken.Controllers
                 string RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig","RedisIp");
                 string RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string TransIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection redisObj;
-                this.memoryCache.TryGetValue("redis", out redisObj);
+                redisConnection redis;
+                this.memoryCache.TryGetValue("redis", out redis);
 
-                if (redisObj == null)
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
 
@@ -80,15 +80,15 @@ namespace ApiProcessToken.Controllers
     .SetSize(1024);
 
 
-                    redisObj = new redisConnection(RedisIp, RedisPort, RedisPass);
-                    redisObj.connet();
-                    this.memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    redis = new redisConnection(RedisIp, RedisPort, RedisPass);
+                    redis.connet();
+                    this.memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
                 
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
                     
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -105,7 +105,7 @@ namespace ApiProcessToken.Controllers
    .SetSize(1024);
 
 
-                    this.memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    this.memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_PRIZE(fromDate, toDate, channelBuy);

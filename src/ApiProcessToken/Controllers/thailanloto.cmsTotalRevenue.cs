@@ -70,24 +70,24 @@ namespace ApiProcessToken.Controllers
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPost = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                String ip = HttpContext.Connection.RemoteIpAddress.ToString();
-                CommonObj.common.redisConnection redisConnect;
-                memoryCache.TryGetValue("redis", out redisConnect);
-                if (redisConnect == null)
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                CommonObj.common.redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                                                 .SetSize(1024)
                                                 .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                                 .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                                                 .SetPriority(CacheItemPriority.High);
-                    redisConnect = new CommonObj.common.redisConnection(redisIp, redisPost, redisPass);
-                    redisConnect.connet();
-                    memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                    redis = new CommonObj.common.redisConnection(redisIp, redisPost, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!redisConnect.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisConnect.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         b.responseCode = "-2";
@@ -102,7 +102,7 @@ namespace ApiProcessToken.Controllers
                                     .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                                     .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                                     .SetPriority(CacheItemPriority.High);
-                        memoryCache.Set("redis", redisConnect, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
                 DataSet getBy = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_REVENUE(fromDate, toDate, channelBuy, pack);

@@ -45,7 +45,7 @@ namespace ApiProcessToken.Controllers
                 string REDIS_IP = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string REDIS_PORT = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string REDIS_PASSWORD = Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string ipAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 redisConnection redis;
                 bool isOldCache = memoryCache.TryGetValue<redisConnection>("redis", out redis);
@@ -79,7 +79,7 @@ namespace ApiProcessToken.Controllers
                 }
                 CommonObj.model.tokenObj tokenObj = null;
 
-                if (!CommonFunction.checkToken(ipAddress, token, channel, redis, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";

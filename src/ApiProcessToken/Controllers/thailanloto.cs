@@ -41,7 +41,7 @@ namespace ApiProcessToken.Controllers
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string remoteIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 redisConnection redis;
                 if (!memoryCache.TryGetValue("redis", out redis))
                 {
@@ -81,8 +81,8 @@ namespace ApiProcessToken.Controllers
                     // Save cache with Set method
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                CommonObj.model.tokenObj tObj = null;
-                if (!CommonObj.common.CommonFunction.checkToken(remoteIp, reqObj.token, reqObj.channel, redis, logger, ref tObj))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, reqObj.token, reqObj.channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     re.responseCode = "35";
@@ -92,9 +92,9 @@ namespace ApiProcessToken.Controllers
                 }
                 else
                 {
-                    if (tObj != null)
+                    if (tokenObj != null)
                     {
-                        if (tObj.msisdn != reqObj.msisdn)
+                        if (tokenObj.msisdn != reqObj.msisdn)
                         {
                             logger.Info("Authen token false");
                             re.responseCode = "35";

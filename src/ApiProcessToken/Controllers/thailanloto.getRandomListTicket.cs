@@ -28,7 +28,7 @@ namespace ApiProcessToken.Controllers
 
             String index = "";
             string requestid = string.Empty;
-            string lang = string.Empty;
+            string language = string.Empty;
             string total = string.Empty;
             string token = string.Empty;
             string channel = string.Empty;
@@ -37,7 +37,7 @@ namespace ApiProcessToken.Controllers
             {                
                 JObject contactObj = JObject.Parse(sendData.ToString());
                 requestid = Convert.ToString(contactObj["requestId"]);
-                lang = Convert.ToString(contactObj["language"]);
+                language = Convert.ToString(contactObj["language"]);
                 total = Convert.ToString(contactObj["total"]);
                 token = Convert.ToString(contactObj["token"]);
                 channel = Convert.ToString(contactObj["channel"]);
@@ -45,14 +45,14 @@ namespace ApiProcessToken.Controllers
                 response.requestId = requestid;
                 //validate data request
                 if (string.IsNullOrEmpty(requestid)) requestid = "";
-                if (string.IsNullOrEmpty(lang)) lang = "0";
+                if (string.IsNullOrEmpty(language)) language = "0";
                 if (string.IsNullOrEmpty(token)) token = "";
                 if (string.IsNullOrEmpty(total)) total = "10";
                 //create cache
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string myIp = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 //get from cache
                 memoryCache.TryGetValue("redis", out redisConnection redisConn);
                 // hoac tao moi nho
@@ -88,12 +88,12 @@ namespace ApiProcessToken.Controllers
                     memoryCache.Set("redis", redisConn, cacheEntryOptions);
                 }
                 //check token valid
-                tokenObj tokenStruct = null;
-                if (!CommonFunction.checkToken(myIp, token, channel, redisConn, logger, ref tokenStruct))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redisConn, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35"; //invalid token
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -122,7 +122,7 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
                     response.responseCode = "2";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -133,7 +133,7 @@ namespace ApiProcessToken.Controllers
                     //Thoi gian chua mo
                     logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
                     response.responseCode = "2";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, language);
                     logger.Info("buyTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -142,7 +142,7 @@ namespace ApiProcessToken.Controllers
                 response.requestId = requestid;
                 response.termObj = currentTerm;
                 response.responseCode = "0";
-                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, lang);
+                response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisConn, channel, response.responseCode, language);
                 response.ticket = ticketList.ToArray();
                 logger.Info("getListTicketFree response : " + response.ToString());
                 return Ok(response);

@@ -50,24 +50,24 @@ namespace ApiProcessToken.Controllers
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");
 
 
-                string remoteAddr = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection cache;
-                memoryCache.TryGetValue("redis", out cache);
-                if (cache == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheOptions = new MemoryCacheEntryOptions()
                             .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                             .SetPriority(CacheItemPriority.High)
                             .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                             .SetSize(1024);
-                    cache = new redisConnection(redisIp, redisPort, redisPass);
-                    cache.connet();
-                    memoryCache.Set("redis", cache, cacheOptions);
+                    redis = new redisConnection(redisIp, redisPort, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheOptions);
                 }
-                if (!cache.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!cache.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         res.responseCode = "-2";
@@ -82,15 +82,15 @@ namespace ApiProcessToken.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", cache, cacheOptions);
+                        memoryCache.Set("redis", redis, cacheOptions);
                     }
                 }
-                tokenObj val = null;
-                if (!common.CommonFunction.checkToken(remoteAddr, token, channel, cache, logger, ref val))
+                tokenObj tokenObj = null;
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(cache, channel, res.responseCode, language);
+                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("confirmTicket response : " + res.ToString());
                     return Ok(res);
                 }   

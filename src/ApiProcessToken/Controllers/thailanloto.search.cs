@@ -50,7 +50,7 @@ namespace ApiProcessToken.Controllers
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisAuth = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
 
-                String ipAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+                String clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
 
 
@@ -89,7 +89,7 @@ namespace ApiProcessToken.Controllers
                 }
 
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(ipAddress, token, channel, redis, logger ,ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger ,ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     result.responseCode = "35";

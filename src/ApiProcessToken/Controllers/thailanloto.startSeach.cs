@@ -21,41 +21,41 @@ namespace ApiProcessToken.Controllers
             res.responseMessage = "Err unknow";
             logger.Info("Request from UI startSeach: " + maskSecrets(sendData.ToString()));
             var _requestId = String.Empty;
-            var _language = String.Empty;
+            var language = String.Empty;
             var _ticket = String.Empty;
-            var _token = String.Empty;
+            var token = String.Empty;
             var msisdn = String.Empty;
-            var _channel = String.Empty;
+            var channel = String.Empty;
             var _gameId = String.Empty;
             var _rowOnPage = "0";
             try
             {
                 var jObject = JObject.Parse(sendData.ToString());
                 _requestId = Convert.ToString(jObject["requestId"]);
-                _language = Convert.ToString(jObject["language"]);
+                language = Convert.ToString(jObject["language"]);
                 _ticket = Convert.ToString(jObject["ticket"]);
                 msisdn = Convert.ToString(jObject["msisdn"]);
-                _token = Convert.ToString(jObject["token"]);
-                _channel = Convert.ToString(jObject["channel"]);
+                token = Convert.ToString(jObject["token"]);
+                channel = Convert.ToString(jObject["channel"]);
                 _rowOnPage = Convert.ToString(jObject["rowOnPage"]);
                 _gameId = Convert.ToString(jObject["gameId"]);
                 res.requestId = _requestId;
 
                 //check params
                 if (String.IsNullOrEmpty(_requestId)) _requestId = "";
-                if (String.IsNullOrEmpty(_language)) _language = "0";
-                if (String.IsNullOrEmpty(_token)) _token = "";
+                if (String.IsNullOrEmpty(language)) language = "0";
+                if (String.IsNullOrEmpty(token)) token = "";
                 if (String.IsNullOrEmpty(msisdn)) msisdn = "-1";
                 if (String.IsNullOrEmpty(_rowOnPage)) _rowOnPage = "10";
 
                 string _RedisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string _RedisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string _RedisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                string _bet = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
-                redisConnection _cmd = null;
-                memoryCache.TryGetValue("redis", out _cmd);
-                if (_cmd == null)
+                redisConnection redis = null;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                     // Keep in cache for this time, reset time if accessed.
@@ -66,14 +66,14 @@ namespace ApiProcessToken.Controllers
                     // Set cache priority to keep in cache during LRU cleanup if not accessed.
                     cacheEntryOptions.Priority = CacheItemPriority.High;
 
-                    _cmd = new redisConnection(_RedisIp, _RedisPort, _RedisPass);
-                    _cmd.connet();
-                    memoryCache.Set("redis", _cmd, cacheEntryOptions);
+                    redis = new redisConnection(_RedisIp, _RedisPort, _RedisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
-                if (!(_cmd.isConnet()))
+                if (!(redis.isConnet()))
                 {
-                    if (!_cmd.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
 
@@ -90,39 +90,39 @@ namespace ApiProcessToken.Controllers
                     .SetSize(1024);
                     // Set cache priority to keep in cache during LRU cleanup if not accessed.
                     cacheEntryOptions.Priority = CacheItemPriority.High;
-                    memoryCache.Set("redis", _cmd, cacheEntryOptions);
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
                 //check access token, msisdn, channel
 
-                tokenObj token = null;
-                if (!CommonFunction.checkToken(_bet, _token, _channel, _cmd, logger, ref token))
+                tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(_cmd, _channel, res.responseCode, _language);
+                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("buyTicket response : " + res.ToString());
                     return Ok(res);
                 }
 
-                if (token != null)
+                if (tokenObj != null)
                 {
-                    if (token.msisdn != msisdn)
+                    if (tokenObj.msisdn != msisdn)
                     {
                         logger.Info("Authen token false");
                         res.responseCode = "35";
-                        res.responseMessage = CommonFunction.getErrCodeObjFromRedis(_cmd, _channel, res.responseCode, _language);
+                        res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                         logger.Info("buyTicket response : " + res.ToString());
                         return Ok(res);
                     }
                 }
 
-                blacklistObj black = CommonFunction.getBlackListFromRedis(_cmd, "2", "-1", msisdn);
+                blacklistObj black = CommonFunction.getBlackListFromRedis(redis, "2", "-1", msisdn);
                 if (black != null)
                 {
                     logger.Info("Blacklist roi" + msisdn);
                     res.responseCode = "26";
-                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(_cmd, _channel, res.responseCode, _language);
+                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("buyTicket response : " + res.ToString());
                     return Ok(res);
                 }
@@ -130,7 +130,7 @@ namespace ApiProcessToken.Controllers
                 logger.Info("So nay ko blacklist" + msisdn);
 
                 //check time
-                termObj termInfo = CommonFunction.getTermObjObjFromRedis(_cmd, _gameId);
+                termObj termInfo = CommonFunction.getTermObjObjFromRedis(redis, _gameId);
 
                 DateTime _endDate = new DateTime();
                 try
@@ -151,13 +151,13 @@ namespace ApiProcessToken.Controllers
                 {
                     logger.Info("He thong bi loi, het thoi gian choi cua ky nay roi nhe");
                     res.responseCode = "-2";
-                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(_cmd, _channel, res.responseCode, _language);
+                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("buyTicket response : " + res.ToString());
                     return Ok(res);
                 }
 
                 logger.Info("Check thoi gian da OK, xin moi tiep tuc");
-                var _allKeyTicket = _cmd.getAllkeyByPatternRegex(_cmd.DB_INDEX_DATA_TICKET_UNIQUE_FREE, _ticket);
+                var _allKeyTicket = redis.getAllkeyByPatternRegex(redis.DB_INDEX_DATA_TICKET_UNIQUE_FREE, _ticket);
 
                 //tinh total page
                 var _total = _allKeyTicket.Count;
@@ -169,7 +169,7 @@ namespace ApiProcessToken.Controllers
                     _numberPage = _total / Convert.ToInt32(_rowOnPage) + 1;
 
                 res.responseCode = "0";
-                res.responseMessage = CommonFunction.getErrCodeObjFromRedis(_cmd, _channel, res.responseCode, _language);
+                res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                 res.termObj = termInfo;
                 res.requestId = _requestId;
                 res.rowOnPage = _rowOnPage.ToString();
@@ -181,9 +181,9 @@ namespace ApiProcessToken.Controllers
                 _tmp.listTicket = _allKeyTicket;
                 _tmp.searchInfo = res;
 
-                var _tmpTimeOut = _cmd.TOKEN_TIMEOUT_DEFAULT;
+                var _tmpTimeOut = redis.TOKEN_TIMEOUT_DEFAULT;
                 TimeSpan _timmeout = new TimeSpan(0, 0, _tmpTimeOut);
-                _cmd.setByKey(_cmd.DB_INDEX_DATA_TICKET_SEARCH, msisdn, _tmp.ToString(), _timmeout);
+                redis.setByKey(redis.DB_INDEX_DATA_TICKET_SEARCH, msisdn, _tmp.ToString(), _timmeout);
             }
             catch (Exception ex)
             {

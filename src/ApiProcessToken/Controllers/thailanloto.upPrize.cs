@@ -24,19 +24,18 @@ namespace ApiProcessToken.Controllers
             string requestId = string.Empty;
             string token = string.Empty;
             string randomId = string.Empty;
-            string musisdn = string.Empty;
+            string msisdn = string.Empty;
             string channel = string.Empty;
-            string ipApi = string.Empty;
             string type = string.Empty;
-            string ipClient = string.Empty;
+            string clientIp = string.Empty;
             try
             {
                 var joResponse = Newtonsoft.Json.Linq.JObject.Parse(sendData.ToString());
 
                 requestId = Convert.ToString(joResponse["requestId"]);
                 token = Convert.ToString(joResponse["token"]);
-                ipApi = Convert.ToString(joResponse["channel"]);
-                musisdn = Convert.ToString(joResponse["msisdn"]);
+                channel = Convert.ToString(joResponse["channel"]);
+                msisdn = Convert.ToString(joResponse["msisdn"]);
                 string language = Convert.ToString(joResponse["language"]);
                 randomId = Convert.ToString(joResponse["randomId"]);
        
@@ -47,7 +46,7 @@ namespace ApiProcessToken.Controllers
                 string redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
-                ipClient = HttpContext.Connection.RemoteIpAddress.ToString();
+                clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
 
                 memoryCache.TryGetValue("redis", out common.redisConnection redis);
                 if (redis == null)
@@ -83,13 +82,13 @@ namespace ApiProcessToken.Controllers
                     }
                 }
 
-                CommonObj.model.tokenObj returnCmd = null;
+                CommonObj.model.tokenObj tokenObj = null;
 
-                if (!common.CommonFunction.checkToken(ipClient, token, ipApi, redis, logger, ref returnCmd))
+                if (!common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     res.responseCode = "35";
-                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, ipApi, res.responseCode, language);
+                    res.responseMessage = common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                     logger.Info("upPrize response : " + res.ToString());
                     return Ok(res);
                 }

@@ -24,11 +24,11 @@ namespace ApiProcessToken.Controllers
             response.responseMessage = "Err unknow";
             logger.Info("Request from UI getCurentTerm: "+maskSecrets(sendData.ToString()));
             string requestId = "";
-            string lang = String.Empty;
+            string language = String.Empty;
             string regCode = String.Empty;
             string token = String.Empty;
-            string ip = String.Empty;
             string channel = String.Empty;
+            string msisdn = String.Empty;
             string userId =String.Empty;
             try
             {
@@ -38,11 +38,11 @@ namespace ApiProcessToken.Controllers
 
                 requestId = Convert.ToString(obj["requestId"]);
                 token = Convert.ToString(obj["token"]);
-                ip = Convert.ToString(obj["channel"]);
-                channel = Convert.ToString(obj["msisdn"]);
+                channel = Convert.ToString(obj["channel"]);
+                msisdn = Convert.ToString(obj["msisdn"]);
                 regCode = Convert.ToString(obj["randomId"]);
                 string terrmId = Convert.ToString(obj["seq"]);
-                lang = Convert.ToString(obj["language"]);
+                language = Convert.ToString(obj["language"]);
                 
                 if(string.IsNullOrEmpty(regCode)) regCode="-1";
                 if(string.IsNullOrEmpty(terrmId)) terrmId="-1";
@@ -51,7 +51,7 @@ namespace ApiProcessToken.Controllers
                 string redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
                 
-                string domain = HttpContext.Connection.RemoteIpAddress.ToString();
+                string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 
                 
                 memoryCache.TryGetValue("redis", out redisConnection connection);
@@ -89,11 +89,11 @@ namespace ApiProcessToken.Controllers
                 }
                 
                 tokenObj tokenObj = null;
-                if (!CommonFunction.checkToken(domain, token,ip, connection, logger, ref tokenObj))
+                if (!CommonFunction.checkToken(clientIp, token,channel, connection, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage  = CommonFunction.getErrCodeObjFromRedis(connection, ip, response.responseCode, lang);
+                    response.responseMessage  = CommonFunction.getErrCodeObjFromRedis(connection, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }

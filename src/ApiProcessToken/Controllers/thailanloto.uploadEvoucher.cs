@@ -54,22 +54,22 @@ namespace ApiProcessToken.Controllers
 
                 string clientIp = HttpContext.Connection.RemoteIpAddress.ToString();
                 //get redis from cache
-                redisConnection redisObj;
-                memoryCache.TryGetValue("redis", out redisObj);
-                if (redisObj == null)
+                redisConnection redis;
+                memoryCache.TryGetValue("redis", out redis);
+                if (redis == null)
                 {
                     var cacheEntryOptions = new MemoryCacheEntryOptions()
                        .SetAbsoluteExpiration(DateTime.Now.AddMonths(12))
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                    redisObj = new redisConnection(redishost, redisport, redisPass);
-                    redisObj.connet();
-                    memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                    redis = new redisConnection(redishost, redisport, redisPass);
+                    redis.connet();
+                    memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
-                if (!redisObj.isConnet())
+                if (!redis.isConnet())
                 {
-                    if (!redisObj.connet())
+                    if (!redis.connet())
                     {
                         logger.Info("Connect to redis false");
                         response.responseCode = "-2";
@@ -84,16 +84,16 @@ namespace ApiProcessToken.Controllers
                         .SetPriority(CacheItemPriority.High)
                         .SetSlidingExpiration(TimeSpan.FromMinutes(2))
                         .SetSize(1024);
-                        memoryCache.Set("redis", redisObj, cacheEntryOptions);
+                        memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
-                tokenObj user = null;
+                tokenObj tokenObj = null;
 
-                if (!CommonFunction.checkToken(clientIp, token, channel, redisObj, logger, ref user))
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     response.responseCode = "35";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisObj, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
@@ -137,7 +137,7 @@ namespace ApiProcessToken.Controllers
                 else
                 {
                     response.responseCode = "-2";
-                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redisObj, channel, response.responseCode, language);
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
                     logger.Info("upload evoucher response : " + response.ToString());
                     return Ok(response);
                 }
