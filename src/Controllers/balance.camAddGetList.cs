@@ -24,7 +24,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult camAddGetList([FromBody]dynamic sendData)
         {
-            logger.Info("New request income balanceGetList :" + Regex.Replace((string)sendData.ToString(), "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\""));
+            logger.Info("New request income balanceGetList :" + Regex.Replace(sendData.ToString(), "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\""));
             campaignAddObjList returnData = new campaignAddObjList();
             returnData.responseCode = "-1";
             returnData.responseMessage = "Err unknow";

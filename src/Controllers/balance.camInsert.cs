@@ -24,26 +24,26 @@ namespace ApiProcess.Controllers
             try
             {
                 dynamic d = JObject.Parse(sendData.ToString());
-                string riskId = (string)Convert.ToString(d["code"]);
-                string riskName = (string)Convert.ToString(d["name"]);
+                string riskId = Convert.ToString(d["code"]);
+                string riskName = Convert.ToString(d["name"]);
 
-                string fromDate = (string)Convert.ToString(d["fromDate"]);
-                string toDate = (string)Convert.ToString(d["toDate"]);
-                string fromHour = (string)Convert.ToString(d["fromHour"]);
-                string toHour = (string)Convert.ToString(d["toHour"]);
-                string rule = (string)Convert.ToString(d["rule"]);
-                string priority = (string)Convert.ToString(d["priority"]);
-                string balanceId = (string)Convert.ToString(d["balanceId"]);
-                string expireDateId = (string)Convert.ToString(d["expireDateId"]);
+                string fromDate = Convert.ToString(d["fromDate"]);
+                string toDate = Convert.ToString(d["toDate"]);
+                string fromHour = Convert.ToString(d["fromHour"]);
+                string toHour = Convert.ToString(d["toHour"]);
+                string rule = Convert.ToString(d["rule"]);
+                string priority = Convert.ToString(d["priority"]);
+                string balanceId = Convert.ToString(d["balanceId"]);
+                string expireDateId = Convert.ToString(d["expireDateId"]);
 
-                string status = (string)Convert.ToString(d["status"]);
-                string note = (string)Convert.ToString(d["note"]);
-                string numberDisplay = (string)Convert.ToString(d["numberDisplay"]);
-                string addType = (string)Convert.ToString(d["addType"]);
-                string title = (string)Convert.ToString(d["title"]);
-                string isDefault = (string)Convert.ToString(d["isDefault"]);
-                string isMyservice = (string)Convert.ToString(d["isMyservice"]);
-                string users = (string)Convert.ToString(d["users"]);
+                string status = Convert.ToString(d["status"]);
+                string note = Convert.ToString(d["note"]);
+                string numberDisplay = Convert.ToString(d["numberDisplay"]);
+                string addType = Convert.ToString(d["addType"]);
+                string title = Convert.ToString(d["title"]);
+                string isDefault = Convert.ToString(d["isDefault"]);
+                string isMyservice = Convert.ToString(d["isMyservice"]);
+                string users = Convert.ToString(d["users"]);
 
                 if(string.IsNullOrEmpty(riskId))
                     riskId = "-1";
@@ -54,9 +54,9 @@ namespace ApiProcess.Controllers
                 if (string.IsNullOrEmpty(users))
                     users = "-1";
 
-                string token = (string)Convert.ToString(d["token"]);
-                string channel = (string)Convert.ToString(d["channel"]);
-                string language = (string)Convert.ToString(d["language"]);
+                string token = Convert.ToString(d["token"]);
+                string channel = Convert.ToString(d["channel"]);
+                string language = Convert.ToString(d["language"]);
                 if (string.IsNullOrEmpty(language))
                     language = "-1";
 

@@ -19,26 +19,26 @@ namespace ApiProcess.Controllers
 
             try
             {
-                string bookmaker_userid = (string)Convert.ToString(JObject.Parse(sendData.ToString())["id"]);
-                string name = (string)Convert.ToString(JObject.Parse(sendData.ToString())["name"]);
-                string admin_id = (string)Convert.ToString(JObject.Parse(sendData.ToString())["serviceId"]);
-                string site_add_id = (string)Convert.ToString(JObject.Parse(sendData.ToString())["serviceAddId"]);
-                string message = (string)Convert.ToString(JObject.Parse(sendData.ToString())["message"]);
-                string addtime = (string)Convert.ToString(JObject.Parse(sendData.ToString())["fromDate"]);
-                string validtime = (string)Convert.ToString(JObject.Parse(sendData.ToString())["toDate"]);
-                string percent = (string)Convert.ToString(JObject.Parse(sendData.ToString())["percent"]);
-                string entrytype = (string)Convert.ToString(JObject.Parse(sendData.ToString())["addType"]);
-                string addtime_nba = (string)Convert.ToString(JObject.Parse(sendData.ToString())["sysdate"]);
-                string addtime_int = (string)Convert.ToString(JObject.Parse(sendData.ToString())["type"]);
-                string addtime_ibc = (string)Convert.ToString(JObject.Parse(sendData.ToString())["users"]);
+                string bookmaker_userid = Convert.ToString(JObject.Parse(sendData.ToString())["id"]);
+                string name = Convert.ToString(JObject.Parse(sendData.ToString())["name"]);
+                string admin_id = Convert.ToString(JObject.Parse(sendData.ToString())["serviceId"]);
+                string site_add_id = Convert.ToString(JObject.Parse(sendData.ToString())["serviceAddId"]);
+                string message = Convert.ToString(JObject.Parse(sendData.ToString())["message"]);
+                string addtime = Convert.ToString(JObject.Parse(sendData.ToString())["fromDate"]);
+                string validtime = Convert.ToString(JObject.Parse(sendData.ToString())["toDate"]);
+                string percent = Convert.ToString(JObject.Parse(sendData.ToString())["percent"]);
+                string entrytype = Convert.ToString(JObject.Parse(sendData.ToString())["addType"]);
+                string addtime_nba = Convert.ToString(JObject.Parse(sendData.ToString())["sysdate"]);
+                string addtime_int = Convert.ToString(JObject.Parse(sendData.ToString())["type"]);
+                string addtime_ibc = Convert.ToString(JObject.Parse(sendData.ToString())["users"]);
                 if (string.IsNullOrEmpty(bookmaker_userid)) bookmaker_userid = "-1";
                 if (string.IsNullOrEmpty(admin_id)) admin_id = "-1";
                 if (string.IsNullOrEmpty(message)) message = "0";
                 if (string.IsNullOrEmpty(site_add_id)) site_add_id = "-1";
                 
-                string token = (string)Convert.ToString(JObject.Parse(sendData.ToString())["token"]);
-                string channel_code = (string)Convert.ToString(JObject.Parse(sendData.ToString())["channel"]);
-                string lang = (string)Convert.ToString(JObject.Parse(sendData.ToString())["language"]);
+                string token = Convert.ToString(JObject.Parse(sendData.ToString())["token"]);
+                string channel_code = Convert.ToString(JObject.Parse(sendData.ToString())["channel"]);
+                string lang = Convert.ToString(JObject.Parse(sendData.ToString())["language"]);
                 if (string.IsNullOrEmpty(lang)) lang = "-1";
                 #region declare
                 string redis_ip = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");

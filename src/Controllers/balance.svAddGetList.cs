@@ -15,7 +15,7 @@ namespace ApiProcess.Controllers
         [HttpPost]
         public IActionResult svAddGetList([FromBody] dynamic sendData)
         {
-            logger.Info("New request income balanceGetList :" + maskToken((string)sendData.ToString()));
+            logger.Info("New request income balanceGetList :" + maskToken(sendData.ToString()));
             ApiProcess.Models.balance.serviceAddObjList response = new ApiProcess.Models.balance.serviceAddObjList();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";

@@ -67,7 +67,7 @@ namespace ApiProcess.Controllers
             r.responseCode = "-1";
             r.responseMessage = "Err unknow";
 
-            string requestLog = Regex.Replace((string)sendData.ToString(), "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\"");
+            string requestLog = Regex.Replace(sendData.ToString(), "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\"");
             logger.Info("Request from UI cmsParamUpdate: " + requestLog);
 
             var request = JObject.Parse(sendData.ToString());

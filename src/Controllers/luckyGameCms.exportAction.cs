@@ -66,7 +66,7 @@ namespace ApiProcess.Controllers
             ResCommnon t = new ResCommnon();
             t.responseCode = "-1";
             t.responseMessage = "Err unknow";
-            logger.Info("Request from UI export_created: " + MaskExportRequestSecrets((string)sendData.ToString()));
+            logger.Info("Request from UI export_created: " + MaskExportRequestSecrets(sendData.ToString()));
 
             var obj = JObject.Parse(sendData.ToString());
             string usersName = Convert.ToString(obj["usersName"]);

@@ -37,9 +37,9 @@ namespace ApiProcess.Controllers
 
                 //Check token authen
                 JObject pparams = JObject.Parse(sendData.ToString());
-                String token = (String)Convert.ToString(pparams["token"]);
-                String channel = (String)Convert.ToString(pparams["channel"]);
-                String lang = (String)Convert.ToString(pparams["language"]);
+                String token = Convert.ToString(pparams["token"]);
+                String channel = Convert.ToString(pparams["channel"]);
+                String lang = Convert.ToString(pparams["language"]);
                 if (String.IsNullOrEmpty(lang)) lang = "0";
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
@@ -126,9 +126,9 @@ namespace ApiProcess.Controllers
 
                 //Check token authen
                 JObject pparams = JObject.Parse(sendData.ToString());
-                String token = (String)Convert.ToString(pparams["token"]);
-                String channel = (String)Convert.ToString(pparams["channel"]);
-                String lang = (String)Convert.ToString(pparams["language"]);
+                String token = Convert.ToString(pparams["token"]);
+                String channel = Convert.ToString(pparams["channel"]);
+                String lang = Convert.ToString(pparams["language"]);
                 if (String.IsNullOrEmpty(lang)) lang = "0";
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
@@ -214,9 +214,9 @@ namespace ApiProcess.Controllers
 
                 //Check token authen
                 JObject pparams = JObject.Parse(sendData.ToString());
-                String token = (String)Convert.ToString(pparams["token"]);
-                String channel = (String)Convert.ToString(pparams["channel"]);
-                String lang = (String)Convert.ToString(pparams["language"]);
+                String token = Convert.ToString(pparams["token"]);
+                String channel = Convert.ToString(pparams["channel"]);
+                String lang = Convert.ToString(pparams["language"]);
                 if (String.IsNullOrEmpty(lang)) lang = "0";
                 String redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");

@@ -22,7 +22,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.lotoModel.rpTotalByDayConvetMoneyListObj response = new CommonObj.lotoModel.rpTotalByDayConvetMoneyListObj();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + Regex.Replace((string)sendData.ToString(), "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\""));
+            logger.Info("Request from UI getCurentTerm: " + Regex.Replace(sendData.ToString(), "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\""));
             try
             {
                 JObject request2 = JObject.Parse(sendData.ToString());
