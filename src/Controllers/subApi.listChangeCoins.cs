@@ -10,7 +10,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using CommonObj;
 using CommonObj.common;
-using System.Text.RegularExpressions;
 
 namespace ApiProcess.Controllers
 {
@@ -26,7 +25,7 @@ namespace ApiProcess.Controllers
             o.message = "Err unknow";
 
 
-            logger.Info("New request income changeCoins :" + maskSecrets(sendData.ToString()));
+            logger.Info("New request income changeCoins :" + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
 
@@ -121,11 +120,5 @@ namespace ApiProcess.Controllers
             return Ok(o);
         }
 
-
-        private static string maskSecrets(string text)
-        {
-            if (string.IsNullOrEmpty(text)) return text;
-            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
-        }
     }
 }

@@ -17,7 +17,7 @@ namespace ApiProcess.Controllers
             coinsHisList subRes = new coinsHisList();
             subRes.status = "-1";
             subRes.message = "Err unknow";
-            logger.Info("New request income listHisCoins :" + maskSecrets(sendData.ToString()));
+            logger.Info("New request income listHisCoins :" + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
                 JObject inputs = JObject.Parse(sendData.ToString());

@@ -111,7 +111,7 @@ namespace ApiProcess.Controllers
 
                     logger.Info("Send MPS Thuc ip :" + mps_ip + " port: " + mps_port + " data: " + vDATA);
                     string _sendMPS_result = ResfullApi.Models.Common.SocketUnSyn(vDATA, mps_ip, Convert.ToInt32(mps_port), 12000);
-                    logger.Info("New request income usersGetInterests :" + maskSecrets(sendData.ToString()));
+                    logger.Info("New request income usersGetInterests :" + common.CommonFunction.maskSecrets(sendData.ToString()));
                     _result = JsonConvert.DeserializeObject<CommonObj.model.mpsResponse>(_sendMPS_result) ?? _result;
                     if (_result.responseCode == "0")
                     {

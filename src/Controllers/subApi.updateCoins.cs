@@ -19,7 +19,7 @@ namespace ApiProcess.Controllers
             responseObjUtil responseObj = new responseObjUtil();
             responseObj.status = "-1";
             responseObj.message = "Err unknow";
-            logger.Info("New request income updateCoins :" + maskSecrets(sendData.ToString()));
+            logger.Info("New request income updateCoins :" + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
                 dynamic data = JObject.Parse(sendData.ToString());

@@ -18,7 +18,7 @@ namespace ApiProcess.Controllers
             commonRss.responseCode = "-1";
             commonRss.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI blacklistInsertData: " + maskSecrets(sendData.ToString())); //log request from ui
+            logger.Info("Request from UI blacklistInsertData: " + common.CommonFunction.maskSecrets(sendData.ToString())); //log request from ui
 
             var objJsonReq = JObject.Parse(sendData.ToString());
 

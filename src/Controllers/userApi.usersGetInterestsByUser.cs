@@ -28,7 +28,7 @@ namespace ApiProcess.Controllers
                 string channel = Convert.ToString(obNetSMS["channel"]);
                
                 if (string.IsNullOrEmpty(language)) language = "0";
-                logger.Info("New request income usersGetInterests :" + maskSecrets(sendData.ToString()));
+                logger.Info("New request income usersGetInterests :" + common.CommonFunction.maskSecrets(sendData.ToString()));
                 string redis_ip = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redis_port = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redis_pass = Common.GetValuesAppSetting("webConfig", "RedisPass");

@@ -33,7 +33,7 @@ namespace ApiProcess.Controllers
                 if (String.IsNullOrEmpty(seqPage)) seqPage = "1";
                 if (String.IsNullOrEmpty(type)) type = "1";
                 if (String.IsNullOrEmpty(language)) language = "0";
-                logger.Info("New request income usersGiftGetByUsers :" + maskSecrets(sendData.ToString()));
+                logger.Info("New request income usersGiftGetByUsers :" + common.CommonFunction.maskSecrets(sendData.ToString()));
                 string redisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
                 string redisPort = Common.GetValuesAppSetting("webConfig", "RedisPort");
                 string redisPass = Common.GetValuesAppSetting("webConfig", "RedisPass");

@@ -22,7 +22,7 @@ namespace ApiProcess.Controllers
             string MPSIP = "127.0.0.1";
             string MMSPort = "0000";
             mpsResponseEx res = new mpsResponseEx() { status = "-1", message = "Err unknow" };
-            logger.Info("New request income usersGiftSendNotOtp :" + maskSecrets(sendData.ToString()));
+            logger.Info("New request income usersGiftSendNotOtp :" + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
                 JObject jsonData = JObject.Parse(sendData.ToString());

@@ -32,7 +32,7 @@ namespace ApiProcess.Controllers
                 string language = Convert.ToString(jobj["language"]);
                 if (string.IsNullOrEmpty(language)) { language="0"; };
 
-                logger.Info("New request income usersMesageCheck :" + maskSecrets(sendData.ToString()));
+                logger.Info("New request income usersMesageCheck :" + common.CommonFunction.maskSecrets(sendData.ToString()));
 
                 //get token atuhen
                 string token = Convert.ToString(jobj["token"]);

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Caching.Memory;
 using ResfullApi.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using System.Text.RegularExpressions;
 
 namespace ApiProcess.Controllers
 {
@@ -25,7 +24,7 @@ namespace ApiProcess.Controllers
             {
                 usersObjRegist obj = JsonConvert.DeserializeObject<usersObjRegist>(sendData.ToString());
 
-                logger.Info("New request income usersRegister :" + maskSecrets(obj.ToString()));
+                logger.Info("New request income usersRegister :" + common.CommonFunction.maskSecrets(obj.ToString()));
                 //Get params on file config
 
                 string RedisIp = Common.GetValuesAppSetting("webConfig", "RedisIp");
@@ -112,11 +111,5 @@ namespace ApiProcess.Controllers
             return Ok(sent);
         }
 
-
-        private static string maskSecrets(string text)
-        {
-            if (string.IsNullOrEmpty(text)) return text;
-            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
-        }
     }
 }

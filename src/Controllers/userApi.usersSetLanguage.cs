@@ -27,7 +27,7 @@ namespace ApiProcess.Controllers
                 
                 if(String.IsNullOrEmpty(language)) language = "0";
 
-                logger.Info("New request income usersSetLanguage :" + maskSecrets(sendData.ToString()));
+                logger.Info("New request income usersSetLanguage :" + common.CommonFunction.maskSecrets(sendData.ToString()));
 
                 string token =  Convert.ToString(jsonObj["token"]);
                 string channel =  Convert.ToString(jsonObj["channel"]);

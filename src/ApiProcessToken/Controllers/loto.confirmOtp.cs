@@ -24,7 +24,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.model.Response response = new CommonObj.model.Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string msisdn = string.Empty;
             string language = string.Empty;
             string otp = string.Empty;

@@ -9,7 +9,6 @@ using log4net.Config;
 using CommonObj.common;
 using Microsoft.Extensions.Caching.Memory;
 using ResfullApi.Models;
-using System.Text.RegularExpressions;
 
 namespace ApiProcessToken.Controllers
 {
@@ -21,7 +20,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.lotoModel.convertMoneyResponseObj ticketConfirmResponseObj = new CommonObj.lotoModel.convertMoneyResponseObj();
             ticketConfirmResponseObj.responseCode = "-1";
             ticketConfirmResponseObj.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string msisdn = String.Empty;
             string msisdnReceive = String.Empty;
             string money = String.Empty;
@@ -204,12 +203,6 @@ namespace ApiProcessToken.Controllers
             }
             logger.Info("sendOtp response : " + ticketConfirmResponseObj.ToString());
             return Ok(ticketConfirmResponseObj);
-        }
-
-        private static string maskSecrets(string text)
-        {
-            if (string.IsNullOrEmpty(text)) return text;
-            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace ApiProcessToken.Controllers
                 CommonObj.lotoModel.buyTicketObj da = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(sendData.ToString());
                 if (da.language != "0" && da.language != "1") da.language = "0";
                 //"0":tieng viet, "1":Tieng anh"
-                logger.Info("New request income bet :" + maskSecrets(da.ToString()));
+                logger.Info("New request income bet :" + common.CommonFunction.maskSecrets(da.ToString()));
 
                 //Put redis to memory---------------start------------
                 var redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");

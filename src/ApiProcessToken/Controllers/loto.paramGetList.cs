@@ -19,7 +19,7 @@ namespace ApiProcessToken.Controllers
         [HttpPost]
         public IActionResult paramGetList([FromBody] object sendData)
         {
-            logger.Info("New request income balanceGetList :" + maskSecrets(sendData.ToString()));
+            logger.Info("New request income balanceGetList :" + common.CommonFunction.maskSecrets(sendData.ToString()));
             paramObjList result = new paramObjList();
             result.responseCode = "-1";
             result.responseMessage = "Err unknow";

@@ -24,7 +24,7 @@ namespace ApiProcessToken.Controllers
             reSearchDetailBetListObj response = new reSearchDetailBetListObj();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
                 JObject jsonResult = JObject.Parse(sendData.ToString());

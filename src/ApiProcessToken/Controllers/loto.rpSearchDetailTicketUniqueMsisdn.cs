@@ -23,7 +23,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.lotoModel.reSearchDetailBetListObj res = new CommonObj.lotoModel.reSearchDetailBetListObj();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: "+maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: "+common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
 

@@ -16,7 +16,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.lotoModel.rpTotalByDayListObj res = new CommonObj.lotoModel.rpTotalByDayListObj();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
                 var json = JObject.Parse(sendData.ToString());

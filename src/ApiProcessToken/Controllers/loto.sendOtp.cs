@@ -22,7 +22,7 @@ namespace ApiProcessToken.Controllers
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string msisdn = string.Empty;
             string lang = string.Empty;
             string remoteip = string.Empty;

@@ -21,7 +21,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.model.Response s = new CommonObj.model.Response();
             s.responseCode = "-1";
             s.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             try
             {
                 JObject objData = JObject.Parse(sendData.ToString());

@@ -30,7 +30,7 @@ namespace ApiProcessToken.Controllers
             lotoModel.detailEvoucherList response = new lotoModel.detailEvoucherList();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI cmsDetailEvoucher: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI cmsDetailEvoucher: " + common.CommonFunction.maskSecrets(sendData.ToString()));
 
             string fromDate = string.Empty;
             string toDate = string.Empty;

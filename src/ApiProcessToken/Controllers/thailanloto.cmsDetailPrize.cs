@@ -26,7 +26,7 @@ namespace ApiProcessToken.Controllers
             detailPrizeList res = new detailPrizeList();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
-            logger.Info("Request from UI cmsDetailPrize: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI cmsDetailPrize: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             
             string token = String.Empty, channelBuy = String.Empty, fromDate = String.Empty, toDate = String.Empty, 
                 msisdn = String.Empty, channel = String.Empty, winnerCode = String.Empty, prizeMoney = String.Empty,

@@ -23,7 +23,7 @@ namespace ApiProcessToken.Controllers
             detailTicketList response = new detailTicketList();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI cmsDetailTicket: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI cmsDetailTicket: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string channel = string.Empty, fromDate = string.Empty, toDate = string.Empty, msisdn = string.Empty,
                 token = string.Empty, channelBuy = string.Empty;
             try {

@@ -30,7 +30,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.lotoModel.totalEvoucherList response = new CommonObj.lotoModel.totalEvoucherList();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI cmsTotalEvoucher: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI cmsTotalEvoucher: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string token = string.Empty;
             string fromdate = string.Empty;
             string todate = string.Empty;

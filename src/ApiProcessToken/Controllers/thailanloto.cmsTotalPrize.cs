@@ -39,7 +39,7 @@ namespace ApiProcessToken.Controllers
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI cmsTotalPrize: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI cmsTotalPrize: " + common.CommonFunction.maskSecrets(sendData.ToString()));
 
 
             string token = "", fromDate = "", toDate = "",channel="",channelBuy="";

@@ -24,7 +24,7 @@ namespace ApiProcessToken.Controllers
             CommonObj.lotoModel.totalRevenueList b = new CommonObj.lotoModel.totalRevenueList();
             b.responseCode = "-1";
             b.responseMessage = "Err unknow";
-            logger.Info("Request from UI cmsTotalRevenue: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI cmsTotalRevenue: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             String fromDate = String.Empty;
             String toDate = String.Empty;
             String channelBuy = String.Empty;

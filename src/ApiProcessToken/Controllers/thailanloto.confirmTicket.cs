@@ -21,7 +21,7 @@ namespace ApiProcessToken.Controllers
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
             res.transId = CommonFunction.getGuiId();
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string func = "";
             string requestId = string.Empty;
             string language = string.Empty;

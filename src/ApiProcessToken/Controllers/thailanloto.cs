@@ -13,7 +13,6 @@ using Oracle.ManagedDataAccess.Client;
 using ResfullApi.Models.bet;
 using System.Security.Cryptography;
 using CommonObj.common;
-using System.Text.RegularExpressions;
 
 namespace ApiProcessToken.Controllers
 {
@@ -37,7 +36,7 @@ namespace ApiProcessToken.Controllers
             {
                 CommonObj.lotoModel.buyTicketObj reqObj = JsonConvert.DeserializeObject<CommonObj.lotoModel.buyTicketObj>(Convert.ToString(sendData));
                 if (reqObj.language != "0" && reqObj.language != "1") reqObj.language = "0";
-                logger.Info("New request income bet :" + maskSecrets(reqObj.ToString()));
+                logger.Info("New request income bet :" + common.CommonFunction.maskSecrets(reqObj.ToString()));
                 String redisIp = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisIp");
                 String redisPort = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPort");
                 String redisPass = ResfullApi.Models.Common.GetValuesAppSetting("webConfig", "RedisPass");
@@ -298,11 +297,5 @@ namespace ApiProcessToken.Controllers
             return Ok(re);
         }
  
-
-        private static string maskSecrets(string text)
-        {
-            if (string.IsNullOrEmpty(text)) return text;
-            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
-        }
     }
 }

@@ -24,7 +24,7 @@ namespace ApiProcessToken.Controllers
             getListTicketResponse response = new getListTicketResponse();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getRandomListTicket: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getRandomListTicket: " + common.CommonFunction.maskSecrets(sendData.ToString()));
 
             String index = "";
             string requestid = string.Empty;

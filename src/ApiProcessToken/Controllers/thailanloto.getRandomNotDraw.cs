@@ -24,7 +24,7 @@ namespace ApiProcessToken.Controllers
             listTermNotDraw res = new listTermNotDraw();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string requestId = string.Empty;
             string token = string.Empty;
             string type = string.Empty;

@@ -23,7 +23,7 @@ namespace ApiProcessToken.Controllers
             result.responseCode = "-1";
             result.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI getCurentTerm: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: " + common.CommonFunction.maskSecrets(sendData.ToString()));
            
 
             String token = String.Empty;

@@ -19,7 +19,7 @@ namespace ApiProcessToken.Controllers
             searchTicketResponse res = new searchTicketResponse();
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
-            logger.Info("Request from UI startSeach: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI startSeach: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             var _requestId = String.Empty;
             var language = String.Empty;
             var _ticket = String.Empty;

@@ -20,7 +20,7 @@ namespace ApiProcessToken.Controllers
             res.responseCode = "-1";
             res.responseMessage = "Err unknow";
 
-            logger.Info("Request from UI upPrize: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI upPrize: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             string requestId = string.Empty;
             string token = string.Empty;
             string randomId = string.Empty;

@@ -22,7 +22,7 @@ namespace ApiProcessToken.Controllers
             Response response = new Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";
-            logger.Info("Request from UI getCurentTerm: "+maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI getCurentTerm: "+common.CommonFunction.maskSecrets(sendData.ToString()));
             string requestId = "";
             string language = String.Empty;
             string regCode = String.Empty;

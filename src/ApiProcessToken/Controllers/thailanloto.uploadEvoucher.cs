@@ -23,7 +23,7 @@ namespace ApiProcessToken.Controllers
         [HttpPost]
         public IActionResult uploadEvoucher([FromBody] Object sendData)
         {
-            logger.Info("Request from UI uploadEvoucher: " + maskSecrets(sendData.ToString()));
+            logger.Info("Request from UI uploadEvoucher: " + common.CommonFunction.maskSecrets(sendData.ToString()));
             Response response = new Response();
             response.responseCode = "-1";
             response.responseMessage = "Err unknow";

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using log4net;
 using Newtonsoft.Json;
 using CommonObj.model;
@@ -57,6 +58,13 @@ namespace CommonObj.common
             redis.setByKey(redis.DB_INDEX_TOKEN, token, data, new TimeSpan(0, 0, redis.TOKEN_TIMEOUT_DEFAULT));
             obj = found;
             return true;
+        }
+
+        // A request body as it may be logged: its token and OTP masked.
+        public static string maskSecrets(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            return Regex.Replace(text, "(\"(token|otp)\"\\s*:\\s*\")[^\"]*(\")", "$1***$3", RegexOptions.IgnoreCase);
         }
 
         // Error-code messages are read through: Redis first, else the database, then kept in Redis.
