@@ -74,7 +74,7 @@ namespace ApiProcess.Tests
             return b;
         }
 
-        private JObject cms(string action, object fields) { return call(action, "", "WEB", fields); }
+        private JObject cms(string action, object fields) { return call(action, api.adminToken(), "WEB", fields); }
 
         [Fact]
         public void pickRandomFreeNumbersSearchThemAndPage()
@@ -267,6 +267,8 @@ namespace ApiProcess.Tests
                 Assert.Equal("35", (string)r["responseCode"]);
                 Assert.Equal("Jeton invalide ou expiré", (string)r["responseMessage"]);
             }
+            foreach (string action in new[] { "cmsDetailTicket", "cmsDetailPrize", "cmsTotalPrize", "cmsTotalRevenue", "cmsDetailEvoucher", "cmsTotalEvoucher" })
+                Assert.Equal("35", (string)call(action, "made-up", "WEB", new { fromDate = today(), toDate = today() })["responseCode"]);
         }
 
         [Fact]
@@ -275,9 +277,10 @@ namespace ApiProcess.Tests
             string admin = api.adminToken(), code = "EV" + uid(), money = rnd.Next(100001, 999999).ToString();
             string created = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
             var list = new[] { "S1", "S2" }.Select(s => new { serial = s + code, evoucher = code + s, money, expireDate = "31/12/2030 00:00:00", createDate = created }).ToArray();
-            JObject r = call("uploadEvoucher", admin, "WEB", new { gameId = game, name = "Batch " + code, code, users = "admin", totalRow = "2", totalMoney = (2 * int.Parse(money)).ToString(), list });
+            JObject r = call("uploadEvoucher", admin, "WEB", new { gameId = game, name = "Batch " + code, code, users = "someone", totalRow = "2", totalMoney = (2 * int.Parse(money)).ToString(), list });
             Assert.Equal("0", (string)r["responseCode"]);
             Assert.Equal("Success", (string)r["responseMessage"]);
+            Assert.Equal("admin", ApiFactory.sql("SELECT users FROM loto.evoucher WHERE code = '" + code + "'"));
 
             foreach (var e in list)
             {

@@ -101,6 +101,14 @@ namespace ApiProcessToken.Controllers
                     memoryCache.Set("redis", redis, reconnectEntryOptions);
                 }
 
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
+                {
+                    logger.Info("Authen token false");
+                    response.responseCode = "35";
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, "0");
+                    logger.Info("cmsDetailEvoucher response : " + response.ToString());
+                    return Ok(response);
+                }
                 DataSet ds = lotoDataAccess.THAILAN_CMS_DETAIL_EVOUCHER(fromDate, toDate, msisdn, evoucher, status);
                 response.responseCode = "0";
                 response.responseMessage = "Success";

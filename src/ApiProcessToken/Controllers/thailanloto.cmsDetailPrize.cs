@@ -95,6 +95,14 @@ namespace ApiProcessToken.Controllers
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
+                {
+                    logger.Info("Authen token false");
+                    res.responseCode = "35";
+                    res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, "0");
+                    logger.Info("cmsDetailPrize response : " + res.ToString());
+                    return Ok(res);
+                }
                 DataSet ds = lotoDataAccess.THAILAN_CMS_DETAIL_PRIZE(fromDate, toDate, msisdn, channelBuy, prizeMoney);
                 res.responseCode = "0";
                 res.responseMessage = "Success";

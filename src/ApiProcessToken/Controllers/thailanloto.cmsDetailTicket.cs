@@ -81,6 +81,14 @@ namespace ApiProcessToken.Controllers
                     };
                     memoryCache.Set("redis", infoRedisCache, cacheExpOptions);
                 }
+                if (!CommonFunction.checkToken(clientIp, token, channel, infoRedisCache, logger))
+                {
+                    logger.Info("Authen token false");
+                    response.responseCode = "35";
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(infoRedisCache, channel, response.responseCode, "0");
+                    logger.Info("cmsDetailTicket response : " + response.ToString());
+                    return Ok(response);
+                }
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_DETAIL_TICKET(fromDate, toDate, msisdn, channelBuy);
 
                 response.responseCode = "0";

@@ -91,6 +91,14 @@ namespace ApiProcessToken.Controllers
                     
                     memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
+                {
+                    logger.Info("Authen token false");
+                    response.responseCode = "35";
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, "0");
+                    logger.Info("cmsTotalEvoucher response : " + response.ToString());
+                    return Ok(response);
+                }
                 DataSet totalEvoucherObj = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_EVOUCHER(fromdate, todate, status);
                 response.responseCode = "0";
                 response.responseMessage = "Success";

@@ -108,6 +108,14 @@ namespace ApiProcessToken.Controllers
                     this.memoryCache.Set("redis", redis, cacheEntryOptions);
                 }
 
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
+                {
+                    logger.Info("Authen token false");
+                    response.responseCode = "35";
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, "0");
+                    logger.Info("cmsTotalPrize response : " + response.ToString());
+                    return Ok(response);
+                }
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_PRIZE(fromDate, toDate, channelBuy);
 
                 response.responseCode = "0";

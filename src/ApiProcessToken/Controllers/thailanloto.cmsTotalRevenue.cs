@@ -105,6 +105,14 @@ namespace ApiProcessToken.Controllers
                         memoryCache.Set("redis", redis, cacheEntryOptions);
                     }
                 }
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis, logger))
+                {
+                    logger.Info("Authen token false");
+                    b.responseCode = "35";
+                    b.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, b.responseCode, "0");
+                    logger.Info("cmsTotalRevenue response : " + b.ToString());
+                    return Ok(b);
+                }
                 DataSet getBy = ResfullApi.Models.bet.lotoDataAccess.THAILAN_CMS_TOTAL_REVENUE(fromDate, toDate, channelBuy, pack);
 
 

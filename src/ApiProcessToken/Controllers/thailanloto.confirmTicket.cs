@@ -174,7 +174,7 @@ namespace ApiProcessToken.Controllers
                     }
                 if (!isSuccess)
                 {
-                        logger.Info("Insert bet into Database err so write log for revert");
+                        logger.Info("Insert bet into Database err so write log for revert: msisdn " + buyTicketObj.msisdn + ", transId " + res.transId + ", money " + buyTicketObj.buyTicketResponse.totalMoneyPayment);
                         res.responseCode = "-2";
                         res.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
                         logger.Info("confirmTicket response : " + res.ToString());

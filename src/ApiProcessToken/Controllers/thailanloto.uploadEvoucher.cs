@@ -99,7 +99,7 @@ namespace ApiProcessToken.Controllers
                 }
                 uploadEvoucherObj cmd = JsonConvert.DeserializeObject<uploadEvoucherObj>(sendData.ToString());
 
-                DataSet rs = lotoDataAccess.THAILAN_EVOUCHER_IN(cmd.name, cmd.code, cmd.users, cmd.totalRow, cmd.totalMoney);
+                DataSet rs = lotoDataAccess.THAILAN_EVOUCHER_IN(cmd.name, cmd.code, tokenObj.users, cmd.totalRow, cmd.totalMoney);
 
                 if (rs != null && rs.Tables[0].Rows.Count > 0)
                 {
