@@ -134,6 +134,14 @@ namespace ApiProcess.Controllers
             }
             else
             {
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.msisdn != msisdn)
+                {
+                    logger.Info("Authen token false");
+                    result.responseCode = "35";
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
+                    logger.Info("confirmTicket response : " + result.ToString());
+                    return Ok(result);
+                }
                 try
                 {
                     DataSet ds = ResfullApi.Models.bet.lotoDataAccess.getTicketByUser(gameId, gameIdFilter, msisdn, type, order, rowsOnPage, seqPage, terminalId, language);

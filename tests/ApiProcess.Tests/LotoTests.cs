@@ -266,6 +266,7 @@ namespace ApiProcess.Tests
             Assert.All(t, x => Assert.Equal(new[] { d.term, d.orderA, Result, "1" }, new[] { "termId", "billCode", "termResult", "gameId" }.Select(f => (string)x[f])));
             Assert.Equal(new[] { "12", "512", "37" }, col(rows(call("luckyGame", "getTicketByUser", d.ta, new { msisdn = d.a, type = "1" }), "listTicket"), "code"));
             Assert.Equal("35", code(call("luckyGame", "getTicketByUser", "made-up", new { msisdn = d.a })));
+            Assert.Equal("35", code(call("luckyGame", "getTicketByUser", d.ta, new { msisdn = d.b })));
 
             JObject wins = call("luckyGame", "getTicketWinByUser", d.ta, new { msisdn = d.a, gameId = "1" });
             Assert.Equal("0", code(wins));
@@ -407,6 +408,9 @@ namespace ApiProcess.Tests
             foreach (string a in new[] { "rpTotalByDay", "rpTotalByDayLkps", "rpTotalByPrizeBolet", "rpTotalByDayConvertMoney", "rpSearchDetailTicket",
                 "rpSearchDetailTicketUniqueMsisdn", "rpSearchDetailTicketLkps", "rpSearchDetailMtBuyMsisdn" })
                 Assert.Equal("35", code(call("loto", a, "made-up", new { msisdn = d.a }, "WEB")));
+            // a player's token reads only its own number
+            foreach (string a in new[] { "rpSearchDetailTicket", "rpSearchDetailTicketUniqueMsisdn", "rpSearchDetailTicketLkps", "rpSearchDetailMtBuyMsisdn" })
+                Assert.Equal("35", code(call("loto", a, d.ta, new { msisdn = d.b })));
         }
 
         [Fact]
@@ -415,6 +419,7 @@ namespace ApiProcess.Tests
             string c = "P" + uid();
             Assert.Equal("0", code(cms("paramInsert", new { code = c + "A", values = "1", note = "n1", status = "1", codeGroup = "G" + c, display0 = "d0", display1 = "d1", gameId = "1", users = "admin" })));
             Assert.Equal("0", code(cms("paramInsert", new { code = c + "B", values = "2", note = "n2", status = "1", codeGroup = "G" + c, display0 = "e0", gameId = "1", users = "admin" })));
+            Assert.Equal("1", code(cms("paramInsert", new { code = c + "B", values = "2", codeGroup = "G" + c, gameId = "1", users = "admin" })));
             Assert.Equal("35", code(call("loto", "paramInsert", "made-up", new { code = c + "C", values = "3" }, "WEB")));
             JObject all = cms("paramGetList", new { });
             Assert.Equal("Success", (string)all["responseMessage"]);
@@ -433,6 +438,7 @@ namespace ApiProcess.Tests
             Assert.Equal("35", code(call("loto", "paramGetList", "made-up", new { id }, "WEB")));
 
             Assert.Equal("0", code(cms("paramUpdate", new { id, type = "1", users = "admin" })));
+            Assert.Equal("1", code(cms("paramUpdate", new { id, type = "1", users = "admin" })));
             Assert.Empty(rows(cms("paramGetList", new { id }), "paramObjList"));
             Assert.Equal(new[] { c + "B" }, col(rows(cms("paramGetList", new { }), "paramObjList").Where(x => ((string)x["code"]).StartsWith(c)), "code"));
         }

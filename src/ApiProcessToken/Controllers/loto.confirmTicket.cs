@@ -145,7 +145,7 @@ namespace ApiProcessToken.Controllers
 
                 if (!bInsertDb)
                 {
-                    logger.Info("Insert bet into Database err so write log for revert");
+                    logger.Info("Insert bet into Database err so write log for revert: msisdn " + buyTicketObj.msisdn + ", transId " + resp.transId + ", money " + buyTicketObj.buyTicketResponse.totalMoneyPayment);
                     resp.responseCode = "-2";
                     resp.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, sLang);
                     logger.Info("confirmTicket response : " + resp.ToString());

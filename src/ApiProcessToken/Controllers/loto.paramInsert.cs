@@ -119,8 +119,11 @@ namespace ApiProcessToken.Controllers
                 }
                 DataSet result = ResfullApi.Models.bet.lotoDataAccess.paramInsert(code, colum1, colum2, colum3, colum4, colum5, colum6, colum7, colum8, colum9, colum10, colum11, channel, collection);
                 logger.Info("Call database balInsert success:");
-                response.responseCode = "0";
-                response.responseMessage = "Success";
+                if (result != null && result.Tables[0].Rows.Count > 0)
+                {
+                    response.responseCode = result.Tables[0].Rows[0]["status"].ToString();
+                    response.responseMessage = result.Tables[0].Rows[0]["msg"].ToString();
+                }
             }
             catch (Exception ex)
             {

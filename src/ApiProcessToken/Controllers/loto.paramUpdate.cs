@@ -117,9 +117,11 @@ namespace ApiProcessToken.Controllers
                 
                 logger.Info("Call database comInsert success:");
 
-                //Success
-                s.responseCode = "0";
-                s.responseMessage = "Success";
+                if (respon != null && respon.Tables[0].Rows.Count > 0)
+                {
+                    s.responseCode = respon.Tables[0].Rows[0]["status"].ToString();
+                    s.responseMessage = respon.Tables[0].Rows[0]["msg"].ToString();
+                }
                 
 
             }

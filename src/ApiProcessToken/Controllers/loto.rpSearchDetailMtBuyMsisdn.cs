@@ -83,6 +83,14 @@ namespace ApiProcessToken.Controllers
                     logger.Info("confirmTicket response : " + result.ToString());
                     return Ok(result);
                 }
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.msisdn != msisdn)
+                {
+                    logger.Info("Authen token false");
+                    result.responseCode = "35";
+                    result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);
+                    logger.Info("confirmTicket response : " + result.ToString());
+                    return Ok(result);
+                }
                 System.Data.DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reSearDeatailMt(msisdn, fromDate, toDate);
                 result.responseCode = "0";
                 result.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, result.responseCode, language);

@@ -100,6 +100,14 @@ namespace ApiProcessToken.Controllers
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.msisdn != msisdn)
+                {
+                    logger.Info("Authen token false");
+                    response.responseCode = "35";
+                    response.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, response.responseCode, language);
+                    logger.Info("confirmTicket response : " + response.ToString());
+                    return Ok(response);
+                }
 
 
                 DataSet ds = ResfullApi.Models.bet.lotoDataAccess.reSearDeatailBet(msisdn, fromDate, toDate, gameId, gameType, isEvening, channelPayment, isWin);

@@ -107,6 +107,15 @@ namespace ApiProcessToken.Controllers
                     return Ok(res);
 
                 }
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.msisdn != msisdn)
+                {
+                    logger.Info("Authen token false");
+                    res.responseCode = "35";
+                    res.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, res.responseCode, language);
+                    logger.Info("confirmTicket response : " + res.ToString());
+                    return Ok(res);
+
+                }
 
                 DataSet ds = lotoDataAccess.reSearDeatailBetUniqueMsisdn(msisdn,
                      fromDate, toDate, gameId, gameType, isEvening, channelPayment,
