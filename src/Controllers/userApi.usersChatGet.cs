@@ -97,8 +97,16 @@ namespace ApiProcess.Controllers
                 }
 
                 // check authen token
-                bool checkTokenAuthen = common.CommonFunction.checkToken(clientIp, tokenValue, mobile, connection, logger);
+                CommonObj.model.tokenObj tokenObj = null;
+                bool checkTokenAuthen = common.CommonFunction.checkToken(clientIp, tokenValue, mobile, connection, logger, ref tokenObj);
                 if (checkTokenAuthen == false) //ไม่ผ่านการ authen token
+                {
+                    logger.Info($"Authen token false");
+                    responePackage.status = "35";
+                    responePackage.message = "Check Authen false";
+                    return Ok(responePackage);
+                }
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.users != user)
                 {
                     logger.Info($"Authen token false");
                     responePackage.status = "35";

@@ -66,7 +66,15 @@ namespace ApiProcess.Controllers
                         memoryCache.Set("redis", redis, options);
                     }
                 }
-                if (!CommonFunction.checkToken(clientIp, token, channel, redis,logger))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonFunction.checkToken(clientIp, token, channel, redis,logger, ref tokenObj))
+                {
+                    logger.Info("Authen token false");
+                    transactions_Response.status = "35";
+                    transactions_Response.message = "Check Authen false";
+                    return Ok(transactions_Response);
+                }
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.users != _objrequest.users)
                 {
                     logger.Info("Authen token false");
                     transactions_Response.status = "35";

@@ -83,7 +83,15 @@ namespace ApiProcess.Controllers
                     }
                 }
                
-                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!CommonObj.common.CommonFunction.checkToken(clientIp, token, channel, redis, logger, ref tokenObj))
+                {
+                    logger.Info("Authen token false");
+                    res.status = "35";
+                    res.message = "Check Authen false";
+                    return Ok(res);
+                }
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.users != msisdn)
                 {
                     logger.Info("Authen token false");
                     res.status = "35";

@@ -81,12 +81,25 @@ namespace ApiProcess.Controllers
                     }
                 }
 
-                if (!common.CommonFunction.checkToken(remoteIp, token, channel, redis, logger))
+                CommonObj.model.tokenObj tokenObj = null;
+                if (!common.CommonFunction.checkToken(remoteIp, token, channel, redis, logger, ref tokenObj))
                 {
                     logger.Info("Authen token false");
                     rs.status = "35";
                     rs.message = "Check Authen false";
                     return Ok(rs);
+                }
+                // a user's token moves only its own coins: userId is its login or its id
+                if (tokenObj != null && tokenObj.role == "USER" && tokenObj.users != obj.userId)
+                {
+                    DataSet owner = usersDataAccess.USERS_GET_STATUS(tokenObj.users, "-1");
+                    if (owner == null || owner.Tables[0].Rows.Count == 0 || owner.Tables[0].Rows[0]["id"].ToString() != obj.userId)
+                    {
+                        logger.Info("Authen token false");
+                        rs.status = "35";
+                        rs.message = "Check Authen false";
+                        return Ok(rs);
+                    }
                 }
                 DataSet ds = usersDataAccess.USERS_UPDATE_COIN(obj.userId, obj.coin, obj.type, obj.tranCode);
                 logger.Info("Call database USERS_UPDATE_COIN success:");

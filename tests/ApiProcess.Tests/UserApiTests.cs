@@ -105,6 +105,7 @@ namespace ApiProcess.Tests
             Assert.Equal("0", (string)st["cash_coin"]);
             Assert.Equal("0", (string)st["language"]);
             Assert.Equal("", (string)st["pass"]);   // the stored password is not sent back
+            Assert.Equal("35", (string)call("usersCheckStatus", token, new { users = "no" + u, serviceId = sv })["status"]);
 
             Assert.Equal("0", (string)call("usersSetLanguage", token, new { users = u, serviceId = sv, language = "1" })["status"]);
             Assert.Equal("1", (string)call("usersCheckStatus", token, new { users = u, serviceId = sv })["language"]);
@@ -144,6 +145,9 @@ namespace ApiProcess.Tests
             Assert.Equal("0", (string)call("usersInterestsUpdate", tb, new { users = b, serviceId = sv, listInterests = interestId(tb, "MUSIC") })["status"]);
             Assert.Equal("0", (string)call("usersUpdateCoin", tc, new { userId = userId(tc, c), coin = "5", type = "1", tranCode = "P" + u })["status"]);
             Assert.Equal("0", (string)call("usersGiftSend", tc, new { users = c, serviceId = sv, users_receved = b, giftId = giftId(tc, "ROSE"), giftType = "1" })["status"]);
+            // a user's token acts only for its user
+            Assert.Equal("35", (string)call("usersUpdateCoin", ta, new { userId = userId(tc, c), coin = "5", type = "1", tranCode = "Q" + u })["status"]);
+            Assert.Equal("35", (string)call("usersGiftSend", ta, new { users = c, serviceId = sv, users_receved = b, giftId = giftId(tc, "ROSE"), giftType = "1" })["status"]);
 
             Assert.Equal("0", (string)call("usersViewUpdate", ta, new { users = a, serviceId = sv, users_receved = b })["status"]);
             Assert.Equal("1", (string)call("usersViewUpdate", ta, new { users = a, serviceId = sv, users_receved = "no" + u })["status"]);
@@ -291,6 +295,7 @@ namespace ApiProcess.Tests
             Assert.Equal("35", (string)call("usersChatSend", "made-up", new { users = a, serviceId = sv, users_receved = b, message = "x" })["status"]);
 
             JObject chats = call("usersChatGet", ta, new { users = a, serviceId = sv });
+            Assert.Equal("35", (string)call("usersChatGet", tb, new { users = a, serviceId = sv })["status"]);
             Assert.Equal("0", (string)chats["status"]);
             JToken chat = Assert.Single((JArray)chats["listUsersChat"]);
             Assert.Equal(chatId, (string)chat["id"]);
@@ -414,7 +419,7 @@ namespace ApiProcess.Tests
             Assert.Equal("4", (string)call("usersUpdateCoin", token, new { userId = id, coin = "30", type = "1", tranCode = "A" + u })["status"]);
             Assert.Equal("3", (string)call("usersUpdateCoin", token, new { userId = id, coin = "100", type = "2", tranCode = "B" + u })["status"]);
             Assert.Equal("0", (string)call("usersUpdateCoin", token, new { userId = u, coin = "10", type = "2", tranCode = "C" + u })["status"]);
-            Assert.Equal("1", (string)call("usersUpdateCoin", token, new { userId = "no" + u, coin = "1", type = "1", tranCode = "D" + u })["status"]);
+            Assert.Equal("1", (string)call("usersUpdateCoin", api.adminToken(), new { userId = "no" + u, coin = "1", type = "1", tranCode = "D" + u }, "WEB")["status"]);
 
             Assert.Equal("0", (string)call("ChangeCoinToMoney", token, new { userId = id, serviceId = sv, money = "5" })["status"]);
             Assert.Equal("3", (string)call("ChangeCoinToMoney", token, new { userId = id, serviceId = sv, money = "100" })["status"]);
