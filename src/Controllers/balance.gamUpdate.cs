@@ -108,8 +108,11 @@ namespace ApiProcess.Controllers
                 #region comInsert
                 DataSet ds = ResfullApi.Models.balance.balanceDataAccess.ngamUpdate(bookmaker_userid, name, admin_id, message, addtime, validtime, percent, entrytype, addtime_ibc, addtime_int);
                 logger.Info("Call database comInsert success:");
-                row.responseCode = "0";
-                row.responseMessage = "Success";
+                if (ds != null && ds.Tables[0].Rows.Count > 0)
+                {
+                    row.responseCode = ds.Tables[0].Rows[0]["status"].ToString();
+                    row.responseMessage = ds.Tables[0].Rows[0]["msg"].ToString();
+                }
 
                 #endregion
             }

@@ -84,6 +84,14 @@ namespace ApiProcess.Controllers
                     logger.Info("confirmTicket response : " + objlist.ToString());
                     return Ok(objlist);
                 }
+                if (tokenObj.type != "LOGIN_ADMIN")
+                {
+                    logger.Info("Authen token false");
+                    objlist.responseCode = "35";
+                    objlist.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, channel, objlist.responseCode, language);
+                    logger.Info("confirmTicket response : " + objlist.ToString());
+                    return Ok(objlist);
+                }
 
 
 

@@ -97,14 +97,25 @@ namespace ApiProcess.Controllers
                     logger.Info("confirmTicket response : " + resp.ToString());
                     return Ok(resp);
                 }
+                if (tokenObj.type != "LOGIN_ADMIN")
+                {
+                    logger.Info("Authen token false");
+                    resp.responseCode = "35";
+                    resp.responseMessage = CommonFunction.getErrCodeObjFromRedis(redis, channel, resp.responseCode, language);
+                    logger.Info("confirmTicket response : " + resp.ToString());
+                    return Ok(resp);
+                }
 
 
                 //Call usersInsert
-                System.Data.DataSet result = balanceDataAccess.usersInsert(userName,pasword,role,contryCode,isLock,totalFalse,timeLock,note,users);
+                System.Data.DataSet result = balanceDataAccess.usersInsert(userName,pasword,role,contryCode,isLock,totalFalse,timeLock,note,tokenObj.users);
                 logger.Info("Call database balInsert success:");
 
-                resp.responseCode = "0";
-                resp.responseMessage = "Success";
+                if (result != null && result.Tables[0].Rows.Count > 0)
+                {
+                    resp.responseCode = result.Tables[0].Rows[0]["status"].ToString();
+                    resp.responseMessage = result.Tables[0].Rows[0]["msg"].ToString();
+                }
             }
             catch (Exception ex)
             {

@@ -90,12 +90,23 @@ namespace ApiProcess.Controllers
                     logger.Info("confirmTicket response : " + response.ToString());
                     return Ok(response);
                 }
+                if (tokenObj.type != "LOGIN_ADMIN")
+                {
+                    logger.Info("Authen token false");
+                    response.responseCode = "35";
+                    response.responseMessage = CommonObj.common.CommonFunction.getErrCodeObjFromRedis(redis, strchannel, response.responseCode,strlanguage);
+                    logger.Info("confirmTicket response : " + response.ToString());
+                    return Ok(response);
+                }
 
-                ResfullApi.Models.balance.balanceDataAccess.usersUpdate(strid, struserName, strpasword, strrole, strcontryCode, strisLock, strtotalFalse, strtimeLock, strnote, strusers, strtype);
+                System.Data.DataSet ds = ResfullApi.Models.balance.balanceDataAccess.usersUpdate(strid, struserName, strpasword, strrole, strcontryCode, strisLock, strtotalFalse, strtimeLock, strnote, tokenObj.users, strtype);
                 logger.Info("Call database comInsert success:");
 
-                response.responseCode = "0";
-                response.responseMessage = "Success";
+                if (ds != null && ds.Tables[0].Rows.Count > 0)
+                {
+                    response.responseCode = ds.Tables[0].Rows[0]["status"].ToString();
+                    response.responseMessage = ds.Tables[0].Rows[0]["msg"].ToString();
+                }
             }
             catch (Exception ex)
             {

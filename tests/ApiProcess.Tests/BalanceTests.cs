@@ -68,8 +68,7 @@ namespace ApiProcess.Tests
         {
             string name = "u" + uid();
             Assert.Equal("0", status("usersInsert", new { userName = name, pasword = "pw1", role = "ADMIN", contryCode = "855", note = "n1", users = "admin" }));
-            // the answer of a second insert of that name is not read: still 0, but no second row
-            Assert.Equal("0", status("usersInsert", new { userName = name, pasword = "other", role = "ADMIN", users = "admin" }));
+            Assert.Equal("1", status("usersInsert", new { userName = name, pasword = "other", role = "ADMIN", users = "admin" }));
             List<JToken> all = items(call("usersGetList"), "usersObjList");
             Assert.Contains("admin", ids(all, "userName"));
             JToken u = Assert.Single(all, x => (string)x["userName"] == name);
@@ -77,12 +76,20 @@ namespace ApiProcess.Tests
             Assert.Equal("ADMIN", (string)api.post("balance", "usersAdminLogin", new { users = name, pass = "pw1", channel = "WEB", language = "0" })["role"]);
 
             string id = (string)u["id"];
-            Assert.Equal("0", status("usersUpdate", new { id, userName = name, pasword = "pw2", role = "CSKH", contryCode = "856", isLock = "1", totalFalse = "2", note = "n2", users = "admin" }));
+            Assert.Equal("0", status("usersUpdate", new { id, userName = name, pasword = "pw2", role = "CSKH", contryCode = "856", isLock = "1", totalFalse = "2", note = "n2", users = "someone" }));
             u = Assert.Single(items(call("usersGetList", new { id }), "usersObjList"));
             Assert.Equal(new[] { "pw2", "CSKH", "856", "1", "2", "n2" }, new[] { "pasword", "role", "contryCode", "isLock", "totalFalse", "note" }.Select(f => (string)u[f]));
+            Assert.Equal("admin", ApiFactory.sql("SELECT users_update FROM balance_pkg.admin_users WHERE id = " + id));
+
+            // a player's token on the same channel is no admin's
+            string player = "w" + uid();
+            string playerToken = (string)api.post("userApi", "usersRegister", new { command = "REGIST", users = player, pass = "p1", msisdn = player, channel = "WEB", role = "USER", language = "0" })["token"];
+            foreach (string action in new[] { "usersGetList", "usersInsert", "usersUpdate" })
+                Assert.Equal("35", (string)api.post("balance", action, new { token = playerToken, channel = "WEB", language = "0", id, userName = player, pasword = "x", role = "ADMIN" })["responseCode"]);
 
             Assert.Equal("0", status("usersUpdate", new { id, type = "1", users = "admin" }));
             Assert.Empty(items(call("usersGetList", new { id }), "usersObjList"));
+            Assert.Equal("1", status("usersUpdate", new { id, type = "1", users = "admin" }));
         }
 
         [Fact]
@@ -443,6 +450,7 @@ namespace ApiProcess.Tests
             Assert.Equal("0", status("gamUpdate", new { id, name = name + "b", serviceId = "2", message = "msg2", fromDate = "01/03/2030", toDate = "03/03/2030",
                 percent = "20", addType = "2", type = "0", users = "editor" }));
             Assert.Equal("2|msg2|01/03/2030|03/03/2030|20|2|admin|editor", ApiFactory.sql(q + $"'{name}b'"));
+            Assert.Equal("1", status("gamUpdate", new { id = "0", name }));
         }
 
         [Fact]
