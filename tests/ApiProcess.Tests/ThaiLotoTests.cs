@@ -21,7 +21,8 @@ namespace ApiProcess.Tests
         private static readonly Dictionary<string, int> digits = new Dictionary<string, int>
             { { "G1", 6 }, { "G2", 5 }, { "G3", 4 }, { "G4", 3 }, { "G5", 3 }, { "G6", 2 }, { "G7", 2 } };
         private readonly ApiFactory api;
-        public ThaiLotoTests(ApiFactory api) { this.api = api; }
+        private readonly string admin;
+        public ThaiLotoTests(ApiFactory api) { this.api = api; admin = api.adminToken(); }
 
         private static string uid() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
         private static string today() { return DateTime.Now.ToString("dd/MM/yyyy"); }
@@ -74,7 +75,7 @@ namespace ApiProcess.Tests
             return b;
         }
 
-        private JObject cms(string action, object fields) { return call(action, api.adminToken(), "WEB", fields); }
+        private JObject cms(string action, object fields) { return call(action, admin, "WEB", fields); }
 
         [Fact]
         public void pickRandomFreeNumbersSearchThemAndPage()
@@ -181,7 +182,7 @@ namespace ApiProcess.Tests
         [Fact]
         public void drawTheTermPayTheWinnersAndReportThem()
         {
-            string admin = api.adminToken(), channel = "D" + uid(), m = msisdn(), token = user(m, channel);
+            string channel = "D" + uid(), m = msisdn(), token = user(m, channel);
             // a hundred paid tickets ending in 00..99: the two-digit prizes G6 and G7 are won by one ticket each
             int prefix = rnd.Next(200, 470);
             string term = null;
@@ -274,7 +275,7 @@ namespace ApiProcess.Tests
         [Fact]
         public void uploadEvouchersStoresEveryRowAndReportsThem()
         {
-            string admin = api.adminToken(), code = "EV" + uid(), money = rnd.Next(100001, 999999).ToString();
+            string code = "EV" + uid(), money = rnd.Next(100001, 999999).ToString();
             string created = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
             var list = new[] { "S1", "S2" }.Select(s => new { serial = s + code, evoucher = code + s, money, expireDate = "31/12/2030 00:00:00", createDate = created }).ToArray();
             JObject r = call("uploadEvoucher", admin, "WEB", new { gameId = game, name = "Batch " + code, code, users = "someone", totalRow = "2", totalMoney = (2 * int.Parse(money)).ToString(), list });
