@@ -33,14 +33,12 @@ namespace ApiProcess.Controllers
                 string note = Convert.ToString(JObject.Parse(sendData.ToString())["note"]);
                 string totalFalse = Convert.ToString(JObject.Parse(sendData.ToString())["totalFalse"]);
                 string channel = Convert.ToString(JObject.Parse(sendData.ToString())["channel"]);
-                string users = Convert.ToString(JObject.Parse(sendData.ToString())["users"]);
                 string language = Convert.ToString(JObject.Parse(sendData.ToString())["language"]);
 
                 //Kiểm tra tham số đầu vào
                 if (string.IsNullOrEmpty(userName)) userName = "-1";
                 
                 if (string.IsNullOrEmpty(isLock)) isLock = "0";
-                if (string.IsNullOrEmpty(users)) users = "-1";
                 if (string.IsNullOrEmpty(language)) language = "-1";
 
 

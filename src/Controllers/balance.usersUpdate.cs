@@ -32,11 +32,9 @@ namespace ApiProcess.Controllers
                 String strtotalFalse = Convert.ToString(data.totalFalse);
                 String strnote  = Convert.ToString(data.note);
                 String strtype = Convert.ToString(data.type);
-                String strusers = Convert.ToString(data.users);
 
                 if (string.IsNullOrEmpty(strid)) strid = "-1";
                 if (string.IsNullOrEmpty(strtype)) strtype = "0";
-                if (string.IsNullOrEmpty(strusers)) strusers = "-1";
                 String token = Convert.ToString(data.token);
                 String strchannel = Convert.ToString(data.channel);
                 String strlanguage = Convert.ToString(data.language);
